@@ -1,0 +1,19 @@
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace AlraDor.API
+{
+    /// <summary>
+    /// Wraps every JSON body the client posts.
+    /// </summary>
+    public static class HttpContentBuilder
+    {
+        public static HttpContent CreateContent(string json)
+        {
+            //Specify encoding and content type
+            HttpContent content = new StringContent(json, Encoding.UTF8, "application/json");
+            return content;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using QFSW.QC;
+using UnityEngine;
+using UnityEngine.UI.Extensions;
+using AlraDor.Normetix.AppearingTargets;
+
+/// <summary>
+/// Uses the base end-menu behaviour as is.
+/// </summary>
+public class AptPostGameAnalysisUIManager : DrillEndMenuBase
+{
+
+}

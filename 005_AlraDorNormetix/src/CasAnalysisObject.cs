@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Tags objects for analysis and adds no behaviour.
+/// </summary>
+public class CasAnalysisObject : DrillAnalyzableObject
+{
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the base end-menu behaviour as is.
+/// </summary>
+public class CasEndMenuManager : DrillEndMenuBase
+{
+
+}

@@ -1,0 +1,6 @@
+namespace AlraDor.Normetix
+{
+  public class CqbStatistics : DrillWithPenaltyStatistics
+  {
+  }
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace AlraDor.NormetixCore
+{
+    public class LoaderManager : MonoBehaviour
+    {
+        /// <summary>
+        /// Update keeps calling LoadMainMenu while the load is pending. This flag makes sure scene
+        /// 1 is requested only once.
+        /// </summary>
+        bool loadMainMenuLock;
+        void Start()
+        {
+            SeizureWarningUI.ShowWarning();
+        }
+
+        private void Update()
+        {
+            if (!SeizureWarningUI.isActive)
+                LoadMainMenu();
+        }
+
+        void LoadMainMenu()
+        {
+            if (loadMainMenuLock)
+                return;
+            loadMainMenuLock = true;
+            SceneManager.LoadScene(1);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+public interface IGraphicsInteractable
+{
+    /// <summary>
+    /// Runs the element's action when it is activated.
+    /// </summary>
+    void Invoke();
+}

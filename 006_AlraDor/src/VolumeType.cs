@@ -1,0 +1,9 @@
+/// <summary>
+/// Selects which volume channel a setting controls.
+/// </summary>
+public enum VolumeType
+{
+    Master,
+    Shoot,
+    SFX
+}
