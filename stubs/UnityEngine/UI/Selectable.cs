@@ -1,0 +1,160 @@
+// Stand-in for UnityEngine.UI.Selectable, Button, Toggle and Slider (Unity UI).
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable = true;
+
+        // Interactable only if every canvas group above allows it.
+        public virtual bool IsInteractable()
+        {
+            if (!interactable) return false;
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                CanvasGroup g = t.GetComponent<CanvasGroup>();
+                if (g != null && g.enabled && !g.interactable) return false;
+            }
+            return true;
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get => m_OnClick;
+            set => m_OnClick = value;
+        }
+
+        private void Press()
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            m_OnClick.Invoke();
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left) return;
+            Press();
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            Press();
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        [SerializeField] private bool m_IsOn;
+
+        public bool isOn
+        {
+            get => m_IsOn;
+            set => Set(value, true);
+        }
+
+        public void SetIsOnWithoutNotify(bool value)
+        {
+            Set(value, false);
+        }
+
+        private void Set(bool value, bool sendCallback)
+        {
+            if (m_IsOn == value) return;
+            m_IsOn = value;
+            if (sendCallback) onValueChanged.Invoke(m_IsOn);
+        }
+
+        private void InternalToggle()
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            isOn = !isOn;
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left) return;
+            InternalToggle();
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            InternalToggle();
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        public SliderEvent onValueChanged = new SliderEvent();
+
+        [SerializeField] private float m_MinValue;
+        [SerializeField] private float m_MaxValue = 1f;
+        [SerializeField] private bool m_WholeNumbers;
+        [SerializeField] private float m_Value;
+
+        // Changing a bound or wholeNumbers re-clamps the value, raising onValueChanged if it moves.
+        public float minValue
+        {
+            get => m_MinValue;
+            set { m_MinValue = value; Set(m_Value, true); }
+        }
+
+        public float maxValue
+        {
+            get => m_MaxValue;
+            set { m_MaxValue = value; Set(m_Value, true); }
+        }
+
+        public bool wholeNumbers
+        {
+            get => m_WholeNumbers;
+            set { m_WholeNumbers = value; Set(m_Value, true); }
+        }
+
+        public float value
+        {
+            get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
+            set => Set(value, true);
+        }
+
+        public void SetValueWithoutNotify(float input)
+        {
+            Set(input, false);
+        }
+
+        private void Set(float input, bool sendCallback)
+        {
+            float v = input;
+            if (v < m_MinValue) v = m_MinValue;
+            else if (v > m_MaxValue) v = m_MaxValue;
+            if (m_WholeNumbers) v = Mathf.Round(v);
+            if (v == m_Value) return;
+            m_Value = v;
+            if (sendCallback) onValueChanged.Invoke(v);
+        }
+    }
+}
