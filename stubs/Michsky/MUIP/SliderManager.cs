@@ -1,0 +1,35 @@
+// Stand-in for Michsky.MUIP.SliderManager and SliderInput (Modern UI Pack).
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Michsky.MUIP
+{
+    public class SliderManager : MonoBehaviour
+    {
+        public Slider mainSlider;
+        // The label that shows the value, if the slider has one.
+        public TMP_Text valueText;
+        public bool usePercent;
+        public bool useRoundValue;
+
+        private void Awake()
+        {
+            if (mainSlider == null) mainSlider = GetComponent<Slider>();
+            if (mainSlider != null) mainSlider.onValueChanged.AddListener(_ => UpdateUI());
+        }
+
+        public void UpdateUI()
+        {
+            if (valueText == null || mainSlider == null) return;
+            float v = mainSlider.value;
+            string shown = useRoundValue ? Mathf.Round(v).ToString() : v.ToString("F1");
+            valueText.text = usePercent ? shown + "%" : shown;
+        }
+    }
+
+    public class SliderInput : MonoBehaviour
+    {
+        public int decimals;
+    }
+}
