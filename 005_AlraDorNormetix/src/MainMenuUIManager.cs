@@ -60,7 +60,7 @@ namespace AlraDor.Normetix
             {
                 await Task.Yield();
             }
-            if(ChangeListBuilder.Result == ConfirmationWindowManager.Confirmation.Yes)
+            if(ChangeListBuilder.Result == ConfirmationWindowManager.Confirmation.Confirmed)
             {
                 UnityEngine.Application.Quit();
             }

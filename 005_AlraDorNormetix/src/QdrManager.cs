@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Febucci.UI;
 using AlraDor.Independent;
 using AlraDor.NormetixCore;
-using AlraDor.NormetixServices;
 using AlraDor.Utility;
 using MoreMountains.Feedbacks;
 using TMPro;
@@ -210,7 +209,7 @@ namespace AlraDor.Normetix
             if (state == QdrState.Shootout)
             {
                 // if we're supposed to hit only head
-                if (config.bodyHit == QdrBodyValidHit.Head && bodyPart == BodyPart.HEAD)
+                if (config.bodyHit == QdrBodyValidHit.Head && bodyPart == BodyPart.Head)
                 {
                     EndRound(RoundCompletionType.TargetEliminated);
                     return true;
@@ -219,7 +218,7 @@ namespace AlraDor.Normetix
                 // if we're supposed to hit head and body
                 if (config.bodyHit == QdrBodyValidHit.HeadBody)
                 {
-                    if (bodyPart == BodyPart.BODY || bodyPart == BodyPart.HEAD)
+                    if (bodyPart == BodyPart.Body || bodyPart == BodyPart.Head)
                     {
                         EndRound(RoundCompletionType.TargetEliminated);
                         return true;
@@ -388,7 +387,7 @@ namespace AlraDor.Normetix
             // shot stays visible.
             if (roundCompletionType == RoundCompletionType.PlayerEliminated)
             {
-                EndGameHelper();
+                EndGameHelper(true);
                 
                 // start catching late shots
                 StartDeadShotTracing();

@@ -13,7 +13,7 @@ namespace AlraDor.Normetix
     /// Opponent for the quick-draw drill. It forwards body-part hits to the manager and animates
     /// its aim rig between 0 and 1.
     /// </summary>
-    [ShootInteractOptions(ShootInteractOptions.InteractionOptions.MoveOnly)]
+    [ShootInteractOptions(ShootInteractOptionsAttribute.InteractionOptions.None)]
     public class QdrTarget : TargetBase, IBodyHitReceiver
     {
         [SerializeField] private Rig                   aimRig;
@@ -120,7 +120,7 @@ namespace AlraDor.Normetix
                 // only head and bodd
                 if (bodyHit == QdrManager.QdrBodyValidHit.HeadBody)
                 {
-                    if (bone.BodyPart == BodyPart.BODY || bone.BodyPart == BodyPart.HEAD)
+                    if (bone.BodyPart == BodyPart.Body || bone.BodyPart == BodyPart.Head)
                     {
                         bone.ChangeIsTargetState(true);
 
@@ -131,7 +131,7 @@ namespace AlraDor.Normetix
                 // only head
                 if (bodyHit == QdrManager.QdrBodyValidHit.Head)
                 {
-                    if (bone.BodyPart == BodyPart.HEAD)
+                    if (bone.BodyPart == BodyPart.Head)
                     {
                         bone.ChangeIsTargetState(true);
 

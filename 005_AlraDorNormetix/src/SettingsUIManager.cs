@@ -123,7 +123,7 @@ public class SettingsUIManager : ViewBase
             await Task.Yield();
         }
 
-        if(ChangeListBuilder.Result == ConfirmationWindowManager.Confirmation.Accepted)
+        if(ChangeListBuilder.Result == ConfirmationWindowManager.Confirmation.Confirmed)
         {
             PlayerPrefs.DeleteAll();
             // Statistics are switched off before clearing, and the program quits right after.
@@ -152,7 +152,7 @@ public class SettingsUIManager : ViewBase
         await confirmation;
 
 
-        if (confirmation.Result == ConfirmationWindowManager.Confirmation.Accepted)
+        if (confirmation.Result == ConfirmationWindowManager.Confirmation.Confirmed)
         {
             SettingsManager.LoadDefaultSettings(true);
         }

@@ -94,7 +94,7 @@ namespace AlraDor.Normetix
 
         protected override void DrillEnd()
         {
-            PopupManager.CreateTMPPopup("STOP", color: Color.red);
+            PopupManager.CreateTMPPopup("STOP", textColor: Color.red);
             // Starts the target's return, and stores the configured time for the analysis.
             returnTarget = true;
             analysisManager.data.time = config.time;

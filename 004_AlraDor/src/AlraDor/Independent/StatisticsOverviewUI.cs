@@ -302,7 +302,7 @@ namespace AlraDor.Independent
         {
             object destObj = null;
 
-            if(statisticsValue.GetData == StatisticsCategorySO.DataGet.Key)
+            if(statisticsValue.GetData == StatisticsCategorySO.DataGet.Set)
             {
                 string key = statisticsValue.Key;
                 string token = BuildAccessToken(cat.CategoryPrefix, key);

@@ -33,7 +33,7 @@ namespace AlraDor.NormetixCore
         {
             // Labels follow the measuring system: metric shows m and cm, anything else shows ft
             // and in.
-            if (SettingsManager.Data.Dimensions.Measuring == SettingsManager.SettingsDimensionsData.MeasuringSystem.metric_m)
+            if (SettingsManager.Data.Dimensions.Measuring == SettingsManager.SettingsDimensionsData.MeasuringSystem.Metrics)
             {
                 projectionDistanceSubtitle.text = "Projection distance (m)";
                 projectionDiagonalSubtitle.text = "Projection width (cm)";
@@ -102,7 +102,7 @@ namespace AlraDor.NormetixCore
 
                 projectionDistanceSlider.mainSlider.value = SettingsManager.Data.Dimensions.GetProjectionDistance();
                 projectionDistanceSlider.UpdateUI();
-                if (SettingsManager.Data.Dimensions.Measuring == SettingsManager.SettingsDimensionsData.MeasuringSystem.metric_m)
+                if (SettingsManager.Data.Dimensions.Measuring == SettingsManager.SettingsDimensionsData.MeasuringSystem.Metrics)
                 {
                     projectionDistanceSubtitle.text = "Projection distance (m)";
                     projectionDiagonalSubtitle.text = "Projection width (cm)";

@@ -235,7 +235,7 @@ namespace AlraDor.NormetixCore
                             ShootInteractOptionsAttribute interactOptionsAttribute = targetBase.GetType().GetCustomAttribute<ShootInteractOptionsAttribute>();
                             // Targets with no attribute respond to shots by default.
                             if (interactOptionsAttribute == null || interactOptionsAttribute.Options ==
-                                ShootInteractOptionsAttribute.InteractionOptions.RespondToAll ||
+                                ShootInteractOptionsAttribute.InteractionOptions.All ||
                                 interactOptionsAttribute.Options ==
                                 ShootInteractOptionsAttribute.InteractionOptions.ShootOnly)
                             {
