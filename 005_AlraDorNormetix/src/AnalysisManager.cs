@@ -8,10 +8,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using TMPro;
 using UnityEngine;
-using static BoardLayoutManager;
 using static AlraDor.Normetix.AnalysisManager;
-using static ShootingRangeManager;
-using static StorageManager;
+using static AlraDor.Normetix.ShootingRangeManager;
 
 namespace AlraDor.Normetix
 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using AlraDor.Normetix;
 
 /// <summary>
 /// Records which shelf its AptTarget sits on, or -1 when neither it nor its parent has one.

@@ -6,6 +6,7 @@ using Michsky.MUIP;
 using QFSW.QC;
 using Sirenix.OdinInspector;
 using UnityEngine;
+using AlraDor.Normetix;
 using UnityEngine.UI;
 
 

@@ -6,6 +6,7 @@ using Michsky.MUIP;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
+using AlraDor.Normetix;
 using Sirenix.OdinInspector;
 using UnityEngine.UI;
 using TextAnimator = Febucci.UI.TextAnimator;

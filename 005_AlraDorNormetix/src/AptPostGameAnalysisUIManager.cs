@@ -1,5 +1,6 @@
 using QFSW.QC;
 using UnityEngine;
+using AlraDor.Normetix;
 using UnityEngine.UI.Extensions;
 using AlraDor.Normetix.AppearingTargets;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using AlraDor.Normetix;
 using QFSW.QC;
 using Sirenix.OdinInspector;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using AlraDor.Normetix;
 
 /// <summary>
 /// Tags objects for analysis and adds no behaviour.

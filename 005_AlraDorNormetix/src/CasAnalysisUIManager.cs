@@ -5,6 +5,7 @@ using Michsky.MUIP;
 using QFSW.QC;
 using Sirenix.OdinInspector;
 using UnityEngine;
+using AlraDor.Normetix;
 using UnityEngine.UI;
 
 /// <summary>

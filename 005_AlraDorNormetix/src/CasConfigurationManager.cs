@@ -1,4 +1,5 @@
 using UnityEngine;
+using AlraDor.Normetix;
 using Michsky.MUIP;
 
 public class CasConfigurationManager : DrillConfigurationPenalties<CasManager, CasTarget, CasConfigurationManager, CasAnalysisManager, CasAnalysisObject, CasEndMenuManager, CasManager.CasConfigurationData, CasAnalysisUIManager, CasAnalysisManager.CasAnalysisData, CasGameUI, DrillWithPenaltyStatistics>

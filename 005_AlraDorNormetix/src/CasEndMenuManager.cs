@@ -1,4 +1,5 @@
 using UnityEngine;
+using AlraDor.Normetix;
 
 /// <summary>
 /// Uses the base end-menu behaviour as is.

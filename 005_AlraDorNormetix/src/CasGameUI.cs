@@ -1,4 +1,5 @@
 using UnityEngine;
+using AlraDor.Normetix;
 using Michsky.MUIP;
 using DG.Tweening;
 using Febucci.Attributes;

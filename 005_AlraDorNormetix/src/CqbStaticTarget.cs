@@ -1,5 +1,5 @@
 using AlraDor.NormetixCore;
-using AlraDor.NormetixCore.ShootingHandler;
+using static AlraDor.NormetixCore.ShootingHandler;
 using UnityEngine;
 
 namespace AlraDor.Normetix

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AlraDor.NormetixCore;
-using AlraDor.NormetixCore.ShootingHandler;
+using static AlraDor.NormetixCore.ShootingHandler;
 using MoreMountains.Feedbacks;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;

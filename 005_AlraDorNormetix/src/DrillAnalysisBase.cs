@@ -1,5 +1,4 @@
 using MoreMountains.Feedbacks;
-using AlraDor.Normetix.ShootingRange;
 using Sirenix.OdinInspector;
 using System;
 using System.Collections.Generic;
@@ -7,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using System.Linq;
-using AlraDor.Normetix.UI;
 using AlraDor.NormetixCore;
 using AlraDor.Utility;
 using AlraDor.Independent;

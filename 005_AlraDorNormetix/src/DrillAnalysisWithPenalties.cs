@@ -1,4 +1,5 @@
 using AlraDor.Independent;
+using AlraDor.NormetixCore;
 using System.Text;
 using UnityEngine;
 

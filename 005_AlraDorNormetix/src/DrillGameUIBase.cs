@@ -1,4 +1,5 @@
 using AlraDor.Independent;
+using AlraDor.NormetixCore;
 using Michsky.MUIP;
 using System.Text;
 using TMPro;

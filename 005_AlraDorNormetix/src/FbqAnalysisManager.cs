@@ -1,4 +1,3 @@
-using AlraDor.Normetix.Utility;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;

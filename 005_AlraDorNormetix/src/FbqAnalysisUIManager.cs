@@ -1,4 +1,3 @@
-using AlraDor.Normetix.Utility;
 using TMPro;
 using UnityEngine;
 

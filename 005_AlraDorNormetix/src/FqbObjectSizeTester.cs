@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using static AlraDor.Normetix.FbqSizeManager;
-using static AlraDor.Normetix.FbqHelper;
 
 namespace AlraDor.Normetix
 {

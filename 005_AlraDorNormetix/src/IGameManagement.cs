@@ -1,6 +1,6 @@
 using AlraDor.Independent;
 using AlraDor.NormetixCore;
-using AlraDor.NormetixCore.ShootingHandler;
+using static AlraDor.NormetixCore.ShootingHandler;
 using NormetixServices;
 using QFSW.QC.Actions;
 using System;

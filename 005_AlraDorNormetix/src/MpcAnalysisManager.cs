@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using static AlraDor.Utility.TransformUtils;
-using static AlraDor.Utility.NumRememberer;
 
 
 namespace AlraDor.Normetix {

@@ -7,10 +7,7 @@ using UnityEngine;
 using TMPro;
 using Object = UnityEngine.Object;
 using static AlraDor.Utility.TransformUtils;
-using static AlraDor.Utility.NumRememberer;
-using static AlraDor.Normetix.LevelManager;
 using static AlraDor.Normetix.MpcManager;
-using static AlraDor.Normetix.DrillManager;
 
 namespace AlraDor.Normetix
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using static AlraDor.Utility.TransformUtils;
-using static AlraDor.Normetix.DrillManager;
 using static AlraDor.Normetix.MpcManager;
 
 namespace AlraDor.Normetix

@@ -1,4 +1,3 @@
-using AlraDor.NormetixServices;
 using AlraDor.Utility;
 
 namespace AlraDor.Normetix

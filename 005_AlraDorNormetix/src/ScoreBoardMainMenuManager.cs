@@ -1,5 +1,6 @@
 using Febucci.UI;
 using AlraDor.Independent;
+using AlraDor.NormetixCore;
 using Michsky.MUIP;
 using MoreMountains.Feedbacks;
 using System.Collections;
@@ -351,7 +352,7 @@ namespace AlraDor.Normetix
             {
                 await Task.Yield();
             }
-            if(ChangeListBuilder.Result == ConfirmationWindowManager.Confirmation.Confirm)
+            if(ChangeListBuilder.Result == ConfirmationWindowManager.Confirmation.Confirmed)
             {
                 ResetCategory();
             }

@@ -3,6 +3,7 @@ using TMPro;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using AlraDor.Independent;
+using AlraDor.NormetixCore;
 using MoreMountains.Feedbacks;
 
 namespace AlraDor.Normetix
@@ -201,7 +202,7 @@ namespace AlraDor.Normetix
             // data unchanged.
             while (!ChangeListBuilder.IsCompleted)
             { await Task.Yield(); }
-            if (ChangeListBuilder.Result == ConfirmationWindowManager.Confirmation.Yes)
+            if (ChangeListBuilder.Result == ConfirmationWindowManager.Confirmation.Confirmed)
             {
                 ClearData();
                 // After clearing, the board is refreshed and then closed.

@@ -1,16 +1,10 @@
 using Febucci.TextAnimatorForUnity.Examples;
 using AlraDor.Independent;
-using AlraDor.Independent.UI;
-using AlraDor.Normetix.Analysis;
-using AlraDor.Normetix.Core;
-using AlraDor.Normetix.Tools;
-using AlraDor.Normetix.Utility;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
-using AlraDor.Normetix.Input;
 using TMPro;
-using TargetShootRange;
+using static AlraDor.Normetix.TargetShootRange;
 using Unity.Mathematics;
 using Michsky.MUIP;
 using Sirenix.OdinInspector;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Cinemachine;
-using AlraDor.Analysis.Statistics;
 using AlraDor.Utility;
 using UnityEngine;
 

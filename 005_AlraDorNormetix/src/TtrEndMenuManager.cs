@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using Febucci.UI;
-using AlraDor.Analysis.Statistics;
 using TMPro;
 using UnityEngine;
 

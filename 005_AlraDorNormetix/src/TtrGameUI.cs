@@ -1,4 +1,3 @@
-using AlraDor.Analysis.Statistics;
 
 namespace AlraDor.Normetix
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using QFSW.QC;
 using Sirenix.Utilities;
 using UnityEngine;
+using AlraDor.NormetixCore;
 using static AlraDor.Independent.GenericSaveSystem;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using AlraDor.Managers;
-using AlraDor.SceneLoaders;
 using AlraDor.Normetix;
 
 namespace AlraDor

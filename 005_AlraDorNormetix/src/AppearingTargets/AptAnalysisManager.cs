@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using AlraDor.Independent;
 using DG.Tweening;
 using AlraDor.Utility;
-using AlraDor.NormetixServices;
 using Michsky.MUIP;
 using TMPro;
 using UnityEngine;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AlraDor.NormetixCore;
-using AlraDor.NormetixServices;
-using AlraDor.NormetixServices.Analysis;
 using UnityEngine;
 
 namespace AlraDor.Normetix.AppearingTargets

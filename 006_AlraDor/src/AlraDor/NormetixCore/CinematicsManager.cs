@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.InputSystem;
 using System;
 using QFSW.QC;
-using AlraDor.Helpers.MonoBehaviourHelpers;
 namespace AlraDor.NormetixCore
 {
     /// <summary>

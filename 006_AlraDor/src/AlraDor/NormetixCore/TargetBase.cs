@@ -1,4 +1,3 @@
-using AlraDor.NormetixCore.Extentions;
 using UnityEngine;
 
 namespace AlraDor.NormetixCore
