@@ -46,4 +46,12 @@ namespace AlraDor.Normetix
 	{
 		void ResetToDefaultPosition();
 	}
+
+	/// <summary>
+	/// Marks the parts of one drill (configuration, game and analysis screens) as one set.
+	/// </summary>
+	public interface IDrillSystem<Manager, Target, Config, Analysis, AnalyzableObj, EndMenu, ConfigData, AnalysisUI,
+		AnalysisData, GameUI, DrillStatistics>
+	{
+	}
 }

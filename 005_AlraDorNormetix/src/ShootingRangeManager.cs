@@ -12,7 +12,7 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using static NormetixServices.AnalyticsHandler;
-using static PauseMenuManager;
+using static AlraDor.Normetix.PauseMenuManager;
 using Random = UnityEngine.Random;
 
 namespace AlraDor.Normetix
@@ -416,7 +416,7 @@ namespace AlraDor.Normetix
             // This is a one-shot subscription. OnCountdownIsZero removes itself, so repeated
             // starts do not stack handlers.
             _countdown.e_CountdownEndedEvent += OnCountdownIsZero;
-            _countdown.ResetCountdown(startCountdown: true);
+            _countdown.ResetCountdown(startTimer: true);
 
             progression = new ShootingRangeProgression();
             // The distance is clamped to 0 through MaxPos + |MinPos|. For example, MinPos -8 and
@@ -907,6 +907,13 @@ namespace AlraDor.Normetix
     {
         public float distance = 0;
         public int maxShoots;
+    }
+
+    public enum ShowViewScreen
+    {
+        Off,
+        Always,
+        OnlyShowOnFirstMeter
     }
 
     /// <summary>

@@ -5,5 +5,6 @@ public enum VolumeType
 {
     Master,
     Shoot,
-    SFX
+    SFX,
+    UI
 }

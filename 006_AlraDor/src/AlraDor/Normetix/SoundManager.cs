@@ -35,7 +35,7 @@ namespace AlraDor.Normetix
         }
 
         /// <summary>
-        /// overrideMuting bypasses only the shoot and SFX mutes; MuteAll still wins because it is
+        /// overrideMuting bypasses only the shoot, SFX and UI mutes; MuteAll still wins because it is
         /// checked last.
         /// </summary>
         public void OnPlayNewAudio(AudioClipSettings audioClipSettings,bool overrideMuting,float volumeMultiplier = 1f)
@@ -74,6 +74,10 @@ namespace AlraDor.Normetix
                 {
                     volumeMultiplier *= SettingsManager.Data.Sound.SFXVolume;
                 }
+            }
+            if (audioClipSettings.VolumeType == VolumeType.UI && Data.MuteUI && !overrideMuting)
+            {
+                volumeMultiplier = 0;
             }
             if (Data.MuteAll)
             {
@@ -117,6 +121,10 @@ namespace AlraDor.Normetix
                     volumeMul *= SettingsManager.Data.Sound.SFXVolume;
                 }
             }
+            if (audioClipSettings.VolumeType == VolumeType.UI && Data.MuteUI)
+            {
+                volumeMul = 0;
+            }
             if (Data.MuteAll)
             {
                 volumeMul = 0;
@@ -141,7 +149,7 @@ namespace AlraDor.Normetix
         }
 
         /// <summary>
-        /// Only Master, Shoot and SFX are mapped; any other value changes nothing.
+        /// Master, Shoot, SFX and UI are mapped; any other value changes nothing.
         /// </summary>
         public void MuteCategory(VolumeType volume)
         {
@@ -155,6 +163,9 @@ namespace AlraDor.Normetix
                     break;
                 case VolumeType.SFX:
                     Data.MuteSFX = true;
+                    break;
+                case VolumeType.UI:
+                    Data.MuteUI = true;
                     break;
             }
         }
@@ -171,6 +182,9 @@ namespace AlraDor.Normetix
                 case VolumeType.SFX:
                     Data.MuteSFX = false;
                     break;
+                case VolumeType.UI:
+                    Data.MuteUI = false;
+                    break;
             } 
         }
 
@@ -184,6 +198,7 @@ namespace AlraDor.Normetix
         public bool MuteAll;
         public bool MuteShoot;
         public bool MuteSFX;
+        public bool MuteUI;
         [SerializeField]
         public List<AudioClipSettingSO> shootSounds = new List<AudioClipSettingSO>();
     }
