@@ -1,0 +1,34 @@
+// Stand-in for Sirenix.OdinInspector (Odin Inspector): the attributes and SerializedMonoBehaviour.
+using System;
+using UnityEngine;
+
+namespace Sirenix.OdinInspector
+{
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
+    public class RequiredListLengthAttribute : Attribute
+    {
+        public int MinLength { get; set; }
+        public int MaxLength { get; set; }
+        public string MinLengthGetter { get; set; }
+        public string MaxLengthGetter { get; set; }
+
+        public RequiredListLengthAttribute()
+        {
+        }
+
+        public RequiredListLengthAttribute(int minLength, int maxLength)
+        {
+            MinLength = minLength;
+            MaxLength = maxLength;
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method, AllowMultiple = false, Inherited = true)]
+    public class ShowInInspectorAttribute : Attribute
+    {
+    }
+
+    public abstract class SerializedMonoBehaviour : MonoBehaviour
+    {
+    }
+}
