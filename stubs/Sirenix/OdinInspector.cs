@@ -1,6 +1,5 @@
-// Stand-in for Sirenix.OdinInspector (Odin Inspector): the attributes and SerializedMonoBehaviour.
+// Stand-in for Sirenix.OdinInspector (Odin Inspector): the attributes the code uses.
 using System;
-using UnityEngine;
 
 namespace Sirenix.OdinInspector
 {
@@ -25,10 +24,6 @@ namespace Sirenix.OdinInspector
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method, AllowMultiple = false, Inherited = true)]
     public class ShowInInspectorAttribute : Attribute
-    {
-    }
-
-    public abstract class SerializedMonoBehaviour : MonoBehaviour
     {
     }
 }
