@@ -23,7 +23,7 @@ namespace Michsky.MUIP
         {
             if (valueText == null || mainSlider == null) return;
             float v = mainSlider.value;
-            string shown = useRoundValue ? Mathf.Round(v).ToString() : v.ToString("F1");
+            string shown = useRoundValue ? System.Math.Round(v).ToString() : v.ToString("F1");
             valueText.text = usePercent ? shown + "%" : shown;
         }
     }

@@ -137,7 +137,7 @@ namespace UnityEngine.UI
 
         public float value
         {
-            get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
+            get => m_WholeNumbers ? (float)Math.Round(m_Value) : m_Value;
             set => Set(value, true);
         }
 
@@ -151,7 +151,7 @@ namespace UnityEngine.UI
             float v = input;
             if (v < m_MinValue) v = m_MinValue;
             else if (v > m_MaxValue) v = m_MaxValue;
-            if (m_WholeNumbers) v = Mathf.Round(v);
+            if (m_WholeNumbers) v = (float)Math.Round(v);
             if (v == m_Value) return;
             m_Value = v;
             if (sendCallback) onValueChanged.Invoke(v);
