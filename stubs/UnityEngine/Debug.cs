@@ -5,6 +5,8 @@ namespace UnityEngine
 {
     public static class Debug
     {
+        public static bool isDebugBuild => true;
+
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);

@@ -1,0 +1,100 @@
+// Stand-in for UnityEngine.Collider, BoxCollider, SphereCollider and CapsuleCollider (Unity engine): ray tests on boxes and spheres.
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled = true;
+        public bool isTrigger;
+
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>(true);
+
+        internal virtual Vector3 LocalCenter => Vector3.zero;
+
+        internal virtual Vector3 LocalSize => Vector3.one;
+
+        internal Vector3 WorldCenter => transform.TransformPoint(LocalCenter);
+
+        // Ray against the collider's local box; hits only from outside, like the engine.
+        internal virtual bool Intersect(Ray ray, out RaycastHit hit)
+        {
+            hit = default;
+            Vector3 o = transform.InverseTransformPoint(ray.origin);
+            Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
+            Vector3 min = LocalCenter - LocalSize * 0.5f, max = LocalCenter + LocalSize * 0.5f;
+            float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
+            int axis = 0;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Mathf.Abs(d[i]) < 1e-9f)
+                {
+                    if (o[i] < min[i] || o[i] > max[i]) return false;
+                    continue;
+                }
+                float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];
+                if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
+                if (t1 > enter) { enter = t1; axis = i; }
+                exit = Mathf.Min(exit, t2);
+            }
+            if (enter > exit || enter < 0f) return false;
+            Vector3 n = Vector3.zero;
+            n[axis] = d[axis] > 0f ? -1f : 1f;
+            hit = new RaycastHit { collider = this, distance = enter, point = ray.origin + ray.direction * enter, normal = transform.TransformDirection(n).normalized };
+            return true;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center = Vector3.zero;
+        public Vector3 size = Vector3.one;
+
+        internal override Vector3 LocalCenter => center;
+
+        internal override Vector3 LocalSize => size;
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center = Vector3.zero;
+        public float radius = 0.5f;
+
+        internal override Vector3 LocalCenter => center;
+
+        internal override Vector3 LocalSize => Vector3.one * radius * 2f;
+
+        internal override bool Intersect(Ray ray, out RaycastHit hit)
+        {
+            hit = default;
+            Vector3 s = transform.lossyScale;
+            float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+            Vector3 oc = ray.origin - WorldCenter;
+            float b = Vector3.Dot(oc, ray.direction), c = oc.sqrMagnitude - r * r;
+            float disc = b * b - c;
+            if (c < 0f || disc < 0f || b > 0f) return false;
+            float t = -b - Mathf.Sqrt(disc);
+            Vector3 p = ray.origin + ray.direction * t;
+            hit = new RaycastHit { collider = this, distance = t, point = p, normal = (p - WorldCenter).normalized };
+            return true;
+        }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center = Vector3.zero;
+        public float radius = 0.5f;
+        public float height = 2f;
+        public int direction = 1;
+
+        internal override Vector3 LocalCenter => center;
+
+        internal override Vector3 LocalSize
+        {
+            get
+            {
+                Vector3 size = Vector3.one * radius * 2f;
+                size[direction] = Mathf.Max(height, radius * 2f);
+                return size;
+            }
+        }
+    }
+}

@@ -1,0 +1,59 @@
+// Stand-in for UnityEngine.JsonUtility (Unity engine): public and [SerializeField] fields, no properties.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    public static class JsonUtility
+    {
+        private sealed class FieldsOnly : DefaultContractResolver
+        {
+            protected override System.Collections.Generic.List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                var fields = new System.Collections.Generic.List<MemberInfo>();
+                for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType)
+                {
+                    fields.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .Where(f => !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))));
+                }
+                return fields;
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                JsonProperty p = base.CreateProperty(member, memberSerialization);
+                p.Readable = p.Writable = true;
+                return p;
+            }
+
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                JsonObjectContract c = base.CreateObjectContract(objectType);
+                if (c.DefaultCreator == null) c.DefaultCreator = () => FormatterServices.GetUninitializedObject(objectType);
+                c.CreatorParameters.Clear();
+                c.OverrideCreator = null;
+                return c;
+            }
+        }
+
+        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { ContractResolver = new FieldsOnly() };
+
+        public static string ToJson(object obj) => ToJson(obj, false);
+
+        public static string ToJson(object obj, bool prettyPrint)
+        {
+            if (obj == null) return "";
+            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
+        }
+
+        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
+
+        public static object FromJson(string json, Type type) => string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, Settings);
+
+        public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, Settings);
+    }
+}
