@@ -97,7 +97,7 @@ namespace AlraDor.NormetixCore
                 currentSpeed += delta;
             else
                 currentSpeed -= delta;
-            currentSpeed=Math.Clamp(currentSpeed, minMaxSpeed.x, minMaxSpeed.y);
+            currentSpeed=Mathf.Clamp(currentSpeed, minMaxSpeed.x, minMaxSpeed.y);
         }
         private void ToggleCaptureMode()
         {
