@@ -1,0 +1,9 @@
+// Stand-in for Sirenix.OdinInspector.SerializedMonoBehaviour (Odin Inspector).
+using UnityEngine;
+
+namespace Sirenix.OdinInspector
+{
+    public abstract class SerializedMonoBehaviour : MonoBehaviour
+    {
+    }
+}
