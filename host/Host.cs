@@ -1,0 +1,216 @@
+// The start: plays one scene in the frame loop and runs typed commands against it.
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using AlraDor;
+using AlraDor.API;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using Debug = UnityEngine.Debug;
+using Object = UnityEngine.Object;
+
+namespace AlraDorHost
+{
+    public sealed class Host : IDisposable
+    {
+        private HiBridge bridge;
+        private long frameId = 1;
+
+        // Starts play mode on this thread with the scene of that build index.
+        public Host(int scene = 0)
+        {
+            EngineHost.Begin(Registry.SceneNames, Registry.BuildScene, Registry.Prefabs);
+            EngineHost.LoadSceneNow(scene);
+        }
+
+        public Host(string scene) : this(SceneIndex(scene))
+        {
+        }
+
+        public bool Quitting => EngineHost.QuitRequested;
+
+        private static int SceneIndex(string scene)
+        {
+            if (int.TryParse(scene, out int index)) return index;
+            index = Registry.SceneNames.IndexOf(scene);
+            if (index < 0) throw new ArgumentException($"Unknown scene {scene}.");
+            return index;
+        }
+
+        // One frame now, with the time since the previous frame.
+        public void Frame() => EngineHost.Frame();
+
+        // Frames paced to the real clock (Application.targetFrameRate, else 60) for that many seconds;
+        // at least one frame. Stops early when the program quits.
+        public void Run(float seconds)
+        {
+            EngineHost.Resume();
+            var clock = Stopwatch.StartNew();
+            double next = 0;
+            do
+            {
+                next += 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
+                double wait = next - clock.Elapsed.TotalSeconds;
+                if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
+                EngineHost.Frame();
+            }
+            while (clock.Elapsed.TotalSeconds < seconds && !EngineHost.QuitRequested);
+        }
+
+        // Frames until the condition holds or the timeout passes; whether it held.
+        public bool RunUntil(Func<bool> condition, float timeoutSeconds)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (clock.Elapsed.TotalSeconds > timeoutSeconds || EngineHost.QuitRequested) return false;
+                Run(0f);
+            }
+            return true;
+        }
+
+        // Runs one typed command; false once the program is quitting.
+        public bool Execute(string line)
+        {
+            string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0 || w[0].StartsWith("#")) return !Quitting;
+            switch (w[0])
+            {
+                case "wait":
+                    Run(Number(w, 1));
+                    break;
+                case "click":
+                    InputHost.SetPointerPosition(new Vector2(Number(w, 1), Number(w, 2)));
+                    Report(InputHost.TriggerAction("Shoot"), "Shoot");
+                    Frame();
+                    break;
+                case "action":
+                    Report(InputHost.TriggerAction(w[1]), w[1]);
+                    Frame();
+                    break;
+                case "hit":
+                    if (bridge == null)
+                    {
+                        bridge = new HiBridge();
+                        bridge.OpenBridge();
+                    }
+                    bridge.SendData(frameId++, Number(w, 1), Number(w, 2), (int)(Time.realtimeSinceStartup * 1000));
+                    Frame();
+                    break;
+                case "print":
+                    Console.Write(Print());
+                    break;
+                case "quit":
+                    Application.Quit();
+                    break;
+                default:
+                    Console.WriteLine($"Unknown command: {line.Trim()} (wait, click, action, hit, print, quit)");
+                    break;
+            }
+            return !Quitting;
+        }
+
+        private static void Report(bool found, string action)
+        {
+            if (!found) Console.WriteLine($"No enabled input action named {action}.");
+        }
+
+        private static float Number(string[] words, int i) => float.Parse(words[i], CultureInfo.InvariantCulture);
+
+        // Commands one a line until quit or the end of the input.
+        public void RunCommands(TextReader input)
+        {
+            string line;
+            while ((line = input.ReadLine()) != null)
+            {
+                if (!Execute(line)) return;
+            }
+        }
+
+        // The active views with their texts and buttons, and the targets (colliders) the main camera sees.
+        public string Print()
+        {
+            var sb = new StringBuilder();
+            Scene scene = SceneManager.GetActiveScene();
+            sb.AppendLine($"scene {scene.buildIndex} {scene.name} time {Time.time:F2}");
+            foreach (GameObject root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject))
+            {
+                var items = root.GetComponentsInChildren<Component>().Select(Describe).Where(s => s != null).ToList();
+                if (items.Count == 0) continue;
+                sb.AppendLine($"view {root.name}");
+                foreach (string item in items) sb.AppendLine("  " + item);
+            }
+            Camera cam = Camera.main;
+            if (cam != null)
+            {
+                foreach (Collider c in Object.FindObjectsOfType<Collider>().Where(c => c.enabled))
+                {
+                    Vector3 p = cam.WorldToScreenPoint(c.transform.position);
+                    if (p.z > 0 && p.x >= 0 && p.x < Screen.width && p.y >= 0 && p.y < Screen.height)
+                    {
+                        sb.AppendLine($"target {c.name} {p.x:F0} {p.y:F0}");
+                    }
+                }
+            }
+            return sb.ToString();
+        }
+
+        // A text or a button, found by the type names of the UI and text stand-ins.
+        private static string Describe(Component c)
+        {
+            if (c is Behaviour b && !b.enabled) return null;
+            for (Type t = c.GetType(); t != null; t = t.BaseType)
+            {
+                if (t.Name == "TMP_Text" || t.FullName == "UnityEngine.UI.Text")
+                {
+                    return $"text {c.name}: \"{t.GetProperty("text")?.GetValue(c)}\"";
+                }
+                if (t.FullName == "UnityEngine.UI.Button" || t.Name == "ButtonManager") return $"button {c.name}";
+            }
+            return null;
+        }
+
+        // Leaves play mode: OnApplicationQuit, quitting, every object destroyed.
+        public void Dispose()
+        {
+            EngineHost.End();
+            bridge?.CloseBridge();
+            bridge = null;
+        }
+
+        public static int Main(string[] args)
+        {
+            string url = Environment.GetEnvironmentVariable("ALRADOR_API_URL");
+            if (!string.IsNullOrEmpty(url))
+            {
+                APIConfig.ChangeURL(url);
+                try
+                {
+                    Backend.BackendServer.Start(url);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("Backend stand-in not started: " + e.Message);
+                }
+            }
+            using (var host = new Host(args.Length > 0 ? args[0] : "0"))
+            {
+                if (args.Length > 1)
+                {
+                    using (var file = new StreamReader(args[1])) host.RunCommands(file);
+                }
+                else
+                {
+                    host.RunCommands(Console.In);
+                }
+            }
+            return 0;
+        }
+    }
+}

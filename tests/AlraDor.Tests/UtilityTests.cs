@@ -1,0 +1,236 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using AlraDor.Utility;
+using AlraDorHost;
+using Normetix.Utility;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace AlraDor.Tests
+{
+    public class Marker : MonoBehaviour
+    {
+    }
+
+    // Tests that play scenes share the engine's one loop, so they never run at once.
+    [Collection("Engine")]
+    public class UtilityTests : IDisposable
+    {
+        private readonly Host host = new Host();
+
+        public void Dispose() => host.Dispose();
+
+        private static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        }
+
+        private static Transform Point(string name, Vector3 position, Transform parent = null)
+        {
+            var t = new GameObject(name).transform;
+            t.SetParent(parent);
+            t.position = position;
+            return t;
+        }
+
+        [Fact]
+        public void CustomGravityPullsOnlyBodiesThatUseIt()
+        {
+            var falling = new GameObject("falling").AddComponent<CustomGravity>();
+            falling.useCustomGravity = true;
+            falling.gravityScale = 2f;
+            var resting = new GameObject("resting").AddComponent<CustomGravity>();
+            host.Run(0.3f);
+            Rigidbody rb = falling.GetComponent<Rigidbody>();
+            Assert.False(rb.useGravity);
+            Assert.True(Time.fixedTime > 0f);
+            Assert.Equal(-19.62f * Time.fixedTime, rb.velocity.y, 2);
+            Assert.Equal(0f, resting.GetComponent<Rigidbody>().velocity.y);
+        }
+
+        [Fact]
+        public void ObjectMovementReachesTheEndPoseAndTeleportsBack()
+        {
+            Transform start = Point("start", Vector3.zero);
+            Transform end = Point("end", new Vector3(1f, 0f, 0f));
+            end.rotation = Quaternion.Euler(0f, 45f, 0f);
+            var mover = new GameObject("mover").AddComponent<ObjectMovement>();
+            Set(mover, "_startingPos", start);
+            Set(mover, "_endPos", end);
+            Set(mover, "_movementSpeed", 10f);
+            Set(mover, "_rotationSpeed", 360f);
+            Set(mover, "_movePosition", true);
+            Set(mover, "_rotate", true);
+            mover.MoveToEnd();
+            Assert.True(host.RunUntil(() => mover.transform.position == end.position && mover.transform.rotation == end.rotation, 2f));
+            mover.TeleportToStart();
+            Assert.Equal(Vector3.zero, mover.transform.position);
+        }
+
+        [Fact]
+        public void ObjectRepeatetMovementLoopsThroughItsPoints()
+        {
+            Transform a = Point("a", Vector3.zero);
+            Transform b = Point("b", new Vector3(0.2f, 0f, 0f));
+            var go = new GameObject("looper");
+            go.SetActive(false);
+            var looper = go.AddComponent<ObjectRepeatetMovement>();
+            Set(looper, "_positions", new[] { a, b });
+            Set(looper, "_startAtIndex", 1);
+            Set(looper, "_movementSpeed", 4f);
+            Set(looper, "_delayBetweenIterations", 0.1f);
+            Set(looper, "_movePosition", true);
+            Set(looper, "_startOnAwake", true);
+            go.SetActive(true);
+            Func<Transform, bool> near = p => Vector3.Distance(go.transform.position, p.position) < 0.05f;
+            Assert.True(host.RunUntil(() => near(b), 2f));
+            Assert.True(host.RunUntil(() => near(a), 2f));
+            Assert.True(host.RunUntil(() => near(b), 2f));
+        }
+
+        private class Registered : MonoBehaviour
+        {
+        }
+
+        [Fact]
+        public void SingletonHandlerRefusesASecondInstanceUntilTheFirstIsDestroyed()
+        {
+            var first = new GameObject("first").AddComponent<Registered>();
+            var second = new GameObject("second").AddComponent<Registered>();
+            Assert.True(SingletonHandler.SetSingleton(first, SingletonHandler.SingletonType.Singleton));
+            Assert.False(SingletonHandler.SetSingleton(second, SingletonHandler.SingletonType.Singleton));
+            Assert.Same(first, SingletonHandler.GetSingleton<Registered>());
+            Object.Destroy(first.gameObject);
+            host.Frame();
+            Assert.True(SingletonHandler.SetSingleton(second, SingletonHandler.SingletonType.Singleton));
+            Assert.Same(second, SingletonHandler.GetSingleton<Registered>());
+            SingletonHandler.RemoveSingleton<Registered>();
+        }
+
+        [Fact]
+        public void TargetFollowKeepsTheOffsetButNotTheRotation()
+        {
+            Transform target = Point("target", Vector3.zero);
+            var follow = new GameObject("follower").AddComponent<TargetFollow>();
+            follow.transformToFollow = target;
+            follow.SetOffset(new Vector3(0f, 1f, 0f));
+            target.position = new Vector3(3f, 0f, 0f);
+            target.rotation = Quaternion.Euler(0f, 90f, 0f);
+            host.Frame();
+            Assert.Equal(new Vector3(3f, 1f, 0f), follow.transform.position);
+            Assert.Equal(Quaternion.identity, follow.transform.rotation);
+        }
+
+        [Fact]
+        public void TransformUtilsLookupsStopAtTheirDepthAndLayers()
+        {
+            Transform root = Point("root", Vector3.zero);
+            Transform a = Point("a", Vector3.zero, root);
+            Transform b = Point("b", Vector3.zero, a);
+            Transform c = Point("c", Vector3.zero, b);
+            Marker top = root.gameObject.AddComponent<Marker>();
+            Marker bottom = c.gameObject.AddComponent<Marker>();
+            Assert.Null(root.GetComponentInChildren<Marker>(2));
+            Assert.Same(bottom, root.GetComponentInChildren<Marker>(3));
+            Assert.Same(top, root.GetComponentInSelfOrChildren<Marker>(0));
+            Assert.Null(c.GetComponentInParent<Marker>(2));
+            Assert.Same(top, c.GetComponentInParent<Marker>(3));
+            Assert.Equal(new[] { top, bottom }, root.GetComponentsInSelfAndChildren<Marker>());
+            Assert.Equal(new[] { bottom }, root.GetComponentsInAllChildren<Marker>());
+            Assert.Equal(new[] { top, bottom }, c.GetComponentsInSelfAndParents<Marker>(3));
+        }
+
+        [Fact]
+        public void WaitForActionRepeatsOnceMoreThanAskedOnTheLoopThread()
+        {
+            int count = 0;
+            bool onLoop = true;
+            int loopThread = Thread.CurrentThread.ManagedThreadId;
+            WaitForAction.RepeatActionAfterTime(0.1f, 2, () =>
+            {
+                count++;
+                onLoop &= Thread.CurrentThread.ManagedThreadId == loopThread;
+            });
+            var cancel = new CancellationTokenSource();
+            bool cancelledRan = false;
+            WaitForAction.ActionOverTime(0.05f, () => cancelledRan = true, cancel.Token);
+            cancel.Cancel();
+            host.Run(0.15f);
+            Assert.InRange(count, 1, 2);
+            Assert.True(host.RunUntil(() => count == 3, 2f));
+            host.Run(0.2f);
+            Assert.Equal(3, count);
+            Assert.True(onLoop);
+            Assert.False(cancelledRan);
+        }
+
+        [Fact]
+        public void GameEventCallerRaisesStartAndQuit()
+        {
+            int starts = 0, quits = 0;
+            GameEventCaller.OnGameEvent onStart = () => starts++, onQuit = () => quits++;
+            GameEventCaller.e_OnApplicationStart += onStart;
+            GameEventCaller.e_OnApplicationQuit += onQuit;
+            try
+            {
+                new GameObject("events").AddComponent<GameEventCaller>();
+                host.Frame();
+                host.Frame();
+                Assert.Equal(1, starts);
+                Assert.Equal(0, quits);
+                Assert.False(host.Execute("quit"));
+                host.Dispose();
+                Assert.Equal(1, quits);
+            }
+            finally
+            {
+                GameEventCaller.e_OnApplicationStart -= onStart;
+                GameEventCaller.e_OnApplicationQuit -= onQuit;
+            }
+        }
+
+        [Fact]
+        public void RendererExtensionsCountCornersOnScreen()
+        {
+            Camera cam = Camera.main;
+            var rect = new GameObject("panel").AddComponent<RectTransform>();
+            rect.sizeDelta = new Vector2(1f, 1f);
+            rect.position = new Vector3(0f, 1f, 0f);
+            Assert.True(rect.IsFullyVisibleFrom(cam));
+            float edge = (float)Math.Tan(Math.PI / 6) * 10f * 16f / 9f;
+            rect.position = new Vector3(edge, 1f, 0f);
+            Assert.True(rect.IsVisibleFrom(cam));
+            Assert.False(rect.IsFullyVisibleFrom(cam));
+            rect.position = new Vector3(2f * edge, 1f, 0f);
+            Assert.False(rect.IsVisibleFrom(cam));
+        }
+
+        [Serializable]
+        public class SaveData
+        {
+            public int score;
+            public string player;
+            [SerializeField] private float accuracy;
+
+            public float Accuracy { get => accuracy; set => accuracy = value; }
+        }
+
+        [Fact]
+        public void SaveLoadManagerRoundTripsAndDeletes()
+        {
+            const string key = "alrador.tests.saveload";
+            SaveLoadManager.SaveData(key, new SaveData { score = 7, player = "ana", Accuracy = 0.5f });
+            SaveData loaded = SaveLoadManager.LoadData<SaveData>(key);
+            Assert.Equal(7, loaded.score);
+            Assert.Equal("ana", loaded.player);
+            Assert.Equal(0.5f, loaded.Accuracy);
+            SaveLoadManager.DeleteData(key);
+            Assert.Null(SaveLoadManager.LoadData<SaveData>(key));
+            PlayerPrefs.SetString(key, "");
+            Assert.Null(SaveLoadManager.LoadData<SaveData>(key));
+            PlayerPrefs.DeleteKey(key);
+        }
+    }
+}
