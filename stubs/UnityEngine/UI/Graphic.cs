@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Graphic, MaskableGraphic and Image (Unity UI).
+// Stand-in for UnityEngine.UI.Graphic and MaskableGraphic (Unity UI).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -38,10 +38,5 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-    }
-
-    public class Image : MaskableGraphic
-    {
-        public Sprite sprite;
     }
 }
