@@ -14,6 +14,34 @@ namespace UnityEngine
 
         internal Vector3 WorldCenter => transform.TransformPoint(LocalCenter);
 
+        // The world-aligned box around the collider's local box.
+        internal void WorldBox(out Vector3 min, out Vector3 max)
+        {
+            min = Vector3.one * float.PositiveInfinity;
+            max = Vector3.one * float.NegativeInfinity;
+            for (int i = 0; i < 8; i++)
+            {
+                var corner = new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f);
+                Vector3 p = transform.TransformPoint(LocalCenter + Vector3.Scale(corner, LocalSize));
+                for (int k = 0; k < 3; k++)
+                {
+                    min[k] = Mathf.Min(min[k], p[k]);
+                    max[k] = Mathf.Max(max[k], p[k]);
+                }
+            }
+        }
+
+        internal bool Overlaps(Collider other)
+        {
+            WorldBox(out Vector3 aMin, out Vector3 aMax);
+            other.WorldBox(out Vector3 bMin, out Vector3 bMax);
+            for (int k = 0; k < 3; k++)
+            {
+                if (aMax[k] < bMin[k] || bMax[k] < aMin[k]) return false;
+            }
+            return true;
+        }
+
         // Ray against the collider's local box; hits only from outside, like the engine.
         internal virtual bool Intersect(Ray ray, out RaycastHit hit)
         {

@@ -26,6 +26,7 @@ namespace UnityEngine
         internal static IList<string> sceneNames = new List<string>();
         private static Action<int> buildScene;
         internal static IDictionary<string, Func<Object>> resources = new Dictionary<string, Func<Object>>();
+        private static HashSet<KeyValuePair<Collider, Collider>> contacts = new HashSet<KeyValuePair<Collider, Collider>>();
         private static int pendingScene = -1;
         private static LoadSceneMode pendingMode;
         private static AsyncOperation pendingOp;
@@ -44,6 +45,7 @@ namespace UnityEngine
             behaviours.Clear();
             destroys.Clear();
             resourceCache.Clear();
+            contacts.Clear();
             sceneNames = scenes;
             buildScene = sceneBuilder;
             resources = resourceBuilders;
@@ -114,6 +116,7 @@ namespace UnityEngine
                     if (!go.activeInHierarchy) continue;
                     foreach (Rigidbody rb in go.GetComponents<Rigidbody>()) rb.Step(Time.fixedDeltaTime);
                 }
+                Contacts();
                 Time.EndFixed();
             }
             Send(all, "Update");
@@ -177,6 +180,46 @@ namespace UnityEngine
             }
         }
 
+        // OnTriggerEnter / OnCollisionEnter for each new overlap of a rigidbody's collider with another collider (boxes).
+        private static void Contacts()
+        {
+            Collider[] colliders = sceneObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled).ToArray();
+            var now = new HashSet<KeyValuePair<Collider, Collider>>();
+            foreach (Collider a in colliders)
+            {
+                Rigidbody body = a.attachedRigidbody;
+                if (body == null) continue;
+                foreach (Collider b in colliders)
+                {
+                    if (b.attachedRigidbody == body || (b.attachedRigidbody != null && now.Contains(new KeyValuePair<Collider, Collider>(b, a))) || !a.Overlaps(b)) continue;
+                    var pair = new KeyValuePair<Collider, Collider>(a, b);
+                    now.Add(pair);
+                    if (contacts.Contains(pair)) continue;
+                    bool trigger = a.isTrigger || b.isTrigger;
+                    SendContact(a.gameObject, trigger ? "OnTriggerEnter" : "OnCollisionEnter", trigger ? (object)b : new Collision { collider = b });
+                    SendContact(b.gameObject, trigger ? "OnTriggerEnter" : "OnCollisionEnter", trigger ? (object)a : new Collision { collider = a });
+                }
+            }
+            contacts = now;
+        }
+
+        private static void SendContact(GameObject go, string message, object arg)
+        {
+            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+            {
+                if (!mb.isActiveAndEnabled) continue;
+                MethodInfo method = FindMessage(mb.GetType(), message, arg.GetType());
+                try
+                {
+                    method?.Invoke(mb, new[] { arg });
+                }
+                catch (TargetInvocationException e)
+                {
+                    Debug.LogException(e.InnerException);
+                }
+            }
+        }
+
         // Calls a message by name, found on the object's class or the nearest base class declaring one.
         internal static object Call(MonoBehaviour target, string message)
         {
@@ -193,8 +236,9 @@ namespace UnityEngine
             }
         }
 
-        private static MethodInfo FindMessage(Type type, string message)
+        private static MethodInfo FindMessage(Type type, string message, Type argument = null)
         {
+            if (argument != null) message += "/" + argument.Name;
             if (!messages.TryGetValue(type, out Dictionary<string, MethodInfo> table))
             {
                 messages[type] = table = new Dictionary<string, MethodInfo>();
@@ -203,7 +247,7 @@ namespace UnityEngine
             {
                 for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
                 {
-                    found = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                    found = t.GetMethod(message.Split('/')[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, argument == null ? Type.EmptyTypes : new[] { argument }, null);
                 }
                 table[message] = found;
             }
