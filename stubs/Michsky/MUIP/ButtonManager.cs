@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 namespace Michsky.MUIP
 {
-    public class ButtonManager : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler, ISubmitHandler
+    public class ButtonManager : MonoBehaviour, IPointerClickHandler, ISubmitHandler
     {
         public string buttonText = "Button";
         public Sprite buttonIcon;
@@ -51,11 +51,6 @@ namespace Michsky.MUIP
         {
             if (!isInteractable || !isActiveAndEnabled) return;
             onClick.Invoke();
-        }
-
-        public void OnPointerEnter(PointerEventData eventData)
-        {
-            if (isInteractable) onHover.Invoke();
         }
     }
 }

@@ -59,12 +59,5 @@ namespace Michsky.MUIP
         {
             items.Add(new Item { itemName = title, itemIndex = items.Count });
         }
-
-        // Picking an item in the opened list.
-        public void SelectItem(int itemIndex)
-        {
-            ChangeDropdownInfo(itemIndex);
-            onValueChanged.Invoke(itemIndex);
-        }
     }
 }

@@ -10,11 +10,6 @@ namespace UnityEngine.EventSystems
         void OnPointerClick(PointerEventData eventData);
     }
 
-    public interface IPointerEnterHandler : IEventSystemHandler
-    {
-        void OnPointerEnter(PointerEventData eventData);
-    }
-
     public interface ISubmitHandler : IEventSystemHandler
     {
         void OnSubmit(BaseEventData eventData);

@@ -11,18 +11,13 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        // Runtime listeners are not serialized in the engine, so a copied object starts without them.
+        // Listeners added at run time, which the engine does not serialize.
         [NonSerialized] private List<Delegate> m_Calls;
 
         protected void AddCall(Delegate call)
         {
             if (m_Calls == null) m_Calls = new List<Delegate>();
             m_Calls.Add(call);
-        }
-
-        protected void RemoveCall(Delegate call)
-        {
-            m_Calls?.Remove(call);
         }
 
         public void RemoveAllListeners()
@@ -41,7 +36,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddCall(call);
-        public void RemoveListener(UnityAction call) => RemoveCall(call);
 
         public void Invoke()
         {
@@ -53,7 +47,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
 
         public void Invoke(T0 arg0)
         {

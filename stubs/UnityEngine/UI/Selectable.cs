@@ -69,19 +69,12 @@ namespace UnityEngine.UI
         public bool isOn
         {
             get => m_IsOn;
-            set => Set(value, true);
-        }
-
-        public void SetIsOnWithoutNotify(bool value)
-        {
-            Set(value, false);
-        }
-
-        private void Set(bool value, bool sendCallback)
-        {
-            if (m_IsOn == value) return;
-            m_IsOn = value;
-            if (sendCallback) onValueChanged.Invoke(m_IsOn);
+            set
+            {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                onValueChanged.Invoke(m_IsOn);
+            }
         }
 
         private void InternalToggle()
@@ -120,33 +113,28 @@ namespace UnityEngine.UI
         public float minValue
         {
             get => m_MinValue;
-            set { m_MinValue = value; Set(m_Value, true); }
+            set { m_MinValue = value; Set(m_Value); }
         }
 
         public float maxValue
         {
             get => m_MaxValue;
-            set { m_MaxValue = value; Set(m_Value, true); }
+            set { m_MaxValue = value; Set(m_Value); }
         }
 
         public bool wholeNumbers
         {
             get => m_WholeNumbers;
-            set { m_WholeNumbers = value; Set(m_Value, true); }
+            set { m_WholeNumbers = value; Set(m_Value); }
         }
 
         public float value
         {
             get => m_WholeNumbers ? (float)Math.Round(m_Value) : m_Value;
-            set => Set(value, true);
+            set => Set(value);
         }
 
-        public void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
-        }
-
-        private void Set(float input, bool sendCallback)
+        private void Set(float input)
         {
             float v = input;
             if (v < m_MinValue) v = m_MinValue;
@@ -154,7 +142,7 @@ namespace UnityEngine.UI
             if (m_WholeNumbers) v = (float)Math.Round(v);
             if (v == m_Value) return;
             m_Value = v;
-            if (sendCallback) onValueChanged.Invoke(v);
+            onValueChanged.Invoke(v);
         }
     }
 }
