@@ -1,6 +1,7 @@
 // What the host builds: scene builders by build index (names as 005 SceneManagement.SceneIndexer numbers them) and prefabs by Resources path.
 using System;
 using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -19,7 +20,26 @@ namespace AlraDorHost
             [0] = BuildLoader
         };
 
-        public static readonly Dictionary<string, Func<Object>> Prefabs = new Dictionary<string, Func<Object>>();
+        public static readonly Dictionary<string, Func<Object>> Prefabs = new Dictionary<string, Func<Object>>
+        {
+            ["UI/Popup_Canvas"] = () => ScreenCanvas("Popup_Canvas").gameObject,
+            ["UI/Popup"] = () => UIObject<TextMeshProUGUI>("Popup", new Vector2(1200f, 200f)).gameObject
+        };
+
+        // An overlay canvas covering the screen (its world units are pixels).
+        public static Canvas ScreenCanvas(string name)
+        {
+            Canvas canvas = UIObject<Canvas>(name, new Vector2(Screen.width, Screen.height));
+            canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            return canvas;
+        }
+
+        public static T UIObject<T>(string name, Vector2 size) where T : Component
+        {
+            var go = new GameObject(name) { layer = LayerMask.NameToLayer("UI") };
+            go.AddComponent<RectTransform>().sizeDelta = size;
+            return go.AddComponent<T>();
+        }
 
         public static void BuildScene(int index)
         {

@@ -207,6 +207,23 @@ namespace AlraDor.Tests
             Assert.False(rect.IsVisibleFrom(cam));
         }
 
+        [Fact]
+        public void PopupManagerShowsTheTextOnItsCanvasThenDestroysIt()
+        {
+            TMPro.TMP_Text text = PopupManager.CreateTMPPopup("STOP", destroyAfterTime: 0.2f, textColor: Color.red);
+            TMPro.TMP_Text second = PopupManager.CreateTMPPopup("GO", destroyAfterTime: 0.2f);
+            Assert.Equal("STOP", text.text);
+            Assert.Equal(Color.red, text.color);
+            Assert.Equal(Color.white, second.color);
+            Assert.NotNull(text.GetComponentInParent<Canvas>());
+            Assert.Same(text.transform.parent, second.transform.parent);
+            Assert.Equal(Vector2.zero, ((RectTransform)text.transform).anchoredPosition);
+            host.Run(0.4f);
+            Assert.True(text == null);
+            Assert.NotNull(GameObject.Find("POPUP_RUNTIME_HELPER"));
+            Assert.True(host.RunUntil(() => GameObject.Find("POPUP_RUNTIME_HELPER") == null, 2f));
+        }
+
         [Serializable]
         public class SaveData
         {
