@@ -145,23 +145,22 @@ namespace AlraDor.Tests
         [Fact]
         public void WaitForActionRepeatsOnceMoreThanAskedOnTheLoopThread()
         {
-            int count = 0;
+            var times = new System.Collections.Generic.List<float>();
             bool onLoop = true;
             int loopThread = Thread.CurrentThread.ManagedThreadId;
             WaitForAction.RepeatActionAfterTime(0.1f, 2, () =>
             {
-                count++;
+                times.Add(Time.time);
                 onLoop &= Thread.CurrentThread.ManagedThreadId == loopThread;
             });
             var cancel = new CancellationTokenSource();
             bool cancelledRan = false;
             WaitForAction.ActionOverTime(0.05f, () => cancelledRan = true, cancel.Token);
             cancel.Cancel();
-            host.Run(0.15f);
-            Assert.InRange(count, 1, 2);
-            Assert.True(host.RunUntil(() => count == 3, 2f));
+            Assert.True(host.RunUntil(() => times.Count == 3, 3f));
             host.Run(0.2f);
-            Assert.Equal(3, count);
+            Assert.Equal(3, times.Count);
+            Assert.True(times[0] >= 0.08f && times[2] - times[0] >= 0.18f);
             Assert.True(onLoop);
             Assert.False(cancelledRan);
         }
