@@ -8,10 +8,6 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
-        public bool orthographic;
-        public float orthographicSize = 5f;
-        public float depth;
-        public int cullingMask = -1;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
         public static Camera main => EngineHost.sceneObjects.Where(g => g.activeInHierarchy && g.CompareTag("MainCamera"))
@@ -19,17 +15,11 @@ namespace UnityEngine
 
         public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
 
-        public int pixelWidth => (int)pixelRect.width;
-
-        public int pixelHeight => (int)pixelRect.height;
-
-        public float aspect => pixelRect.width / pixelRect.height;
-
-        // Half extents of the view at distance 1 (perspective) or in world units (orthographic).
+        // Half extents of the view at that distance.
         private Vector2 HalfExtents(float distance)
         {
-            float h = orthographic ? orthographicSize : (float)System.Math.Tan(fieldOfView * System.Math.PI / 360.0) * distance;
-            return new Vector2(h * aspect, h);
+            float h = (float)System.Math.Tan(fieldOfView * System.Math.PI / 360.0) * distance;
+            return new Vector2(h * pixelRect.width / pixelRect.height, h);
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position)
@@ -47,7 +37,7 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position)
+        private Vector3 ScreenToWorldPoint(Vector3 position)
         {
             Rect r = pixelRect;
             return ViewportToWorldPoint(new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z));
@@ -57,7 +47,7 @@ namespace UnityEngine
         {
             Vector3 near = ScreenToWorldPoint(new Vector3(pos.x, pos.y, nearClipPlane));
             Vector3 far = ScreenToWorldPoint(new Vector3(pos.x, pos.y, nearClipPlane + 1f));
-            return new Ray(near, orthographic ? transform.forward : far - near);
+            return new Ray(near, far - near);
         }
     }
 }

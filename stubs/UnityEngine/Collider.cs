@@ -50,7 +50,6 @@ namespace UnityEngine
             Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
             Vector3 min = LocalCenter - LocalSize * 0.5f, max = LocalCenter + LocalSize * 0.5f;
             float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
-            int axis = 0;
             for (int i = 0; i < 3; i++)
             {
                 if (Mathf.Abs(d[i]) < 1e-9f)
@@ -60,13 +59,11 @@ namespace UnityEngine
                 }
                 float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];
                 if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
-                if (t1 > enter) { enter = t1; axis = i; }
+                enter = Mathf.Max(enter, t1);
                 exit = Mathf.Min(exit, t2);
             }
             if (enter > exit || enter < 0f) return false;
-            Vector3 n = Vector3.zero;
-            n[axis] = d[axis] > 0f ? -1f : 1f;
-            hit = new RaycastHit { collider = this, distance = enter, point = ray.origin + ray.direction * enter, normal = transform.TransformDirection(n).normalized };
+            hit = new RaycastHit { collider = this, distance = enter, point = ray.origin + ray.direction * enter };
             return true;
         }
     }
@@ -101,7 +98,7 @@ namespace UnityEngine
             if (c < 0f || disc < 0f || b > 0f) return false;
             float t = -b - Mathf.Sqrt(disc);
             Vector3 p = ray.origin + ray.direction * t;
-            hit = new RaycastHit { collider = this, distance = t, point = p, normal = (p - WorldCenter).normalized };
+            hit = new RaycastHit { collider = this, distance = t, point = p };
             return true;
         }
     }

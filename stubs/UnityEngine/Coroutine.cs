@@ -32,19 +32,17 @@ namespace UnityEngine
             m_Owner.m_Coroutines.Remove(this);
         }
 
-        // Called by the frame loop; endOfFrame is true in the end-of-frame pass.
-        internal void Tick(bool endOfFrame)
+        // Called by the frame loop after Update.
+        internal void Tick()
         {
             if (m_Done) return;
             bool ready;
             switch (m_Wait)
             {
-                case WaitForEndOfFrame _: ready = endOfFrame; break;
-                case WaitForSeconds _: ready = !endOfFrame && Time.time >= m_ResumeAt; break;
-                case WaitForSecondsRealtime _: ready = !endOfFrame && Time.unscaledTime >= m_ResumeAt; break;
-                case Coroutine c: ready = !endOfFrame && c.m_Done; break;
-                case AsyncOperation op: ready = !endOfFrame && op.isDone; break;
-                default: ready = !endOfFrame && Time.frameCount > m_YieldFrame; break;
+                case WaitForSeconds _: ready = Time.time >= m_ResumeAt; break;
+                case Coroutine c: ready = c.m_Done; break;
+                case AsyncOperation op: ready = op.isDone; break;
+                default: ready = Time.frameCount > m_YieldFrame; break;
             }
             if (ready) Step();
         }
@@ -84,7 +82,6 @@ namespace UnityEngine
                 m_Wait = current;
                 m_YieldFrame = Time.frameCount;
                 if (current is WaitForSeconds ws) m_ResumeAt = Time.time + ws.m_Seconds;
-                if (current is WaitForSecondsRealtime wr) m_ResumeAt = Time.unscaledTime + wr.waitTime;
                 return;
             }
         }
@@ -100,75 +97,10 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current => null;
-
-        public bool MoveNext() => keepWaiting;
-
-        public virtual void Reset()
-        {
-        }
-    }
-
-    public class WaitForSecondsRealtime : YieldInstruction
-    {
-        public float waitTime { get; set; }
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting => m_Predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
-        private bool m_IsDone;
+        public bool isDone { get; private set; }
 
-        public bool isDone => m_IsDone;
-
-        public float progress => m_IsDone ? 1f : 0f;
-
-        public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed;
-
-        internal void Complete()
-        {
-            m_IsDone = true;
-            completed?.Invoke(this);
-        }
+        internal void Complete() => isDone = true;
     }
 }

@@ -28,7 +28,6 @@ namespace UnityEngine
         internal static IDictionary<string, Func<Object>> resources = new Dictionary<string, Func<Object>>();
         private static HashSet<KeyValuePair<Collider, Collider>> contacts = new HashSet<KeyValuePair<Collider, Collider>>();
         private static int pendingScene = -1;
-        private static LoadSceneMode pendingMode;
         private static AsyncOperation pendingOp;
 
         public static bool QuitRequested { get; internal set; }
@@ -64,25 +63,20 @@ namespace UnityEngine
         }
 
         // Loads a scene at once (the first scene, or a pending load).
-        public static void LoadSceneNow(int index, LoadSceneMode mode = LoadSceneMode.Single)
+        public static void LoadSceneNow(int index)
         {
             if (index < 0 || index >= sceneNames.Count) throw new ArgumentException($"Scene {index} is not in the build.");
             Scene old = SceneManager.GetActiveScene();
-            if (mode == LoadSceneMode.Single)
-            {
-                foreach (GameObject go in sceneObjects.Where(g => g.transform.parent == null && !g.m_DontDestroy).ToArray()) DestroyNow(go);
-            }
+            foreach (GameObject go in sceneObjects.Where(g => g.transform.parent == null && !g.m_DontDestroy).ToArray()) DestroyNow(go);
             currentScene = index;
             buildScene?.Invoke(index);
-            Scene loaded = new Scene(index);
-            SceneManager.RaiseLoaded(old, loaded, mode);
+            SceneManager.RaiseLoaded(old, new Scene(index));
         }
 
-        internal static AsyncOperation RequestScene(int index, LoadSceneMode mode)
+        internal static AsyncOperation RequestScene(int index)
         {
             if (index < 0 || index >= sceneNames.Count) throw new ArgumentException($"Scene {index} is not in the build.");
             pendingScene = index;
-            pendingMode = mode;
             pendingOp = new AsyncOperation();
             return pendingOp;
         }
@@ -90,10 +84,11 @@ namespace UnityEngine
         // Restarts the frame clock so that time spent outside the loop is not counted.
         public static void Resume() => lastFrame = clock.Elapsed.TotalSeconds;
 
-        // Runs one frame: fixed steps, Start, Update, awaited continuations, Invoke, coroutines,
-        // LateUpdate, scene loads, end-of-frame coroutines, destroys.
+        // Runs one frame: Start, fixed steps, Update, awaited continuations, Invoke, coroutines,
+        // LateUpdate, scene loads, destroys.
         public static void Frame()
         {
+            if (SynchronizationContext.Current != context) SynchronizationContext.SetSynchronizationContext(context);
             double now = clock.Elapsed.TotalSeconds;
             Time.Advance((float)Math.Min(now - lastFrame, Time.maximumDeltaTime));
             lastFrame = now;
@@ -126,14 +121,12 @@ namespace UnityEngine
                 if (mb.m_Destroyed) continue;
                 foreach (MonoBehaviour.InvokeEntry entry in mb.m_Invokes.ToArray())
                 {
-                    if (entry.time > Time.time || !mb.m_Invokes.Contains(entry)) continue;
-                    if (entry.repeat > 0f) entry.time += entry.repeat;
-                    else mb.m_Invokes.Remove(entry);
+                    if (entry.time > Time.time || !mb.m_Invokes.Remove(entry)) continue;
                     Call(mb, entry.method);
                 }
                 if (mb.gameObject.activeInHierarchy)
                 {
-                    foreach (Coroutine co in mb.m_Coroutines.ToArray()) co.Tick(false);
+                    foreach (Coroutine co in mb.m_Coroutines.ToArray()) co.Tick();
                 }
             }
             Send(all, "LateUpdate");
@@ -142,12 +135,8 @@ namespace UnityEngine
                 int index = pendingScene;
                 AsyncOperation op = pendingOp;
                 pendingScene = -1;
-                LoadSceneNow(index, pendingMode);
+                LoadSceneNow(index);
                 op.Complete();
-            }
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-            {
-                foreach (Coroutine co in mb.m_Coroutines.ToArray()) co.Tick(true);
             }
             foreach (KeyValuePair<Object, float> d in destroys.ToArray())
             {
@@ -343,7 +332,7 @@ namespace UnityEngine
             if (c is MonoBehaviour mb)
             {
                 mb.StopAllCoroutines();
-                mb.CancelInvoke();
+                mb.m_Invokes.Clear();
                 if (mb.m_Awoken) Call(mb, "OnDestroy");
                 behaviours.Remove(mb);
             }

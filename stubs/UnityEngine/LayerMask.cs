@@ -11,19 +11,6 @@ namespace UnityEngine
 
         public static implicit operator LayerMask(int intVal) => new LayerMask { value = intVal };
 
-        public static int NameToLayer(string layerName) => System.Array.IndexOf(s_Names, layerName) is int i && layerName != "" ? i : -1;
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < s_Names.Length ? s_Names[layer] : "";
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0) mask |= 1 << layer;
-            }
-            return mask;
-        }
+        public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : System.Array.IndexOf(s_Names, layerName);
     }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 
         public override string ToString() => $"{name} ({GetType().FullName})";
 
@@ -31,7 +30,7 @@ namespace UnityEngine
             return ReferenceEquals(this, other);
         }
 
-        public override int GetHashCode() => GetInstanceID();
+        public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 
         public static bool operator ==(Object a, Object b)
         {
@@ -71,8 +70,6 @@ namespace UnityEngine
             if (obj == null) return;
             EngineHost.ScheduleDestroy(obj, Time.time + t);
         }
-
-        public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {

@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         public static T Load<T>(string path) where T : Object => Cast<T>(EngineHost.LoadResource(path));
 
-        public static Object Load(string path) => EngineHost.LoadResource(path);
-
         public static T[] LoadAll<T>(string path) where T : Object
         {
             string prefix = path.TrimEnd('/') + "/";

@@ -5,8 +5,7 @@ namespace UnityEngine
     {
         Force = 0,
         Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2
+        Impulse = 1
     }
 
     [System.Flags]
@@ -43,8 +42,7 @@ namespace UnityEngine
             {
                 case ForceMode.Force: m_PendingVelocity += force / mass * Time.fixedDeltaTime; break;
                 case ForceMode.Acceleration: m_PendingVelocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: m_PendingVelocity += force / mass; break;
-                default: m_PendingVelocity += force; break;
+                default: m_PendingVelocity += force / mass; break;
             }
         }
 
@@ -101,7 +99,5 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 }

@@ -32,7 +32,6 @@ namespace UnityEngine
         public static int width => 1920;
         public static int height => 1080;
         public static Resolution[] resolutions => new[] { new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
-        public static Resolution currentResolution => resolutions[0];
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
         public static DisplayInfo mainWindowDisplayInfo => new DisplayInfo { name = "Display 1", width = 1920, height = 1080 };
 

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Transform and UnityEngine.Space (Unity engine): hierarchy and local/world poses.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,7 +9,7 @@ namespace UnityEngine
         Self = 1
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 m_LocalPosition = Vector3.zero;
         internal Quaternion m_LocalRotation = Quaternion.identity;
@@ -79,21 +78,6 @@ namespace UnityEngine
         public int childCount => m_Children.Count;
 
         public Transform GetChild(int index) => m_Children[index];
-
-        public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
-
-        public void SetSiblingIndex(int index)
-        {
-            if (m_Parent == null) return;
-            m_Parent.m_Children.Remove(this);
-            m_Parent.m_Children.Insert(Mathf.Clamp(index, 0, m_Parent.m_Children.Count), this);
-        }
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public IEnumerator GetEnumerator() => new List<Transform>(m_Children).GetEnumerator();
 
         public void SetParent(Transform parent) => SetParent(parent, true);
 
@@ -165,8 +149,6 @@ namespace UnityEngine
             else rotation = q * rotation;
         }
 
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-
         public void Translate(Vector3 translation) => Translate(translation, Space.Self);
 
         public void Translate(Vector3 translation, Space relativeTo)
@@ -192,12 +174,6 @@ namespace UnityEngine
         internal Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         internal Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
         internal Vector2 m_SizeDelta = new Vector2(100f, 100f);
-
-        public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
-
-        public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
-
-        public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
 
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
 

@@ -1,13 +1,11 @@
 // Stand-in for UnityEngine.SceneManagement (Unity engine): scenes built by the host, loaded by index, name or path.
-using System;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single = 0,
-        Additive = 1
+        Single = 0
     }
 
     public struct Scene
@@ -23,9 +21,6 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex => m_Valid ? m_Index : -1;
         public string name => m_Valid && m_Index >= 0 && m_Index < EngineHost.sceneNames.Count ? EngineHost.sceneNames[m_Index] : m_Valid ? "DontDestroyOnLoad" : null;
-        public string path => m_Valid && m_Index >= 0 ? SceneUtility.GetScenePathByBuildIndex(m_Index) : "";
-        public bool isLoaded => m_Valid;
-        public bool IsValid() => m_Valid;
 
         public static bool operator ==(Scene a, Scene b) => a.m_Valid == b.m_Valid && a.m_Index == b.m_Index;
         public static bool operator !=(Scene a, Scene b) => !(a == b);
@@ -38,23 +33,11 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCountInBuildSettings => EngineHost.sceneNames.Count;
-
         public static Scene GetActiveScene() => EngineHost.Running ? new Scene(EngineHost.currentScene) : default;
 
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
+        public static void LoadScene(int sceneBuildIndex) => EngineHost.RequestScene(sceneBuildIndex);
 
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => EngineHost.RequestScene(sceneBuildIndex, mode);
-
-        public static void LoadScene(string sceneName) => LoadScene(IndexOf(sceneName));
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => EngineHost.RequestScene(sceneBuildIndex, mode);
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(IndexOf(sceneName));
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => LoadSceneAsync(IndexOf(sceneName), mode);
+        public static AsyncOperation LoadSceneAsync(string sceneName) => EngineHost.RequestScene(IndexOf(sceneName));
 
         // Accepts a scene's name or its path.
         internal static int IndexOf(string scene)
@@ -66,10 +49,10 @@ namespace UnityEngine.SceneManagement
             return -1;
         }
 
-        internal static void RaiseLoaded(Scene old, Scene loaded, LoadSceneMode mode)
+        internal static void RaiseLoaded(Scene old, Scene loaded)
         {
-            if (mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(old, loaded);
-            sceneLoaded?.Invoke(loaded, mode);
+            activeSceneChanged?.Invoke(old, loaded);
+            sceneLoaded?.Invoke(loaded, LoadSceneMode.Single);
         }
     }
 
@@ -79,7 +62,5 @@ namespace UnityEngine.SceneManagement
         {
             return buildIndex >= 0 && buildIndex < EngineHost.sceneNames.Count ? $"Assets/Scenes/{EngineHost.sceneNames[buildIndex]}.unity" : "";
         }
-
-        public static int GetBuildIndexByScenePath(string scenePath) => SceneManager.IndexOf(scenePath);
     }
 }
