@@ -4,12 +4,13 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using AlraDor;
 using AlraDor.API;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Debug = UnityEngine.Debug;
@@ -94,6 +95,10 @@ namespace AlraDorHost
                     Report(InputHost.TriggerAction(w[1]), w[1]);
                     Frame();
                     break;
+                case "press":
+                    Press(line.Trim().Substring(5).Trim());
+                    Frame();
+                    break;
                 case "hit":
                     if (bridge == null)
                     {
@@ -110,10 +115,18 @@ namespace AlraDorHost
                     Application.Quit();
                     break;
                 default:
-                    Console.WriteLine($"Unknown command: {line.Trim()} (wait, click, action, hit, print, quit)");
+                    Console.WriteLine($"Unknown command: {line.Trim()} (wait, click, action, press, hit, print, quit)");
                     break;
             }
             return !Quitting;
+        }
+
+        // Submits every button (uGUI or MUIP) on the active objects of that name, as a press does.
+        private static void Press(string name)
+        {
+            var buttons = Object.FindObjectsOfType<Component>().Where(c => c.name == name).OfType<ISubmitHandler>().ToList();
+            if (buttons.Count == 0) Console.WriteLine($"No active button named {name}.");
+            foreach (ISubmitHandler button in buttons) button.OnSubmit(new BaseEventData(EventSystem.current));
         }
 
         private static void Report(bool found, string action)
@@ -161,19 +174,11 @@ namespace AlraDorHost
             return sb.ToString();
         }
 
-        // A text or a button, found by the type names of the UI and text stand-ins.
         private static string Describe(Component c)
         {
             if (c is Behaviour b && !b.enabled) return null;
-            for (Type t = c.GetType(); t != null; t = t.BaseType)
-            {
-                if (t.Name == "TMP_Text" || t.FullName == "UnityEngine.UI.Text")
-                {
-                    return $"text {c.name}: \"{t.GetProperty("text")?.GetValue(c)}\"";
-                }
-                if (t.FullName == "UnityEngine.UI.Button" || t.Name == "ButtonManager") return $"button {c.name}";
-            }
-            return null;
+            if (c is TMP_Text text) return $"text {c.name}: \"{text.text}\"";
+            return c is ISubmitHandler ? $"button {c.name}" : null;
         }
 
         // Leaves play mode: OnApplicationQuit, quitting, every object destroyed.

@@ -16,12 +16,14 @@ namespace AlraDor.Tests
                 var box = new GameObject("box");
                 box.AddComponent<BoxCollider>();
                 box.transform.position = new Vector3(0f, 1f, 0f);
+                int pressed = 0;
+                Registry.UIObject<UnityEngine.UI.Button>("OK", new Vector2(100f, 40f)).onClick.AddListener(() => pressed++);
                 var output = new StringWriter();
                 TextWriter console = System.Console.Out;
                 System.Console.SetOut(output);
                 try
                 {
-                    host.RunCommands(new StringReader("wait 0.2\nprint\nquit\nwait 5\n"));
+                    host.RunCommands(new StringReader("wait 0.2\nprint\npress OK\nquit\nwait 5\n"));
                 }
                 finally
                 {
@@ -30,6 +32,8 @@ namespace AlraDor.Tests
                 Assert.InRange(Time.time, 0.2f, 1f);
                 Assert.Contains("scene 0 Loader", output.ToString());
                 Assert.Contains("target box 960 540", output.ToString());
+                Assert.Contains("view OK\n  button OK", output.ToString().Replace("\r", ""));
+                Assert.Equal(1, pressed);
                 Assert.True(host.Quitting);
             }
         }
