@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Camera (Unity engine): perspective/orthographic projection onto the 1920x1080 screen.
+// Stand-in for UnityEngine.Camera (Unity engine): perspective projection onto the 1920x1080 screen.
 using System.Linq;
 
 namespace UnityEngine
@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
         public static Camera main => EngineHost.sceneObjects.Where(g => g.activeInHierarchy && g.CompareTag("MainCamera"))
@@ -37,17 +36,16 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
 
-        private Vector3 ScreenToWorldPoint(Vector3 position)
+        public Ray ViewportPointToRay(Vector3 pos)
         {
-            Rect r = pixelRect;
-            return ViewportToWorldPoint(new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z));
+            Vector3 near = ViewportToWorldPoint(new Vector3(pos.x, pos.y, nearClipPlane));
+            return new Ray(near, ViewportToWorldPoint(new Vector3(pos.x, pos.y, nearClipPlane + 1f)) - near);
         }
 
         public Ray ScreenPointToRay(Vector3 pos)
         {
-            Vector3 near = ScreenToWorldPoint(new Vector3(pos.x, pos.y, nearClipPlane));
-            Vector3 far = ScreenToWorldPoint(new Vector3(pos.x, pos.y, nearClipPlane + 1f));
-            return new Ray(near, far - near);
+            Rect r = pixelRect;
+            return ViewportPointToRay(new Vector3((pos.x - r.x) / r.width, (pos.y - r.y) / r.height, 0f));
         }
     }
 }

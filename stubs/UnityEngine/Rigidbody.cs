@@ -32,6 +32,7 @@ namespace UnityEngine
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
         public float mass { get; set; } = 1f;
+        public float angularDrag { get; set; } = 0.05f;
         public RigidbodyConstraints constraints { get; set; }
 
         public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
@@ -69,6 +70,7 @@ namespace UnityEngine
             if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
             velocity = v;
             transform.position += v * dt;
+            angularVelocity *= 1f / (1f + dt * angularDrag);
             if (angularVelocity.sqrMagnitude > 0f)
             {
                 transform.rotation = Quaternion.AngleAxis(angularVelocity.magnitude * dt * 57.29578f, angularVelocity.normalized) * transform.rotation;

@@ -151,6 +151,8 @@ namespace UnityEngine
 
         public void Translate(Vector3 translation) => Translate(translation, Space.Self);
 
+        public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
+
         public void Translate(Vector3 translation, Space relativeTo)
         {
             position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
