@@ -1,6 +1,8 @@
 // What the host builds: scene builders by build index (names as 005 SceneManagement.SceneIndexer numbers them) and prefabs by Resources path.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -52,6 +54,22 @@ namespace AlraDorHost
             var go = new GameObject("Main Camera") { tag = "MainCamera" };
             go.transform.position = position;
             return go.AddComponent<Camera>();
+        }
+
+        // Fills each still-null serialized field of a concrete component type (not Transform) with the
+        // scene's one object of that type, made once per scene.
+        public static void FillReferences(Component component)
+        {
+            for (Type t = component.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type type = f.FieldType;
+                    if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || typeof(Transform).IsAssignableFrom(type)) continue;
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || (Object)f.GetValue(component) != null) continue;
+                    f.SetValue(component, Object.FindObjectsOfType(type, true).FirstOrDefault() ?? new GameObject(type.Name).AddComponent(type));
+                }
+            }
         }
 
         private static void BuildLoader()
