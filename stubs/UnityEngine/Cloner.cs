@@ -104,7 +104,7 @@ namespace UnityEngine
                 bool stub = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (stub || IsSerialized(f)) f.SetValue(dst, CopyValue(f.GetValue(src), map, depth));
+                    if ((stub && !f.IsNotSerialized) || IsSerialized(f)) f.SetValue(dst, CopyValue(f.GetValue(src), map, depth));
                 }
             }
         }
