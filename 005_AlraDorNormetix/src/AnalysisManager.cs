@@ -1,5 +1,4 @@
 using AlraDor.NormetixCore;
-using QFSW.QC.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

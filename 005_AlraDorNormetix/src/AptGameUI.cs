@@ -1,15 +1,12 @@
-using Febucci.Attributes;
 using Febucci.UI;
 using Febucci.UI.Core;
 using AlraDor.Normetix.AppearingTargets;
 using Michsky.MUIP;
-using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using AlraDor.Normetix;
 using Sirenix.OdinInspector;
 using UnityEngine.UI;
-using TextAnimator = Febucci.UI.TextAnimator;
 
 public class AptGameUI : DrillGameUIBase<AptManager, AptTarget, AptConfigurationUIManager, AptAnalysisManager, AptAnalysisObject, AptPostGameAnalysisUIManager, AptManager.AptGameConfig, AptAnalysisUIManager, AptAnalysisManager.AptAnalysisData, AptGameUI, DrillWithPenaltyStatistics>
 {

@@ -1,7 +1,6 @@
 using QFSW.QC;
 using UnityEngine;
 using AlraDor.Normetix;
-using UnityEngine.UI.Extensions;
 using AlraDor.Normetix.AppearingTargets;
 
 /// <summary>

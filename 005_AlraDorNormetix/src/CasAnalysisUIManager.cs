@@ -1,4 +1,3 @@
-using Febucci.Attributes;
 using Febucci.UI;
 using Febucci.UI.Core;
 using Michsky.MUIP;

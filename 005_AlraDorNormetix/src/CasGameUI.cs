@@ -1,13 +1,10 @@
 using UnityEngine;
 using AlraDor.Normetix;
 using Michsky.MUIP;
-using DG.Tweening;
-using Febucci.Attributes;
 using Febucci.UI;
 using Febucci.UI.Core;
 using TMPro;
 using Sirenix.OdinInspector;
-using TextAnimator = Febucci.UI.TextAnimator;
 
 public class CasGameUI : DrillGameUIBase<CasManager, CasTarget, CasConfigurationManager, CasAnalysisManager, CasAnalysisObject, CasEndMenuManager, CasManager.CasConfigurationData, CasAnalysisUIManager, CasAnalysisManager.CasAnalysisData, CasGameUI, DrillWithPenaltyStatistics>
 {

@@ -1,5 +1,4 @@
 using Cinemachine;
-using FluffyUnderware.Curvy;
 using AlraDor.Utility;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Cinemachine;
-using Cinemachine.Utility;
 using UnityEngine;
 using Sirenix.Serialization;
 

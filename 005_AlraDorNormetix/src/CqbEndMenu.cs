@@ -1,6 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
-using FluffyUnderware.Curvy;
 
 namespace AlraDor.Normetix
 {

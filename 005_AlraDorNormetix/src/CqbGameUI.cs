@@ -1,4 +1,3 @@
-using FluffyUnderware.Curvy;
 using AlraDor;
 using AlraDor.Normetix;
 using System.Xml.Serialization;

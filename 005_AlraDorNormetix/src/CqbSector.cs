@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using FluffyUnderware.DevTools;
 using AlraDor.Utility;
 using MoreMountains.Feedbacks;
 using QFSW.QC;

@@ -1,5 +1,4 @@
 using MoreMountains.Feedbacks;
-using MoreMountains.Tools;
 using UnityEngine;
 
 namespace AlraDor.Normetix

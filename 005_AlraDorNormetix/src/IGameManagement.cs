@@ -2,7 +2,6 @@ using AlraDor.Independent;
 using AlraDor.NormetixCore;
 using static AlraDor.NormetixCore.ShootingHandler;
 using NormetixServices;
-using QFSW.QC.Actions;
 using System;
 using System.Collections;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using AlraDor.NormetixCore;
-using Marsian.Payload;
 using MoreMountains.Feedbacks;
 using System.Linq;
 using AlraDor.Utility;

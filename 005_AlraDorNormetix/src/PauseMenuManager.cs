@@ -1,5 +1,4 @@
 using System.Linq;
-using Cysharp.Threading.Tasks;
 using AlraDor.Independent;
 using Michsky.MUIP;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using AlraDor.Utility;
 using UnityEngine;
-using UnityEngine.Serialization;
 using Random = UnityEngine.Random;
 
 namespace AlraDor.Normetix

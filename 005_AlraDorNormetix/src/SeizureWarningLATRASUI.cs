@@ -1,6 +1,4 @@
 using System;
-using Cysharp.Threading.Tasks;
-using DG.Tweening;
 using AlraDor.Independent;
 using AlraDor.Normetix;
 using AlraDor.Utility;

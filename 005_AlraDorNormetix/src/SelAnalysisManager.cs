@@ -5,7 +5,6 @@ using UnityEngine;
 using System.Text;
 using Cinemachine;
 using Sirenix.OdinInspector;
-using UnityEngine.Serialization;
 
 namespace AlraDor.Normetix
 {

@@ -3,7 +3,6 @@ using AlraDor.NormetixCore;
 using Michsky.MUIP;
 using UnityEngine;
 using TMPro;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace AlraDor.Normetix

@@ -1,11 +1,9 @@
-using Febucci.TextAnimatorForUnity.Examples;
 using AlraDor.Independent;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using TMPro;
 using static AlraDor.Normetix.TargetShootRange;
-using Unity.Mathematics;
 using Michsky.MUIP;
 using Sirenix.OdinInspector;
 

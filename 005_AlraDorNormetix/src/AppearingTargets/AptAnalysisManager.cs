@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AlraDor.Independent;
-using DG.Tweening;
 using AlraDor.Utility;
 using Michsky.MUIP;
 using TMPro;

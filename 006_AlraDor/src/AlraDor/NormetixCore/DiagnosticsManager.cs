@@ -1,4 +1,3 @@
-using Asyncoroutine;
 using Sirenix.OdinInspector;
 using UnityEngine;
 
