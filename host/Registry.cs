@@ -9,7 +9,7 @@ using Object = UnityEngine.Object;
 
 namespace AlraDorHost
 {
-    public static class Registry
+    public static partial class Registry
     {
         public static readonly List<string> SceneNames = new List<string>
         {
