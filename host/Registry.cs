@@ -19,13 +19,24 @@ namespace AlraDorHost
 
         public static readonly Dictionary<int, Action> Scenes = new Dictionary<int, Action>
         {
-            [0] = BuildLoader
+            [0] = BuildLoader,
+            [1] = BuildMainMenu,
         };
 
         public static readonly Dictionary<string, Func<Object>> Prefabs = new Dictionary<string, Func<Object>>
         {
             ["UI/Popup_Canvas"] = () => ScreenCanvas("Popup_Canvas").gameObject,
-            ["UI/Popup"] = () => UIObject<TextMeshProUGUI>("Popup", new Vector2(1200f, 200f)).gameObject
+            ["UI/Popup"] = () => UIObject<TextMeshProUGUI>("Popup", new Vector2(1200f, 200f)).gameObject,
+            ["Leaderboard/APT"] = () => LeaderBoard("APT"),
+            ["Leaderboard/FLT"] = () => LeaderBoard("FLT"),
+            ["Leaderboard/RRT"] = () => LeaderBoard("RRT"),
+            ["Leaderboard/SEL"] = () => LeaderBoard("SEL"),
+            ["Leaderboard/SPS"] = () => LeaderBoard("SPS"),
+            ["Leaderboard/CTS"] = () => LeaderBoard("CTS"),
+            ["Leaderboard/CAS"] = () => LeaderBoard("CAS"),
+            ["Leaderboard/CQB1"] = () => LeaderBoard("CQB1"),
+            ["Leaderboard/CQB2"] = () => LeaderBoard("CQB2"),
+            ["Leaderboard/QDR"] = () => LeaderBoard("QDR"),
         };
 
         // An overlay canvas covering the screen (its world units are pixels).

@@ -1,0 +1,220 @@
+// Scene 1, the main menu, and the data assets it reads (scene descriptions, acronyms, leaderboards).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using AlraDor.Independent;
+using AlraDor.Normetix;
+using AlraDor.NormetixCore;
+using Michsky.LSS;
+using Michsky.MUIP;
+using MoreMountains.Feedbacks;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace AlraDorHost
+{
+    public static partial class Registry
+    {
+        public static readonly string[] LeaderBoardKeys = { "APT", "FLT", "RRT", "SEL", "SPS", "CTS", "CAS", "CQB1", "CQB2", "QDR" };
+
+        private static void BuildMainMenu()
+        {
+            MainCamera(new Vector3(0f, 1f, -10f));
+            Canvas canvas = MenuBasics("MainMenuCanvas");
+            Transform root = canvas.transform;
+
+            var version = View<VersionCheckWindow>(root, "VersionCheckWindow");
+            var manager = Part<MainMenuManager>("MainMenuManager", root);
+            Set(manager, "versionCheckWindow", version);
+            GameObject notice = Label(root, "NotLicensedNotice", "No licence: NORMETIX Hub not connected").gameObject;
+            notice.SetActive(false);
+            Set(manager, "notLicensesNotification", notice);
+
+            var menu = View<MainMenuUIManager>(root, "MainMenu");
+            var pages = Part<ExchangeableMenu>("Pages", menu.transform);
+            var selection = Part<MmnSceneSelectionMenu>("DrillPage1", pages.transform);
+            Set(selection, "descriptions", SceneDescriptions());
+            Widgets(selection);
+            Transform page2 = Part<RectTransform>("DrillPage2", pages.transform);
+            foreach (Transform button in selection.GetComponentsInChildren<ButtonManager>(true).Skip(7).Select(b => b.transform).ToList()) button.SetParent(page2, false);
+            var transition = Part<MMF_Player>("PageTransition", pages.transform);
+            Transform pageOut = Part<RectTransform>("PageOut", pages.transform);
+            pageOut.position = new Vector3(-Screen.width, 0f, 0f);
+            transition.FeedbacksList.Add(new MMF_DestinationTransform { Destination = pageOut });
+            transition.FeedbacksList.Add(new MMF_DestinationTransform { Destination = Part<RectTransform>("PageIn", pages.transform) });
+            Set(pages, "objectArray", new[] { selection.transform, page2 });
+            Set(pages, "transition", transition);
+            Set(menu, "menuManager", pages);
+            page2.gameObject.SetActive(false);
+
+            View<SettingsUIManager>(root, "Settings");
+            var scoreboard = View<ScoreBoardMainMenuManager>(root, "ScoreBoardMainMenu");
+            Set(scoreboard, "acronyms", Acronyms());
+            View<UserInfoMenu>(root, "UserInfo");
+            View<StatisticsOverviewUI>(root, "StatisticsOverview");
+
+            var login = Part<LoginFormManager>("LoginForm", root);
+            Set(login, "visuals", Part<RectTransform>("LoginVisuals", login.transform));
+            Part<LoginFormUI>("LoginFormUI", login.transform);
+            Widgets(login.GetComponentInChildren<LoginFormUI>(true));
+            Set(login.GetComponentInChildren<LoginFormUI>(true), "loginFormManager", login);
+            login.transform.Find("LoginVisuals").gameObject.SetActive(false);
+
+            foreach (ViewBase view in root.GetComponentsInChildren<ViewBase>(true)) Widgets(view);
+            canvas.gameObject.SetActive(true);
+        }
+
+        // What every menu scene holds besides its views: event system, UI manager, scene loader, and the
+        // managers the loader scene keeps alive when play starts in this scene. Returns the scene's
+        // canvas, still inactive so its views wake together once filled.
+        public static Canvas MenuBasics(string canvasName)
+        {
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            new GameObject("UIManager").AddComponent<UIManager>();
+            SceneLoader();
+            if (SoundManager.Instance == null)
+            {
+                var core = new GameObject("Core");
+                Set(core.AddComponent<SoundManager>(), "_soundData", new SoundData());
+                core.AddComponent<GameHandler>();
+            }
+            if (GeneralStatisticsManager.Instance == null)
+            {
+                var stats = new GameObject("GeneralStatistics");
+                Object.DontDestroyOnLoad(stats);
+                stats.AddComponent<GeneralStatisticsManager>();
+            }
+            Canvas canvas = ScreenCanvas(canvasName);
+            canvas.gameObject.SetActive(false);
+            canvas.gameObject.AddComponent<GraphicRaycaster>();
+            return canvas;
+        }
+
+        // The scene loader with its loading screen and the scene descriptions.
+        public static SceneManagement SceneLoader()
+        {
+            var go = new GameObject("SceneManagement");
+            go.SetActive(false);
+            var lss = go.AddComponent<LoadingScreenManager>();
+            var screen = new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
+            screen.transform.SetParent(go.transform, false);
+            screen.titleObj = Label(screen.transform, "Title", "");
+            screen.descriptionObj = Label(screen.transform, "Description", "");
+            lss.loadingScreens.Add(screen.gameObject);
+            var loader = go.AddComponent<SceneManagement>();
+            Set(loader, "lss", lss);
+            Set(loader, "descriptions", SceneDescriptions());
+            go.SetActive(true);
+            return loader;
+        }
+
+        public static List<SceneDescriptionSO> SceneDescriptions()
+        {
+            var list = new List<SceneDescriptionSO>();
+            for (int i = 1; i < SceneNames.Count; i++)
+            {
+                var d = ScriptableObject.CreateInstance<SceneDescriptionSO>();
+                Set(d, "_sceneName", SceneNames[i]);
+                Set(d, "_sceneDescription", SceneNames[i]);
+                Set(d, "_buildIndex", i);
+                list.Add(d);
+            }
+            return list;
+        }
+
+        public static AcronymsSO Acronyms()
+        {
+            var a = ScriptableObject.CreateInstance<AcronymsSO>();
+            a.keys.AddRange(LeaderBoardKeys);
+            a.values.AddRange(new[] { "Appearing Targets", "Falling Targets", "Running Rail Targets", "Shoot Elimination", "Speed Shooting",
+                "Change Target Shooting", "Casual Shooting", "CQB Arena 1", "CQB Arena 2", "Quick Draw" });
+            return a;
+        }
+
+        // A leaderboard asset (Resources/Leaderboard/<key>): every board keeps times and points per difficulty.
+        public static LeaderBoardSO LeaderBoard(string key)
+        {
+            var board = ScriptableObject.CreateInstance<LeaderBoardSO>();
+            board.Key = key;
+            board.hasTime = board.hasPoints = board.hasDifficulty = true;
+            return board;
+        }
+
+        // A view on the (inactive) canvas: its own object with a CanvasGroup, hidden until shown.
+        public static T View<T>(Transform canvas, string name) where T : ViewBase
+        {
+            T view = Part<T>(name, canvas);
+            CanvasGroup cg = view.GetComponent<CanvasGroup>();
+            cg.alpha = 0f;
+            cg.interactable = cg.blocksRaycasts = false;
+            return view;
+        }
+
+        public static T Part<T>(string name, Transform parent) where T : Component
+        {
+            var go = new GameObject(name) { layer = LayerMask.NameToLayer("UI") };
+            go.AddComponent<RectTransform>();
+            go.transform.SetParent(parent, false);
+            return go.AddComponent<T>();
+        }
+
+        public static TMP_Text Label(Transform parent, string name, string text)
+        {
+            TMP_Text label = Part<TextMeshProUGUI>(name, parent);
+            label.text = text;
+            return label;
+        }
+
+        // Gives each still-null serialized widget reference (buttons, texts, selectors, sliders, toggles,
+        // input fields, canvas groups, feedback players, plain objects) its own child object named after
+        // the field, as the scene's prefab would.
+        public static void Widgets(Component owner)
+        {
+            for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsNotSerialized) continue;
+                    if (f.GetValue(owner) is Object o && o != null) continue;
+                    Type type = f.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : f.FieldType;
+                    if (type == typeof(GameObject))
+                    {
+                        f.SetValue(owner, Part<RectTransform>(f.Name, owner.transform).gameObject);
+                    }
+                    else if (new[] { typeof(ButtonManager), typeof(TextMeshProUGUI), typeof(HorizontalSelector), typeof(SliderManager), typeof(CustomToggle),
+                                 typeof(TMP_InputField), typeof(CanvasGroup), typeof(MMF_Player), typeof(Image) }.Contains(type) && f.Name != "cg")
+                    {
+                        Component w = Part<RectTransform>(f.Name, owner.transform).gameObject.AddComponent(type);
+                        if (w is ButtonManager b)
+                        {
+                            w.gameObject.AddComponent<Image>();
+                            b.buttonText = f.Name;
+                        }
+                        if (w is HorizontalSelector h) h.label = Label(w.transform, "Label", "");
+                        if (w is SliderManager s) s.mainSlider = w.gameObject.AddComponent<Slider>();
+                        if (w is CustomToggle c) c.toggleObject = w.gameObject.AddComponent<Toggle>();
+                        f.SetValue(owner, w);
+                    }
+                }
+            }
+        }
+
+        public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
+
+        public static object Get(object target, string field) => Field(target, field).GetValue(target);
+
+        private static FieldInfo Field(object target, string field)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null) return f;
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+    }
+}
