@@ -21,6 +21,8 @@ namespace AlraDorHost
         {
             [0] = BuildLoader,
             [1] = BuildMainMenu,
+            [2] = BuildCalibration,
+            [4] = BuildAptDrill,
         };
 
         public static readonly Dictionary<string, Func<Object>> Prefabs = new Dictionary<string, Func<Object>>
