@@ -49,10 +49,9 @@ namespace AlraDor.Normetix
             // here.
             if (instance != this) return;
             countTime = false;
-            // Adds only the part of the current interval that has run. currentTime counts down, so
-            // if 20 s of the interval remain, the 20 s still to go are added, not the 40 s already
-            // spent. The value is stored in hours, so divide by 3600.
-            statistics.AddToValue(GeneralStatisticsCategory.TOTAL_TIME_SPEND, currentTime / 3600);
+            // Adds only the part of the current interval that has run. The value is stored in
+            // hours, so divide by 3600.
+            statistics.AddToValue(GeneralStatisticsCategory.TOTAL_TIME_SPEND, (TIME_BETWEEN_AUTOSAVES - currentTime) / 3600);
 
             statistics.SaveAll();
         }

@@ -54,6 +54,7 @@ namespace AlraDorHost
             View<SettingsUIManager>(root, "Settings");
             var scoreboard = View<ScoreBoardMainMenuManager>(root, "ScoreBoardMainMenu");
             Set(scoreboard, "acronyms", Acronyms());
+            Widgets(scoreboard, "Board_");
             View<UserInfoMenu>(root, "UserInfo");
             View<StatisticsOverviewUI>(root, "StatisticsOverview");
 
@@ -79,8 +80,12 @@ namespace AlraDorHost
             if (SoundManager.Instance == null)
             {
                 var core = new GameObject("Core");
-                Set(core.AddComponent<SoundManager>(), "_soundData", new SoundData());
+                var sounds = new SoundData();
+                sounds.shootSounds.Add(ScriptableObject.CreateInstance<AudioClipSettingSO>());
+                sounds.shootSounds[0].audio = new AudioClipSettings();
+                Set(core.AddComponent<SoundManager>(), "_soundData", sounds);
                 core.AddComponent<GameHandler>();
+                core.AddComponent<ShootingHandler>();
             }
             if (GeneralStatisticsManager.Instance == null)
             {
@@ -171,8 +176,8 @@ namespace AlraDorHost
 
         // Gives each still-null serialized widget reference (buttons, texts, selectors, sliders, toggles,
         // input fields, canvas groups, feedback players, plain objects) its own child object named after
-        // the field, as the scene's prefab would.
-        public static void Widgets(Component owner)
+        // the field (after a prefix where names would clash), as the scene's prefab would.
+        public static void Widgets(Component owner, string prefix = "")
         {
             for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
@@ -183,12 +188,12 @@ namespace AlraDorHost
                     Type type = f.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : f.FieldType;
                     if (type == typeof(GameObject))
                     {
-                        f.SetValue(owner, Part<RectTransform>(f.Name, owner.transform).gameObject);
+                        f.SetValue(owner, Part<RectTransform>(prefix + f.Name, owner.transform).gameObject);
                     }
                     else if (new[] { typeof(ButtonManager), typeof(TextMeshProUGUI), typeof(HorizontalSelector), typeof(SliderManager), typeof(CustomToggle),
                                  typeof(TMP_InputField), typeof(CanvasGroup), typeof(MMF_Player), typeof(Image) }.Contains(type) && f.Name != "cg")
                     {
-                        Component w = Part<RectTransform>(f.Name, owner.transform).gameObject.AddComponent(type);
+                        Component w = Part<RectTransform>(prefix + f.Name, owner.transform).gameObject.AddComponent(type);
                         if (w is ButtonManager b)
                         {
                             w.gameObject.AddComponent<Image>();

@@ -1,0 +1,106 @@
+using System.Linq;
+using AlraDor.Normetix;
+using AlraDorHost;
+using Cinemachine;
+using Michsky.LSS;
+using TMPro;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.Rendering;
+using SceneManager = UnityEngine.SceneManagement.SceneManager;
+using Xunit;
+
+namespace AlraDor.Tests
+{
+    [Collection("Engine")]
+    public class MenuTests
+    {
+        private static string Text(string name) => Object.FindObjectsOfType<TMP_Text>().First(t => t.name == name).text;
+
+        [Fact]
+        public void DrillButtonLoadsItsSceneAndTheHotkeyReturnsToTheMainMenu()
+        {
+            using (var host = new Host("MainMenu"))
+            {
+                host.Execute("press loadCalibration");
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 2, 2f));
+                InputHost.TriggerAction("LoadMainMenu");
+                host.Frame();
+                Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
+                InputHost.SetActionValue("Control", 1f);
+                InputHost.TriggerAction("LoadMainMenu");
+                InputHost.SetActionValue("Control", 0f);
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 2f));
+                LoadingScreen loading = Object.FindObjectOfType<LoadingScreen>();
+                host.Execute("press aptBTN");
+                Assert.Equal("AptDrill", loading.titleObj.text);
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 4, 2f));
+            }
+        }
+
+        [Fact]
+        public void LeaderboardShowsTheScoreboardFileSorted()
+        {
+            ScoreBoardManager.ClearCategory("RRT", 2);
+            var board = new ScoreBoardManager.LeaderBoard("RRT", true, true, 2, true);
+            board.RegisterNewRecord("Slow", 20.5f, 10f, ScoreBoardManager.ScoreboardCategory.Time);
+            board.RegisterNewRecord("Fast", 12.25f, 30f, ScoreBoardManager.ScoreboardCategory.Time);
+            using (var host = new Host("MainMenu"))
+            {
+                host.Execute("press scoreboardBtn");
+                host.Execute("press Board_rrtBTN");
+                host.Frame();
+                Assert.Equal("Running Rail Targets - Time", Text("Board_categoryTitle"));
+                var rows = Object.FindObjectsOfType<TMP_Text>().Where(t => t.name == "Board_textObject(Clone)").Select(t => t.text).ToList();
+                Assert.Equal(new[] { "1.", "Fast", "12.25s", "2.", "Slow", "20.50s" }, rows);
+            }
+        }
+
+        [Fact]
+        public void GeneralStatisticsCountOpeningsAndTheTimeSpent()
+        {
+            var before = new GeneralStatisticsCategory();
+            int opened = before.GetInt(GeneralStatisticsCategory.TIMES_OPENED);
+            float hours = before.GetFloat(GeneralStatisticsCategory.TOTAL_TIME_SPEND);
+            using (var host = new Host("MainMenu"))
+            {
+                host.Run(0.5f);
+            }
+            var after = new GeneralStatisticsCategory();
+            Assert.Equal(opened + 1, after.GetInt(GeneralStatisticsCategory.TIMES_OPENED));
+            Assert.InRange((after.GetFloat(GeneralStatisticsCategory.TOTAL_TIME_SPEND) - hours) * 3600f, 0.4f, 2f);
+        }
+
+        [Fact]
+        public void DizzyModeFadesTheVolumeAndShakeInAndOut()
+        {
+            using (var host = new Host("MainMenu"))
+            {
+                var go = new GameObject("DizzyMode");
+                go.SetActive(false);
+                var camera = new GameObject("DizzyCam").AddComponent<CinemachineVirtualCamera>();
+                var shake = camera.AddCinemachineComponent<CinemachineBasicMultiChannelPerlin>();
+                var config = ScriptableObject.CreateInstance<DizzyModeConfigSO>();
+                Registry.Set(config, "intense", ScriptableObject.CreateInstance<VolumeProfile>());
+                Registry.Set(config, "ShakeIntensities", new System.Collections.Generic.List<float> { 0.5f, 0.75f });
+                var dizzy = go.AddComponent<DizzyModeManager>();
+                Registry.Set(dizzy, "dizzyModeCamera", camera);
+                Registry.Set(dizzy, "config", config);
+                go.SetActive(true);
+                SettingsManager.OnValueChange("isEnabled", true, SettingsManager.SettingType.DizzyMode);
+                Time.timeScale = 20f;
+                dizzy.ActivateDizzyMode();
+                host.Run(0.3f);
+                Volume volume = Object.FindObjectOfType<Volume>();
+                Assert.Equal(1f, volume.weight);
+                Assert.Equal(0.75f, shake.m_AmplitudeGain);
+                dizzy.DeactivateDizzyMode();
+                host.Run(0.3f);
+                Time.timeScale = 1f;
+                SettingsManager.OnValueChange("isEnabled", false, SettingsManager.SettingType.DizzyMode);
+                Assert.Equal(0f, volume.weight);
+                Assert.Equal(0f, shake.m_AmplitudeGain);
+            }
+        }
+    }
+}
