@@ -22,7 +22,6 @@ namespace AlraDorHost
             [0] = BuildLoader,
             [1] = BuildMainMenu,
             [2] = BuildCalibration,
-            [2] = BuildCalibration,
             [4] = BuildAptDrill,
         };
 
