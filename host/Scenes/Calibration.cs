@@ -20,7 +20,7 @@ namespace AlraDorHost
 
             var shots = new GameObject("LocalShootingManager");
             shots.SetActive(false);
-            Set(shots.AddComponent<LocalShootingManager>(), "shootPointObj", ShotMarker(shots.transform));
+            Set(shots.AddComponent<LocalShootingManager>(), "shootPointObj", Prefab("Calibration/ShotMarker", () => new GameObject("ShotMarker", typeof(AnalyzableObject))));
             shots.SetActive(true);
 
             var manager = new GameObject("CalibrationManager");
@@ -35,16 +35,6 @@ namespace AlraDorHost
             foreach (ViewBase view in root.GetComponentsInChildren<ViewBase>(true)) Widgets(view);
             canvas.gameObject.SetActive(true);
             manager.SetActive(true);
-        }
-
-        // The shot marker LocalShootingManager copies at each hit, kept inactive as a prefab is.
-        public static GameObject ShotMarker(Transform holder)
-        {
-            var marker = new GameObject("ShotMarker");
-            marker.SetActive(false);
-            marker.transform.SetParent(holder, false);
-            marker.AddComponent<AnalyzableObject>();
-            return marker;
         }
     }
 }

@@ -176,9 +176,10 @@ namespace AlraDorHost
 
         // Gives each still-null serialized widget reference (buttons, texts, selectors, sliders, toggles,
         // input fields, canvas groups, feedback players, plain objects) its own child object named after
-        // the field (after a prefix where names would clash), as the scene's prefab would.
+        // the field (after a prefix where names would clash), in columns from the top left corner.
         public static void Widgets(Component owner, string prefix = "")
         {
+            int slot = 0;
             for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -193,7 +194,10 @@ namespace AlraDorHost
                     else if (new[] { typeof(ButtonManager), typeof(TextMeshProUGUI), typeof(HorizontalSelector), typeof(SliderManager), typeof(CustomToggle),
                                  typeof(TMP_InputField), typeof(CanvasGroup), typeof(MMF_Player), typeof(Image) }.Contains(type) && f.Name != "cg")
                     {
-                        Component w = Part<RectTransform>(prefix + f.Name, owner.transform).gameObject.AddComponent(type);
+                        RectTransform rect = Part<RectTransform>(prefix + f.Name, owner.transform);
+                        rect.sizeDelta = new Vector2(180f, 40f);
+                        rect.position = new Vector3(100f + 200f * (slot / 23), Screen.height - 30f - 45f * (slot++ % 23), 0f);
+                        Component w = rect.gameObject.AddComponent(type);
                         if (w is ButtonManager b)
                         {
                             w.gameObject.AddComponent<Image>();
