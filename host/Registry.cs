@@ -23,6 +23,7 @@ namespace AlraDorHost
             [1] = BuildMainMenu,
             [2] = BuildCalibration,
             [4] = BuildAptDrill,
+            [9] = BuildSpsDrill,
         };
 
         public static readonly Dictionary<string, Func<Object>> Prefabs = new Dictionary<string, Func<Object>>

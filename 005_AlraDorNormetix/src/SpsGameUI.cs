@@ -19,9 +19,9 @@ namespace AlraDor.Normetix
         internal void UpdateTime(float time)
         {
             time = Math.Max(time, 0);
-            // Shows whole seconds and hundredths; 2.457 s becomes "2:46". Negative time shows as
+            // Shows whole seconds and hundredths; 2.457 s becomes "2:45". Negative time shows as
             // zero.
-            countdownTimer?.SetText(((int)time).ToString() + ":" + ((time % 1) * 100).ToString("F0"));
+            countdownTimer?.SetText(((int)time).ToString() + ":" + ((int)(time % 1 * 100)).ToString("00"));
         }
     }
 }
