@@ -23,6 +23,8 @@ namespace AlraDorHost
             [1] = BuildMainMenu,
             [2] = BuildCalibration,
             [4] = BuildAptDrill,
+            [6] = BuildRtmDrill,
+            [7] = BuildRrtDrill,
             [9] = BuildSpsDrill,
         };
 

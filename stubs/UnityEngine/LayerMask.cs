@@ -1,9 +1,9 @@
-// Stand-in for UnityEngine.LayerMask (Unity engine): the built-in layer names and masks.
+// Stand-in for UnityEngine.LayerMask (Unity engine): the built-in layer names, the project's layers and masks.
 namespace UnityEngine
 {
     public struct LayerMask
     {
-        private static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        private static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Player1", "Player2" };
 
         public int value { get; set; }
 
