@@ -1,6 +1,7 @@
 // The start: plays one scene in the frame loop and runs typed commands against it.
 using System;
 using System.Diagnostics;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -24,14 +25,19 @@ namespace AlraDorHost
         private long frameId = 1;
 
         // Starts play mode on this thread with the scene of that build index.
-        public Host(int scene = 0)
+        public Host(int scene = 0) : this(Registry.SceneNames, scene)
         {
-            EngineHost.Begin(Registry.SceneNames, Registry.BuildScene, Registry.Prefabs);
-            EngineHost.LoadSceneNow(scene);
         }
 
-        public Host(string scene) : this(SceneIndex(scene))
+        // A scene outside the build list (Registry.NamedScenes) plays as the editor opens it, after the listed ones.
+        public Host(string scene) : this(Registry.NamedScenes.ContainsKey(scene) ? Registry.SceneNames.Append(scene).ToList() : Registry.SceneNames, SceneIndex(scene))
         {
+        }
+
+        private Host(IList<string> scenes, int scene)
+        {
+            EngineHost.Begin(scenes, i => { if (i < Registry.SceneNames.Count) Registry.BuildScene(i); else Registry.NamedScenes[scenes[i]](); }, Registry.Prefabs);
+            EngineHost.LoadSceneNow(scene);
         }
 
         public bool Quitting => EngineHost.QuitRequested;
@@ -40,6 +46,7 @@ namespace AlraDorHost
         {
             if (int.TryParse(scene, out int index)) return index;
             index = Registry.SceneNames.IndexOf(scene);
+            if (index < 0 && Registry.NamedScenes.ContainsKey(scene)) return Registry.SceneNames.Count;
             if (index < 0) throw new ArgumentException($"Unknown scene {scene}.");
             return index;
         }

@@ -28,6 +28,12 @@ namespace AlraDorHost
             [9] = BuildSpsDrill,
         };
 
+        // Scenes outside the build list, opened by name.
+        public static readonly Dictionary<string, Action> NamedScenes = new Dictionary<string, Action>
+        {
+            ["TtrDrill"] = BuildTtrDrill,
+        };
+
         public static readonly Dictionary<string, Func<Object>> Prefabs = new Dictionary<string, Func<Object>>
         {
             ["UI/Popup_Canvas"] = () => ScreenCanvas("Popup_Canvas").gameObject,

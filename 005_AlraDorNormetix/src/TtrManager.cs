@@ -13,6 +13,7 @@ namespace AlraDor.Normetix
         TtrAnalysisUIManager, TtrAnalysisManager.TtrAnalysisData, 
         TtrGameUI, DrillWithDifficultyStatistics>
     {
+        [Serializable]
         public class TtrConfigurableData : DrillConfigurationDataBase
         {
             public bool spawnNoShoot;
@@ -89,11 +90,13 @@ namespace AlraDor.Normetix
 
         private void OnDestroy()
         {
+            base.OnDestroy();
             TtrTarget.e_onTargetMissed -= OnTargetMissed;
         }
 
         private void Start()
         {
+            base.Start();
             configurationManager.UpdateUIFromSettings(config);
         }
 
@@ -102,6 +105,7 @@ namespace AlraDor.Normetix
 
         private void Update()
         {
+            base.Update();
             if(!spawningTargets) return;
             timeToNextSpawn -= Time.deltaTime;
             if (timeToNextSpawn <= 0f)
@@ -111,6 +115,11 @@ namespace AlraDor.Normetix
       
         protected override void DrillStart()
         {
+        }
+
+        protected override void AfterCountdown()
+        {
+            base.AfterCountdown();
             spawningTargets = true;
             spawnedTargets = 0;
             // The first target spawns at once; the rest wait spawnDelay each.

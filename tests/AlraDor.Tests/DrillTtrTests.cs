@@ -1,0 +1,40 @@
+using System.Linq;
+using AlraDor.Normetix;
+using AlraDorHost;
+using Michsky.MUIP;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace AlraDor.Tests
+{
+    [Collection("Engine")]
+    public class DrillTtrTests
+    {
+        [Fact]
+        public void ThrownTargetsAreHitOrFallAndTheRoundEndsWhenAllAreGone()
+        {
+            Drill.Start(0).Dispose(); // the shooter offsets Drill.Start provides
+            using (var host = new Host("TtrDrill"))
+            {
+                host.Run(0.1f);
+                var manager = Object.FindObjectOfType<TtrManager>();
+                Drill.Widget<SliderManager>("targetCountSlider").mainSlider.value = 3;
+                Drill.Widget<SliderManager>("spawnDelaySlider").mainSlider.value = 3;
+                host.Execute("press startGameBtn");
+                host.Run(0.5f);
+                Assert.Empty(manager.targets);
+                Assert.True(host.RunUntil(() => manager.IsActive, 2f));
+                Assert.True(host.RunUntil(() => manager.activeTargets.Count > 0 && manager.activeTargets[0].transform.position.y > 0f, 2f));
+                Drill.Click(host, manager.activeTargets[0].transform.position);
+                Assert.True(host.RunUntil(() => !manager.IsActive, 4f));
+
+                var data = ((TtrAnalysisManager)Drill.Field(manager, "analysisManager")).data;
+                Assert.Equal(3, manager.targets.Count);
+                Assert.Equal(1, data.totalTargetsHit);
+                Assert.Equal(2, data.totalTargetsMissed);
+                Assert.True(host.RunUntil(Drill.Shown<TtrEndMenuManager>, 2f));
+            }
+        }
+    }
+}
