@@ -25,6 +25,7 @@ namespace AlraDorHost
             [4] = BuildAptDrill,
             [6] = BuildRtmDrill,
             [7] = BuildRrtDrill,
+            [8] = BuildMpcDrill,
             [9] = BuildSpsDrill,
         };
 

@@ -229,23 +229,8 @@ namespace AlraDor.Normetix {
         /// </summary>
         internal void GetShootTimesForPlayers(out string player1Times, out string player2Times)
         {
-            List<float> timeWhenHits = new List<float>();
-
-            foreach (var item in data.player1.anObjects)
-                timeWhenHits.Add(item.timeWhenHit);
-
-            player1Times = CalculateShootTimeTextForIndexes(
-                currentPage, timeWhenHits);
-
-            // The list is cleared and reused for player 2, so the helper must not keep a reference
-            // to it after returning.
-            timeWhenHits.Clear();
-
-            foreach (var item in data.player2.anObjects)
-                timeWhenHits.Add(item.timeWhenHit);
-
-            player2Times = CalculateShootTimeTextForIndexes(
-                currentPage, timeWhenHits);
+            player1Times = CalculateShootTimeTextForIndexes(currentPage, data.player1.anObjects);
+            player2Times = CalculateShootTimeTextForIndexes(currentPage, data.player2.anObjects);
         }
 
         // EVENTS
