@@ -50,6 +50,9 @@ namespace AlraDor.Independent
 
         public static void StartHIServices()
         {
+            _ = AttemptConnection();
+            CheckDataCollecting();
+            CheckForUpdates();
         }
 
         #endregion
