@@ -123,10 +123,8 @@ namespace AlraDor.Independent
         {
             RemoveNulls();
 
-            // Rebuilding from Where walks the stack top-first and pushes in that order, so the
-            // rebuilt stack comes out reversed.
-            history = new Stack<ViewBase>(history.Where(x => !(x.IndexToken == token)));
-            overlays = new Stack<ViewBase>(overlays.Where(x => !(x.IndexToken == token)));
+            history = new Stack<ViewBase>(history.Where(x => !(x.IndexToken == token)).Reverse());
+            overlays = new Stack<ViewBase>(overlays.Where(x => !(x.IndexToken == token)).Reverse());
         }
         
         public static T GetView<T>() where T : ViewBase
@@ -211,8 +209,8 @@ namespace AlraDor.Independent
                     }
 
                     // Remove tView
-                    history = new Stack<ViewBase>(history.Where(x => !(x is T)));
-                    overlays = new Stack<ViewBase>(overlays.Where(x => !(x is T) && x != null));
+                    history = new Stack<ViewBase>(history.Where(x => !(x is T)).Reverse());
+                    overlays = new Stack<ViewBase>(overlays.Where(x => !(x is T) && x != null).Reverse());
 
                     tView.Hide();
 
@@ -221,7 +219,7 @@ namespace AlraDor.Independent
                         var j = 0;
                         // Renumbers the remaining overlays from 16 upward so their sorting orders
                         // stay contiguous.
-                        overlays.ForEach(x =>
+                        overlays.Reverse().ForEach(x =>
                         {
                             j++;
                             x.canvas.sortingOrder = 15 + j;
@@ -260,7 +258,8 @@ namespace AlraDor.Independent
             }
 
             // Drops any deeper copies of the removed view left in history.
-            history = new Stack<ViewBase>(history.Where(x => x != removed));
+            history = new Stack<ViewBase>(history.Where(x => x != removed).Reverse());
+            overlays = new Stack<ViewBase>(overlays.Where(x => x != removed).Reverse());
         }
 
         private static void RemoveNulls()
