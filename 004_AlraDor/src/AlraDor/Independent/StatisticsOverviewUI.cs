@@ -478,8 +478,8 @@ namespace AlraDor.Independent
         }
 
         /// <summary>
-        /// Returns the value boxed as int, float or string. A missing key returns the default for
-        /// that type rather than throwing: 0, 0f or null.
+        /// Returns the value boxed as int, float or string. A missing key throws
+        /// KeyNotFoundException.
         /// </summary>
         private object GetRawDataFromToken(string token, StatisticsCategorySO.DataType type)
         {

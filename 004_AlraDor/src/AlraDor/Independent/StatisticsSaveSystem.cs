@@ -61,7 +61,7 @@ namespace AlraDor.Independent
                 // T.
                 return (T)v;
             }
-            return default(T);
+            throw new KeyNotFoundException(key);
         }
 
         private static void LoadDictionary()
