@@ -33,6 +33,7 @@ namespace AlraDorHost
         public static readonly Dictionary<string, Action> NamedScenes = new Dictionary<string, Action>
         {
             ["TtrDrill"] = BuildTtrDrill,
+            [5] = BuildSelDrill,
         };
 
         public static readonly Dictionary<string, Func<Object>> Prefabs = new Dictionary<string, Func<Object>>

@@ -120,6 +120,7 @@ namespace AlraDor.Normetix
             previewTarget = null;
 
             selectedAnalyzables.Clear();
+            targets.Clear();
 
 
             if (currentMode == SelModes.SingleTarget)

@@ -200,7 +200,6 @@ namespace AlraDor.Normetix
             // no two targets share a cell.
             for (int i = 0; i < config.TargetCount; i++)
             {
-                UnityEngine.Random.InitState(i * pickedSectors.Count * (int)DateTime.Now.Ticks * DateTime.UtcNow.Millisecond);
                 int randomY = UnityEngine.Random.Range(0, freeSectors.Count);
                 int randomX = UnityEngine.Random.Range(0, freeSectors[randomY].Count);
                 Sector sector = freeSectors[randomY][randomX];
