@@ -23,6 +23,7 @@ namespace AlraDorHost
             [1] = BuildMainMenu,
             [2] = BuildCalibration,
             [4] = BuildAptDrill,
+            [5] = BuildSelDrill,
             [6] = BuildRtmDrill,
             [7] = BuildRrtDrill,
             [8] = BuildMpcDrill,
@@ -33,7 +34,6 @@ namespace AlraDorHost
         public static readonly Dictionary<string, Action> NamedScenes = new Dictionary<string, Action>
         {
             ["TtrDrill"] = BuildTtrDrill,
-            [5] = BuildSelDrill,
         };
 
         public static readonly Dictionary<string, Func<Object>> Prefabs = new Dictionary<string, Func<Object>>
