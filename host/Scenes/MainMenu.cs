@@ -28,6 +28,7 @@ namespace AlraDorHost
             Transform root = canvas.transform;
 
             var version = View<VersionCheckWindow>(root, "VersionCheckWindow");
+            Set(version, "_isOverlay", true);
             var manager = Part<MainMenuManager>("MainMenuManager", root);
             Set(manager, "versionCheckWindow", version);
             GameObject notice = Label(root, "NotLicensedNotice", "No licence: NORMETIX Hub not connected").gameObject;
@@ -60,7 +61,7 @@ namespace AlraDorHost
 
             var login = Part<LoginFormManager>("LoginForm", root);
             Set(login, "visuals", Part<RectTransform>("LoginVisuals", login.transform));
-            Part<LoginFormUI>("LoginFormUI", login.transform);
+            login.gameObject.AddComponent<LoginFormUI>();
             Widgets(login.GetComponentInChildren<LoginFormUI>(true));
             Set(login.GetComponentInChildren<LoginFormUI>(true), "loginFormManager", login);
             login.transform.Find("LoginVisuals").gameObject.SetActive(false);
