@@ -28,6 +28,7 @@ namespace AlraDorHost
             [7] = BuildRrtDrill,
             [8] = BuildMpcDrill,
             [9] = BuildSpsDrill,
+            [12] = BuildQdrDrill,
             [3] = BuildShootingRange,
         };
 
