@@ -127,6 +127,8 @@ namespace AlraDorHost
             {
                 var go = new GameObject(name);
                 var target = go.AddComponent<TargetShootRange>();
+                var axis = typeof(TargetShootRange).GetField("movementAxis", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                axis.SetValue(target, System.Enum.ToObject(axis.FieldType, 1));
                 target._previewCameraPosition = Child(go.transform, "PreviewCamera").transform;
                 Transform cover = Child(go.transform, "Cover").transform;
                 cover.localPosition = new Vector3(0f, 0f, -0.3f);
