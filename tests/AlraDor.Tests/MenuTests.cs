@@ -1,4 +1,6 @@
 using System.Linq;
+using AlraDor.API;
+using AlraDor.Independent;
 using AlraDor.Normetix;
 using AlraDorHost;
 using Cinemachine;
@@ -16,6 +18,81 @@ namespace AlraDor.Tests
     public class MenuTests
     {
         private static string Text(string name) => Object.FindObjectsOfType<TMP_Text>().First(t => t.name == name).text;
+
+        private static bool Shown(string view) => Object.FindObjectsOfType<ViewBase>().First(v => v.name == view).cg.alpha == 1f;
+
+        // Answers the open confirmation window with its Enter (confirm) or Escape (cancel) key.
+        private static void Answer(Host host, bool confirm)
+        {
+            Assert.True(ConfirmationWindowManager.IsActive);
+            InputHost.TriggerAction(confirm ? "Enter" : "Escape");
+            host.Run(0.1f);
+        }
+
+        [Fact]
+        public void MainMenuShowsLicenceNoticeVersionWindowPagesSettingsUserInfoAndExitsAfterConfirmation()
+        {
+            Backend.BackendServer.Start(Backend.BackendServer.Address);
+            APIConfig.ChangeURL(Backend.BackendServer.Address);
+            Backend.BackendServer.Version = "9.9.9";
+            using (var host = new Host("MainMenu"))
+            {
+                host.Frame();
+                if (!HIBackendManager.NewVersionAlert) HIBackendManager.StartHIServices();
+                Assert.True(host.RunUntil(() => Shown("VersionCheckWindow"), 5f));
+                Backend.BackendServer.Version = "1.0.0";
+                Assert.Equal(new[] { "1.0.0", "9.9.9" }, new[] { Text("clientVersionText"), Text("serverVersionText") });
+                Assert.False(LicenseManager.IsLicensed);
+                Assert.Equal("No licence: NORMETIX Hub not connected", Text("NotLicensedNotice"));
+                host.Execute("action Exit");
+                Assert.False(Shown("VersionCheckWindow"));
+
+                host.Execute("press nextMenuBtn");
+                Assert.True(GameObject.Find("DrillPage2").activeInHierarchy);
+                Assert.Equal(-Screen.width, GameObject.Find("DrillPage1").transform.position.x);
+                host.Execute("press showSettings");
+                Assert.True(Shown("Settings") && SoundManager.Instance.Data.MuteUI);
+                host.Execute("press exitBTN");
+                Assert.False(Shown("Settings") || SoundManager.Instance.Data.MuteUI);
+                host.Execute("press userInfoBtn");
+                Assert.True(host.RunUntil(() => Shown("UserInfo"), 2f));
+                host.Execute("press closeBTN");
+                Assert.True(Shown("MainMenu"));
+
+                host.Execute("press exitGameBtn");
+                Answer(host, false);
+                Assert.False(host.Quitting);
+                host.Execute("press exitGameBtn");
+                Answer(host, true);
+                Assert.True(host.Quitting);
+            }
+        }
+
+        [Fact]
+        public void SettingsViewShowsHubStateResetsDefaultsAndWipesAllDataAfterConfirmation()
+        {
+            using (var host = new Host("MainMenu"))
+            {
+                host.Execute("press showSettings");
+                Assert.Equal("Range 1 version: 1.0.0", Text("versionText"));
+                Assert.Equal("NORMETIX Hub not connected", Text("consoleConnectedText"));
+                SettingsManager.OnValueChange("isEnabled", true, SettingsManager.SettingType.DizzyMode);
+                host.Execute("press defaultBTN");
+                Answer(host, true);
+                Assert.False(SettingsManager.Data.DizzyMode.IsEnabled);
+
+                PlayerPrefs.SetInt("menuTest", 1);
+                string file = GenericSaveSystem.GetPath("wipe.txt");
+                System.IO.File.WriteAllText(file, "x");
+                host.Execute("press resetSavedDataBTN");
+                Answer(host, false);
+                Assert.True(System.IO.File.Exists(file));
+                host.Execute("press resetSavedDataBTN");
+                Answer(host, true);
+                Assert.True(host.RunUntil(() => host.Quitting, 2f));
+                Assert.False(System.IO.File.Exists(file) || PlayerPrefs.HasKey("menuTest"));
+            }
+        }
 
         [Fact]
         public void DrillButtonLoadsItsSceneAndTheHotkeyReturnsToTheMainMenu()
