@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Holds the per-shooter aim offsets and which profile is primary or secondary. ShooterOffsets is
-/// never assigned here, so it must be set before Init's keys or AddPlayer are used.
+/// Holds the per-shooter aim offsets and which profile is primary or secondary.
 /// </summary>
 public static class CalibrationHandler
 {
@@ -12,7 +11,7 @@ public static class CalibrationHandler
 
     public static int PrimaryCalibrationProfileIndex { get => primaryCalibrationProfileIndex; }
     public static int SecondaryCalibrationProfileIndex { get => secondaryCalibrationProfileIndex; }
-    public static List<Vector2> ShooterOffsets { get; private set; }
+    public static List<Vector2> ShooterOffsets { get; private set; } = new List<Vector2> { Vector2.zero };
 
     public delegate void OnCalibrationProfileChanged();
     public static event OnCalibrationProfileChanged e_OnCalibrationProfileChanged;

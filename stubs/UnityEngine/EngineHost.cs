@@ -45,6 +45,8 @@ namespace UnityEngine
             destroys.Clear();
             resourceCache.Clear();
             contacts.Clear();
+            // Input actions the previous play session left enabled do not carry over, as after a domain reload.
+            foreach (InputSystem.InputAction action in InputSystem.InputHost.enabledActions.ToArray()) action.Disable();
             sceneNames = scenes;
             buildScene = sceneBuilder;
             resources = resourceBuilders;
