@@ -115,6 +115,13 @@ namespace AlraDorHost
                     bridge.SendData(frameId++, Number(w, 1), Number(w, 2), (int)(Time.realtimeSinceStartup * 1000));
                     Frame();
                     break;
+                case "file":
+                    SimpleFileBrowser.FileBrowser.NextAnswer = w.Length > 1 ? line.Trim().Substring(4).Trim() : null;
+                    break;
+                case "type":
+                    foreach (TMP_InputField field in Object.FindObjectsOfType<TMP_InputField>().Where(f => f.name == w[1])) field.text = w.Length > 2 ? string.Join(" ", w.Skip(2)) : "";
+                    Frame();
+                    break;
                 case "print":
                     Console.Write(Print());
                     break;
@@ -122,7 +129,7 @@ namespace AlraDorHost
                     Application.Quit();
                     break;
                 default:
-                    Console.WriteLine($"Unknown command: {line.Trim()} (wait, click, action, press, hit, print, quit)");
+                    Console.WriteLine($"Unknown command: {line.Trim()} (wait, click, action, press, hit, file, type, print, quit)");
                     break;
             }
             return !Quitting;

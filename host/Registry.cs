@@ -36,10 +36,12 @@ namespace AlraDorHost
         public static readonly Dictionary<string, Action> NamedScenes = new Dictionary<string, Action>
         {
             ["TtrDrill"] = BuildTtrDrill,
+            ["Independent"] = BuildIndependent,
         };
 
         public static readonly Dictionary<string, Func<Object>> Prefabs = new Dictionary<string, Func<Object>>
         {
+            ["UI/ConfirmationWindow"] = ConfirmationWindowPrefab,
             ["UI/Popup_Canvas"] = () => ScreenCanvas("Popup_Canvas").gameObject,
             ["UI/Popup"] = () => UIObject<TextMeshProUGUI>("Popup", new Vector2(1200f, 200f)).gameObject,
             ["Leaderboard/APT"] = () => LeaderBoard("APT"),

@@ -72,7 +72,7 @@ namespace Backend
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Serve(client));
+                new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }
 
