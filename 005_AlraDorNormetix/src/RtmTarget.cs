@@ -188,9 +188,9 @@ namespace AlraDor.Normetix
             switch (pos)
             {
                 case RtmBorder.BorderPosition.Left:
-                    // Hitting the left border forces x into [-1, 0]; the Right, Top and Bottom
-                    // cases below follow the same pattern.
-                    maxXScale = 0f;
+                    // Hitting the left border forces x into [0, 1], away from it; the Right, Top
+                    // and Bottom cases below follow the same pattern.
+                    minXScale = 0f;
                     movementVelocity.x = Random.Range(minXScale, maxXScale);
                     movementVelocity.y = (1f - Mathf.Abs(movementVelocity.x)) * dir;
                     break;
@@ -200,7 +200,7 @@ namespace AlraDor.Normetix
                     movementVelocity.x = (1f - Mathf.Abs(movementVelocity.y)) * dir;
                     break;
                 case RtmBorder.BorderPosition.Right:
-                    minXScale = 0;
+                    maxXScale = 0;
                     movementVelocity.x = Random.Range(minXScale, maxXScale);
                     movementVelocity.y = (1f - Mathf.Abs(movementVelocity.x)) * dir;
                     break;

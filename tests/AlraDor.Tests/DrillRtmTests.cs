@@ -1,0 +1,100 @@
+using System.IO;
+using System.Linq;
+using AlraDor.Normetix;
+using AlraDorHost;
+using Michsky.MUIP;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace AlraDor.Tests
+{
+    [Collection("Engine")]
+    public class DrillRtmTests
+    {
+        private static RtmManager Manager => Object.FindObjectOfType<RtmManager>();
+
+        private static RtmAnalysisManager.RtmAnalysisBasicStats Data => ((RtmAnalysisManager)Drill.Field(Manager, "analysisManager")).data;
+
+        private static void ShootAll(Host host)
+        {
+            while (host.RunUntil(() => !Manager.IsActive || Manager.targets.Any(t => t != null && t.isActive), 2f) && Manager.IsActive)
+            {
+                Drill.Click(host, Manager.targets.Last(t => t.isActive).transform.position);
+            }
+        }
+
+        // A target just past that border, heading out, turns back in on its next frame.
+        private static void Bounce(Host host, RtmTarget target, float borderX)
+        {
+            target.transform.position = new Vector3(borderX * 1.01f, 1.5f, 0f);
+            Registry.SetField(target, "movementVelocity", new Vector2(Mathf.Sign(borderX) * 0.5f, 0.5f));
+            host.Frame();
+            Assert.True(((Vector2)Drill.Field(target, "movementVelocity")).x * borderX < 0f);
+        }
+
+        [Fact]
+        public void TargetsDriftInsideTheBordersUntilHitInBothModes()
+        {
+            string board = ScoreBoardManager.GeneratePath("FLT", 1, true).Replace('\\', '/');
+            File.Delete(board);
+            using (Host host = Drill.Start(6))
+            {
+                while (Manager.config.drillDifficulty != DrillDifficulty.Easy) Drill.Widget<HorizontalSelector>("difficultySelector").NextItem();
+                host.Execute("action StartGame");
+                host.Run(0.3f);
+                Assert.Equal("1", Drill.Text("countdownText"));
+                Assert.True(host.RunUntil(() => Manager.IsActive, 2f));
+                Assert.Equal(3, Manager.targets.Count);
+                Vector3 start = Manager.targets[0].transform.position;
+                host.Run(0.3f);
+                Assert.NotEqual(start, Manager.targets[0].transform.position);
+                Assert.All(Manager.targets, t => Assert.InRange(t.transform.position.x, -4f, 4f));
+                Bounce(host, Manager.targets[0], -4f);
+                Bounce(host, Manager.targets[0], 4f);
+
+                Drill.Click(host, new Vector3(6f, 1.5f, 0f));
+                ShootAll(host);
+                Drill.EnterName(host, "Float");
+                Assert.Contains("Float,", File.ReadAllText(board));
+                Assert.StartsWith("Time: ", Drill.Text("timeText"));
+                Assert.Equal(4, Data.totalShots);
+                Assert.Equal(3, Data.totalHits);
+
+                host.Execute("press analysisBtn");
+                Assert.Contains("Total misses: 1", Drill.Text("generalDataText"));
+                var analysisUI = Object.FindObjectOfType<RtmAnalysisUIManager>();
+                var preview = (GameObject)Drill.Field(Drill.Field(Manager, "analysisManager"), "previewTarget");
+                Assert.Equal(3, preview.GetComponentsInChildren<RtmAnalysisObject>(true).Length);
+                analysisUI.modeSelector.NextItem();
+                Assert.Null(Drill.Field(Drill.Field(Manager, "analysisManager"), "previewTarget"));
+                Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
+                host.Execute("press inspectNextBtn");
+                Assert.Equal("Analyzed shot: 3", Drill.Text("analyzedHitText"));
+                host.Execute("press exit");
+
+                // Single target mode, started by a shot: one target after the other.
+                host.Execute("action Configuration");
+                Object.FindObjectOfType<RtmConfigurationManager>().GetComponentsInChildren<HorizontalSelector>().First(s => s.name == "modeSelector").NextItem();
+                Drill.Widget<SliderManager>("targetCountSlider").mainSlider.value = 2;
+                Assert.Equal(RTMDrillMode.SingleTarget, Manager.config.mode);
+                host.Run(1f); // a shot in the second after a round starts nothing
+                SettingsManager.OnValueChange("shootToStart", true, SettingsManager.SettingType.General);
+                try
+                {
+                    Drill.Click(host, Manager.previewTargetInstance.transform.position);
+                }
+                finally
+                {
+                    SettingsManager.OnValueChange("shootToStart", false, SettingsManager.SettingType.General);
+                }
+                Assert.True(host.RunUntil(() => Manager.IsActive, 2f));
+                Assert.Single(Manager.targets);
+                ShootAll(host);
+                Assert.Equal(2, Manager.targets.Count);
+                Assert.True(host.RunUntil(Drill.Shown<RtmEndMenuManager>, 2f));
+                Assert.Equal(2, Data.totalHits);
+            }
+        }
+    }
+}
