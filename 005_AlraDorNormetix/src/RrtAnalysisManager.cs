@@ -197,7 +197,7 @@ namespace AlraDor.Normetix
                 }
             }
             // Hidden targets are removed from the list here, and multi-target mode refills the
-            // list from the hits' grandparents.
+            // list from the hits' parents.
             targets.Clear();
 
             // destroy old peview prefab if exists
@@ -231,9 +231,9 @@ namespace AlraDor.Normetix
             {
                 foreach (var analyzable in data.analyzables)
                 {
-                    // Every hit adds its grandparent target to the list again, so one target may
+                    // Every hit adds its parent target to the list again, so one target may
                     // appear many times.
-                    targets.Add(analyzable.transform.parent.parent.GetComponent<RrtTarget>());
+                    targets.Add(analyzable.transform.parent.GetComponent<RrtTarget>());
                 }
 
                 // update selected hits

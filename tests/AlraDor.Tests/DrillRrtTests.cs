@@ -1,0 +1,67 @@
+using System.Linq;
+using AlraDor.Normetix;
+using AlraDorHost;
+using Michsky.MUIP;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace AlraDor.Tests
+{
+    [Collection("Engine")]
+    public class DrillRrtTests
+    {
+        private static RrtManager Manager => Object.FindObjectOfType<RrtManager>();
+
+        private static RrtAnalysisManager Analysis => (RrtAnalysisManager)Drill.Field(Manager, "analysisManager");
+
+        [Fact]
+        public void TargetsRideTheRailsAndTipAfterTheirHitsTheRoundEndsWhenNoneAreLeft()
+        {
+            int penalized;
+            using (Host host = Drill.Start(7))
+            {
+                penalized = Drill.Stat("RRT_TimesPenalized");
+                Drill.Widget<SliderManager>("targetEnduranceSlider").mainSlider.value = 2;
+                Drill.Widget<SliderManager>("targetCountPerRailSlider").mainSlider.value = 2;
+                Drill.Widget<CustomToggle>("rail1ActiveToggle").toggleObject.isOn = true;
+                Drill.Widget<CustomToggle>("rail2ActiveToggle").toggleObject.isOn = true;
+                Drill.Widget<CustomToggle>("rail3ActiveToggle").toggleObject.isOn = false;
+                Drill.Widget<CustomToggle>("enablePenalties").toggleObject.isOn = true;
+                Assert.Equal(DrillDifficulty.Custom, Manager.config.drillDifficulty);
+                host.Execute("press startGameBtn");
+                Assert.True(host.RunUntil(() => Manager.IsActive, 2f));
+                Assert.Equal(4, Manager.targets.Count);
+
+                RrtTarget target = Manager.targets[0];
+                Vector3 start = target.transform.position;
+                host.Run(0.5f);
+                Assert.NotEqual(start.x, target.transform.position.x);
+                Assert.Equal(start.y, target.transform.position.y);
+                Drill.Click(host, target.visualBody.transform.position);
+                Assert.True(target.isActive);
+                Drill.Click(host, target.visualBody.transform.position);
+                Assert.False(target.isActive);
+                host.Run(0.3f);
+                Assert.True(Quaternion.Angle(Quaternion.Euler(-90f, 0f, 180f), target.anchor.transform.rotation) < 1f);
+
+                Drill.Click(host, new Vector3(0f, 4.5f, 8f));
+                while (host.RunUntil(() => !Manager.IsActive || Manager.targets.Any(t => t.isActive), 2f) && Manager.IsActive)
+                {
+                    Drill.Click(host, Manager.targets.First(t => t.isActive).visualBody.transform.position);
+                }
+                Assert.True(host.RunUntil(Drill.Shown<RrtEndMenuManager>, 2f));
+                Assert.Equal(8, Analysis.data.totalHits);
+                Assert.Equal(1f, Analysis.data.penaltyTime);
+
+                host.Execute("press analysisBtn");
+                Assert.Contains("Penalties: 1.00s", Drill.Text("generalDataText"));
+                Object.FindObjectOfType<RrtAnalysisUIManager>().GetComponentsInChildren<HorizontalSelector>().First(s => s.name == "analysisModeSelector").NextItem();
+                host.Execute("press inspectNextBtn");
+                host.Execute("press inspectNextBtn");
+                Assert.Single(Object.FindObjectsOfType<RrtTarget>());
+            }
+            Assert.Equal(penalized + 1, Drill.Stat("RRT_TimesPenalized"));
+        }
+    }
+}
