@@ -164,6 +164,7 @@ namespace AlraDor.Normetix
                 Debug.Log($"Shooter indexed {player} does not exist!");
                 return;
             }
+            if(screenPositions.Count == 0) { return; }
             var report = EvaluateOffset();
             e_OnOffsetEvaluated?.Invoke(report);
             CalibrationHandler.SetOffset(player, report);

@@ -82,8 +82,11 @@ namespace AlraDorHost
             {
                 var core = new GameObject("Core");
                 var sounds = new SoundData();
-                sounds.shootSounds.Add(ScriptableObject.CreateInstance<AudioClipSettingSO>());
-                sounds.shootSounds[0].audio = new AudioClipSettings();
+                for (int i = 0; i < 2; i++)
+                {
+                    sounds.shootSounds.Add(ScriptableObject.CreateInstance<AudioClipSettingSO>());
+                    sounds.shootSounds[i].audio = new AudioClipSettings();
+                }
                 Set(core.AddComponent<SoundManager>(), "_soundData", sounds);
                 core.AddComponent<GameHandler>();
                 core.AddComponent<ShootingHandler>();

@@ -95,6 +95,59 @@ namespace AlraDor.Tests
         }
 
         [Fact]
+        public void CalibrationGivesTheMeanOfTheBestShotsMinusTheCentreAndOpensTheDetectionAreaWindow()
+        {
+            using (var host = new Host("Calibration"))
+            {
+                host.Frame();
+                Object.FindObjectsOfType<Michsky.MUIP.SliderManager>().First(s => s.name == "_useBestShootsSlider").mainSlider.value = 2;
+                host.Execute("press _startButton");
+                foreach (string shot in new[] { "click 980 560", "click 1300 900", "click 1000 580" }) host.Execute(shot);
+                Assert.Equal("Evaluated Offset -> X: 30 Y: 30", Text("offsetCalculatorText"));
+                host.Execute("press _setIffsetBtn");
+                Assert.Equal(new Vector2(30f, 30f), CalibrationHandler.GetOffset(0));
+                host.Execute("press _setIffsetBtn");
+                Assert.Equal(new Vector2(30f, 30f), CalibrationHandler.GetOffset(0));
+                Assert.StartsWith("Shooter 1 offset -> X: 30 Y: 30", Text("currentPlayer1OffsetText"));
+
+                host.Execute("press _detectionAreaSelector");
+                Assert.True(Shown("DetectionAreaSelector"));
+                host.Execute("action StartGame");
+                Assert.False(GameObject.Find("_forceEnd") != null);
+                host.Execute("action Any");
+                Assert.False(Shown("DetectionAreaSelector"));
+                host.Execute("action StartGame");
+                Assert.True(GameObject.Find("_forceEnd") != null);
+                host.Execute("press _resetOffsets");
+            }
+        }
+
+        [Fact]
+        public void PauseMenuFreezesTimeResumesOpensSettingsSwitchesShooterAndLoadsTheMainMenu()
+        {
+            using (var host = new Host("Calibration"))
+            {
+                host.Frame();
+                host.Execute("press addPlayerBtn");
+                host.Execute("action Exit");
+                Assert.True(Shown("PauseMenu") && PauseMenuManager.IsPauseMenuOn);
+                Assert.Equal(0f, Time.timeScale);
+                host.Execute("press resumeBTN");
+                Assert.Equal(1f, Time.timeScale);
+                host.Execute("action Exit");
+                host.Execute("press showSettingsBTN");
+                Assert.True(Shown("Settings"));
+                host.Execute("press exitBTN");
+                Assert.True(Shown("PauseMenu"));
+                Object.FindObjectsOfType<Michsky.MUIP.HorizontalSelector>().First(s => s.name == "profileSelector").NextItem();
+                Assert.Equal(1, CalibrationHandler.PrimaryCalibrationProfileIndex);
+                host.Execute("press loadMainMenuBTN");
+                Assert.Equal(1f, Time.timeScale);
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 2f));
+            }
+        }
+
+        [Fact]
         public void DrillButtonLoadsItsSceneAndTheHotkeyReturnsToTheMainMenu()
         {
             using (var host = new Host("MainMenu"))
