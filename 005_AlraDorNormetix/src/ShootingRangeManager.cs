@@ -744,6 +744,7 @@ namespace AlraDor.Normetix
             targetSettings._targetSO = defaultTargetSettings._targetSO;
             currentTargetIndex = defaultSettings.TargetStartingIndex;
             distanceIndex = 0;
+            StartingConfig.distance = _settings.PredefinedDistances[distanceIndex];
             // The default shot limit for a round is 10.
             StartingConfig.maxShoots = 10;
             ChangeTarget(0);

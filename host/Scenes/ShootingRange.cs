@@ -91,6 +91,13 @@ namespace AlraDorHost
             return s;
         }
 
+        private static AudioClipSettingSO Buzzer() => Prefab("Range/Buzzer", () =>
+        {
+            var buzzer = ScriptableObject.CreateInstance<AudioClipSettingSO>();
+            buzzer.audio = new AudioClipSettings { Name = "Buzzer" };
+            return buzzer;
+        });
+
         // Quarter, Half, Bottom and Windowed covers: boards in front of the target.
         private static MultiObjectHolderSO Covers()
         {
@@ -185,6 +192,7 @@ namespace AlraDorHost
             var settings = new ShrStandTarget.ShrStandTargetSettings { inactiveRotation = new Vector3(-90f, 0f, 0f) };
             SetField(stand, "_targetSettings", settings);
             SetField(stand, "_targets", plates);
+            SetField(stand, "buzzardSO", Buzzer());
             SetField(stand, "_ironRod", Child(target.transform, "Rod").AddComponent<ShrStandTargetRodAnim>());
         }
 
@@ -201,6 +209,7 @@ namespace AlraDorHost
                 SetField(plates[i], "_rotationTime", 0.3f);
             }
             SetField(sw, "_children", plates);
+            SetField(sw, "buzzardSFX", Buzzer());
         }
 
         private static void RotatingPlates(TargetShootRange target)
@@ -230,6 +239,7 @@ namespace AlraDorHost
             SetField(rotating, "_targets", plates);
             SetField(rotating, "_rotatingHandle", body.transform);
             SetField(rotating, "_rotatingRB", rb);
+            SetField(rotating, "buzzardSO", Buzzer());
         }
 
         private static void IpscArray(TargetShootRange target)
@@ -246,6 +256,7 @@ namespace AlraDorHost
                 SetField(children[i], "canBeHit", true);
             }
             SetField(array, "children", children);
+            SetField(array, "buzzardSfx", Buzzer());
         }
     }
 }

@@ -23,7 +23,7 @@ namespace AlraDor.Tests
         {
             host.Execute("press startButton");
             Assert.Equal("Stop", Drill.Text("startButtonLabel"));
-            Assert.True(host.RunUntil(() => ShootingHandler.canShoot, 2f));
+            Assert.True(host.RunUntil(() => ShootingHandler.canShoot, 2f), "canShoot");
         }
 
         [Fact]
@@ -34,6 +34,7 @@ namespace AlraDor.Tests
             {
                 played = Drill.Stat("SHR_TimesPlayed");
                 shots = Drill.Stat("SHR_TotalShots");
+                host.Execute("press defaultBTN");
                 host.Execute("press distanceButton");
                 Assert.Equal("Distance: 1", Drill.Text("distanceButtonLabel"));
                 for (int i = 0; i < 3; i++) host.Execute("press shootButton");
@@ -74,6 +75,51 @@ namespace AlraDor.Tests
             }
             Assert.Equal(played + 1, Drill.Stat("SHR_TimesPlayed"));
             Assert.Equal(shots + 5, Drill.Stat("SHR_TotalShots"));
+        }
+
+        // Shoots the named parts of the current target; whether the target raises them again in time.
+        private static bool ShootAllRaisedAgain<T>(Host host, string[] parts, System.Func<T, bool> up, float seconds) where T : Component
+        {
+            foreach (string part in parts) Drill.Click(host, At(part));
+            Assert.DoesNotContain(Target.GetComponentsInChildren<T>(), t => up(t));
+            return host.RunUntil(() => Object.FindObjectsOfType<T>().All(up), seconds);
+        }
+
+        [Fact]
+        public void TargetsChangeWithCoverAndSwayAndTheirPlatesRiseAgain()
+        {
+            using (var host = Drill.Start(3))
+            {
+                host.Execute("press defaultBTN");
+                host.Execute("press targetChangeButton");
+                Assert.StartsWith("StandPlates", Target.name);
+                Drill.Widget<HorizontalSelector>("targetCoverSelector").NextItem();
+                Assert.Single(Target.GetComponentsInChildren<Transform>(), t => t.name == "CoverQuarter(Clone)");
+                var sway = Drill.Widget<HorizontalSelector>("targetMovementSelector");
+                sway.NextItem();
+                host.Run(0.3f);
+                Assert.InRange(Target.transform.position.x, 0.05f, 0.5f);
+                sway.PreviousItem();
+                Drill.Widget<HorizontalSelector>("targetCoverSelector").PreviousItem();
+                host.Run(0.1f);
+                Assert.Equal(0f, Target.transform.position.x);
+
+                host.Execute("press shootButton");
+                host.Execute("press shootButton");
+                Assert.Equal("-1", Drill.Widget<TMPro.TMP_InputField>("shootInputFld").text);
+                StartRange(host);
+                Assert.True(host.RunUntil(() => Target.transform.position.z == -8f + Registry.RangeDistances[0], 2f), "z " + Target.transform.position.z);
+                Assert.True(ShootAllRaisedAgain<ShrStandTargetChild>(host, new[] { "Plate0", "Plate1", "Plate2" }, p => p.isActivated, 1.5f), "ShrStandTargetChild");
+                host.Execute("press targetChangeButton");
+                Assert.True(ShootAllRaisedAgain<ShrSwitchChild>(host, new[] { "Plate0", "Plate1" }, p => p.IsActivated, 1.5f), "ShrSwitchChild");
+                host.Execute("press targetChangeButton");
+                host.Run(0.1f);
+                Assert.True(ShootAllRaisedAgain<ShrRotatingMultiTargetChild>(host, new[] { "Plate0", "Plate1", "Plate2" }, p => p.isActivated, 3f), "ShrRotatingMultiTargetChild");
+                Assert.All(Object.FindObjectsOfType<ShrRotatingMultiTargetChild>(), p => Assert.Equal("RotatingBody", p.transform.parent.name));
+                host.Execute("press targetChangeButton");
+                Assert.True(ShootAllRaisedAgain<IPSCArrayChild>(host, new[] { "Ipsc0", "Ipsc1", "Ipsc2" }, p => (bool)Drill.Field(p, "isAlive"), 1.5f), "IPSCArrayChild");
+                Assert.True(Active);
+            }
         }
     }
 }
