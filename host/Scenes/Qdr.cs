@@ -12,6 +12,10 @@ namespace AlraDorHost
     {
         private static void BuildQdrDrill()
         {
+            // Asleep, so FillReferences gives the manager's preview slot this one rather than a waking target.
+            var slot = new GameObject("PreviewSlot");
+            slot.SetActive(false);
+            slot.AddComponent<QdrCowboyTarget>();
             DrillScene<QdrManager>(d =>
             {
                 NoPreviewYet(d.Manager);
