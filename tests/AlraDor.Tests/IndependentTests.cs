@@ -79,7 +79,7 @@ namespace AlraDor.Tests
                 using (var host = new Host("Independent"))
                 {
                     host.Execute("press startServices");
-                    Assert.True(host.RunUntil(() => connected == 1 && outdated == "9.9.9", 5f), $"{connected} {outdated}");
+                    Assert.True(host.RunUntil(() => connected == 1 && outdated == "9.9.9", 5f));
                     Assert.True(HIBackendManager.ConsentIsRequested && HIBackendManager.NewVersionAlert);
 
                     host.Execute("press showConsent");
@@ -150,6 +150,7 @@ namespace AlraDor.Tests
         {
             string file = GenericSaveSystem.GetPath(@"Stats\statistics.txt");
             Dictionary<string, object> Saved() => GenericSaveSystem.Load<Dictionary<string, object>>("normetix_statistics", file);
+            StatisticsSaveSystem.SetStatisticsState(true);
             using (var host = new Host("Independent"))
             {
                 var general = new GeneralStatisticsCategory();
@@ -293,7 +294,7 @@ namespace AlraDor.Tests
                 {
                     Console.SetOut(console);
                 }
-                Assert.Single(output.ToString().Split('\n').Where(l => l.Contains("ControlPressed 1 params.")));
+                Assert.Single(output.ToString().Split('\n'), l => l.Contains("ControlPressed 1 params."));
 
                 host.Execute("press startTrack");
                 var carts = Object.FindObjectsOfType<CinemachineDollyCart>();
