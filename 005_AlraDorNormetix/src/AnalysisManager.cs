@@ -342,16 +342,12 @@ namespace AlraDor.Normetix
 
 			if (!next)
 			{
-                // Wraps from the first shot to the last. From the last shot, "next" wraps to the
-                // first.
-                if (currentlyAnalyzedObject == 0)
-                {
-                    InspectAnalyzableObject(data.analyzables.Count - 1);
-                }
-                else
-                {
-                    InspectAnalyzableObject(--currentlyAnalyzedObject);
-                }
+                // Steps back over misses, wrapping from the first shot to the last. From the last
+                // shot, "next" wraps to the first.
+                int i = currentlyAnalyzedObject;
+                do i = i == 0 ? data.analyzables.Count - 1 : i - 1;
+                while (!data.analyzables[i].isHit && i != currentlyAnalyzedObject);
+                InspectAnalyzableObject(i);
             }
 			else
 			{

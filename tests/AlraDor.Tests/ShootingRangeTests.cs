@@ -70,6 +70,8 @@ namespace AlraDor.Tests
                 host.Execute("press inspectNextBtn");
                 host.Execute("press inspectNextBtn");
                 Assert.Equal("Analyzed shot: 4", Drill.Text("analyzableHitText"));
+                host.Execute("press inspectPrevBtn");
+                Assert.Equal("Analyzed shot: 2", Drill.Text("analyzableHitText"));
                 host.Execute("press exit");
                 Assert.False(Drill.Shown<ShrAnalysisUIManager>());
             }
