@@ -189,7 +189,7 @@ namespace AlraDorHost
                 SetField(plates[i], "movementHandle", plate.transform.parent);
                 SetField(plates[i], "parent", stand);
             }
-            var settings = new ShrStandTarget.ShrStandTargetSettings { inactiveRotation = new Vector3(-90f, 0f, 0f) };
+            var settings = new ShrStandTarget.ShrStandTargetSettings { inactiveRotation = new Vector3(-90f, 0f, 0f), activationTime = 0.5f };
             SetField(stand, "_targetSettings", settings);
             SetField(stand, "_targets", plates);
             SetField(stand, "buzzardSO", Buzzer());
@@ -210,6 +210,7 @@ namespace AlraDorHost
             }
             SetField(sw, "_children", plates);
             SetField(sw, "buzzardSFX", Buzzer());
+            SetField(sw, "timeBetweenSpawns", 0.5f);
         }
 
         private static void RotatingPlates(TargetShootRange target)
@@ -240,6 +241,8 @@ namespace AlraDorHost
             SetField(rotating, "_rotatingHandle", body.transform);
             SetField(rotating, "_rotatingRB", rb);
             SetField(rotating, "buzzardSO", Buzzer());
+            SetField(rotating, "waitTime", 0.5f);
+            SetField(rotating, "returnTime", 0.5f);
         }
 
         private static void IpscArray(TargetShootRange target)

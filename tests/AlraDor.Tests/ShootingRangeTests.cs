@@ -111,16 +111,19 @@ namespace AlraDor.Tests
                 Assert.Equal("-1", Drill.Widget<TMPro.TMP_InputField>("shootInputFld").text);
                 StartRange(host);
                 Assert.True(host.RunUntil(() => Target.transform.position.z == -8f + Registry.RangeDistances[0], 2f), "z " + Target.transform.position.z);
-                Assert.True(ShootAllRaisedAgain<ShrStandTargetChild>(host, new[] { "Plate0", "Plate1", "Plate2" }, p => p.isActivated, 1.5f), "ShrStandTargetChild");
+                Assert.True(ShootAllRaisedAgain<ShrStandTargetChild>(host, new[] { "Plate0", "Plate1", "Plate2" }, p => p.isActivated, 1f), "ShrStandTargetChild");
                 host.Execute("press targetChangeButton");
-                Assert.True(ShootAllRaisedAgain<ShrSwitchChild>(host, new[] { "Plate0", "Plate1" }, p => p.IsActivated, 1.5f), "ShrSwitchChild");
+                Assert.True(ShootAllRaisedAgain<ShrSwitchChild>(host, new[] { "Plate0", "Plate1" }, p => p.IsActivated, 1f), "ShrSwitchChild");
                 host.Execute("press targetChangeButton");
                 host.Run(0.1f);
-                Assert.True(ShootAllRaisedAgain<ShrRotatingMultiTargetChild>(host, new[] { "Plate0", "Plate1", "Plate2" }, p => p.isActivated, 3f), "ShrRotatingMultiTargetChild");
+                Assert.True(ShootAllRaisedAgain<ShrRotatingMultiTargetChild>(host, new[] { "Plate0", "Plate1", "Plate2" }, p => p.isActivated, 1.5f), "ShrRotatingMultiTargetChild");
                 Assert.All(Object.FindObjectsOfType<ShrRotatingMultiTargetChild>(), p => Assert.Equal("RotatingBody", p.transform.parent.name));
                 host.Execute("press targetChangeButton");
                 Assert.True(ShootAllRaisedAgain<IPSCArrayChild>(host, new[] { "Ipsc0", "Ipsc1", "Ipsc2" }, p => (bool)Drill.Field(p, "isAlive"), 1.5f), "IPSCArrayChild");
                 Assert.True(Active);
+                host.Execute("press startButton");
+                Assert.False(Active);
+                Assert.Equal("Start", Drill.Text("startButtonLabel"));
             }
         }
     }
