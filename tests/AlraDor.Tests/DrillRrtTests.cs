@@ -46,7 +46,7 @@ namespace AlraDor.Tests
                 Assert.True(Quaternion.Angle(Quaternion.Euler(-90f, 0f, 180f), target.anchor.transform.rotation) < 1f);
 
                 Drill.Click(host, new Vector3(0f, 4.5f, 8f));
-                while (host.RunUntil(() => !Manager.IsActive || Manager.targets.Any(t => t.isActive), 2f) && Manager.IsActive)
+                for (int shot = 0; shot < 20 && host.RunUntil(() => !Manager.IsActive || Manager.targets.Any(t => t.isActive), 2f) && Manager.IsActive; shot++)
                 {
                     Drill.Click(host, Manager.targets.First(t => t.isActive).visualBody.transform.position);
                 }

@@ -18,7 +18,7 @@ namespace AlraDor.Tests
 
         private static void ShootAll(Host host)
         {
-            while (host.RunUntil(() => !Manager.IsActive || Manager.targets.Any(t => t != null && t.isActive), 2f) && Manager.IsActive)
+            for (int shot = 0; shot < 20 && host.RunUntil(() => !Manager.IsActive || Manager.targets.Any(t => t != null && t.isActive), 2f) && Manager.IsActive; shot++)
             {
                 Drill.Click(host, Manager.targets.Last(t => t.isActive).transform.position);
             }
