@@ -22,14 +22,15 @@ namespace AlraDorHost
             [0] = BuildLoader,
             [1] = BuildMainMenu,
             [2] = BuildCalibration,
+            [3] = BuildShootingRange,
             [4] = BuildAptDrill,
+            [11] = BuildCasDrill,
             [5] = BuildSelDrill,
             [6] = BuildRtmDrill,
             [7] = BuildRrtDrill,
             [8] = BuildMpcDrill,
             [9] = BuildSpsDrill,
             [12] = BuildQdrDrill,
-            [3] = BuildShootingRange,
         };
 
         // Scenes outside the build list, opened by name.
@@ -41,6 +42,8 @@ namespace AlraDorHost
 
         public static readonly Dictionary<string, Func<Object>> Prefabs = new Dictionary<string, Func<Object>>
         {
+            ["UI/ScoreBoardNameSel"] = ScoreBoardNameSelPrefab,
+            ["UI/ScoreBoard"] = ScoreBoardPrefab,
             ["UI/ConfirmationWindow"] = ConfirmationWindowPrefab,
             ["UI/Popup_Canvas"] = () => ScreenCanvas("Popup_Canvas").gameObject,
             ["UI/Popup"] = () => UIObject<TextMeshProUGUI>("Popup", new Vector2(1200f, 200f)).gameObject,
@@ -98,11 +101,6 @@ namespace AlraDorHost
                     f.SetValue(component, Object.FindObjectsOfType(type, true).FirstOrDefault() ?? new GameObject(type.Name).AddComponent(type));
                 }
             }
-        }
-
-        private static void BuildLoader()
-        {
-            MainCamera(new Vector3(0f, 1f, -10f));
         }
     }
 }

@@ -39,6 +39,7 @@ namespace AlraDorHost
                 SetField(d.Manager, "usePreviewTarget", false);
                 SetField(d.Manager, "hasStartDelay", true);
                 SetField(d.Manager, "startDelay", 1f);
+                SetField(d.Manager, "penalties", Penalty.ShotMissed);
 
                 var dip = new GameObject("SettingsDip").AddComponent<MMF_Player>();
                 dip.FeedbacksList.Add(new MMF_CanvasGroup { ToDestinationAlpha = 0f });

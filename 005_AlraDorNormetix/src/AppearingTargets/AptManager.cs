@@ -275,6 +275,10 @@ namespace AlraDor.Normetix.AppearingTargets
                 case AptGameMode.Normal:
                     onTargetHitAction += t =>
                     {
+                        // No next target once the limit is spawned, so the round can end.
+                        if (runtimeData.spawnedTargets >= config.targetLimiter)
+                            return;
+
                         // A zero delay spawns at once from inside the hit handler instead of
                         // waiting a frame for Update.
                         if (config.normDelay == 0)
@@ -581,8 +585,6 @@ namespace AlraDor.Normetix.AppearingTargets
             // activeTargets.
             if (runtimeData.targetsShotDown >= config.targetLimiter)
             {
-                if (ShootingHandler.isInShootCalculationSequence)
-                    analysisManager.data.incrementToShoots += 1;
                 if (activeTargets.Count == 0)
                 {
                     StartCoroutine(EndGame(true));

@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using AlraDor.Independent;
+using AlraDor.Normetix;
+using AlraDor.Normetix.AppearingTargets;
+using AlraDorHost;
+using Michsky.MUIP;
+using TMPro;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace AlraDor.Tests
+{
+    // What the drill tests share: starting a drill scene, clicking at objects, reading texts.
+    internal static class Drill
+    {
+        public static Host Start(int scene)
+        {
+            // Until the shooter offsets exist before the pause menu wakes (issue 5).
+            if (CalibrationHandler.ShooterOffsets == null) typeof(CalibrationHandler).GetProperty("ShooterOffsets").SetValue(null, new List<Vector2> { Vector2.zero });
+            var host = new Host(scene);
+            host.Run(0.1f);
+            return host;
+        }
+
+        public static void Click(Host host, Vector3 world)
+        {
+            Vector3 p = Camera.main.WorldToScreenPoint(world);
+            host.Execute(string.Format(CultureInfo.InvariantCulture, "click {0} {1}", p.x, p.y));
+        }
+
+        public static string Text(string name) => Object.FindObjectsOfType<TMP_Text>().Last(t => t.name == name).text;
+
+        public static bool Shown<T>() where T : ViewBase => Object.FindObjectsOfType<T>().Any(v => v.cg.alpha == 1f);
+
+        public static T Widget<T>(string name) where T : Component => Object.FindObjectsOfType<T>().First(t => t.name == name);
+
+        public static object Field(object o, string name) => Registry.GetField(o, name);
+
+        // A board's CSV file as the save stand-in keeps it.
+        public static string Board(string key, int difficulty, bool time) => ScoreBoardManager.GeneratePath(key, difficulty, time).Replace('\\', '/');
+
+        // The board's CSV files removed, so a run places in the top ten.
+        public static void ClearBoard(string key, int difficulty)
+        {
+            File.Delete(Board(key, difficulty, true));
+            File.Delete(Board(key, difficulty, false));
+        }
+
+        // Answers the name prompt with a name and leaves the board shown after it.
+        public static void EnterName(Host host, string name)
+        {
+            Assert.True(host.RunUntil(() => Object.FindObjectOfType<ScoreBoardNameSelectionManager>() != null, 3f));
+            Widget<TMP_InputField>("inputField").text = name;
+            host.Execute("press saveBtn");
+            Assert.True(host.RunUntil(Shown<ScoreBoardUIManager>, 2f));
+            host.Execute("press continueButton");
+        }
+
+        public static int Stat(string token) => StatisticsSaveSystem.GetObjectFromStatistics<int>(token);
+    }
+
+    [Collection("Engine")]
+    public class DrillAptTests
+    {
+        private static AptManager Manager => Object.FindObjectOfType<AptManager>();
+
+        private static AptAnalysisManager.AptAnalysisData Data => ((AptAnalysisManager)Drill.Field(Manager, "analysisManager")).data;
+
+        private static List<AptTarget> Active => Object.FindObjectsOfType<AptTarget>().Where(t => t.IsActivated).ToList();
+
+        // Shoots every target as it appears until the round ends; one miss beside them first.
+        private static void ShootRound(Host host)
+        {
+            Assert.True(host.RunUntil(() => Manager.IsActive, 3f));
+            Drill.Click(host, new Vector3(0f, 3f, 7f));
+            for (int i = 0; i < 30 && host.RunUntil(() => !Manager.IsActive || Active.Count > 0, 3f) && Manager.IsActive; i++)
+            {
+                Drill.Click(host, Active[0].transform.position);
+            }
+        }
+
+        [Fact]
+        public void NormalPresetRoundEndsWithNameOnBoardAnalysisFiguresAndStatistics()
+        {
+            Drill.ClearBoard("APT", 2);
+            using (Host host = Drill.Start(4))
+            {
+                int played = Drill.Stat("APT_TimesPlayed");
+                var difficulty = Drill.Widget<HorizontalSelector>("difficultySelector");
+                difficulty.PreviousItem();
+                Assert.Equal("Easy", Drill.Text("difficultySelectorLabel"));
+                Drill.Widget<SliderManager>("targetLimiterSlider").mainSlider.value = 4;
+                Assert.Equal("Custom", Drill.Text("difficultySelectorLabel"));
+                difficulty.NextItem();
+                difficulty.NextItem();
+                Assert.Equal(DrillDifficulty.Normal, Manager.config.drillDifficulty);
+                Assert.Equal(0f, Manager.config.normDelay);
+
+                host.Execute("press startGameBtn");
+                host.Run(0.3f);
+                Assert.Equal("1", Drill.Text("countdownText"));
+                ShootRound(host);
+
+                Drill.EnterName(host, "Dee");
+                Assert.True(host.RunUntil(Drill.Shown<AptPostGameAnalysisUIManager>, 2f));
+                Assert.Contains("Dee,", File.ReadAllText(Drill.Board("APT", 2, true)));
+                Assert.Equal(6, Data.totalShots);
+                Assert.Equal(1, Data.totalShotsMissed);
+                Assert.Equal(5, Data.totalHits);
+                Assert.StartsWith("Time: ", Drill.Text("timeText"));
+
+                host.Execute("press analysisBtn");
+                string figures = Drill.Text("generalDataText");
+                Assert.Contains("6", figures);
+                Assert.Equal(played + 1, Drill.Stat("APT_TimesPlayed"));
+            }
+        }
+    }
+}
