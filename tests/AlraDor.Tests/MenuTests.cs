@@ -91,6 +91,7 @@ namespace AlraDor.Tests
                 Answer(host, true);
                 Assert.True(host.RunUntil(() => host.Quitting, 2f));
                 Assert.False(System.IO.File.Exists(file) || PlayerPrefs.HasKey("menuTest"));
+                StatisticsSaveSystem.SetStatisticsState(true);
             }
         }
 
