@@ -115,7 +115,8 @@ namespace AlraDor.Tests
 
                 host.Execute("press analysisBtn");
                 string figures = Drill.Text("generalDataText");
-                Assert.Contains("6", figures);
+                Assert.Contains("Total shots: 6", figures);
+                Assert.Contains("Hit percentage: 83.33%", figures);
                 Assert.Equal(played + 1, Drill.Stat("APT_TimesPlayed"));
             }
         }
