@@ -25,6 +25,7 @@ namespace AlraDorHost
             [3] = BuildShootingRange,
             [4] = BuildAptDrill,
             [11] = BuildCasDrill,
+            [15] = BuildFbqDrill,
             [5] = BuildSelDrill,
             [6] = BuildRtmDrill,
             [7] = BuildRrtDrill,

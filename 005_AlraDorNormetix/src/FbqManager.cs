@@ -242,7 +242,7 @@ namespace AlraDor.Normetix
         {
             EndGameHelper(true);
             // Single-stage runs skip the pass or fail result screen and only hide indicators.
-            if (drillStartOptions.startEntireCourse)
+            if (drillStartOptions == null || drillStartOptions.startEntireCourse)
             {
                 endMenuManager.DisplayCourseResult(result);
                 return;
