@@ -9,6 +9,7 @@ using Xunit;
 
 namespace AlraDor.Tests
 {
+    [Collection("Engine")]
     public class ApiTests
     {
         static readonly string Url = BackendServer.Address;
