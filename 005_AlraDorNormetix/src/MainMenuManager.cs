@@ -52,6 +52,7 @@ namespace AlraDor.Normetix
             {
                 notLicensesNotification.SetActive(true);
             }
+            if (HIBackendManager.NewVersionAlert) CheckVersions(HIBackendManager.ServerVersion);
         }
 
         public void VisitWeb()
