@@ -39,6 +39,7 @@ namespace AlraDorHost
                 SetField(d.Manager, "targetPrefabs", new List<FbqTarget> { Prefab("Drill/FbqTarget", FbqTargetPrefab), Prefab("Drill/FbqTargetPlain", FbqTargetPrefab) });
                 ((Transform)GetField(d.Manager, "previewTargetSpawnPosition")).position = new Vector3(0f, 1.5f, 8f);
                 SetField(d.Manager, "useDrillDifficulty", false);
+                SetField(d.Manager, "startingShootingState", false);
                 foreach (TMP_Text text in d.GameUI.GetComponentsInChildren<TMP_Text>(true)) text.gameObject.AddComponent<TypewriterByCharacter>();
             });
         }

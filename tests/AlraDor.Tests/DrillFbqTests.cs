@@ -1,0 +1,54 @@
+using AlraDor.Normetix;
+using AlraDorHost;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace AlraDor.Tests
+{
+    [Collection("Engine")]
+    public class DrillFbqTests
+    {
+        private static FbqManager Manager => Object.FindObjectOfType<FbqManager>();
+
+        private static Vector3 Target => Object.FindObjectOfType<FbqTarget>().transform.position;
+
+        [Fact]
+        public void CourseStartedByShotRunsStagesInOrderAndShowsPassLevel()
+        {
+            using (Host host = Drill.Start(15))
+            {
+                SettingsManager.OnValueChange("shootToStart", true, SettingsManager.SettingType.General);
+                try
+                {
+                    Drill.Click(host, new Vector3(0f, 5f, 30f));
+                    Assert.True(host.RunUntil(() => Manager.IsActive, 2f));
+                    Assert.Equal("STAGE 1-1", Drill.Text("stageTitleText"));
+                    Assert.Equal("3 yards", Drill.Text("stageDistance"));
+                    foreach (string next in new[] { "STAGE 2-1", null })
+                    {
+                        // The first stage starts by a shot, the next (shots blocked for 2 s after a stage) by the button.
+                        if (next != null) Drill.Click(host, new Vector3(0f, 5f, 30f));
+                        else host.Execute("press continueToNextStageBtn");
+                        Drill.Click(host, Target);
+                        Drill.Click(host, Target);
+                        if (next != null) Assert.True(host.RunUntil(() => Drill.Text("stageTitleText") == next, 3f));
+                    }
+                    Assert.True(host.RunUntil(() => Object.FindObjectOfType<ScoreBoardNameSelectionManager>() != null, 2f));
+                    host.Execute("press skipBtn");
+                    Assert.True(host.RunUntil(Drill.Shown<FbqEndMenu>, 2f));
+                    Assert.Equal("4/50 - 8%", Drill.Text("scoreText"));
+                    Assert.Equal("Instructor: FAILED", Drill.Text("instructorPassText"));
+                    Assert.Equal("Normal: FAILED", Drill.Text("normalPassText"));
+
+                    host.Execute("press analysisBtn");
+                    Assert.Contains("Total hits: 4", Drill.Text("generalDataText"));
+                }
+                finally
+                {
+                    SettingsManager.OnValueChange("shootToStart", false, SettingsManager.SettingType.General);
+                }
+            }
+        }
+    }
+}
