@@ -120,5 +120,37 @@ namespace AlraDor.Tests
                 Assert.Equal(played + 1, Drill.Stat("APT_TimesPlayed"));
             }
         }
+        [Fact]
+        public void MultiTargetAndNoShootModesEndAtTheLimitWithDecoyShotsAsMisses()
+        {
+            using (Host host = Drill.Start(4))
+            {
+                var mode = Drill.Widget<HorizontalSelector>("gameModeSelector");
+                Drill.Widget<SliderManager>("targetLimiterSlider").mainSlider.value = 3;
+                Drill.Widget<SliderManager>("multiTargetDelaySlider").mainSlider.value = 0.2f;
+                mode.NextItem();
+                Assert.Equal(AptManager.AptGameMode.MultiTarget, Manager.config.gameMode);
+                host.Execute("press startGameBtn");
+                ShootRound(host);
+                Assert.True(host.RunUntil(Drill.Shown<AptPostGameAnalysisUIManager>, 2f));
+                Assert.Equal(3, Data.totalHits);
+
+                host.Execute("press reconfigureBtn");
+                mode.NextItem();
+                Drill.Widget<SliderManager>("clrSpawnDelay").mainSlider.value = 0.2f;
+                Drill.Widget<SliderManager>("clrImpostorSpawnChance").mainSlider.value = 50;
+                host.Execute("press startGameBtn");
+                Assert.True(host.RunUntil(() => Manager.IsActive, 3f));
+                int decoys = 0;
+                for (int i = 0; i < 30 && host.RunUntil(() => !Manager.IsActive || Active.Count > 0, 3f) && Manager.IsActive; i++)
+                {
+                    if (Active[0].isImpostor) decoys++;
+                    Drill.Click(host, Active[0].transform.position);
+                }
+                Assert.True(host.RunUntil(Drill.Shown<AptPostGameAnalysisUIManager>, 2f));
+                Assert.Equal(3, Data.totalHits + decoys);
+                Assert.Equal(decoys, Data.totalShotsMissed);
+            }
+        }
     }
 }
