@@ -14,7 +14,6 @@ namespace AlraDor.Tests
         [Fact]
         public void ThrownTargetsAreHitOrFallAndTheRoundEndsWhenAllAreGone()
         {
-            Drill.Start(0).Dispose(); // the shooter offsets Drill.Start provides
             using (var host = new Host("TtrDrill"))
             {
                 host.Run(0.1f);
