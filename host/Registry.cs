@@ -25,6 +25,8 @@ namespace AlraDorHost
             [3] = BuildShootingRange,
             [4] = BuildAptDrill,
             [11] = BuildCasDrill,
+            [13] = BuildCqbArena1,
+            [14] = BuildCqbArena2,
             [15] = BuildFbqDrill,
             [5] = BuildSelDrill,
             [6] = BuildRtmDrill,
