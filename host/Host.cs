@@ -122,6 +122,9 @@ namespace AlraDorHost
                     foreach (TMP_InputField field in Object.FindObjectsOfType<TMP_InputField>().Where(f => f.name == w[1])) field.text = w.Length > 2 ? string.Join(" ", w.Skip(2)) : "";
                     Frame();
                     break;
+                case "hold":
+                    InputHost.SetActionValue(w[1], w.Length > 2 ? Number(w, 2) : 1f);
+                    break;
                 case "print":
                     Console.Write(Print());
                     break;
@@ -129,7 +132,7 @@ namespace AlraDorHost
                     Application.Quit();
                     break;
                 default:
-                    Console.WriteLine($"Unknown command: {line.Trim()} (wait, click, action, press, hit, file, type, print, quit)");
+                    Console.WriteLine($"Unknown command: {line.Trim()} (wait, click, action, hold, press, hit, file, type, print, quit)");
                     break;
             }
             return !Quitting;

@@ -5,6 +5,7 @@ using Michsky.MUIP;
 using AlraDor.Independent;
 using static AlraDor.Independent.UIManager;
 using UnityEngine.Events;
+using AlraDor.NormetixCore;
 
 namespace AlraDor.Normetix
 {
@@ -32,6 +33,7 @@ namespace AlraDor.Normetix
 
         protected override void Init()
         {
+            EndUserAgreement.e_OnEndUserAgreementRequested += ShowAgreement;
             agreeBTN.checkForDoubleClick = false;
             agreeBTN.onClick.AddListener(Agreed);
             // Starts disabled so the player must tick the read toggle before agreeing.
@@ -50,8 +52,18 @@ namespace AlraDor.Normetix
             if (!haveReadToggle.toggleObject.isOn)
                 return;
 
+            EndUserAgreement.ReceiveAgreementResponse(true);
+            UIManager.Hide<EndUserAgreementUIMenu>();
             e_eulaResponse?.Invoke(true);
 
+        }
+
+        private void ShowAgreement() => UIManager.Show<EndUserAgreementUIMenu>();
+
+        protected override void OnDestroy()
+        {
+            EndUserAgreement.e_OnEndUserAgreementRequested -= ShowAgreement;
+            base.OnDestroy();
         }
 
         private void ReadToggleValueChanged(bool x)

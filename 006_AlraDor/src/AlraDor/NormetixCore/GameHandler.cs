@@ -45,6 +45,7 @@ namespace AlraDor.NormetixCore
         {
             SettingsManager.Init();
             CalibrationHandler.Init();
+            HIBackendManager.StartHIServices();
         }
 
         void Update()
