@@ -65,7 +65,7 @@ namespace AlraDor.NormetixCore
         private void ResetRotation()
         {
             // Requires Shift so the plain key press does nothing.
-            if (!inputActions.ManagmentKeys.Shift.IsPressed())
+            if (!CinematicsModeActive || !inputActions.ManagmentKeys.Shift.IsPressed())
                 return;
             activeCamera.transform.rotation = Quaternion.Euler(0, 0, 0);
         }

@@ -67,7 +67,7 @@ namespace AlraDor.NormetixCore
                 dizzyModeToggle.toggleObject.isOn = SettingsManager.Data.DizzyMode.IsEnabled;
                 dizzyModeToggle.UpdateState();
 
-                cameraShakeIntensitySelector.index = SettingsManager.Data.DizzyMode.effectIntensityIndex;
+                cameraShakeIntensitySelector.index = SettingsManager.Data.DizzyMode.shakeIntensityIndex;
                 cameraShakeIntensitySelector.UpdateUI();
 
                 effectIntensitySelector.index = SettingsManager.Data.DizzyMode.effectIntensityIndex;
@@ -81,7 +81,7 @@ namespace AlraDor.NormetixCore
                     safetyLock = false;
                     throw e;
                 }
-                SettingsManager.Data.Sound.LoadDefault();
+                SettingsManager.Data.DizzyMode.LoadDefault();
                 SettingsManager.ForceSaveSettings();
                 safetyLock = true;
                 ApplyValues();
