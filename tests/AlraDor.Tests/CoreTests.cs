@@ -166,6 +166,7 @@ namespace AlraDor.Tests
             {
                 host.Frame();
                 while (CalibrationHandler.ShooterOffsets.Count < 3) CalibrationHandler.AddPlayer();
+                CalibrationHandler.ChangeCalibrationProfile(0);
                 ShootingHandler.canShoot = true;
                 var target = Hittable<TargetBase>("Target", new Vector3(0f, 1f, 0f));
                 try
