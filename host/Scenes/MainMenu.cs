@@ -78,19 +78,7 @@ namespace AlraDorHost
             new GameObject("EventSystem").AddComponent<EventSystem>();
             new GameObject("UIManager").AddComponent<UIManager>();
             SceneLoader();
-            if (SoundManager.Instance == null)
-            {
-                var core = new GameObject("Core");
-                var sounds = new SoundData();
-                for (int i = 0; i < 2; i++)
-                {
-                    sounds.shootSounds.Add(ScriptableObject.CreateInstance<AudioClipSettingSO>());
-                    sounds.shootSounds[i].audio = new AudioClipSettings();
-                }
-                Set(core.AddComponent<SoundManager>(), "_soundData", sounds);
-                core.AddComponent<GameHandler>();
-                core.AddComponent<ShootingHandler>();
-            }
+            if (SoundManager.Instance == null) Core();
             if (GeneralStatisticsManager.Instance == null)
             {
                 var stats = new GameObject("GeneralStatistics");

@@ -35,10 +35,11 @@ namespace AlraDor.Tests
             Backend.BackendServer.Start(Backend.BackendServer.Address);
             APIConfig.ChangeURL(Backend.BackendServer.Address);
             Backend.BackendServer.Version = "9.9.9";
-            using (var host = new Host("MainMenu"))
+            using (var host = new Host("Loader"))
             {
-                host.Frame();
-                if (!HIBackendManager.NewVersionAlert) HIBackendManager.StartHIServices();
+                host.Run(0.1f);
+                host.Execute("press hideWarningBTN");
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 3f));
                 Assert.True(host.RunUntil(() => Shown("VersionCheckWindow"), 5f));
                 Backend.BackendServer.Version = "1.0.0";
                 Assert.Equal(new[] { "1.0.0", "9.9.9" }, new[] { Text("clientVersionText"), Text("serverVersionText") });
