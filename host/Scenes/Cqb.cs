@@ -16,27 +16,28 @@ namespace AlraDorHost
 
         private static void BuildCqbArena(int arena)
         {
+            // The rig comes first, so the drill scene takes it as the manager's camera controller.
+            var settings = ScriptableObject.CreateInstance<CqbArenaSettingsSO>();
+            settings.sectorCount = 3;
+            var rig = new GameObject("CameraRig");
+            rig.SetActive(false);
+            var vcam = new GameObject("MasterCamera").AddComponent<CinemachineVirtualCamera>();
+            var config = new TransitionArenaConfigurableData { masterCamera = vcam, masterDolly = vcam.AddCinemachineComponent<CinemachineTrackedDolly>() };
+            for (int i = 0; i < 3; i++)
+            {
+                var path = new GameObject("CameraPath" + i).AddComponent<CinemachineSmoothPath>();
+                path.m_Waypoints = new[] { new CinemachineSmoothPath.Waypoint { position = new Vector3(0f, 1.5f, i) }, new CinemachineSmoothPath.Waypoint { position = new Vector3(0f, 1.5f, i + 1f) } };
+                var cart = new GameObject("AimCart" + i).AddComponent<CinemachineDollyCart>();
+                cart.m_Path = path;
+                config.blends.Add(new CqbCameraBlend { cameraPath = path, aimPath = path, aimPointCart = cart, blendDuration = 0.3f });
+            }
+            var transitions = rig.AddComponent<CqbTransitionController>();
+            transitions._config = config;
+            SetField(rig.GetComponent<CqbSplineCamController>(), "camAimController", rig.GetComponent<CqbCamAimController>());
+            Wire(rig.GetComponent<CqbDynamicCameraBlendController>(), new List<Component>());
+
             DrillScene<CqbManager>(d =>
             {
-                var settings = ScriptableObject.CreateInstance<CqbArenaSettingsSO>();
-                settings.sectorCount = 3;
-                var rig = new GameObject("CameraRig");
-                rig.SetActive(false);
-                var vcam = new GameObject("MasterCamera").AddComponent<CinemachineVirtualCamera>();
-                var config = new TransitionArenaConfigurableData { masterCamera = vcam, masterDolly = vcam.AddCinemachineComponent<CinemachineTrackedDolly>() };
-                for (int i = 0; i < 3; i++)
-                {
-                    var path = new GameObject("CameraPath" + i).AddComponent<CinemachineSmoothPath>();
-                    path.m_Waypoints = new[] { new CinemachineSmoothPath.Waypoint { position = new Vector3(0f, 1.5f, i) }, new CinemachineSmoothPath.Waypoint { position = new Vector3(0f, 1.5f, i + 1f) } };
-                    var cart = new GameObject("AimCart" + i).AddComponent<CinemachineDollyCart>();
-                    cart.m_Path = path;
-                    config.blends.Add(new CqbCameraBlend { cameraPath = path, aimPath = path, aimPointCart = cart, blendDuration = 0.3f });
-                }
-                var transitions = rig.AddComponent<CqbTransitionController>();
-                transitions._config = config;
-                SetField(rig.GetComponent<CqbSplineCamController>(), "camAimController", rig.GetComponent<CqbCamAimController>());
-                Wire(rig.GetComponent<CqbDynamicCameraBlendController>(), new List<Component>());
-
                 var sectors = new List<CqbSector>();
                 for (int s = 0; s < 3; s++)
                 {
@@ -56,7 +57,6 @@ namespace AlraDorHost
                 SetField(d.Manager, "settings", settings);
                 SetField(d.Manager, "sectors", sectors);
                 SetField(d.Manager, "cqbArenaNumber", arena);
-                SetField(d.Manager, "camController", transitions);
                 SetField(d.Manager, "usePreviewTarget", false);
                 SetField(d.Manager, "hasStartDelay", true);
                 SetField(d.Manager, "startDelay", 1f);

@@ -19,10 +19,10 @@ namespace AlraDor.Tests
     {
         public static Host Start(int scene)
         {
-            // Until the shooter offsets exist before the pause menu wakes (issue 5).
-            if (CalibrationHandler.ShooterOffsets == null) typeof(CalibrationHandler).GetProperty("ShooterOffsets").SetValue(null, new List<Vector2> { Vector2.zero });
             var host = new Host(scene);
             host.Run(0.1f);
+            // The saved configuration of an earlier run gives way to the defaults.
+            host.Execute("press goDefaultValsBtn");
             return host;
         }
 
