@@ -132,12 +132,14 @@ namespace AlraDorHost
             return a;
         }
 
-        // A leaderboard asset (Resources/Leaderboard/<key>): every board keeps times and points per difficulty.
+        // A leaderboard asset (Resources/Leaderboard/<key>) kept per difficulty, as the drills' scoreboards
+        // are: times (the drills' default), points for the SPS and QDR scenes.
         public static LeaderBoardSO LeaderBoard(string key)
         {
             var board = ScriptableObject.CreateInstance<LeaderBoardSO>();
             board.Key = key;
-            board.hasTime = board.hasPoints = board.hasDifficulty = true;
+            board.hasPoints = key == "SPS" || key == "QDR";
+            board.hasTime = !board.hasPoints;
             return board;
         }
 

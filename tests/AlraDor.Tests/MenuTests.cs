@@ -173,12 +173,12 @@ namespace AlraDor.Tests
         [Fact]
         public void LeaderboardShowsTheScoreboardFileSorted()
         {
-            ScoreBoardManager.ClearCategory("RRT", 2);
-            var board = new ScoreBoardManager.LeaderBoard("RRT", true, true, 2, true);
-            board.RegisterNewRecord("Slow", 20.5f, 10f, ScoreBoardManager.ScoreboardCategory.Time);
-            board.RegisterNewRecord("Fast", 12.25f, 30f, ScoreBoardManager.ScoreboardCategory.Time);
             using (var host = new Host("MainMenu"))
             {
+                ScoreBoardManager.ClearCategory("RRT", 2);
+                var board = new ScoreBoardManager.LeaderBoard("RRT", true, false, 2, true);
+                board.RegisterNewRecord("Slow", 20.5f, 10f, ScoreBoardManager.ScoreboardCategory.Time);
+                board.RegisterNewRecord("Fast", 12.25f, 30f, ScoreBoardManager.ScoreboardCategory.Time);
                 host.Execute("press scoreboardBtn");
                 host.Execute("press Board_rrtBTN");
                 host.Frame();
