@@ -20,6 +20,9 @@ namespace AlraDor.Tests
     {
         private readonly Host host = new Host();
 
+        // Scene 0's start-up work happens in its first frame, before a test times anything.
+        public UtilityTests() => host.Frame();
+
         public void Dispose() => host.Dispose();
 
         private static void Set(object target, string field, object value)
@@ -42,11 +45,12 @@ namespace AlraDor.Tests
             falling.useCustomGravity = true;
             falling.gravityScale = 2f;
             var resting = new GameObject("resting").AddComponent<CustomGravity>();
+            float start = Time.fixedTime;
             host.Run(0.3f);
             Rigidbody rb = falling.GetComponent<Rigidbody>();
             Assert.False(rb.useGravity);
-            Assert.True(Time.fixedTime > 0f);
-            Assert.Equal(-19.62f * Time.fixedTime, rb.velocity.y, 2);
+            Assert.True(Time.fixedTime > start);
+            Assert.Equal(-19.62f * (Time.fixedTime - start), rb.velocity.y, 2);
             Assert.Equal(0f, resting.GetComponent<Rigidbody>().velocity.y);
         }
 
