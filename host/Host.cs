@@ -194,6 +194,8 @@ namespace AlraDorHost
         private static string Describe(Component c)
         {
             if (c is Behaviour b && !b.enabled) return null;
+            // A view hidden by its canvas group (alpha 0) is not on the screen.
+            if (c.GetComponentsInParent<CanvasGroup>().Any(g => g.alpha == 0f)) return null;
             if (c is TMP_Text text) return $"text {c.name}: \"{text.text}\"";
             return c is ISubmitHandler ? $"button {c.name}" : null;
         }
