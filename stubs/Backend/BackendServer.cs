@@ -24,6 +24,8 @@ namespace Backend
         public static string Address => Environment.GetEnvironmentVariable("ALRADOR_API_URL") ?? DefaultAddress;
 
         public static string Version { get; set; } = "1.0.0";
+        /// <summary>What the status route reports (a service that is down answers false).</summary>
+        public static bool Functional { get; set; } = true;
         public static string Password { get; set; } =
             Environment.GetEnvironmentVariable("ALRADOR_BACKEND_PASSWORD") ?? DefaultPassword;
         public static bool IsRunning => listener != null;
@@ -158,7 +160,7 @@ namespace Backend
             {
                 if (method == "GET" && path == "/status/checkstatus")
                 {
-                    json = JsonConvert.SerializeObject(new { functional = true, message = "Service is running." });
+                    json = JsonConvert.SerializeObject(new { functional = Functional, message = Functional ? "Service is running." : "Service is down." });
                     return 200;
                 }
                 if (method == "GET" && path == "/normetix/getversion")

@@ -68,11 +68,13 @@ namespace AlraDor.Tests
             APIConfig.ChangeURL(BackendServer.Address);
             BackendServer.Version = "9.9.9";
             PPSaveSystemManager.Remove("consentFilled");
-            int connected = 0;
+            int connected = 0, failed = 0;
             string outdated = null;
             HIBackendManager.OnGeneralEvent onConnected = () => connected++;
+            HIBackendManager.OnGeneralEvent onFailed = () => failed++;
             HIBackendManager.OnNewVersion onOutdated = v => outdated = v;
             HIBackendManager.e_OnConnectionEstablished += onConnected;
+            HIBackendManager.e_OnConnectionFailed += onFailed;
             HIBackendManager.e_OnOutdatedVersionDetected += onOutdated;
             try
             {
@@ -89,11 +91,13 @@ namespace AlraDor.Tests
                     Assert.Equal(new[] { 1, 0 }, new[] { PPSaveSystemManager.GetInt("consentFilled"), PPSaveSystemManager.GetInt("analysisCollectingEnabled") });
                 }
                 BackendServer.Version = "1.0.0";
+                BackendServer.Functional = false;
                 HIBackendManager.ResetNewVersionAlert();
                 using (var host = new Host("Independent"))
                 {
                     host.Execute("press startServices");
-                    Assert.True(host.RunUntil(() => connected == 2, 5f));
+                    Assert.True(host.RunUntil(() => failed == 1, 5f));
+                    Assert.Equal(1, connected);
                     host.Run(0.3f);
                     Assert.False(HIBackendManager.ConsentIsRequested || HIBackendManager.NewVersionAlert);
                     Assert.True(HIBackendManager.FilledDataColleting);
@@ -102,6 +106,8 @@ namespace AlraDor.Tests
             finally
             {
                 HIBackendManager.e_OnConnectionEstablished -= onConnected;
+                HIBackendManager.e_OnConnectionFailed -= onFailed;
+                BackendServer.Functional = true;
                 HIBackendManager.e_OnOutdatedVersionDetected -= onOutdated;
                 BackendServer.Version = "1.0.0";
                 HIBackendManager.ResetNewVersionAlert();
