@@ -8,7 +8,6 @@ namespace UnityEngine
 
         public static float time { get; private set; }
         public static float deltaTime => s_InFixed ? fixedDeltaTime : s_DeltaTime;
-        public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -19,7 +18,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = unscaledTime = unscaledDeltaTime = s_DeltaTime = fixedTime = 0f;
+            time = unscaledDeltaTime = s_DeltaTime = fixedTime = 0f;
             timeScale = 1f;
             frameCount = 0;
         }
@@ -27,7 +26,6 @@ namespace UnityEngine
         internal static void Advance(float realDelta)
         {
             unscaledDeltaTime = realDelta;
-            unscaledTime += realDelta;
             s_DeltaTime = realDelta * timeScale;
             time += s_DeltaTime;
             frameCount++;

@@ -106,12 +106,6 @@ namespace UnityEngine
         public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
-
         public Color Evaluate(float time)
         {
             Color c = Sample(colorKeys.Length, i => colorKeys[i].time, i => colorKeys[i].color, time);

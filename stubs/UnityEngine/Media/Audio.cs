@@ -8,12 +8,11 @@ namespace UnityEngine
         }
 
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
     }
 
     public sealed class AudioSource : Behaviour
@@ -25,7 +24,6 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float time { get; set; }
-        public bool mute { get; set; }
 
         /// <summary>True from the start (or delay) until the clip's remaining length has elapsed.</summary>
         public bool isPlaying => playing && Time.time < playEnd;

@@ -1,31 +1,8 @@
-// Stand-in for UnityEngine.Shader, Material, Renderer and MeshRenderer (Unity engine).
+// Stand-in for UnityEngine.Material, Renderer and MeshRenderer (Unity engine).
 namespace UnityEngine
 {
-    public class Shader : Object
-    {
-        private Shader()
-        {
-        }
-
-        public static Shader Find(string name) => new Shader { name = name };
-    }
-
     public class Material : Object
     {
-        public Material(Shader shader)
-        {
-            this.shader = shader;
-        }
-
-        public Material(Material source)
-        {
-            shader = source.shader;
-            color = source.color;
-            mainTexture = source.mainTexture;
-            name = source.name;
-        }
-
-        public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
         internal Renderer owner;
@@ -43,8 +20,8 @@ namespace UnityEngine
             {
                 if (sharedMaterial == null || sharedMaterial.owner != this)
                 {
-                    sharedMaterial = sharedMaterial == null ? new Material((Shader)null) : new Material(sharedMaterial) { name = sharedMaterial.name + " (Instance)" };
-                    sharedMaterial.owner = this;
+                    sharedMaterial = sharedMaterial == null ? new Material { owner = this }
+                        : new Material { color = sharedMaterial.color, mainTexture = sharedMaterial.mainTexture, name = sharedMaterial.name + " (Instance)", owner = this };
                 }
                 return sharedMaterial;
             }

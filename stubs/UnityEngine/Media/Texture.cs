@@ -5,8 +5,8 @@ namespace UnityEngine
 {
     public class Texture : Object
     {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
+        public int width { get; internal set; }
+        public int height { get; internal set; }
         public Vector2 texelSize => new Vector2(1f / width, 1f / height);
     }
 
@@ -17,12 +17,6 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-
-        internal void Resize(int newWidth, int newHeight)
-        {
-            width = newWidth;
-            height = newHeight;
-        }
     }
 
     public sealed class Sprite : Object
@@ -30,11 +24,6 @@ namespace UnityEngine
         private Sprite()
         {
         }
-
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
     }
 
     public static class ImageConversion
@@ -48,7 +37,8 @@ namespace UnityEngine
             }
             if (TryReadPngSize(data, out int w, out int h) || TryReadJpegSize(data, out w, out h))
             {
-                tex.Resize(w, h);
+                tex.width = w;
+                tex.height = h;
                 return true;
             }
             return false;
