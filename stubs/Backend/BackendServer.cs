@@ -16,19 +16,14 @@ namespace Backend
 {
     public static class BackendServer
     {
-        public const string DefaultAddress = "127.0.0.1:8443";
-        public const string DefaultCertPath = "/etc/alrador/backend.pfx";
-        public const string DefaultPassword = "admin";
-
-        /// <summary>The setting ALRADOR_API_URL ("host:port"), else DefaultAddress.</summary>
-        public static string Address => Environment.GetEnvironmentVariable("ALRADOR_API_URL") ?? DefaultAddress;
+        /// <summary>The setting ALRADOR_API_URL ("host:port"), else 127.0.0.1:8443.</summary>
+        public static string Address => Environment.GetEnvironmentVariable("ALRADOR_API_URL") ?? "127.0.0.1:8443";
 
         public static string Version { get; set; } = "1.0.0";
         /// <summary>What the status route reports (a service that is down answers false).</summary>
         public static bool Functional { get; set; } = true;
         public static string Password { get; set; } =
-            Environment.GetEnvironmentVariable("ALRADOR_BACKEND_PASSWORD") ?? DefaultPassword;
-        public static bool IsRunning => listener != null;
+            Environment.GetEnvironmentVariable("ALRADOR_BACKEND_PASSWORD") ?? "admin";
 
         static TcpListener listener;
         static X509Certificate2 certificate;
@@ -44,20 +39,13 @@ namespace Backend
             int colon = hostAndPort.LastIndexOf(':');
             IPAddress address = IPAddress.Parse(hostAndPort.Substring(0, colon));
             int port = int.Parse(hostAndPort.Substring(colon + 1));
-            string certPath = Environment.GetEnvironmentVariable("ALRADOR_BACKEND_CERT") ?? DefaultCertPath;
+            string certPath = Environment.GetEnvironmentVariable("ALRADOR_BACKEND_CERT") ?? "/etc/alrador/backend.pfx";
             certificate = new X509Certificate2(certPath, "");
             listener = new TcpListener(address, port);
             listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.Start();
             var thread = new Thread(AcceptLoop) { IsBackground = true, Name = "BackendServer" };
             thread.Start(listener);
-        }
-
-        public static void Stop()
-        {
-            TcpListener old = listener;
-            listener = null;
-            old?.Stop();
         }
 
         static void AcceptLoop(object state)

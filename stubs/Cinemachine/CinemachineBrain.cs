@@ -13,8 +13,7 @@ namespace Cinemachine
         {
             CinemachineVirtualCamera live = FindObjectsOfType<CinemachineVirtualCamera>()
                 .Where(c => c.enabled)
-                .OrderByDescending(c => c.Priority)
-                .ThenByDescending(c => c.ActivationOrder)
+                .OrderByDescending(c => c.ActivationOrder)
                 .FirstOrDefault();
             if (live == null)
             {

@@ -22,7 +22,6 @@ namespace Cinemachine
         public struct Waypoint
         {
             public Vector3 position;
-            public float roll;
         }
 
         public Waypoint[] m_Waypoints = new Waypoint[0];

@@ -7,7 +7,6 @@ namespace Cinemachine
     {
         private static int s_ActivationCount;
 
-        public int Priority = 10;
         public Transform Follow { get; set; }
         public Transform LookAt { get; set; }
 

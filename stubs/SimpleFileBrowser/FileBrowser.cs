@@ -12,13 +12,11 @@ namespace SimpleFileBrowser
 
         public struct Filter
         {
-            public readonly string name;
-            public readonly string[] extensions;
+            public readonly string extension;
 
             public Filter(string name, string extension)
             {
-                this.name = name;
-                extensions = new[] { extension.ToLowerInvariant() };
+                this.extension = extension.ToLowerInvariant();
             }
         }
 
@@ -66,7 +64,7 @@ namespace SimpleFileBrowser
             if (!File.Exists(path) || pickMode == PickMode.Folders)
                 return false;
             string extension = Path.GetExtension(path).ToLowerInvariant();
-            return showAllFiles || filters.Length == 0 || filters.Any(f => f.extensions.Contains(extension));
+            return showAllFiles || filters.Length == 0 || filters.Any(f => f.extension == extension);
         }
     }
 
