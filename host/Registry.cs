@@ -77,6 +77,15 @@ namespace AlraDorHost
             return go.AddComponent<T>();
         }
 
+        // An empty object at that position (local to the parent, if any).
+        public static GameObject Point(string name, Vector3 position, Transform parent = null)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            go.transform.localPosition = position;
+            return go;
+        }
+
         public static void BuildScene(int index)
         {
             if (Scenes.TryGetValue(index, out Action build)) build();

@@ -16,15 +16,12 @@ namespace AlraDorHost
                 var targets = new AptTarget[8];
                 for (int i = 0; i < targets.Length; i++)
                 {
-                    var go = new GameObject("AptTarget" + i);
-                    go.transform.SetParent(shelf.transform, false);
-                    go.transform.localPosition = new Vector3(-2.1f + 0.6f * i, 0f, 0f);
+                    GameObject go = Point("AptTarget" + i, new Vector3(-2.1f + 0.6f * i, 0f, 0f), shelf.transform);
                     go.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.6f, 0.1f);
                     targets[i] = go.AddComponent<AptTarget>();
                     foreach (string part in new[] { "_activeTarget", "_inactiveTarget", "_notHitTarget" })
                     {
-                        var look = new GameObject(part.TrimStart('_'));
-                        look.transform.SetParent(go.transform, false);
+                        GameObject look = Point(part.TrimStart('_'), Vector3.zero, go.transform);
                         look.SetActive(part == "_inactiveTarget");
                         SetField(targets[i], part, look);
                     }

@@ -20,15 +20,15 @@ namespace AlraDorHost
 
             var shots = new GameObject("LocalShootingManager");
             shots.SetActive(false);
-            Set(shots.AddComponent<LocalShootingManager>(), "shootPointObj", Prefab("Calibration/ShotMarker", () => new GameObject("ShotMarker", typeof(AnalyzableObject))));
+            SetField(shots.AddComponent<LocalShootingManager>(), "shootPointObj", Prefab("Calibration/ShotMarker", () => new GameObject("ShotMarker", typeof(AnalyzableObject))));
             shots.SetActive(true);
 
             var manager = new GameObject("CalibrationManager");
             manager.SetActive(false);
             var calibration = manager.AddComponent<CalibrationManager>();
             var ui = View<CalibrationUIMenuManger>(root, "CalibrationMenu");
-            Set(ui, "calManager", calibration);
-            Set(calibration, "uiManager", ui);
+            SetField(ui, "calManager", calibration);
+            SetField(calibration, "uiManager", ui);
             View<DetectionAreaSelector>(root, "DetectionAreaSelector");
             View<PauseMenuManager>(root, "PauseMenu");
             View<SettingsUIManager>(root, "Settings");

@@ -76,9 +76,9 @@ namespace AlraDorHost
             go.transform.position = position;
             go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.8f, 0.1f);
             var target = go.AddComponent<CqbStaticTarget>();
-            var look = Child(go.transform, "Shoot");
+            var look = Point("Shoot", Vector3.zero, go.transform);
             SetField(target, "targetSettings", new List<CqbTargetBase.NormalTargetSettings> { new CqbTargetBase.NormalTargetSettings { shootTargets = look } });
-            SetField(target, "noShootTargetVisual", Child(go.transform, "NoShoot"));
+            SetField(target, "noShootTargetVisual", Point("NoShoot", Vector3.zero, go.transform));
             SetField(target, "isNoShootTarget", noShoot);
             Wire(target, new List<Component>());
             return target;

@@ -30,7 +30,7 @@ namespace AlraDorHost
             Transform root = canvas.transform;
 
             var stats = View<StatisticsOverviewUI>(root, "StatisticsOverview");
-            Set(stats, "categories", StatisticsCategories());
+            SetField(stats, "categories", StatisticsCategories());
             var names = new List<TMP_Text>();
             var values = new List<TMP_Text>();
             for (int i = 0; i < 6; i++)
@@ -38,11 +38,11 @@ namespace AlraDorHost
                 names.Add(Label(stats.transform, "StatName" + i, ""));
                 values.Add(Label(stats.transform, "StatValue" + i, ""));
             }
-            Set(stats, "nameTexts", names);
-            Set(stats, "valueTexts", values);
+            SetField(stats, "nameTexts", names);
+            SetField(stats, "valueTexts", values);
             var chart = Part<PieChart>("PieChart", stats.transform);
             chart.indicatorParent = Part<RectTransform>("Indicators", chart.transform);
-            Set(stats, "chartObject", chart);
+            SetField(stats, "chartObject", chart);
 
             var editor = View<CustomTargetEditor>(root, "CustomTargetEditor");
             var targets = new GameObject("CustomTargetManager");
@@ -51,28 +51,28 @@ namespace AlraDorHost
             var config = ScriptableObject.CreateInstance<CustomTargetScriptableConfig>();
             config.minScale = new Vector3(1f, 1f, 0.1f);
             config.maxScale = new Vector3(3f, 5f, 0.1f);
-            Set(manager, "config", config);
-            Set(manager, "editor", editor);
-            Set(manager, "customTargetPrefab", Prefab("Independent/CustomTarget", CustomTargetPrefab));
+            SetField(manager, "config", config);
+            SetField(manager, "editor", editor);
+            SetField(manager, "customTargetPrefab", Prefab("Independent/CustomTarget", CustomTargetPrefab));
             var spawn = new GameObject("CustomTargetSpawn").transform;
             spawn.position = new Vector3(0f, 1f, 5f);
-            Set(manager, "customTargetSpawnPosition", spawn);
-            Set(editor, "editorManager", manager);
+            SetField(manager, "customTargetSpawnPosition", spawn);
+            SetField(editor, "editorManager", manager);
             targets.SetActive(true);
 
             var userInfo = View<UserInfoMenu>(root, "UserInfo");
             foreach (ViewBase overlay in new ViewBase[] { userInfo, View<VersionCheckWindow>(root, "VersionCheckWindow"), View<DetectionAreaSelector>(root, "DetectionAreaSelector") })
             {
                 overlay.gameObject.AddComponent<Canvas>();
-                Set(overlay, "_isOverlay", true);
+                SetField(overlay, "_isOverlay", true);
             }
 
             var consent = Part<HelpImporveNORMETIXWindow>("HelpImproveWindow", root);
             CanvasGroup consentGroup = consent.gameObject.AddComponent<CanvasGroup>();
             consentGroup.alpha = 0f;
             Widgets(consent);
-            ((MMF_Player)Get(consent, "showFeedback")).FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = consentGroup, ToDestinationAlpha = 1f, FeedbackDuration = 0.2f });
-            ((MMF_Player)Get(consent, "hideFeedback")).FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = consentGroup, ToDestinationAlpha = 0f, FeedbackDuration = 0.2f });
+            ((MMF_Player)GetField(consent, "showFeedback")).FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = consentGroup, ToDestinationAlpha = 1f, FeedbackDuration = 0.2f });
+            ((MMF_Player)GetField(consent, "hideFeedback")).FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = consentGroup, ToDestinationAlpha = 0f, FeedbackDuration = 0.2f });
 
             foreach (ViewBase view in root.GetComponentsInChildren<ViewBase>(true)) Widgets(view);
             canvas.gameObject.SetActive(true);
@@ -81,13 +81,11 @@ namespace AlraDorHost
             var ragdoll = new GameObject("Ragdoll");
             ragdoll.SetActive(false);
             ragdoll.transform.position = new Vector3(3f, 0f, 5f);
-            Set(ragdoll.AddComponent<RagdollController>(), "animator", ragdoll.AddComponent<Animator>());
+            SetField(ragdoll.AddComponent<RagdollController>(), "animator", ragdoll.AddComponent<Animator>());
             Transform parent = ragdoll.transform;
             foreach (string bone in new[] { "Hips", "Spine" })
             {
-                var part = new GameObject(bone);
-                part.transform.SetParent(parent, false);
-                part.transform.localPosition = new Vector3(0f, 1f, 0f);
+                GameObject part = Point(bone, new Vector3(0f, 1f, 0f), parent);
                 part.AddComponent<Rigidbody>();
                 part.AddComponent<BoxCollider>();
                 if (parent != ragdoll.transform) part.AddComponent<CharacterJoint>();
@@ -99,7 +97,7 @@ namespace AlraDorHost
             loop.SetActive(false);
             var player = loop.AddComponent<MMF_Player>();
             player.FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = loop.AddComponent<CanvasGroup>(), FeedbackDuration = 0.2f });
-            Set(loop.AddComponent<LoopFeedback>(), "feedback", player);
+            SetField(loop.AddComponent<LoopFeedback>(), "feedback", player);
             loop.SetActive(true);
 
             new GameObject("Graphy").AddComponent<GraphyManager>();
@@ -113,9 +111,9 @@ namespace AlraDorHost
             {
                 var dolly = new GameObject(cart).AddComponent<CinemachineDollyCart>();
                 dolly.m_Path = path;
-                Set(trackManager, cart, dolly);
+                SetField(trackManager, cart, dolly);
             }
-            Set(trackManager, "trackSpeed", 0.5f);
+            SetField(trackManager, "trackSpeed", 0.5f);
             track.SetActive(true);
 
             // The scene's buttons wired to what no code of the program calls here (scene events).
@@ -155,11 +153,9 @@ namespace AlraDorHost
             go.AddComponent<MeshRenderer>();
             go.AddComponent<BoxCollider>();
             var target = go.AddComponent<CustomTarget>();
-            var cam = new GameObject("AnalysisCameraPosition");
-            cam.transform.SetParent(go.transform, false);
-            Set(target, "_analysisCameraPosition", cam);
-            Set(target, "minCamDistance", 2f);
-            Set(target, "maxCamDistance", 10f);
+            SetField(target, "_analysisCameraPosition", Point("AnalysisCameraPosition", Vector3.zero, go.transform));
+            SetField(target, "minCamDistance", 2f);
+            SetField(target, "maxCamDistance", 10f);
             go.SetActive(true);
             return go;
         }
@@ -173,7 +169,7 @@ namespace AlraDorHost
                 Indicator("Time spent", "TotalTimeSpent", StatisticsCategorySO.DataType.Float, " h"),
                 Indicator("Total shots", "TotalShots", StatisticsCategorySO.DataType.Integer),
                 Indicator("Total hits", "TotalHits", StatisticsCategorySO.DataType.Integer));
-            Set(general, "usesPieChart", true);
+            SetField(general, "usesPieChart", true);
             general.pieChartSubtitle = "Hits and misses";
             foreach (string key in new[] { "TotalHits", "TotalMisses" })
             {
@@ -196,8 +192,8 @@ namespace AlraDorHost
         private static StatisticsCategorySO Category(string prefix, string fullName, params StatisticsCategorySO.StatisticsIndicator[] indicators)
         {
             var category = ScriptableObject.CreateInstance<StatisticsCategorySO>();
-            Set(category, "categoryPrefix", prefix);
-            Set(category, "categoryFullName", fullName);
+            SetField(category, "categoryPrefix", prefix);
+            SetField(category, "categoryFullName", fullName);
             category.Indicators.AddRange(indicators);
             return category;
         }

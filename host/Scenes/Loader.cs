@@ -31,7 +31,7 @@ namespace AlraDorHost
             var text = Label(warning.transform, "WarningText", "Photosensitive seizure warning");
             text.raycastTarget = false;
             text.transform.position = new Vector3(Screen.width / 2f, 700f, 0f);
-            ((TMPro.TMP_Text)Get(eula, "agreement")).text = "End-user licence agreement";
+            ((TMPro.TMP_Text)GetField(eula, "agreement")).text = "End-user licence agreement";
             Button hide = Part<Button>("hideWarningBTN", warning.transform);
             hide.GetComponent<RectTransform>().sizeDelta = new Vector2(300f, 80f);
             hide.transform.position = new Vector3(Screen.width / 2f, 300f, 0f);
@@ -57,7 +57,7 @@ namespace AlraDorHost
                 sound.audio = new AudioClipSettings { Name = name, VolumeType = VolumeType.Shoot, Clip = AudioClip.Create(name, 44100, 1, 44100, false) };
                 sounds.shootSounds.Add(sound);
             }
-            Set(core.AddComponent<SoundManager>(), "_soundData", sounds);
+            SetField(core.AddComponent<SoundManager>(), "_soundData", sounds);
             core.AddComponent<GameHandler>();
             core.AddComponent<ShootingHandler>();
             var capture = new GameObject("CaptureCamera");
@@ -65,8 +65,8 @@ namespace AlraDorHost
             capture.transform.SetParent(core.transform);
             capture.SetActive(false);
             var cinematics = core.AddComponent<CinematicsManager>();
-            Set(cinematics, "cameraToSpawn", capture);
-            Set(cinematics, "minMaxSpeed", new Vector2(1f, 10f));
+            SetField(cinematics, "cameraToSpawn", capture);
+            SetField(cinematics, "minMaxSpeed", new Vector2(1f, 10f));
 
             Transform pages = new GameObject("SettingsPages").transform;
             pages.SetParent(core.transform);
@@ -85,7 +85,7 @@ namespace AlraDorHost
 
             var diagnostics = Part<DiagnosticsUIManager>("Diagnostics", core.transform);
             Widgets(diagnostics);
-            var assistant = (GameObject)Get(diagnostics, "assistant");
+            var assistant = (GameObject)GetField(diagnostics, "assistant");
             foreach (FieldInfo f in typeof(DiagnosticsUIManager).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.Name.EndsWith("Text") || f.Name == "frameID"))
             {
                 if (f.Name != "activeShooterProfileText") ((Component)f.GetValue(diagnostics)).transform.SetParent(assistant.transform, false);

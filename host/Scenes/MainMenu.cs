@@ -28,17 +28,17 @@ namespace AlraDorHost
             Transform root = canvas.transform;
 
             var version = View<VersionCheckWindow>(root, "VersionCheckWindow");
-            Set(version, "_isOverlay", true);
+            SetField(version, "_isOverlay", true);
             var manager = Part<MainMenuManager>("MainMenuManager", root);
-            Set(manager, "versionCheckWindow", version);
+            SetField(manager, "versionCheckWindow", version);
             GameObject notice = Label(root, "NotLicensedNotice", "No licence: NORMETIX Hub not connected").gameObject;
             notice.SetActive(false);
-            Set(manager, "notLicensesNotification", notice);
+            SetField(manager, "notLicensesNotification", notice);
 
             var menu = View<MainMenuUIManager>(root, "MainMenu");
             var pages = Part<ExchangeableMenu>("Pages", menu.transform);
             var selection = Part<MmnSceneSelectionMenu>("DrillPage1", pages.transform);
-            Set(selection, "descriptions", SceneDescriptions());
+            SetField(selection, "descriptions", SceneDescriptions());
             Widgets(selection);
             Transform page2 = Part<RectTransform>("DrillPage2", pages.transform);
             foreach (Transform button in selection.GetComponentsInChildren<ButtonManager>(true).Skip(7).Select(b => b.transform).ToList()) button.SetParent(page2, false);
@@ -47,23 +47,23 @@ namespace AlraDorHost
             pageOut.position = new Vector3(-Screen.width, 0f, 0f);
             transition.FeedbacksList.Add(new MMF_DestinationTransform { Destination = pageOut });
             transition.FeedbacksList.Add(new MMF_DestinationTransform { Destination = Part<RectTransform>("PageIn", pages.transform) });
-            Set(pages, "objectArray", new[] { selection.transform, page2 });
-            Set(pages, "transition", transition);
-            Set(menu, "menuManager", pages);
+            SetField(pages, "objectArray", new[] { selection.transform, page2 });
+            SetField(pages, "transition", transition);
+            SetField(menu, "menuManager", pages);
             page2.gameObject.SetActive(false);
 
             View<SettingsUIManager>(root, "Settings");
             var scoreboard = View<ScoreBoardMainMenuManager>(root, "ScoreBoardMainMenu");
-            Set(scoreboard, "acronyms", Acronyms());
+            SetField(scoreboard, "acronyms", Acronyms());
             Widgets(scoreboard, "Board_");
             View<UserInfoMenu>(root, "UserInfo");
             View<StatisticsOverviewUI>(root, "StatisticsOverview");
 
             var login = Part<LoginFormManager>("LoginForm", root);
-            Set(login, "visuals", Part<RectTransform>("LoginVisuals", login.transform));
+            SetField(login, "visuals", Part<RectTransform>("LoginVisuals", login.transform));
             login.gameObject.AddComponent<LoginFormUI>();
             Widgets(login.GetComponentInChildren<LoginFormUI>(true));
-            Set(login.GetComponentInChildren<LoginFormUI>(true), "loginFormManager", login);
+            SetField(login.GetComponentInChildren<LoginFormUI>(true), "loginFormManager", login);
             login.transform.Find("LoginVisuals").gameObject.SetActive(false);
 
             foreach (ViewBase view in root.GetComponentsInChildren<ViewBase>(true)) Widgets(view);
@@ -103,8 +103,8 @@ namespace AlraDorHost
             screen.descriptionObj = Label(screen.transform, "Description", "");
             lss.loadingScreens.Add(screen.gameObject);
             var loader = go.AddComponent<SceneManagement>();
-            Set(loader, "lss", lss);
-            Set(loader, "descriptions", SceneDescriptions());
+            SetField(loader, "lss", lss);
+            SetField(loader, "descriptions", SceneDescriptions());
             go.SetActive(true);
             return loader;
         }
@@ -115,9 +115,9 @@ namespace AlraDorHost
             for (int i = 1; i < SceneNames.Count; i++)
             {
                 var d = ScriptableObject.CreateInstance<SceneDescriptionSO>();
-                Set(d, "_sceneName", SceneNames[i]);
-                Set(d, "_sceneDescription", SceneNames[i]);
-                Set(d, "_buildIndex", i);
+                SetField(d, "_sceneName", SceneNames[i]);
+                SetField(d, "_sceneDescription", SceneNames[i]);
+                SetField(d, "_buildIndex", i);
                 list.Add(d);
             }
             return list;
@@ -204,20 +204,6 @@ namespace AlraDorHost
                     }
                 }
             }
-        }
-
-        public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
-
-        public static object Get(object target, string field) => Field(target, field).GetValue(target);
-
-        private static FieldInfo Field(object target, string field)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) return f;
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
         }
     }
 }

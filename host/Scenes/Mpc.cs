@@ -55,8 +55,7 @@ namespace AlraDorHost
             MpcTarget target = go.AddComponent<MpcTarget>();
             foreach (var (points, size, z) in new[] { (5, 0.6f, 0f), (10, 0.2f, -0.01f) })
             {
-                GameObject zone = Point("Points" + points, new Vector3(0f, 0f, z));
-                zone.transform.SetParent(go.transform, false);
+                GameObject zone = Point("Points" + points, new Vector3(0f, 0f, z), go.transform);
                 zone.AddComponent<BoxCollider>().size = new Vector3(size, size, 0.01f);
                 zone.AddComponent<MpcPointsArea>().points = points;
             }

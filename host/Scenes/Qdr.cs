@@ -63,15 +63,13 @@ namespace AlraDorHost
         {
             var go = new GameObject("QdrCowboyTarget");
             go.AddComponent<Animator>();
-            var ragdoll = Point("Ragdoll", Vector3.zero).AddComponent<RagdollController>();
-            ragdoll.transform.SetParent(go.transform, false);
+            var ragdoll = Point("Ragdoll", Vector3.zero, go.transform).AddComponent<RagdollController>();
             SetField(ragdoll, "animator", go.GetComponent<Animator>());
             CharacterHitReceiver receiver = go.AddComponent<CharacterHitReceiver>();
             foreach (var (part, y, size) in new[] { (BodyPart.Head, 1.65f, new Vector3(0.25f, 0.3f, 0.25f)),
                          (BodyPart.Body, 1.15f, new Vector3(0.45f, 0.7f, 0.3f)), (BodyPart.Leg, 0.4f, new Vector3(0.4f, 0.8f, 0.3f)) })
             {
-                GameObject bone = Point(part.ToString(), new Vector3(0f, y, 0f));
-                bone.transform.SetParent(go.transform, false);
+                GameObject bone = Point(part.ToString(), new Vector3(0f, y, 0f), go.transform);
                 bone.AddComponent<BoxCollider>().size = size;
                 var redirector = bone.AddComponent<CharacterHitRedirector>();
                 SetField(redirector, "bodyPart", part);
@@ -81,14 +79,11 @@ namespace AlraDorHost
             SetField(target, "aimRig", go.AddComponent<Rig>());
             SetField(target, "shootSound", QdrSound());
             SetField(target, "muzzleFlashObject", Prefab("Drill/Blank", () => new GameObject("Blank")));
-            SetField(target, "muzzleFlashParent", Point("Muzzle", new Vector3(0.3f, 1.2f, -0.2f)).transform);
-            ((Transform)GetField(target, "muzzleFlashParent")).SetParent(go.transform, false);
+            SetField(target, "muzzleFlashParent", Point("Muzzle", new Vector3(0.3f, 1.2f, -0.2f), go.transform).transform);
             SetField(target, "ragdoll", ragdoll);
             SetField(target, "hitReceiver", receiver);
-            target.analysisCamLookAt = Point("AnalysisCamLookAt", new Vector3(0f, 1.2f, 0f)).transform;
-            target.analysisCamLookAt.SetParent(go.transform, false);
-            target.analysisCamFollow = Point("AnalysisCamFollow", new Vector3(0f, 1.5f, -3f)).transform;
-            target.analysisCamFollow.SetParent(go.transform, false);
+            target.analysisCamLookAt = Point("AnalysisCamLookAt", new Vector3(0f, 1.2f, 0f), go.transform).transform;
+            target.analysisCamFollow = Point("AnalysisCamFollow", new Vector3(0f, 1.5f, -3f), go.transform).transform;
             foreach (string lines in new[] { "introductionVoiceLines", "winningVoiceLines", "losingVoiceLines" }) SetField(target, lines, new AudioClipSettingSO[0]);
             return target;
         }

@@ -65,17 +65,13 @@ namespace AlraDorHost
         {
             var go = new GameObject("RrtTarget");
             RrtTarget target = go.AddComponent<RrtTarget>();
-            target.anchor = Point("Anchor", Vector3.zero);
-            target.anchor.transform.SetParent(go.transform, false);
+            target.anchor = Point("Anchor", Vector3.zero, go.transform);
             target.anchor.transform.rotation = Quaternion.Euler(180f, 0f, 180f);
-            target.visualBody = Point("Plate", new Vector3(0f, 0.35f, 0f));
-            target.visualBody.transform.SetParent(target.anchor.transform, false);
+            target.visualBody = Point("Plate", new Vector3(0f, 0.35f, 0f), target.anchor.transform);
             target.visualBody.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.6f, 0.05f);
             target.visualBody.AddComponent<MeshRenderer>();
-            target.vCamLookAt = Point("vCamLookAt", new Vector3(0f, 0.35f, 0f));
-            target.vCamLookAt.transform.SetParent(go.transform, false);
-            target.vCamFollow = Point("vCamFollow", new Vector3(0f, 0.35f, -2f));
-            target.vCamFollow.transform.SetParent(go.transform, false);
+            target.vCamLookAt = Point("vCamLookAt", new Vector3(0f, 0.35f, 0f), go.transform);
+            target.vCamFollow = Point("vCamFollow", new Vector3(0f, 0.35f, -2f), go.transform);
             return target;
         }
     }

@@ -60,13 +60,6 @@ namespace AlraDorHost
             SetField(manager, "previewTargetInstance", null);
         }
 
-        public static GameObject Point(string name, Vector3 position)
-        {
-            var go = new GameObject(name);
-            go.transform.position = position;
-            return go;
-        }
-
         // A plate of 0.5 m with the analysis camera's anchors in front of it.
         private static RtmTarget RtmTargetPrefab()
         {
@@ -74,10 +67,8 @@ namespace AlraDorHost
             go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.05f);
             go.AddComponent<MeshRenderer>();
             RtmTarget target = go.AddComponent<RtmTarget>();
-            target.vCamLookAt = Point("vCamLookAt", Vector3.zero);
-            target.vCamLookAt.transform.SetParent(go.transform, false);
-            target.vCamFollow = Point("vCamFollow", new Vector3(0f, 0f, -3f));
-            target.vCamFollow.transform.SetParent(go.transform, false);
+            target.vCamLookAt = Point("vCamLookAt", Vector3.zero, go.transform);
+            target.vCamFollow = Point("vCamFollow", new Vector3(0f, 0f, -3f), go.transform);
             return target;
         }
     }

@@ -136,13 +136,9 @@ namespace AlraDorHost
                 var target = go.AddComponent<TargetShootRange>();
                 var axis = typeof(TargetShootRange).GetField("movementAxis", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
                 axis.SetValue(target, System.Enum.ToObject(axis.FieldType, 1));
-                target._previewCameraPosition = Child(go.transform, "PreviewCamera").transform;
-                Transform cover = Child(go.transform, "Cover").transform;
-                cover.localPosition = new Vector3(0f, 0f, -0.3f);
-                SetField(target, "_coverSpawnPosition", cover);
-                GameObject follow = Child(go.transform, "AnalysisCamera");
-                follow.transform.localPosition = new Vector3(0f, 0f, -2f);
-                SetField(target, "_analysisCameraPosition", follow);
+                target._previewCameraPosition = Point("PreviewCamera", Vector3.zero, go.transform).transform;
+                SetField(target, "_coverSpawnPosition", Point("Cover", new Vector3(0f, 0f, -0.3f), go.transform).transform);
+                SetField(target, "_analysisCameraPosition", Point("AnalysisCamera", new Vector3(0f, 0f, -2f), go.transform));
                 SetField(target, "_analysisCameraLookAt", go);
                 body(target);
                 return go;
@@ -153,11 +149,10 @@ namespace AlraDorHost
         // Paper target: 5 points on the sheet, 10 in the centre ring.
         private static void RingTarget(TargetShootRange target)
         {
-            GameObject sheet = Child(target.transform, "Sheet");
+            GameObject sheet = Point("Sheet", Vector3.zero, target.transform);
             sheet.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.8f, 0.02f);
             TargetPoints outer = sheet.AddComponent<TargetPoints>();
-            GameObject centre = Child(sheet.transform, "Centre");
-            centre.transform.localPosition = new Vector3(0f, 0f, -0.02f);
+            GameObject centre = Point("Centre", new Vector3(0f, 0f, -0.02f), sheet.transform);
             centre.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.01f);
             TargetPoints inner = centre.AddComponent<TargetPoints>();
             foreach (var (zone, points) in new[] { (outer, 5), (inner, 10) })
@@ -171,9 +166,8 @@ namespace AlraDorHost
         // A plate of that size on a pivot (the moved handle) under the target.
         private static GameObject Plate(Transform parent, string name, float x, float size)
         {
-            GameObject pivot = Child(parent, name + "Pivot");
-            pivot.transform.localPosition = new Vector3(x, 0f, 0f);
-            GameObject plate = Child(pivot.transform, name);
+            GameObject pivot = Point(name + "Pivot", new Vector3(x, 0f, 0f), parent);
+            GameObject plate = Point(name, Vector3.zero, pivot.transform);
             plate.AddComponent<BoxCollider>().size = new Vector3(size, size, 0.02f);
             return plate;
         }
@@ -193,7 +187,7 @@ namespace AlraDorHost
             SetField(stand, "_targetSettings", settings);
             SetField(stand, "_targets", plates);
             SetField(stand, "buzzardSO", Buzzer());
-            SetField(stand, "_ironRod", Child(target.transform, "Rod").AddComponent<ShrStandTargetRodAnim>());
+            SetField(stand, "_ironRod", Point("Rod", Vector3.zero, target.transform).AddComponent<ShrStandTargetRodAnim>());
         }
 
         private static void SwitchPlates(TargetShootRange target)
@@ -216,15 +210,14 @@ namespace AlraDorHost
         private static void RotatingPlates(TargetShootRange target)
         {
             ShrRotatingMultiTarget rotating = target.gameObject.AddComponent<ShrRotatingMultiTarget>();
-            GameObject body = Child(target.transform, "RotatingBody");
+            GameObject body = Point("RotatingBody", Vector3.zero, target.transform);
             var rb = body.AddComponent<Rigidbody>();
             rb.useGravity = false;
             rb.isKinematic = true;
             var plates = new ShrRotatingMultiTargetChild[3];
             for (int i = 0; i < 3; i++)
             {
-                GameObject plate = Child(body.transform, "Plate" + i);
-                plate.transform.localPosition = new Vector3(-0.4f + 0.4f * i, 0.3f, 0f);
+                GameObject plate = Point("Plate" + i, new Vector3(-0.4f + 0.4f * i, 0.3f, 0f), body.transform);
                 plate.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.02f);
                 var plateBody = plate.AddComponent<Rigidbody>();
                 plateBody.useGravity = false;

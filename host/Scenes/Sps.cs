@@ -40,9 +40,7 @@ namespace AlraDorHost
         // A hittable scoring zone of that width, just in front of its target.
         private static T PointsZone<T>(Transform target, int points, float size, float z) where T : PointsHittable
         {
-            var go = new GameObject("Points" + points);
-            go.transform.SetParent(target, false);
-            go.transform.localPosition = new Vector3(0f, 0f, z);
+            GameObject go = Point("Points" + points, new Vector3(0f, 0f, z), target);
             go.AddComponent<BoxCollider>().size = new Vector3(size, size, 0.01f);
             T zone = go.AddComponent<T>();
             SetField(zone, "points", points);
