@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using AlraDor.Independent;
 using AlraDor.NormetixCore;
 using AlraDorHost;
@@ -34,14 +33,8 @@ namespace AlraDor.Tests
             go.transform.position = position;
             go.AddComponent<BoxCollider>();
             T hittable = go.AddComponent<T>();
-            Registry.Set(hittable, "canBeHit", true);
+            Registry.SetField(hittable, "canBeHit", true);
             return hittable;
-        }
-
-        private static void Click(Host host, Vector3 world)
-        {
-            Vector3 p = Camera.main.WorldToScreenPoint(world);
-            host.Execute($"click {p.x} {p.y}");
         }
 
         [Fact]
@@ -67,7 +60,7 @@ namespace AlraDor.Tests
                 StatisticsSaveSystem.Initialize();
                 string stats = GenericSaveSystem.GetPath(@"Stats\statistics.txt");
                 ES3.DeleteFile(stats);
-                typeof(GameHandler).GetField("timeToAutosave", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Object.FindObjectOfType<GameHandler>(), 0.1f);
+                Registry.SetField(Object.FindObjectOfType<GameHandler>(), "timeToAutosave", 0.1f);
                 host.Run(0.2f);
                 Assert.True(ES3.FileExists(stats));
 
@@ -104,31 +97,31 @@ namespace AlraDor.Tests
                     var points = Hittable<PointsHittable>("Points", new Vector3(-3f, 1f, 0f), redirected.transform);
                     var notRedirected = Hittable<TargetBase>("NotRedirected", new Vector3(-3f, 4f, 5f));
                     var redirector = Hittable<HitRedirector>("Redirector", new Vector3(-6f, 1f, 0f));
-                    Registry.Set(redirector, "redirections", new List<IHittable> { redirected, notRedirected });
+                    Registry.SetField(redirector, "redirections", new List<IHittable> { redirected, notRedirected });
 
                     var character = new GameObject("Character").transform;
                     character.gameObject.SetActive(false);
                     var body = Hittable<CharacterHitRedirector>("Body", new Vector3(3f, 1f, 0f), character);
-                    Registry.Set(body, "bodyPart", BodyPart.Body);
-                    Registry.Set(Hittable<CharacterHitRedirector>("Head", new Vector3(3f, 1f, -0.5f), body.transform), "bodyPart", BodyPart.Head);
+                    Registry.SetField(body, "bodyPart", BodyPart.Body);
+                    Registry.SetField(Hittable<CharacterHitRedirector>("Head", new Vector3(3f, 1f, -0.5f), body.transform), "bodyPart", BodyPart.Head);
                     var receiver = character.gameObject.AddComponent<CharacterHitReceiver>();
                     var parts = new List<BodyPart>();
                     receiver.e_OnHitEvent += parts.Add;
                     character.gameObject.SetActive(true);
 
-                    Click(host, target.transform.position);
+                    Drill.Click(host, target.transform.position);
                     Assert.Single(target.hitObjects);
                     Assert.True(shots.Single().Item1 && shots.Single().Item2);
                     Assert.Same(target.hitObjects[0], shots.Single().Item3);
 
-                    Click(host, points.transform.position);
+                    Drill.Click(host, points.transform.position);
                     Assert.Single(points.hitObjects);
                     Assert.Empty(redirected.hitObjects);
-                    Click(host, redirector.transform.position);
+                    Drill.Click(host, redirector.transform.position);
                     Assert.Single(redirected.hitObjects);
                     Assert.Empty(notRedirected.hitObjects);
 
-                    Click(host, new Vector3(3f, 1f, -0.5f));
+                    Drill.Click(host, new Vector3(3f, 1f, -0.5f));
                     Assert.Equal(BodyPart.Head, Assert.Single(parts));
 
                     shots.Clear();
@@ -194,13 +187,13 @@ namespace AlraDor.Tests
                     Assert.Contains(Object.FindObjectsOfType<Camera>(), c => c.name == "CaptureCamera(Clone)");
                     host.Execute("action LockTimeScale");
                     Assert.Equal(0f, Time.timeScale);
-                    Click(host, target.transform.position);
+                    Drill.Click(host, target.transform.position);
                     Assert.Empty(target.hitObjects);
                     host.Execute("action LockTimeScale");
                     host.Execute("action CaptureMode");
                     Assert.False(CinematicsManager.CinematicsModeActive);
                     Assert.Equal(1f, Time.timeScale);
-                    Click(host, target.transform.position);
+                    Drill.Click(host, target.transform.position);
                     Assert.Single(target.hitObjects);
                 }
                 finally

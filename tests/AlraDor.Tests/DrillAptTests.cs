@@ -26,9 +26,10 @@ namespace AlraDor.Tests
             return host;
         }
 
-        public static void Click(Host host, Vector3 world)
+        // A shot at that point as the camera (the main one unless named) sees it.
+        public static void Click(Host host, Vector3 world, Camera camera = null)
         {
-            Vector3 p = Camera.main.WorldToScreenPoint(world);
+            Vector3 p = (camera ?? Camera.main).WorldToScreenPoint(world);
             host.Execute(string.Format(CultureInfo.InvariantCulture, "click {0} {1}", p.x, p.y));
         }
 
@@ -37,8 +38,6 @@ namespace AlraDor.Tests
         public static bool Shown<T>() where T : ViewBase => Object.FindObjectsOfType<T>().Any(v => v.cg.alpha == 1f);
 
         public static T Widget<T>(string name) where T : Component => Object.FindObjectsOfType<T>().First(t => t.name == name);
-
-        public static object Field(object o, string name) => Registry.GetField(o, name);
 
         // A board's CSV file as the save stand-in keeps it.
         public static string Board(string key, int difficulty, bool time) => ScoreBoardManager.GeneratePath(key, difficulty, time).Replace('\\', '/');
@@ -68,7 +67,7 @@ namespace AlraDor.Tests
     {
         private static AptManager Manager => Object.FindObjectOfType<AptManager>();
 
-        private static AptAnalysisManager.AptAnalysisData Data => ((AptAnalysisManager)Drill.Field(Manager, "analysisManager")).data;
+        private static AptAnalysisManager.AptAnalysisData Data => ((AptAnalysisManager)Registry.GetField(Manager, "analysisManager")).data;
 
         private static List<AptTarget> Active => Object.FindObjectsOfType<AptTarget>().Where(t => t.IsActivated).ToList();
 

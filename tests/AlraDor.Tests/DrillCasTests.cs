@@ -13,7 +13,7 @@ namespace AlraDor.Tests
     {
         private static CasManager Manager => Object.FindObjectOfType<CasManager>();
 
-        private static CasAnalysisManager.CasAnalysisData Data => ((CasAnalysisManager)Drill.Field(Manager, "analysisManager")).data;
+        private static CasAnalysisManager.CasAnalysisData Data => ((CasAnalysisManager)Registry.GetField(Manager, "analysisManager")).data;
 
         [Fact]
         public void CustomRoundByHotkeyDownsEachTargetAfterItsEnduranceWithMissPenaltyThenEndMenuRunsAgain()

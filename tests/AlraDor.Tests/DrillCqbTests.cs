@@ -25,7 +25,7 @@ namespace AlraDor.Tests
                 Assert.True(host.RunUntil(() => Manager.IsActive, 3f));
                 foreach (int sector in new[] { 1, 2 })
                 {
-                    Assert.Equal(sector - 1, (int)Drill.Field(Manager, "clearedSectors"));
+                    Assert.Equal(sector - 1, (int)Registry.GetField(Manager, "clearedSectors"));
                     foreach (CqbTargetBase target in Sector(sector)) Drill.Click(host, target.transform.position);
                     host.Run(0.5f);
                 }

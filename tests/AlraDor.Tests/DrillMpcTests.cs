@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using AlraDor.Normetix;
 using AlraDorHost;
@@ -16,12 +15,8 @@ namespace AlraDor.Tests
         private static MpcManager Manager => Object.FindObjectOfType<MpcManager>();
 
         // A shot on that player's half of the screen, at a point of their lane.
-        private static void Shoot(Host host, int player, Vector3 lanePoint)
-        {
-            var camera = (Camera)Drill.Field(Manager, player == 1 ? "player1Camera" : "player2Camera");
-            Vector3 p = camera.WorldToScreenPoint(lanePoint);
-            host.Execute(string.Format(CultureInfo.InvariantCulture, "click {0} {1}", p.x, p.y));
-        }
+        private static void Shoot(Host host, int player, Vector3 lanePoint) =>
+            Drill.Click(host, lanePoint, (Camera)Registry.GetField(Manager, player == 1 ? "player1Camera" : "player2Camera"));
 
         [Fact]
         public void EachPlayerShootsOnTheirHalfTheGameEndsWhenBothAreDownAndTheWinnerIsCounted()

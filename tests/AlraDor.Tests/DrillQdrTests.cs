@@ -13,14 +13,14 @@ namespace AlraDor.Tests
     {
         private static QdrManager Manager => Object.FindObjectOfType<QdrManager>();
 
-        private static QdrManager.QdrState State => (QdrManager.QdrState)Drill.Field(Manager, "state");
+        private static QdrManager.QdrState State => (QdrManager.QdrState)Registry.GetField(Manager, "state");
 
         private static Vector3 Body => Manager.targets[0].transform.position + new Vector3(0f, 1.15f, 0f);
 
         [Fact]
         public void ShotDuringTheHoldLosesAHitInTheShootoutWinsTheRoundAndRunningOutOfTimeLoses()
         {
-            string board = ScoreBoardManager.GeneratePath("QDR", 1, false).Replace('\\', '/');
+            string board = Drill.Board("QDR", 1, false);
             File.Delete(board);
             using (Host host = Drill.Start(12))
             {

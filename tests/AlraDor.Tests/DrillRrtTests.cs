@@ -13,7 +13,7 @@ namespace AlraDor.Tests
     {
         private static RrtManager Manager => Object.FindObjectOfType<RrtManager>();
 
-        private static RrtAnalysisManager Analysis => (RrtAnalysisManager)Drill.Field(Manager, "analysisManager");
+        private static RrtAnalysisManager Analysis => (RrtAnalysisManager)Registry.GetField(Manager, "analysisManager");
 
         [Fact]
         public void TargetsRideTheRailsAndTipAfterTheirHitsTheRoundEndsWhenNoneAreLeft()

@@ -14,7 +14,7 @@ namespace AlraDor.Tests
     {
         private static RtmManager Manager => Object.FindObjectOfType<RtmManager>();
 
-        private static RtmAnalysisManager.RtmAnalysisBasicStats Data => ((RtmAnalysisManager)Drill.Field(Manager, "analysisManager")).data;
+        private static RtmAnalysisManager.RtmAnalysisBasicStats Data => ((RtmAnalysisManager)Registry.GetField(Manager, "analysisManager")).data;
 
         private static void ShootAll(Host host)
         {
@@ -30,13 +30,13 @@ namespace AlraDor.Tests
             target.transform.position = new Vector3(borderX * 1.01f, 1.5f, 0f);
             Registry.SetField(target, "movementVelocity", new Vector2(Mathf.Sign(borderX) * 0.5f, 0.5f));
             host.Frame();
-            Assert.True(((Vector2)Drill.Field(target, "movementVelocity")).x * borderX < 0f);
+            Assert.True(((Vector2)Registry.GetField(target, "movementVelocity")).x * borderX < 0f);
         }
 
         [Fact]
         public void TargetsDriftInsideTheBordersUntilHitInBothModes()
         {
-            string board = ScoreBoardManager.GeneratePath("FLT", 1, true).Replace('\\', '/');
+            string board = Drill.Board("FLT", 1, true);
             File.Delete(board);
             using (Host host = Drill.Start(6))
             {
@@ -64,10 +64,10 @@ namespace AlraDor.Tests
                 host.Execute("press analysisBtn");
                 Assert.Contains("Total misses: 1", Drill.Text("generalDataText"));
                 var analysisUI = Object.FindObjectOfType<RtmAnalysisUIManager>();
-                var preview = (GameObject)Drill.Field(Drill.Field(Manager, "analysisManager"), "previewTarget");
+                var preview = (GameObject)Registry.GetField(Registry.GetField(Manager, "analysisManager"), "previewTarget");
                 Assert.Equal(3, preview.GetComponentsInChildren<RtmAnalysisObject>(true).Length);
                 analysisUI.modeSelector.NextItem();
-                Assert.Null(Drill.Field(Drill.Field(Manager, "analysisManager"), "previewTarget"));
+                Assert.Null(Registry.GetField(Registry.GetField(Manager, "analysisManager"), "previewTarget"));
                 Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
                 host.Execute("press inspectNextBtn");
                 Assert.Equal("Analyzed shot: 3", Drill.Text("analyzedHitText"));

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using AlraDor.Normetix;
+using AlraDorHost;
 using Michsky.MUIP;
 using UnityEngine;
 using Xunit;
@@ -17,10 +18,10 @@ namespace AlraDor.Tests
 
         // Waits for the wave after the sample, checks the sample against the three valid targets,
         // shoots one wrong target (if asked) and the valid ones; the first valid target's position.
-        private static Vector3 ShootWave(AlraDorHost.Host host, bool wrongFirst)
+        private static Vector3 ShootWave(Host host, bool wrongFirst)
         {
-            Assert.True(host.RunUntil(() => Drill.Field(Manager, "_showedTarget") is SelTarget s && s != null, 3f));
-            string sample = ((SelTarget)Drill.Field(Manager, "_showedTarget")).name;
+            Assert.True(host.RunUntil(() => Registry.GetField(Manager, "_showedTarget") is SelTarget s && s != null, 3f));
+            string sample = ((SelTarget)Registry.GetField(Manager, "_showedTarget")).name;
             Assert.True(host.RunUntil(() => Wave.Count > 0, 2f));
             List<SelTarget> valid = Wave.Where(t => t.isValidTarget).ToList();
             Assert.Equal(3, valid.Count);
@@ -43,7 +44,7 @@ namespace AlraDor.Tests
                 Assert.True(firsts.Distinct().Count() > 1);
                 Assert.True(host.RunUntil(Drill.Shown<SelEndMenuManager>, 2f));
 
-                var analysis = (SelAnalysisManager)Drill.Field(Manager, "analysisManager");
+                var analysis = (SelAnalysisManager)Registry.GetField(Manager, "analysisManager");
                 Assert.Equal(1f, analysis.data.wrongTargetsHit);
                 Assert.Equal(9f, analysis.data.correctTargetsHit);
                 Assert.Equal(2f, analysis.data.penaltyTime);
@@ -55,7 +56,7 @@ namespace AlraDor.Tests
                 host.Execute("press nextWave");
                 host.Execute("press inspectNextBtn");
                 Assert.Equal("Wave: 3", Drill.Text("analyzedWaveText"));
-                Assert.DoesNotContain((List<SelTarget>)Drill.Field(analysis, "targets"), t => t == null);
+                Assert.DoesNotContain((List<SelTarget>)Registry.GetField(analysis, "targets"), t => t == null);
             }
         }
     }

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text.RegularExpressions;
 using AlraDor.Normetix;
+using AlraDorHost;
 using Michsky.MUIP;
 using UnityEngine;
 using Xunit;
@@ -28,7 +29,7 @@ namespace AlraDor.Tests
 
                 Assert.Equal("0:00", Drill.Text("countdownTimer"));
                 Assert.Equal("STOP", Drill.Text("Popup(Clone)"));
-                Assert.Equal(15, ((SpsAnalysisManager)Drill.Field(manager, "analysisManager")).data.points);
+                Assert.Equal(15, ((SpsAnalysisManager)Registry.GetField(manager, "analysisManager")).data.points);
                 Assert.True(host.RunUntil(Drill.Shown<SpsEndMenuManager>, 2f));
                 Assert.Equal("Points: 15", Drill.Text("pointText"));
             }

@@ -28,7 +28,7 @@ namespace AlraDor.Tests
                 Drill.Click(host, manager.activeTargets[0].transform.position);
                 Assert.True(host.RunUntil(() => !manager.IsActive, 4f));
 
-                var data = ((TtrAnalysisManager)Drill.Field(manager, "analysisManager")).data;
+                var data = ((TtrAnalysisManager)Registry.GetField(manager, "analysisManager")).data;
                 Assert.Equal(3, manager.targets.Count);
                 Assert.Equal(1, data.totalTargetsHit);
                 Assert.Equal(2, data.totalTargetsMissed);

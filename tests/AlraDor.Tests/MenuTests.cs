@@ -213,11 +213,11 @@ namespace AlraDor.Tests
                 var camera = new GameObject("DizzyCam").AddComponent<CinemachineVirtualCamera>();
                 var shake = camera.AddCinemachineComponent<CinemachineBasicMultiChannelPerlin>();
                 var config = ScriptableObject.CreateInstance<DizzyModeConfigSO>();
-                Registry.Set(config, "intense", ScriptableObject.CreateInstance<VolumeProfile>());
-                Registry.Set(config, "ShakeIntensities", new System.Collections.Generic.List<float> { 0.5f, 0.75f });
+                Registry.SetField(config, "intense", ScriptableObject.CreateInstance<VolumeProfile>());
+                Registry.SetField(config, "ShakeIntensities", new System.Collections.Generic.List<float> { 0.5f, 0.75f });
                 var dizzy = go.AddComponent<DizzyModeManager>();
-                Registry.Set(dizzy, "dizzyModeCamera", camera);
-                Registry.Set(dizzy, "config", config);
+                Registry.SetField(dizzy, "dizzyModeCamera", camera);
+                Registry.SetField(dizzy, "config", config);
                 go.SetActive(true);
                 SettingsManager.OnValueChange("isEnabled", true, SettingsManager.SettingType.DizzyMode);
                 Time.timeScale = 20f;

@@ -15,7 +15,7 @@ namespace AlraDor.Tests
     {
         private static TargetShootRange Target => Object.FindObjectsOfType<TargetShootRange>().Single();
 
-        private static bool Active => (bool)Drill.Field(Object.FindObjectOfType<ShootingRangeManager>(), "rangeIsActive");
+        private static bool Active => (bool)Registry.GetField(Object.FindObjectOfType<ShootingRangeManager>(), "rangeIsActive");
 
         private static Vector3 At(string part) => Target.GetComponentsInChildren<Transform>().First(t => t.name == part).position;
 
@@ -119,7 +119,7 @@ namespace AlraDor.Tests
                 Assert.True(ShootAllRaisedAgain<ShrRotatingMultiTargetChild>(host, new[] { "Plate0", "Plate1", "Plate2" }, p => p.isActivated, 1.5f), "ShrRotatingMultiTargetChild");
                 Assert.All(Object.FindObjectsOfType<ShrRotatingMultiTargetChild>(), p => Assert.Equal("RotatingBody", p.transform.parent.name));
                 host.Execute("press targetChangeButton");
-                Assert.True(ShootAllRaisedAgain<IPSCArrayChild>(host, new[] { "Ipsc0", "Ipsc1", "Ipsc2" }, p => (bool)Drill.Field(p, "isAlive"), 1.5f), "IPSCArrayChild");
+                Assert.True(ShootAllRaisedAgain<IPSCArrayChild>(host, new[] { "Ipsc0", "Ipsc1", "Ipsc2" }, p => (bool)Registry.GetField(p, "isAlive"), 1.5f), "IPSCArrayChild");
                 Assert.True(Active);
                 host.Execute("press startButton");
                 Assert.False(Active);

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Threading;
 using AlraDor.Utility;
 using AlraDorHost;
@@ -25,19 +24,6 @@ namespace AlraDor.Tests
 
         public void Dispose() => host.Dispose();
 
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-        }
-
-        private static Transform Point(string name, Vector3 position, Transform parent = null)
-        {
-            var t = new GameObject(name).transform;
-            t.SetParent(parent);
-            t.position = position;
-            return t;
-        }
-
         [Fact]
         public void CustomGravityPullsOnlyBodiesThatUseIt()
         {
@@ -57,16 +43,16 @@ namespace AlraDor.Tests
         [Fact]
         public void ObjectMovementReachesTheEndPoseAndTeleportsBack()
         {
-            Transform start = Point("start", Vector3.zero);
-            Transform end = Point("end", new Vector3(1f, 0f, 0f));
+            Transform start = Registry.Point("start", Vector3.zero).transform;
+            Transform end = Registry.Point("end", new Vector3(1f, 0f, 0f)).transform;
             end.rotation = Quaternion.Euler(0f, 45f, 0f);
             var mover = new GameObject("mover").AddComponent<ObjectMovement>();
-            Set(mover, "_startingPos", start);
-            Set(mover, "_endPos", end);
-            Set(mover, "_movementSpeed", 10f);
-            Set(mover, "_rotationSpeed", 360f);
-            Set(mover, "_movePosition", true);
-            Set(mover, "_rotate", true);
+            Registry.SetField(mover, "_startingPos", start);
+            Registry.SetField(mover, "_endPos", end);
+            Registry.SetField(mover, "_movementSpeed", 10f);
+            Registry.SetField(mover, "_rotationSpeed", 360f);
+            Registry.SetField(mover, "_movePosition", true);
+            Registry.SetField(mover, "_rotate", true);
             mover.MoveToEnd();
             Assert.True(host.RunUntil(() => mover.transform.position == end.position && mover.transform.rotation == end.rotation, 2f));
             mover.TeleportToStart();
@@ -76,17 +62,17 @@ namespace AlraDor.Tests
         [Fact]
         public void ObjectRepeatetMovementLoopsThroughItsPoints()
         {
-            Transform a = Point("a", Vector3.zero);
-            Transform b = Point("b", new Vector3(0.2f, 0f, 0f));
+            Transform a = Registry.Point("a", Vector3.zero).transform;
+            Transform b = Registry.Point("b", new Vector3(0.2f, 0f, 0f)).transform;
             var go = new GameObject("looper");
             go.SetActive(false);
             var looper = go.AddComponent<ObjectRepeatetMovement>();
-            Set(looper, "_positions", new[] { a, b });
-            Set(looper, "_startAtIndex", 1);
-            Set(looper, "_movementSpeed", 4f);
-            Set(looper, "_delayBetweenIterations", 0.1f);
-            Set(looper, "_movePosition", true);
-            Set(looper, "_startOnAwake", true);
+            Registry.SetField(looper, "_positions", new[] { a, b });
+            Registry.SetField(looper, "_startAtIndex", 1);
+            Registry.SetField(looper, "_movementSpeed", 4f);
+            Registry.SetField(looper, "_delayBetweenIterations", 0.1f);
+            Registry.SetField(looper, "_movePosition", true);
+            Registry.SetField(looper, "_startOnAwake", true);
             go.SetActive(true);
             Func<Transform, bool> near = p => Vector3.Distance(go.transform.position, p.position) < 0.05f;
             Assert.True(host.RunUntil(() => near(b), 2f));
@@ -116,7 +102,7 @@ namespace AlraDor.Tests
         [Fact]
         public void TargetFollowKeepsTheOffsetButNotTheRotation()
         {
-            Transform target = Point("target", Vector3.zero);
+            Transform target = Registry.Point("target", Vector3.zero).transform;
             var follow = new GameObject("follower").AddComponent<TargetFollow>();
             follow.transformToFollow = target;
             follow.SetOffset(new Vector3(0f, 1f, 0f));
@@ -130,10 +116,10 @@ namespace AlraDor.Tests
         [Fact]
         public void TransformUtilsLookupsStopAtTheirDepthAndLayers()
         {
-            Transform root = Point("root", Vector3.zero);
-            Transform a = Point("a", Vector3.zero, root);
-            Transform b = Point("b", Vector3.zero, a);
-            Transform c = Point("c", Vector3.zero, b);
+            Transform root = Registry.Point("root", Vector3.zero).transform;
+            Transform a = Registry.Point("a", Vector3.zero, root).transform;
+            Transform b = Registry.Point("b", Vector3.zero, a).transform;
+            Transform c = Registry.Point("c", Vector3.zero, b).transform;
             Marker top = root.gameObject.AddComponent<Marker>();
             Marker bottom = c.gameObject.AddComponent<Marker>();
             Assert.Null(root.GetComponentInChildren<Marker>(2));
