@@ -7,7 +7,6 @@ namespace Sirenix.OdinInspector
     public class RequiredListLengthAttribute : Attribute
     {
         public int MinLength { get; set; }
-        public int MaxLength { get; set; }
         public string MinLengthGetter { get; set; }
         public string MaxLengthGetter { get; set; }
 
@@ -17,8 +16,6 @@ namespace Sirenix.OdinInspector
 
         public RequiredListLengthAttribute(int minLength, int maxLength)
         {
-            MinLength = minLength;
-            MaxLength = maxLength;
         }
     }
 

@@ -12,99 +12,62 @@ namespace UnityEngine
     {
     }
 
-    public class PropertyAttribute : Attribute
-    {
-    }
-
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : PropertyAttribute
+    public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class SpaceAttribute : PropertyAttribute
+    public class SpaceAttribute : Attribute
     {
-        public readonly float height;
-
-        public SpaceAttribute() : this(8f) { }
-
-        public SpaceAttribute(float height)
-        {
-            this.height = height;
-        }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
-    public class TooltipAttribute : PropertyAttribute
+    public class TooltipAttribute : Attribute
     {
-        public readonly string tooltip;
-
         public TooltipAttribute(string tooltip)
         {
-            this.tooltip = tooltip;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : PropertyAttribute
+    public sealed class RangeAttribute : Attribute
     {
-        public readonly float min;
-        public readonly float max;
-
         public RangeAttribute(float min, float max)
         {
-            this.min = min;
-            this.max = max;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class MinAttribute : PropertyAttribute
+    public sealed class MinAttribute : Attribute
     {
-        public readonly float min;
-
         public MinAttribute(float min)
         {
-            this.min = min;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public class TextAreaAttribute : PropertyAttribute
+    public class TextAreaAttribute : Attribute
     {
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class MultilineAttribute : PropertyAttribute
+    public sealed class MultilineAttribute : Attribute
     {
     }
 
+    /// <summary>AddComponent adds the listed components first.</summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
+        internal readonly Type[] types;
 
-        public RequireComponent(Type requiredComponent)
+        public RequireComponent(params Type[] requiredComponents)
         {
-            m_Type0 = requiredComponent;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent)
-        {
-            m_Type1 = requiredComponent2;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2)
-        {
-            m_Type2 = requiredComponent3;
+            types = requiredComponents;
         }
     }
 

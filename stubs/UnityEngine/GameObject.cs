@@ -65,9 +65,9 @@ namespace UnityEngine
         {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type needed in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                foreach (Type needed in rc.types)
                 {
-                    if (needed != null && GetComponent(needed) == null) AddComponent(needed);
+                    if (GetComponent(needed) == null) AddComponent(needed);
                 }
             }
             if (type == typeof(RectTransform))
