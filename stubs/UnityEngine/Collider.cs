@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Collider, BoxCollider, SphereCollider and CapsuleCollider (Unity engine): ray tests on boxes and spheres.
+// Stand-in for UnityEngine.Collider and BoxCollider (Unity engine): ray tests on boxes.
 namespace UnityEngine
 {
     public class Collider : Component
@@ -8,11 +8,7 @@ namespace UnityEngine
 
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>(true);
 
-        internal virtual Vector3 LocalCenter => Vector3.zero;
-
         internal virtual Vector3 LocalSize => Vector3.one;
-
-        internal Vector3 WorldCenter => transform.TransformPoint(LocalCenter);
 
         // The world-aligned box around the collider's local box.
         internal void WorldBox(out Vector3 min, out Vector3 max)
@@ -22,7 +18,7 @@ namespace UnityEngine
             for (int i = 0; i < 8; i++)
             {
                 var corner = new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f);
-                Vector3 p = transform.TransformPoint(LocalCenter + Vector3.Scale(corner, LocalSize));
+                Vector3 p = transform.TransformPoint(Vector3.Scale(corner, LocalSize));
                 for (int k = 0; k < 3; k++)
                 {
                     min[k] = Mathf.Min(min[k], p[k]);
@@ -43,12 +39,12 @@ namespace UnityEngine
         }
 
         // Ray against the collider's local box; hits only from outside, like the engine.
-        internal virtual bool Intersect(Ray ray, out RaycastHit hit)
+        internal bool Intersect(Ray ray, out RaycastHit hit)
         {
             hit = default;
             Vector3 o = transform.InverseTransformPoint(ray.origin);
             Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
-            Vector3 min = LocalCenter - LocalSize * 0.5f, max = LocalCenter + LocalSize * 0.5f;
+            Vector3 max = LocalSize * 0.5f, min = -max;
             float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
             {
@@ -70,56 +66,8 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center = Vector3.zero;
         public Vector3 size = Vector3.one;
 
-        internal override Vector3 LocalCenter => center;
-
         internal override Vector3 LocalSize => size;
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center = Vector3.zero;
-        public float radius = 0.5f;
-
-        internal override Vector3 LocalCenter => center;
-
-        internal override Vector3 LocalSize => Vector3.one * radius * 2f;
-
-        internal override bool Intersect(Ray ray, out RaycastHit hit)
-        {
-            hit = default;
-            Vector3 s = transform.lossyScale;
-            float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
-            Vector3 oc = ray.origin - WorldCenter;
-            float b = Vector3.Dot(oc, ray.direction), c = oc.sqrMagnitude - r * r;
-            float disc = b * b - c;
-            if (c < 0f || disc < 0f || b > 0f) return false;
-            float t = -b - Mathf.Sqrt(disc);
-            Vector3 p = ray.origin + ray.direction * t;
-            hit = new RaycastHit { collider = this, distance = t, point = p };
-            return true;
-        }
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center = Vector3.zero;
-        public float radius = 0.5f;
-        public float height = 2f;
-        public int direction = 1;
-
-        internal override Vector3 LocalCenter => center;
-
-        internal override Vector3 LocalSize
-        {
-            get
-            {
-                Vector3 size = Vector3.one * radius * 2f;
-                size[direction] = Mathf.Max(height, radius * 2f);
-                return size;
-            }
-        }
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine.InputSystem
 
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
-        public event Action<CallbackContext> canceled;
 
         public void Enable()
         {
@@ -46,13 +45,12 @@ namespace UnityEngine.InputSystem
             return enabled && InputHost.IsActuated(InputHost.HeldValue(name));
         }
 
-        // One press and release: started, performed, canceled.
+        // One press and release: started, performed.
         internal void Press()
         {
             var context = new CallbackContext(this);
             started?.Invoke(context);
             performed?.Invoke(context);
-            canceled?.Invoke(context);
         }
 
         public struct CallbackContext
