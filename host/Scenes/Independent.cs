@@ -11,7 +11,6 @@ using TMPro;
 using Tayx.Graphy;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -22,11 +21,7 @@ namespace AlraDorHost
         private static void BuildIndependent()
         {
             MainCamera(new Vector3(0f, 1f, -10f));
-            new GameObject("EventSystem").AddComponent<EventSystem>();
-            new GameObject("UIManager").AddComponent<UIManager>();
-            Canvas canvas = ScreenCanvas("IndependentCanvas");
-            canvas.gameObject.SetActive(false);
-            canvas.gameObject.AddComponent<GraphicRaycaster>();
+            Canvas canvas = UIBasics("IndependentCanvas");
             Transform root = canvas.transform;
 
             var stats = View<StatisticsOverviewUI>(root, "StatisticsOverview");

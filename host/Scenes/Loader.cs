@@ -8,7 +8,6 @@ using AlraDor.Normetix;
 using AlraDor.NormetixCore;
 using Michsky.MUIP;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace AlraDorHost
@@ -18,13 +17,9 @@ namespace AlraDorHost
         private static void BuildLoader()
         {
             MainCamera(new Vector3(0f, 1f, -10f));
-            new GameObject("EventSystem").AddComponent<EventSystem>();
-            new GameObject("UIManager").AddComponent<UIManager>();
+            Canvas canvas = UIBasics("LoaderCanvas");
             Core();
 
-            Canvas canvas = ScreenCanvas("LoaderCanvas");
-            canvas.gameObject.SetActive(false);
-            canvas.gameObject.AddComponent<GraphicRaycaster>();
             var eula = View<EndUserAgreementUIMenu>(canvas.transform, "EULA");
             Widgets(eula);
             var warning = View<SeizureWarningLATRASUI>(canvas.transform, "SeizureWarning");

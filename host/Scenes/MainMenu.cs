@@ -70,13 +70,23 @@ namespace AlraDorHost
             canvas.gameObject.SetActive(true);
         }
 
-        // What every menu scene holds besides its views: event system, UI manager, scene loader, and the
-        // managers the loader scene keeps alive when play starts in this scene. Returns the scene's
-        // canvas, still inactive so its views wake together once filled.
-        public static Canvas MenuBasics(string canvasName)
+        // An event system, the UI manager and the scene's canvas, still inactive so its views wake
+        // together once filled.
+        public static Canvas UIBasics(string canvasName)
         {
             new GameObject("EventSystem").AddComponent<EventSystem>();
             new GameObject("UIManager").AddComponent<UIManager>();
+            Canvas canvas = ScreenCanvas(canvasName);
+            canvas.gameObject.SetActive(false);
+            canvas.gameObject.AddComponent<GraphicRaycaster>();
+            return canvas;
+        }
+
+        // What every menu scene holds besides its views: UIBasics, scene loader, and the managers the
+        // loader scene keeps alive when play starts in this scene.
+        public static Canvas MenuBasics(string canvasName)
+        {
+            Canvas canvas = UIBasics(canvasName);
             SceneLoader();
             if (SoundManager.Instance == null) Core();
             if (GeneralStatisticsManager.Instance == null)
@@ -85,9 +95,6 @@ namespace AlraDorHost
                 Object.DontDestroyOnLoad(stats);
                 stats.AddComponent<GeneralStatisticsManager>();
             }
-            Canvas canvas = ScreenCanvas(canvasName);
-            canvas.gameObject.SetActive(false);
-            canvas.gameObject.AddComponent<GraphicRaycaster>();
             return canvas;
         }
 
@@ -143,22 +150,26 @@ namespace AlraDorHost
             return board;
         }
 
+        public static T View<T>(Transform canvas, string name) where T : ViewBase => (T)View(canvas, name, typeof(T));
+
         // A view on the (inactive) canvas: its own object with a CanvasGroup, hidden until shown.
-        public static T View<T>(Transform canvas, string name) where T : ViewBase
+        public static ViewBase View(Transform canvas, string name, Type type)
         {
-            T view = Part<T>(name, canvas);
+            var view = (ViewBase)Part(name, canvas, type);
             CanvasGroup cg = view.GetComponent<CanvasGroup>();
             cg.alpha = 0f;
             cg.interactable = cg.blocksRaycasts = false;
             return view;
         }
 
-        public static T Part<T>(string name, Transform parent) where T : Component
+        public static T Part<T>(string name, Transform parent) where T : Component => (T)Part(name, parent, typeof(T));
+
+        public static Component Part(string name, Transform parent, Type type)
         {
             var go = new GameObject(name) { layer = LayerMask.NameToLayer("UI") };
             go.AddComponent<RectTransform>();
             go.transform.SetParent(parent, false);
-            return go.AddComponent<T>();
+            return go.AddComponent(type);
         }
 
         public static TMP_Text Label(Transform parent, string name, string text)
