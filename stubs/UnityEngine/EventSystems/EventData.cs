@@ -37,6 +37,5 @@ namespace UnityEngine.EventSystems
         public float index;
         public int depth;
         public int sortingOrder;
-        public Vector2 screenPosition;
     }
 }

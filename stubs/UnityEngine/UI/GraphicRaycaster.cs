@@ -54,8 +54,7 @@ namespace UnityEngine.UI
                     distance = distance,
                     index = resultAppendList.Count,
                     depth = depth,
-                    sortingOrder = c.sortingOrder,
-                    screenPosition = point
+                    sortingOrder = c.sortingOrder
                 });
             }
         }
