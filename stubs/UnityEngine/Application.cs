@@ -9,7 +9,6 @@ namespace UnityEngine
         public static bool isPlaying { get; internal set; }
         public static bool isPlayer => true;
         public static string productName => "AlraDor";
-        public static string companyName => "Normetix";
         public static string version => "1.0.0";
         public static int targetFrameRate { get; set; } = -1;
 
@@ -17,7 +16,7 @@ namespace UnityEngine
         {
             get
             {
-                string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "unity3d", companyName, productName);
+                string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "unity3d", "Normetix", productName);
                 Directory.CreateDirectory(path);
                 return path;
             }

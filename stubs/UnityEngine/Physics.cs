@@ -1,7 +1,4 @@
-// Stand-in for UnityEngine.Physics and RaycastHit (Unity engine): rays against colliders' boxes and spheres.
-using System.Collections.Generic;
-using System.Linq;
-
+// Stand-in for UnityEngine.Physics and RaycastHit (Unity engine): rays against colliders' boxes.
 namespace UnityEngine
 {
     public struct RaycastHit
@@ -14,33 +11,26 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
-
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        /// <summary>The nearest hit; objects on layer 2 (Ignore Raycast) are skipped.</summary>
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
         {
-            RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
-            hitInfo = hits.FirstOrDefault();
-            return hits.Length > 0;
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            var hits = new List<RaycastHit>();
-            foreach (GameObject go in EngineHost.sceneObjects.ToArray())
+            hitInfo = default;
+            bool found = false;
+            foreach (GameObject go in EngineHost.sceneObjects)
             {
-                if (!go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
+                if (!go.activeInHierarchy || go.layer == 2) continue;
                 foreach (Collider c in go.GetComponents<Collider>())
                 {
-                    if (c.enabled && c.Intersect(ray, out RaycastHit hit) && hit.distance <= maxDistance) hits.Add(hit);
+                    if (c.enabled && c.Intersect(ray, out RaycastHit hit) && hit.distance <= maxDistance && (!found || hit.distance < hitInfo.distance))
+                    {
+                        hitInfo = hit;
+                        found = true;
+                    }
                 }
             }
-            return hits.OrderBy(h => h.distance).ToArray();
+            return found;
         }
     }
 }

@@ -61,10 +61,6 @@ namespace UnityEngine
 
         public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
 
-        public Vector3 forward => rotation * Vector3.forward;
-
-        public Vector3 right => rotation * Vector3.right;
-
         public Vector3 up => rotation * Vector3.up;
 
         public Transform parent
@@ -126,8 +122,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
@@ -140,22 +134,13 @@ namespace UnityEngine
             if (dir.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(dir, worldUp);
         }
 
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
-            else rotation = q * rotation;
-        }
-
-        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
+        public void Rotate(Vector3 eulers) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
 
         public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
 
-        public void Translate(Vector3 translation, Space relativeTo)
+        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
         {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
+            position += relativeTo == Space.Self ? rotation * translation : translation;
         }
 
         internal RectTransform ReplaceWithRect()
