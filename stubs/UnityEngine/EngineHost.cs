@@ -363,8 +363,6 @@ namespace UnityEngine
 
             public override void Post(SendOrPostCallback d, object state) => queue.Enqueue(new KeyValuePair<SendOrPostCallback, object>(d, state));
 
-            public override void Send(SendOrPostCallback d, object state) => d(state);
-
             public override SynchronizationContext CreateCopy() => this;
 
             public void Pump()

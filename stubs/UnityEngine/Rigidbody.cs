@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public enum ForceMode
     {
-        Force = 0,
         Acceleration = 5,
         Impulse = 1
     }
@@ -12,15 +11,8 @@ namespace UnityEngine
     public enum RigidbodyConstraints
     {
         None = 0,
-        FreezePositionX = 2,
-        FreezePositionY = 4,
-        FreezePositionZ = 8,
         FreezeRotationX = 16,
-        FreezeRotationY = 32,
-        FreezeRotationZ = 64,
-        FreezePosition = 14,
-        FreezeRotation = 112,
-        FreezeAll = 126
+        FreezeRotationY = 32
     }
 
     public class Rigidbody : Component
@@ -31,20 +23,13 @@ namespace UnityEngine
         public Vector3 angularVelocity { get; set; }
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
-        public float mass { get; set; } = 1f;
         public float angularDrag { get; set; } = 0.05f;
         public RigidbodyConstraints constraints { get; set; }
 
-        public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
-
+        // Unit mass: an impulse changes the velocity by itself, an acceleration over one fixed step.
         public void AddForce(Vector3 force, ForceMode mode)
         {
-            switch (mode)
-            {
-                case ForceMode.Force: m_PendingVelocity += force / mass * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: m_PendingVelocity += force * Time.fixedDeltaTime; break;
-                default: m_PendingVelocity += force / mass; break;
-            }
+            m_PendingVelocity += mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : force;
         }
 
         // One physics step: a joint holds the body until the step's force exceeds its break force.
@@ -56,7 +41,7 @@ namespace UnityEngine
             Joint joint = GetComponent<Joint>();
             if (joint != null)
             {
-                if ((dv * mass / dt).magnitude <= joint.breakForce)
+                if ((dv / dt).magnitude <= joint.breakForce)
                 {
                     velocity = Vector3.zero;
                     return;
@@ -64,12 +49,7 @@ namespace UnityEngine
                 Object.Destroy(joint);
             }
             velocity += dv + (useGravity ? Physics.gravity * dt : Vector3.zero);
-            Vector3 v = velocity;
-            if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
-            if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
-            if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
-            velocity = v;
-            transform.position += v * dt;
+            transform.position += velocity * dt;
             angularVelocity *= 1f / (1f + dt * angularDrag);
             if (angularVelocity.sqrMagnitude > 0f)
             {
