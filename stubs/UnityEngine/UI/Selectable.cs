@@ -10,7 +10,7 @@ namespace UnityEngine.UI
         public bool interactable = true;
 
         // Interactable only if every canvas group above allows it.
-        public virtual bool IsInteractable()
+        public bool IsInteractable()
         {
             if (!interactable) return false;
             for (Transform t = transform; t != null; t = t.parent)
@@ -29,29 +29,16 @@ namespace UnityEngine.UI
         {
         }
 
-        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick
+        public void OnPointerClick(PointerEventData eventData)
         {
-            get => m_OnClick;
-            set => m_OnClick = value;
+            if (eventData.button == PointerEventData.InputButton.Left) OnSubmit(eventData);
         }
 
-        private void Press()
+        public void OnSubmit(BaseEventData eventData)
         {
-            if (!IsActive() || !IsInteractable()) return;
-            m_OnClick.Invoke();
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            Press();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            Press();
+            if (IsActive() && IsInteractable()) onClick.Invoke();
         }
     }
 
@@ -77,21 +64,14 @@ namespace UnityEngine.UI
             }
         }
 
-        private void InternalToggle()
+        public void OnPointerClick(PointerEventData eventData)
         {
-            if (!IsActive() || !IsInteractable()) return;
-            isOn = !isOn;
+            if (eventData.button == PointerEventData.InputButton.Left) OnSubmit(eventData);
         }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
+        public void OnSubmit(BaseEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            InternalToggle();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            InternalToggle();
+            if (IsActive() && IsInteractable()) isOn = !isOn;
         }
     }
 
