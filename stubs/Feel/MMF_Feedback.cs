@@ -6,7 +6,6 @@ namespace MoreMountains.Feedbacks
     [Serializable]
     public abstract class MMF_Feedback
     {
-        public bool Active = true;
         public float FeedbackDuration;
 
         public abstract void Play();

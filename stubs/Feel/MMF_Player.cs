@@ -25,10 +25,7 @@ namespace MoreMountains.Feedbacks
             _endTime = Time.time + TotalDuration;
             foreach (MMF_Feedback feedback in FeedbacksList)
             {
-                if (feedback.Active)
-                {
-                    feedback.Play();
-                }
+                feedback.Play();
             }
         }
 

@@ -28,9 +28,6 @@ namespace Tayx.Graphy
         public enum ModuleState
         {
             FULL,
-            TEXT,
-            BASIC,
-            BACKGROUND,
             OFF
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for TMPro.TMP_Text, TextMeshProUGUI, TextMeshPro and their enums (TextMeshPro).
+// Stand-in for TMPro.TMP_Text, TextMeshProUGUI and their enums (TextMeshPro).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -21,9 +21,9 @@ namespace TMPro
 
     public abstract class TMP_Text : MaskableGraphic
     {
-        [SerializeField] protected string m_text = "";
+        [SerializeField] private string m_text = "";
 
-        public virtual string text
+        public string text
         {
             get => m_text;
             set => m_text = value ?? "";
@@ -42,11 +42,6 @@ namespace TMPro
 
     // Text drawn on a canvas.
     public class TextMeshProUGUI : TMP_Text
-    {
-    }
-
-    // Text drawn in the world.
-    public class TextMeshPro : TMP_Text
     {
     }
 }
