@@ -18,10 +18,7 @@ namespace AlraDorHost
             Canvas canvas = MenuBasics("CalibrationCanvas");
             Transform root = canvas.transform;
 
-            var shots = new GameObject("LocalShootingManager");
-            shots.SetActive(false);
-            SetField(shots.AddComponent<LocalShootingManager>(), "shootPointObj", Prefab("Calibration/ShotMarker", () => new GameObject("ShotMarker", typeof(AnalyzableObject))));
-            shots.SetActive(true);
+            LocalShooting("Calibration/ShotMarker", typeof(AnalyzableObject)).gameObject.SetActive(true);
 
             var manager = new GameObject("CalibrationManager");
             manager.SetActive(false);

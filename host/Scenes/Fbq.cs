@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using System.Reflection;
 using AlraDor.Normetix;
-using AlraDor.NormetixCore;
 using Febucci.UI;
 using MoreMountains.Feedbacks;
 using TMPro;
@@ -28,9 +27,7 @@ namespace AlraDorHost
                     course.Add(stage);
                 }
                 SetField(stages, "stages", course);
-                var sound = ScriptableObject.CreateInstance<AudioClipSettingSO>();
-                sound.audio = new AudioClipSettings();
-                SetField(stages, "startEndSound", sound);
+                SetField(stages, "startEndSound", SilentSound());
                 FieldInfo heights = typeof(FbqStageHandler).GetField("spawnHeightsSO", BindingFlags.Instance | BindingFlags.NonPublic);
                 var heightsSO = ScriptableObject.CreateInstance(heights.FieldType);
                 SetField(heightsSO, "worldHeight", new List<float> { 1.5f, 1.5f });

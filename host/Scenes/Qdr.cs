@@ -51,7 +51,8 @@ namespace AlraDorHost
             return queue;
         }
 
-        private static AudioClipSettingSO QdrSound()
+        // A sound asset with a blank clip.
+        public static AudioClipSettingSO SilentSound()
         {
             var sound = ScriptableObject.CreateInstance<AudioClipSettingSO>();
             sound.audio = new AudioClipSettings();
@@ -77,7 +78,7 @@ namespace AlraDorHost
             }
             QdrTarget target = go.AddComponent<QdrCowboyTarget>();
             SetField(target, "aimRig", go.AddComponent<Rig>());
-            SetField(target, "shootSound", QdrSound());
+            SetField(target, "shootSound", SilentSound());
             SetField(target, "muzzleFlashObject", Prefab("Drill/Blank", () => new GameObject("Blank")));
             SetField(target, "muzzleFlashParent", Point("Muzzle", new Vector3(0.3f, 1.2f, -0.2f), go.transform).transform);
             SetField(target, "ragdoll", ragdoll);

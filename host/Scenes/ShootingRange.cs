@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using AlraDor.Independent;
 using AlraDor.Normetix;
 using AlraDor.NormetixCore;
-using AlraDor.Utility;
 using Cinemachine;
-using TMPro;
 using UnityEngine;
 
 namespace AlraDorHost
@@ -19,8 +17,6 @@ namespace AlraDorHost
         {
             MainCamera(new Vector3(0f, 1.5f, -10f));
             Canvas canvas = MenuBasics("Canvas");
-            List<AudioClipSettingSO> sounds = SoundManager.Instance.Data.shootSounds;
-            while (sounds.Count < 2) sounds.Add(sounds[0]);
             var wall = new GameObject("Backstop");
             wall.transform.position = new Vector3(0f, 1.5f, 45f);
             wall.AddComponent<BoxCollider>().size = new Vector3(200f, 100f, 0.1f);
@@ -64,10 +60,7 @@ namespace AlraDorHost
             SetField(analysisManager, "_centerPointObject", Prefab("Range/CenterPoint", () => new GameObject("CenterPoint")));
             SetField(analysisManager, "_hitLine", Prefab("Range/HitLine", () => new GameObject("HitLine")));
 
-            var shooting = new GameObject("LocalShootingManager");
-            shooting.SetActive(false);
-            var local = shooting.AddComponent<LocalShootingManager>();
-            SetField(local, "shootPointObj", Prefab("Range/ShotMarker", () => new GameObject("ShotMarker", typeof(AnalyzableObject))));
+            LocalShootingManager local = LocalShooting("Range/ShotMarker", typeof(AnalyzableObject));
 
             var known = new List<Component> { manager, analysisManager, panel, settingsUI, analysisUI, countdown, performance, local };
             foreach (ViewBase view in canvas.GetComponentsInChildren<ViewBase>(true)) Wire(view, known);
@@ -75,7 +68,7 @@ namespace AlraDorHost
             go.SetActive(true);
             analysis.SetActive(true);
             canvas.gameObject.SetActive(true);
-            shooting.SetActive(true);
+            local.gameObject.SetActive(true);
         }
 
         private static ShootingRangeSettings RangeSettings(ShrTargetSO[] targets, Transform spawn)
