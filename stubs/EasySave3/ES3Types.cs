@@ -30,11 +30,8 @@ namespace ES3Types
 
     public class ES3ArrayType : ES3Type
     {
-        public ES3Type elementType;
-
         public ES3ArrayType(Type type, ES3Type elementType) : base(type)
         {
-            this.elementType = elementType;
         }
     }
 }
@@ -44,11 +41,8 @@ namespace ES3Internal
     [AttributeUsage(AttributeTargets.Class)]
     public class ES3PropertiesAttribute : Attribute
     {
-        public readonly string[] members;
-
         public ES3PropertiesAttribute(params string[] members)
         {
-            this.members = members;
         }
     }
 

@@ -5,13 +5,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
+    public sealed class Coroutine
     {
-    }
-
-    public sealed class Coroutine : YieldInstruction
-    {
-        internal readonly IEnumerator m_Routine;
         private readonly MonoBehaviour m_Owner;
         private readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         private object m_Wait;
@@ -22,7 +17,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_Owner = owner;
-            m_Routine = routine;
             m_Stack.Push(routine);
         }
 
@@ -87,7 +81,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float m_Seconds;
 
@@ -97,7 +91,7 @@ namespace UnityEngine
         }
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         public bool isDone { get; private set; }
 

@@ -28,12 +28,9 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => Values[key] = (double)value;
         public static void SetString(string key, string value) => Values[key] = value;
 
-        public static int GetInt(string key) => GetInt(key, 0);
-        public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out object v) && v is long l ? (int)l : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => Values.TryGetValue(key, out object v) && v is double d ? (float)d : defaultValue;
-        public static string GetString(string key) => GetString(key, "");
-        public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+        public static int GetInt(string key) => Values.TryGetValue(key, out object v) && v is long l ? (int)l : 0;
+        public static float GetFloat(string key) => Values.TryGetValue(key, out object v) && v is double d ? (float)d : 0f;
+        public static string GetString(string key) => Values.TryGetValue(key, out object v) && v is string s ? s : "";
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) => Values.Remove(key);

@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         ExclusiveFullScreen = 0,
         FullScreenWindow = 1,
-        MaximizedWindow = 2,
         Windowed = 3
     }
 
