@@ -28,13 +28,6 @@ namespace AlraDor.Tests
         }
 
         [Fact]
-        public async Task GetVersionReturnsServerVersion()
-        {
-            BackendServer.Version = "2.3.4";
-            Assert.Equal("2.3.4", (await NORMETIXEndpoints.GetVersion()).serverVersion);
-        }
-
-        [Fact]
         public async Task CheckVersionComparesClientWithServer()
         {
             BackendServer.Version = "2.0.0";

@@ -16,6 +16,7 @@ using Tayx.Graphy;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
+using static AlraDor.Tests.CoreTests;
 using Object = UnityEngine.Object;
 
 namespace AlraDor.Tests
@@ -24,8 +25,6 @@ namespace AlraDor.Tests
     public class IndependentTests
     {
         private static string Text(string name) => Object.FindObjectsOfType<TMP_Text>().First(t => t.name == name).text;
-
-        private static T Find<T>(string name) where T : Component => Object.FindObjectsOfType<T>(true).First(c => c.name == name);
 
         private static bool Shown(string view) => Find<CanvasGroup>(view).alpha == 1f;
 
