@@ -50,17 +50,13 @@ namespace AlraDorHost
             ["UI/ConfirmationWindow"] = ConfirmationWindowPrefab,
             ["UI/Popup_Canvas"] = () => ScreenCanvas("Popup_Canvas").gameObject,
             ["UI/Popup"] = () => UIObject<TextMeshProUGUI>("Popup", new Vector2(1200f, 200f)).gameObject,
-            ["Leaderboard/APT"] = () => LeaderBoard("APT"),
-            ["Leaderboard/FLT"] = () => LeaderBoard("FLT"),
-            ["Leaderboard/RRT"] = () => LeaderBoard("RRT"),
-            ["Leaderboard/SEL"] = () => LeaderBoard("SEL"),
-            ["Leaderboard/SPS"] = () => LeaderBoard("SPS"),
-            ["Leaderboard/CTS"] = () => LeaderBoard("CTS"),
-            ["Leaderboard/CAS"] = () => LeaderBoard("CAS"),
-            ["Leaderboard/CQB1"] = () => LeaderBoard("CQB1"),
-            ["Leaderboard/CQB2"] = () => LeaderBoard("CQB2"),
-            ["Leaderboard/QDR"] = () => LeaderBoard("QDR"),
         };
+
+        // Resources Leaderboard/<key>, one per leaderboard key (runs after every partial file's field initializers).
+        static Registry()
+        {
+            foreach (string key in LeaderBoardKeys) Prefabs["Leaderboard/" + key] = () => LeaderBoard(key);
+        }
 
         // An overlay canvas covering the screen (its world units are pixels).
         public static Canvas ScreenCanvas(string name)

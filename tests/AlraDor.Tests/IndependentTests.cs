@@ -17,6 +17,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
 using static AlraDor.Tests.CoreTests;
+using static AlraDor.Tests.MenuTests;
 using Object = UnityEngine.Object;
 
 namespace AlraDor.Tests
@@ -24,8 +25,6 @@ namespace AlraDor.Tests
     [Collection("Engine")]
     public class IndependentTests
     {
-        private static string Text(string name) => Object.FindObjectsOfType<TMP_Text>().First(t => t.name == name).text;
-
         private static bool Shown(string view) => Find<CanvasGroup>(view).alpha == 1f;
 
         [Fact]

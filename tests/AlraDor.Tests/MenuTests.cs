@@ -17,7 +17,7 @@ namespace AlraDor.Tests
     [Collection("Engine")]
     public class MenuTests
     {
-        private static string Text(string name) => Object.FindObjectsOfType<TMP_Text>().First(t => t.name == name).text;
+        internal static string Text(string name) => Object.FindObjectsOfType<TMP_Text>().First(t => t.name == name).text;
 
         private static bool Shown(string view) => Object.FindObjectsOfType<ViewBase>().First(v => v.name == view).cg.alpha == 1f;
 
