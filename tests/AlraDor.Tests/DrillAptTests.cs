@@ -71,13 +71,15 @@ namespace AlraDor.Tests
 
         private static List<AptTarget> Active => Object.FindObjectsOfType<AptTarget>().Where(t => t.IsActivated).ToList();
 
-        // Shoots every target as it appears until the round ends; one miss beside them first.
-        private static void ShootRound(Host host)
+        // Shoots every target as it appears until the round ends, each shown to seen before its shot; one
+        // miss beside them first unless told otherwise.
+        private static void ShootRound(Host host, bool missFirst = true, System.Action<AptTarget> seen = null)
         {
             Assert.True(host.RunUntil(() => Manager.IsActive, 3f));
-            Drill.Click(host, new Vector3(0f, 3f, 7f));
+            if (missFirst) Drill.Click(host, new Vector3(0f, 3f, 7f));
             for (int i = 0; i < 30 && host.RunUntil(() => !Manager.IsActive || Active.Count > 0, 3f) && Manager.IsActive; i++)
             {
+                seen?.Invoke(Active[0]);
                 Drill.Click(host, Active[0].transform.position);
             }
         }
@@ -139,13 +141,8 @@ namespace AlraDor.Tests
                 Drill.Widget<SliderManager>("clrSpawnDelay").mainSlider.value = 0.2f;
                 Drill.Widget<SliderManager>("clrImpostorSpawnChance").mainSlider.value = 50;
                 host.Execute("press startGameBtn");
-                Assert.True(host.RunUntil(() => Manager.IsActive, 3f));
                 int decoys = 0;
-                for (int i = 0; i < 30 && host.RunUntil(() => !Manager.IsActive || Active.Count > 0, 3f) && Manager.IsActive; i++)
-                {
-                    if (Active[0].isImpostor) decoys++;
-                    Drill.Click(host, Active[0].transform.position);
-                }
+                ShootRound(host, false, t => decoys += t.isImpostor ? 1 : 0);
                 Assert.True(host.RunUntil(Drill.Shown<AptPostGameAnalysisUIManager>, 2f));
                 Assert.Equal(3, Data.totalHits + decoys);
                 Assert.Equal(decoys, Data.totalShotsMissed);
