@@ -8,8 +8,6 @@ namespace UnityEngine.EventSystems
         // The enabled raycasters, which EventSystem.RaycastAll asks in turn.
         internal static readonly List<BaseRaycaster> s_Active = new List<BaseRaycaster>();
 
-        public abstract Camera eventCamera { get; }
-
         // Raycasters with a higher priority are in front of all results of lower ones.
         public virtual int sortOrderPriority => int.MinValue;
 

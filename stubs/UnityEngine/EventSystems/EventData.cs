@@ -33,7 +33,6 @@ namespace UnityEngine.EventSystems
     {
         public GameObject gameObject;
         public BaseRaycaster module;
-        public float distance;
         public float index;
         public int depth;
         public int sortingOrder;

@@ -45,7 +45,6 @@ namespace UnityEngine.EventSystems
                 return rhs.module.sortOrderPriority.CompareTo(lhs.module.sortOrderPriority);
             if (lhs.sortingOrder != rhs.sortingOrder) return rhs.sortingOrder.CompareTo(lhs.sortingOrder);
             if (lhs.module == rhs.module && lhs.depth != rhs.depth) return rhs.depth.CompareTo(lhs.depth);
-            if (lhs.distance != rhs.distance) return lhs.distance.CompareTo(rhs.distance);
             return lhs.index.CompareTo(rhs.index);
         }
     }

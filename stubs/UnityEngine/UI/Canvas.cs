@@ -4,7 +4,6 @@ namespace UnityEngine
     public enum RenderMode
     {
         ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
         WorldSpace = 2
     }
 
@@ -13,6 +12,5 @@ namespace UnityEngine
         // An overlay canvas's world coordinates are screen pixels.
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         public int sortingOrder;
-        public Camera worldCamera;
     }
 }

@@ -9,18 +9,6 @@ namespace UnityEngine.UI
     {
         private Canvas canvas => GetComponent<Canvas>();
 
-        // No camera for an overlay canvas (its coordinates are screen pixels).
-        public override Camera eventCamera
-        {
-            get
-            {
-                Canvas c = canvas;
-                if (c == null || c.renderMode == RenderMode.ScreenSpaceOverlay) return null;
-                if (c.renderMode == RenderMode.ScreenSpaceCamera && c.worldCamera == null) return null;
-                return c.worldCamera != null ? c.worldCamera : Camera.main;
-            }
-        }
-
         public override int sortOrderPriority
         {
             get
@@ -38,20 +26,18 @@ namespace UnityEngine.UI
             if (c == null || !c.enabled) return;
             List<Graphic> drawn = new List<Graphic>();
             Collect(c.transform, c, drawn);
-            Camera cam = eventCamera;
+            // An overlay canvas's coordinates are screen pixels: no camera.
             Vector2 point = eventData.position;
             for (int depth = drawn.Count - 1; depth >= 0; depth--)
             {
                 Graphic g = drawn[depth];
                 if (!g.raycastTarget || g.rectTransform == null) continue;
-                if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, point, cam)) continue;
-                if (!g.Raycast(point, cam)) continue;
-                float distance = cam == null ? 0f : Vector3.Distance(cam.transform.position, g.transform.position);
+                if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, point, null)) continue;
+                if (!g.Raycast(point, null)) continue;
                 resultAppendList.Add(new RaycastResult
                 {
                     gameObject = g.gameObject,
                     module = this,
-                    distance = distance,
                     index = resultAppendList.Count,
                     depth = depth,
                     sortingOrder = c.sortingOrder
