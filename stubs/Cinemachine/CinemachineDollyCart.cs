@@ -7,9 +7,7 @@ namespace Cinemachine
     {
         public enum UpdateMethod
         {
-            Update,
-            FixedUpdate,
-            LateUpdate
+            Update
         }
 
         public CinemachinePathBase m_Path;
