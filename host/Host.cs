@@ -9,11 +9,13 @@ using System.Text;
 using System.Threading;
 using AlraDor;
 using AlraDor.API;
+using Michsky.MUIP;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 
@@ -119,11 +121,11 @@ namespace AlraDorHost
                     SimpleFileBrowser.FileBrowser.NextAnswer = w.Length > 1 ? line.Trim().Substring(4).Trim() : null;
                     break;
                 case "type":
-                    foreach (TMP_InputField field in Object.FindObjectsOfType<TMP_InputField>().Where(f => f.name == w[1])) field.text = w.Length > 2 ? string.Join(" ", w.Skip(2)) : "";
+                    SetWidget(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : "");
                     Frame();
                     break;
                 case "hold":
-                    InputHost.SetActionValue(w[1], w.Length > 2 ? Number(w, 2) : 1f);
+                    InputHost.SetActionValue(w[1], w.Length > 4 ? new Vector3(Number(w, 2), Number(w, 3), Number(w, 4)) : w.Length > 3 ? new Vector2(Number(w, 2), Number(w, 3)) : (object)(w.Length > 2 ? Number(w, 2) : 1f));
                     break;
                 case "print":
                     Console.Write(Print());
@@ -138,12 +140,51 @@ namespace AlraDorHost
             return !Quitting;
         }
 
-        // Submits every button (uGUI or MUIP) on the active objects of that name, as a press does.
+        // The components on the screen's objects of that name.
+        private static List<Component> OnScreen(string name) => Object.FindObjectsOfType<Component>().Where(c => c.name == name && Shown(c)).ToList();
+
+        // A view hidden by its canvas group (alpha 0) is not on the screen.
+        private static bool Shown(Component c) => !c.GetComponentsInParent<CanvasGroup>().Any(g => g.alpha == 0f);
+
+        // Submits every button (uGUI or MUIP) on the screen's objects of that name, as a press does.
         private static void Press(string name)
         {
-            var buttons = Object.FindObjectsOfType<Component>().Where(c => c.name == name).OfType<ISubmitHandler>().ToList();
+            var buttons = OnScreen(name).OfType<ISubmitHandler>().ToList();
             if (buttons.Count == 0) Console.WriteLine($"No active button named {name}.");
-            foreach (ISubmitHandler button in buttons) button.OnSubmit(new BaseEventData(EventSystem.current));
+            foreach (ISubmitHandler button in buttons) EngineHost.Raise((Action)(() => button.OnSubmit(new BaseEventData(EventSystem.current))));
+        }
+
+        // Sets the screen's widgets of that name as a user does, raising their events: an input field's
+        // text (then the edit ends), a slider's value, a selector's or dropdown's item index.
+        private static void SetWidget(string name, string value)
+        {
+            var widgets = OnScreen(name).Where(c => c is TMP_InputField || c is Slider || c is HorizontalSelector || c is CustomDropdown).ToList();
+            if (widgets.Count == 0) Console.WriteLine($"No active field, slider, selector or dropdown named {name}.");
+            foreach (Component widget in widgets)
+            {
+                EngineHost.Raise((Action)(() =>
+                {
+                    switch (widget)
+                    {
+                        case TMP_InputField field:
+                            field.text = value;
+                            field.onEndEdit.Invoke(field.text);
+                            break;
+                        case Slider slider:
+                            slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+                            break;
+                        case HorizontalSelector selector:
+                            selector.index = int.Parse(value);
+                            selector.UpdateUI();
+                            selector.onValueChanged.Invoke(selector.index);
+                            break;
+                        case CustomDropdown dropdown:
+                            dropdown.ChangeDropdownInfo(int.Parse(value));
+                            dropdown.onValueChanged.Invoke(dropdown.selectedItemIndex);
+                            break;
+                    }
+                }));
+            }
         }
 
         private static void Report(bool found, string action)
@@ -193,9 +234,7 @@ namespace AlraDorHost
 
         private static string Describe(Component c)
         {
-            if (c is Behaviour b && !b.enabled) return null;
-            // A view hidden by its canvas group (alpha 0) is not on the screen.
-            if (c.GetComponentsInParent<CanvasGroup>().Any(g => g.alpha == 0f)) return null;
+            if (c is Behaviour b && !b.enabled || !Shown(c)) return null;
             if (c is TMP_Text text) return $"text {c.name}: \"{text.text}\"";
             return c is ISubmitHandler ? $"button {c.name}" : null;
         }
@@ -210,18 +249,15 @@ namespace AlraDorHost
 
         public static int Main(string[] args)
         {
-            string url = Environment.GetEnvironmentVariable("ALRADOR_API_URL");
-            if (!string.IsNullOrEmpty(url))
+            string url = Backend.BackendServer.Address;
+            APIConfig.ChangeURL(url);
+            try
             {
-                APIConfig.ChangeURL(url);
-                try
-                {
-                    Backend.BackendServer.Start(url);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogWarning("Backend stand-in not started: " + e.Message);
-                }
+                Backend.BackendServer.Start(url);
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning("Backend stand-in not started: " + e.Message);
             }
             using (var host = new Host(args.Length > 0 ? args[0] : "0"))
             {

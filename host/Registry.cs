@@ -85,7 +85,12 @@ namespace AlraDorHost
         public static void BuildScene(int index)
         {
             if (Scenes.TryGetValue(index, out Action build)) build();
-            else Debug.LogWarning($"No builder for scene {index} ({SceneNames[index]}); it is empty.");
+            else
+            {
+                // A scene with no code here holds only the scene loader, whose hotkey returns to the main menu.
+                Debug.LogWarning($"No builder for scene {index} ({SceneNames[index]}); it is empty.");
+                SceneLoader();
+            }
         }
 
         public static Camera MainCamera(Vector3 position)

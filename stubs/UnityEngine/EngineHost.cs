@@ -211,6 +211,24 @@ namespace UnityEngine
             }
         }
 
+        // Calls each handler of an event the engine raises (scene events, input callbacks, UI events): an
+        // exception from one is logged and the others still run.
+        public static void Raise(Delegate handlers, params object[] args)
+        {
+            if (handlers == null) return;
+            foreach (Delegate handler in handlers.GetInvocationList())
+            {
+                try
+                {
+                    handler.DynamicInvoke(args);
+                }
+                catch (TargetInvocationException e)
+                {
+                    Debug.LogException(e.InnerException);
+                }
+            }
+        }
+
         // Calls a message by name, found on the object's class or the nearest base class declaring one.
         internal static object Call(MonoBehaviour target, string message)
         {

@@ -52,11 +52,6 @@ namespace AlraDor.Tests
                 Assert.Equal(120, Application.targetFrameRate);
                 Assert.NotNull(SettingsManager.Data);
 
-                Find<UnityEngine.UI.Toggle>("haveReadToggle").isOn = true;
-                host.Execute("press agreeBTN");
-                Assert.True(EndUserAgreement.AgreedToEULA);
-                Assert.Equal(EndUserAgreement.EULA_AGREED, PlayerPrefs.GetInt(EndUserAgreement.EULA_KEY));
-
                 StatisticsSaveSystem.Initialize();
                 string stats = GenericSaveSystem.GetPath(@"Stats\statistics.txt");
                 ES3.DeleteFile(stats);
@@ -65,6 +60,13 @@ namespace AlraDor.Tests
                 Assert.True(ES3.FileExists(stats));
 
                 host.Execute("press hideWarningBTN");
+                Assert.True(Shown("EULA"));
+                host.Execute("press agreeBTN");
+                Assert.False(EndUserAgreement.AgreedToEULA);
+                host.Execute("press haveReadToggle");
+                host.Execute("press agreeBTN");
+                Assert.True(EndUserAgreement.AgreedToEULA);
+                Assert.Equal(EndUserAgreement.EULA_AGREED, PlayerPrefs.GetInt(EndUserAgreement.EULA_KEY));
                 Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 3f));
                 Assert.NotNull(Object.FindObjectOfType<GameHandler>());
                 Assert.NotNull(ShootingHandler.Instance);

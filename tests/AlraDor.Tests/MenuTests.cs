@@ -74,6 +74,7 @@ namespace AlraDor.Tests
         {
             using (var host = new Host("MainMenu"))
             {
+                host.Frame();
                 host.Execute("press showSettings");
                 Assert.Equal("Range 1 version: 1.0.0", Text("versionText"));
                 Assert.Equal("NORMETIX Hub not connected", Text("consoleConnectedText"));
@@ -154,6 +155,7 @@ namespace AlraDor.Tests
         {
             using (var host = new Host("MainMenu"))
             {
+                host.Frame();
                 host.Execute("press loadCalibration");
                 Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 2, 2f));
                 InputHost.TriggerAction("LoadMainMenu");
@@ -164,6 +166,7 @@ namespace AlraDor.Tests
                 InputHost.SetActionValue("Control", 0f);
                 Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 2f));
                 LoadingScreen loading = Object.FindObjectOfType<LoadingScreen>();
+                host.Frame();
                 host.Execute("press aptBTN");
                 Assert.Equal("AptDrill", loading.titleObj.text);
                 Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 4, 2f));
@@ -175,6 +178,7 @@ namespace AlraDor.Tests
         {
             using (var host = new Host("MainMenu"))
             {
+                host.Frame();
                 ScoreBoardManager.ClearCategory("RRT", 2);
                 var board = new ScoreBoardManager.LeaderBoard("RRT", true, false, 2, true);
                 board.RegisterNewRecord("Slow", 20.5f, 10f, ScoreBoardManager.ScoreboardCategory.Time);

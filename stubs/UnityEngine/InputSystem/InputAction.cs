@@ -49,8 +49,8 @@ namespace UnityEngine.InputSystem
         internal void Press()
         {
             var context = new CallbackContext(this);
-            started?.Invoke(context);
-            performed?.Invoke(context);
+            EngineHost.Raise(started, context);
+            EngineHost.Raise(performed, context);
         }
 
         public struct CallbackContext

@@ -51,8 +51,8 @@ namespace UnityEngine.SceneManagement
 
         internal static void RaiseLoaded(Scene old, Scene loaded)
         {
-            activeSceneChanged?.Invoke(old, loaded);
-            sceneLoaded?.Invoke(loaded, LoadSceneMode.Single);
+            EngineHost.Raise(activeSceneChanged, old, loaded);
+            EngineHost.Raise(sceneLoaded, loaded, LoadSceneMode.Single);
         }
     }
 
