@@ -1,5 +1,5 @@
-// Scene 0, the loader: the core services kept for the whole run, the seizure warning that gates the
-// main menu, and the end-user agreement.
+// Scene 0, the loader: the core services kept for the whole run, the program's start-up (analytics),
+// the seizure warning that gates the main menu, and the end-user agreement.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -7,6 +7,7 @@ using AlraDor.Independent;
 using AlraDor.Normetix;
 using AlraDor.NormetixCore;
 using Michsky.MUIP;
+using Normetix.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -37,6 +38,7 @@ namespace AlraDorHost
 
             new GameObject("EndUserAgreement").AddComponent<EndUserAgreement>();
             new GameObject("LoaderManager").AddComponent<LoaderManager>();
+            new GameObject("StartupManager").AddComponent<StartupManager>();
         }
 
         // SoundManager keeps its object for the whole run, so the other services of the run, the settings
@@ -54,6 +56,7 @@ namespace AlraDorHost
             }
             SetField(core.AddComponent<SoundManager>(), "_soundData", sounds);
             core.AddComponent<GameHandler>();
+            core.AddComponent<GameEventCaller>();
             core.AddComponent<ShootingHandler>();
             var capture = new GameObject("CaptureCamera");
             capture.AddComponent<Camera>();

@@ -158,19 +158,21 @@ namespace AlraDor.Tests
         [Fact]
         public void GameEventCallerRaisesStartAndQuit()
         {
+            host.Dispose();
             int starts = 0, quits = 0;
             GameEventCaller.OnGameEvent onStart = () => starts++, onQuit = () => quits++;
             GameEventCaller.e_OnApplicationStart += onStart;
             GameEventCaller.e_OnApplicationQuit += onQuit;
             try
             {
-                new GameObject("events").AddComponent<GameEventCaller>();
-                host.Frame();
-                host.Frame();
-                Assert.Equal(1, starts);
-                Assert.Equal(0, quits);
-                Assert.False(host.Execute("quit"));
-                host.Dispose();
+                using (var started = new Host())
+                {
+                    started.Frame();
+                    started.Frame();
+                    Assert.Equal(1, starts);
+                    Assert.Equal(0, quits);
+                    Assert.False(started.Execute("quit"));
+                }
                 Assert.Equal(1, quits);
             }
             finally

@@ -150,7 +150,7 @@ namespace AlraDor.Independent
             {
                 if (instance.views[i] is T tView)
                 {
-                    if (currentTopView != null)
+                    if (currentTopView != null && currentTopView != tView)
                     {
                         // An overlay leaves the view under it visible.
                         if (!tView.IsOverlay) currentTopView.Hide();
