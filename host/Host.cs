@@ -125,7 +125,8 @@ namespace AlraDorHost
                     Frame();
                     break;
                 case "hold":
-                    InputHost.SetActionValue(w[1], w.Length > 4 ? new Vector3(Number(w, 2), Number(w, 3), Number(w, 4)) : w.Length > 3 ? new Vector2(Number(w, 2), Number(w, 3)) : (object)(w.Length > 2 ? Number(w, 2) : 1f));
+                    object held = w.Length > 4 ? new Vector3(Number(w, 2), Number(w, 3), Number(w, 4)) : w.Length > 3 ? new Vector2(Number(w, 2), Number(w, 3)) : (object)(w.Length > 2 ? Number(w, 2) : 1f);
+                    InputHost.SetActionValue(w[1], held.Equals(0f) ? null : held);
                     break;
                 case "print":
                     Console.Write(Print());

@@ -28,14 +28,14 @@ namespace AlraDor.Tests
         public void EachPageSavesItsValueTheNextStartLoadsItAndDefaultsRestoreAll()
         {
             ES3.DeleteFile(GenericSaveSystem.GetPath(SettingsManager.FULL_PATH));
-            using (Start())
+            using (Host host = Start())
             {
-                Find<Toggle>("GeneralSettingsManager_hitsVisibleToggle").isOn = false;
-                Find<Slider>("SoundSettings_masterVolume").value = 35f;
-                Find<CustomDropdown>("RenderingSettingsManager_qualityLevelDR").onValueChanged.Invoke(0);
-                Find<Toggle>("RenderingSettingsManager_fScreenMode").isOn = false;
-                Find<Slider>("DimensionsSettingsManager_widthSlider").value = 300f;
-                Find<HorizontalSelector>("DizzyModeSettingsManager_cameraShakeIntensitySelector").NextItem();
+                host.Execute("press GeneralSettingsManager_hitsVisibleToggle");
+                host.Execute("type SoundSettings_masterVolume 35");
+                host.Execute("type RenderingSettingsManager_qualityLevelDR 0");
+                host.Execute("press RenderingSettingsManager_fScreenMode");
+                host.Execute("type DimensionsSettingsManager_widthSlider 300");
+                host.Execute("type DizzyModeSettingsManager_cameraShakeIntensitySelector 2");
                 Assert.Equal(QualitySettings.count - 1, QualitySettings.GetQualityLevel());
                 Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
             }

@@ -186,9 +186,16 @@ namespace AlraDor.Tests
                     host.Execute("action ResetRotation");
                     host.Execute("action CaptureMode");
                     Assert.True(CinematicsManager.CinematicsModeActive);
-                    Assert.Contains(Object.FindObjectsOfType<Camera>(), c => c.name == "CaptureCamera(Clone)");
+                    Transform capture = Object.FindObjectsOfType<Camera>().First(c => c.name == "CaptureCamera(Clone)").transform;
+                    Vector3 start = capture.position;
                     host.Execute("action LockTimeScale");
                     Assert.Equal(0f, Time.timeScale);
+                    host.Execute("hold CinematicsCamMovement 0 0 1");
+                    host.Execute("hold CinematicsCamRotation 0 1");
+                    host.Run(0.2f);
+                    host.Execute("hold CinematicsCamMovement 0 0 0");
+                    host.Execute("hold CinematicsCamRotation 0");
+                    Assert.True(capture.position.z > start.z && capture.eulerAngles.y > 0f);
                     Drill.Click(host, target.transform.position);
                     Assert.Empty(target.hitObjects);
                     host.Execute("action LockTimeScale");

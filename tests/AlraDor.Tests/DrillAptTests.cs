@@ -6,7 +6,6 @@ using AlraDor.Independent;
 using AlraDor.Normetix;
 using AlraDor.Normetix.AppearingTargets;
 using AlraDorHost;
-using Michsky.MUIP;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -53,7 +52,7 @@ namespace AlraDor.Tests
         public static void EnterName(Host host, string name)
         {
             Assert.True(host.RunUntil(() => Object.FindObjectOfType<ScoreBoardNameSelectionManager>() != null, 3f));
-            Widget<TMP_InputField>("inputField").text = name;
+            host.Execute("type inputField " + name);
             host.Execute("press saveBtn");
             Assert.True(host.RunUntil(Shown<ScoreBoardUIManager>, 2f));
             host.Execute("press continueButton");
@@ -91,13 +90,11 @@ namespace AlraDor.Tests
             using (Host host = Drill.Start(4))
             {
                 int played = Drill.Stat("APT_TimesPlayed");
-                var difficulty = Drill.Widget<HorizontalSelector>("difficultySelector");
-                difficulty.PreviousItem();
+                host.Execute("type difficultySelector 1");
                 Assert.Equal("Easy", Drill.Text("difficultySelectorLabel"));
-                Drill.Widget<SliderManager>("targetLimiterSlider").mainSlider.value = 4;
+                host.Execute("type targetLimiterSlider 4");
                 Assert.Equal("Custom", Drill.Text("difficultySelectorLabel"));
-                difficulty.NextItem();
-                difficulty.NextItem();
+                host.Execute("type difficultySelector 2");
                 Assert.Equal(DrillDifficulty.Normal, Manager.config.drillDifficulty);
                 Assert.Equal(0f, Manager.config.normDelay);
 
@@ -126,10 +123,9 @@ namespace AlraDor.Tests
         {
             using (Host host = Drill.Start(4))
             {
-                var mode = Drill.Widget<HorizontalSelector>("gameModeSelector");
-                Drill.Widget<SliderManager>("targetLimiterSlider").mainSlider.value = 3;
-                Drill.Widget<SliderManager>("multiTargetDelaySlider").mainSlider.value = 0.2f;
-                mode.NextItem();
+                host.Execute("type targetLimiterSlider 3");
+                host.Execute("type multiTargetDelaySlider 0.2");
+                host.Execute("type gameModeSelector 1");
                 Assert.Equal(AptManager.AptGameMode.MultiTarget, Manager.config.gameMode);
                 host.Execute("press startGameBtn");
                 ShootRound(host);
@@ -137,9 +133,9 @@ namespace AlraDor.Tests
                 Assert.Equal(3, Data.totalHits);
 
                 host.Execute("press reconfigureBtn");
-                mode.NextItem();
-                Drill.Widget<SliderManager>("clrSpawnDelay").mainSlider.value = 0.2f;
-                Drill.Widget<SliderManager>("clrImpostorSpawnChance").mainSlider.value = 50;
+                host.Execute("type gameModeSelector 2");
+                host.Execute("type clrSpawnDelay 0.2");
+                host.Execute("type clrImpostorSpawnChance 50");
                 host.Execute("press startGameBtn");
                 int decoys = 0;
                 ShootRound(host, false, t => decoys += t.isImpostor ? 1 : 0);

@@ -1,7 +1,6 @@
 using System.Linq;
 using AlraDor.Normetix;
 using AlraDorHost;
-using Michsky.MUIP;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -21,9 +20,9 @@ namespace AlraDor.Tests
             using (Host host = Drill.Start(11))
             {
                 int misses = Drill.Stat("CAS_TotalMisses");
-                Drill.Widget<SliderManager>("targetCountSlider").mainSlider.value = 2;
-                Drill.Widget<SliderManager>("enduranceSlider").mainSlider.value = 2;
-                Drill.Widget<CustomToggle>("enablePenalties").toggleObject.isOn = true;
+                host.Execute("type targetCountSlider 2");
+                host.Execute("type enduranceSlider 2");
+                host.Execute("press enablePenalties");
                 Assert.Equal("Custom", Drill.Text("difficultySelectorLabel"));
 
                 host.Execute("action StartGame");

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AlraDor.Normetix;
 using AlraDorHost;
-using Michsky.MUIP;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -28,8 +27,8 @@ namespace AlraDor.Tests
             using (var host = Drill.Start(8))
             {
                 won = Drill.Stat("MPC_Player2TimesWon");
-                Drill.Widget<SliderManager>("numberOfShootsSlider").mainSlider.value = 2;
-                Drill.Widget<SliderManager>("targetDistanceSlider").mainSlider.value = 4;
+                host.Execute("type numberOfShootsSlider 2");
+                host.Execute("type targetDistanceSlider 4");
                 host.Execute("press startGameBtn");
                 host.Run(0.3f);
                 Assert.Equal("1", Drill.Text("player1Countdown"));

@@ -1,7 +1,6 @@
 using System.IO;
 using AlraDor.Normetix;
 using AlraDorHost;
-using Michsky.MUIP;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -25,7 +24,7 @@ namespace AlraDor.Tests
             using (Host host = Drill.Start(12))
             {
                 int played = Drill.Stat("QDR_TimesPlayed");
-                while (Manager.config.drillDifficulty != DrillDifficulty.Easy) Drill.Widget<HorizontalSelector>("difficultySelector").NextItem();
+                host.Execute("type difficultySelector 1");
                 Assert.Equal(0, Manager.config.timeModeIndex);
                 host.Execute("press startGameBtn");
                 Assert.True(host.RunUntil(() => State == QdrManager.QdrState.OnHold, 5f), State + " " + Manager.IsActive + " " + Drill.Text("difficultySelectorLabel"));
@@ -37,9 +36,10 @@ namespace AlraDor.Tests
                 Assert.Equal("Points: 0", Drill.Text("pointText"));
 
                 // The fast queue (a custom run), with short holds from a fixed seed.
-                Drill.Widget<HorizontalSelector>("timeModeSelector").NextItem();
+                host.Execute("press reconfigureBtn");
+                host.Execute("type timeModeSelector 1");
                 Random.InitState(2175);
-                host.Execute("action Restart");
+                host.Execute("press startGameBtn");
                 Assert.True(host.RunUntil(() => State == QdrManager.QdrState.Shootout, 9f));
                 Drill.Click(host, Body);
                 Assert.Equal("Round: 2", Drill.Text("roundIndicatorText"));

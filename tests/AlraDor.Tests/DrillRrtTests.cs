@@ -1,7 +1,6 @@
 using System.Linq;
 using AlraDor.Normetix;
 using AlraDorHost;
-using Michsky.MUIP;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -22,12 +21,10 @@ namespace AlraDor.Tests
             using (Host host = Drill.Start(7))
             {
                 penalized = Drill.Stat("RRT_TimesPenalized");
-                Drill.Widget<SliderManager>("targetEnduranceSlider").mainSlider.value = 2;
-                Drill.Widget<SliderManager>("targetCountPerRailSlider").mainSlider.value = 2;
-                Drill.Widget<CustomToggle>("rail1ActiveToggle").toggleObject.isOn = true;
-                Drill.Widget<CustomToggle>("rail2ActiveToggle").toggleObject.isOn = true;
-                Drill.Widget<CustomToggle>("rail3ActiveToggle").toggleObject.isOn = false;
-                Drill.Widget<CustomToggle>("enablePenalties").toggleObject.isOn = true;
+                host.Execute("type targetEnduranceSlider 2");
+                host.Execute("type targetCountPerRailSlider 2");
+                host.Execute("press rail3ActiveToggle");
+                host.Execute("press enablePenalties");
                 Assert.Equal(DrillDifficulty.Custom, Manager.config.drillDifficulty);
                 host.Execute("press startGameBtn");
                 Assert.True(host.RunUntil(() => Manager.IsActive, 2f));
@@ -56,7 +53,7 @@ namespace AlraDor.Tests
 
                 host.Execute("press analysisBtn");
                 Assert.Contains("Penalties: 1.00s", Drill.Text("generalDataText"));
-                Object.FindObjectOfType<RrtAnalysisUIManager>().GetComponentsInChildren<HorizontalSelector>().First(s => s.name == "analysisModeSelector").NextItem();
+                host.Execute("type analysisModeSelector 1");
                 host.Execute("press inspectNextBtn");
                 host.Execute("press inspectNextBtn");
                 Assert.Single(Object.FindObjectsOfType<RrtTarget>());

@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using AlraDor.Normetix;
 using AlraDorHost;
-using Michsky.MUIP;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -40,7 +39,7 @@ namespace AlraDor.Tests
             File.Delete(board);
             using (Host host = Drill.Start(6))
             {
-                while (Manager.config.drillDifficulty != DrillDifficulty.Easy) Drill.Widget<HorizontalSelector>("difficultySelector").NextItem();
+                host.Execute("type difficultySelector 1");
                 host.Execute("action StartGame");
                 host.Run(0.3f);
                 Assert.Equal("1", Drill.Text("countdownText"));
@@ -63,10 +62,9 @@ namespace AlraDor.Tests
 
                 host.Execute("press analysisBtn");
                 Assert.Contains("Total misses: 1", Drill.Text("generalDataText"));
-                var analysisUI = Object.FindObjectOfType<RtmAnalysisUIManager>();
                 var preview = (GameObject)Registry.GetField(Registry.GetField(Manager, "analysisManager"), "previewTarget");
                 Assert.Equal(3, preview.GetComponentsInChildren<RtmAnalysisObject>(true).Length);
-                analysisUI.modeSelector.NextItem();
+                host.Execute("type modeSelector 1");
                 Assert.Null(Registry.GetField(Registry.GetField(Manager, "analysisManager"), "previewTarget"));
                 Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
                 host.Execute("press inspectNextBtn");
@@ -75,8 +73,8 @@ namespace AlraDor.Tests
 
                 // Single target mode, started by a shot: one target after the other.
                 host.Execute("action Configuration");
-                Object.FindObjectOfType<RtmConfigurationManager>().GetComponentsInChildren<HorizontalSelector>().First(s => s.name == "modeSelector").NextItem();
-                Drill.Widget<SliderManager>("targetCountSlider").mainSlider.value = 2;
+                host.Execute("type modeSelector 1");
+                host.Execute("type targetCountSlider 2");
                 Assert.Equal(RTMDrillMode.SingleTarget, Manager.config.mode);
                 host.Run(1f); // a shot in the second after a round starts nothing
                 SettingsManager.OnValueChange("shootToStart", true, SettingsManager.SettingType.General);

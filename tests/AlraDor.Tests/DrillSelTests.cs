@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AlraDor.Normetix;
 using AlraDorHost;
-using Michsky.MUIP;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -38,7 +37,7 @@ namespace AlraDor.Tests
         {
             using (var host = Drill.Start(5))
             {
-                Drill.Widget<SliderManager>("waveCountSlider").mainSlider.value = 3;
+                host.Execute("type waveCountSlider 3");
                 host.Execute("press startGameBtn");
                 var firsts = new[] { ShootWave(host, true), ShootWave(host, false), ShootWave(host, false) };
                 Assert.True(firsts.Distinct().Count() > 1);
@@ -52,7 +51,7 @@ namespace AlraDor.Tests
                 Assert.Contains("Average wave time: " + (analysis.data.time / 3).ToString("F2") + "s", Drill.Text("generalDataText"));
                 Assert.Contains("Penalties: 2.00s", Drill.Text("generalDataText"));
                 host.Execute("press nextWave");
-                Drill.Widget<HorizontalSelector>("modeSelector").NextItem();
+                host.Execute("type modeSelector 1");
                 host.Execute("press nextWave");
                 host.Execute("press inspectNextBtn");
                 Assert.Equal("Wave: 3", Drill.Text("analyzedWaveText"));

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using AlraDor.Normetix;
 using AlraDorHost;
-using Michsky.MUIP;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -18,7 +17,7 @@ namespace AlraDor.Tests
             using (var host = Drill.Start(9))
             {
                 var manager = Object.FindObjectOfType<SpsManager>();
-                Drill.Widget<SliderManager>("timeSlider").mainSlider.value = 1;
+                host.Execute("type timeSlider 1");
                 host.Execute("press startGameBtn");
                 Assert.True(host.RunUntil(() => manager.IsActive, 2f));
                 Vector3 centre = manager.targets[0].transform.position;

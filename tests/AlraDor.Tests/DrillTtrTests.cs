@@ -1,7 +1,6 @@
 using System.Linq;
 using AlraDor.Normetix;
 using AlraDorHost;
-using Michsky.MUIP;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -18,8 +17,8 @@ namespace AlraDor.Tests
             {
                 host.Run(0.1f);
                 var manager = Object.FindObjectOfType<TtrManager>();
-                Drill.Widget<SliderManager>("targetCountSlider").mainSlider.value = 3;
-                Drill.Widget<SliderManager>("spawnDelaySlider").mainSlider.value = 3;
+                host.Execute("type targetCountSlider 3");
+                host.Execute("type spawnDelaySlider 3");
                 host.Execute("press startGameBtn");
                 host.Run(0.5f);
                 Assert.Empty(manager.targets);

@@ -1,4 +1,8 @@
 using System.IO;
+using System.Reflection;
+using AlraDor.API;
+using AlraDor.Independent;
+using AlraDor.Normetix;
 using AlraDorHost;
 using UnityEngine;
 using Xunit;
@@ -36,6 +40,33 @@ namespace AlraDor.Tests
                 Assert.Equal(1, pressed);
                 Assert.True(host.Quitting);
             }
+        }
+
+        [Fact]
+        public void TheReadmeStartReachesTheBackendAtTheSettingsDefaultAndTheMainMenuShowsItsVersion()
+        {
+            APIConfig.ChangeURL("127.0.0.1:1");
+            Backend.BackendServer.Version = "9.9.9";
+            // A new run: the version window is not yet used up.
+            typeof(MainMenuManager).GetField("checkedForVersion", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+            string commands = Path.GetTempFileName();
+            File.WriteAllText(commands, "wait 0.2\npress hideWarningBTN\nwait 2\nprint\nquit\n");
+            var output = new StringWriter();
+            TextWriter console = System.Console.Out;
+            System.Console.SetOut(output);
+            try
+            {
+                Assert.Equal(0, Host.Main(new[] { "0", commands }));
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+                Backend.BackendServer.Version = "1.0.0";
+                HIBackendManager.ResetNewVersionAlert();
+                File.Delete(commands);
+            }
+            Assert.Contains("scene 1 MainMenu", output.ToString());
+            Assert.Contains("text serverVersionText: \"9.9.9\"", output.ToString());
         }
     }
 }

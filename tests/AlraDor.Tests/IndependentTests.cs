@@ -236,7 +236,7 @@ namespace AlraDor.Tests
                     Assert.Equal(new[] { 32, 16 }, new[] { texture.width, texture.height });
                     Assert.Equal(new Vector3(2f, 3f, 0.1f), target.transform.localScale);
 
-                    Find<SliderManager>("xDimensionSlider").mainSlider.value = 25;
+                    host.Execute("type xDimensionSlider 25");
                     Assert.Equal(new Vector3(1.5f, 2f, 0.1f), target.transform.localScale);
                     Assert.Equal(25f, Find<SliderManager>("yDimensionSlider").mainSlider.value);
                     host.Execute("press exitEditorBNT");

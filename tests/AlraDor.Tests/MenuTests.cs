@@ -103,7 +103,7 @@ namespace AlraDor.Tests
             using (var host = new Host("Calibration"))
             {
                 host.Frame();
-                Object.FindObjectsOfType<Michsky.MUIP.SliderManager>().First(s => s.name == "_useBestShootsSlider").mainSlider.value = 2;
+                host.Execute("type _useBestShootsSlider 2");
                 host.Execute("press _startButton");
                 foreach (string shot in new[] { "click 980 560", "click 1300 900", "click 1000 580" }) host.Execute(shot);
                 Assert.Equal("Evaluated Offset -> X: 30 Y: 30", Text("offsetCalculatorText"));
@@ -142,7 +142,7 @@ namespace AlraDor.Tests
                 Assert.True(Shown("Settings"));
                 host.Execute("press exitBTN");
                 Assert.True(Shown("PauseMenu"));
-                Object.FindObjectsOfType<Michsky.MUIP.HorizontalSelector>().First(s => s.name == "profileSelector").NextItem();
+                host.Execute("type profileSelector 1");
                 Assert.Equal(1, CalibrationHandler.PrimaryCalibrationProfileIndex);
                 host.Execute("press loadMainMenuBTN");
                 Assert.Equal(1f, Time.timeScale);
@@ -155,15 +155,16 @@ namespace AlraDor.Tests
         {
             using (var host = new Host("MainMenu"))
             {
+                // Scene 10 has no drill in this code: the shot handler's scene event throws, and the run goes on.
                 host.Frame();
-                host.Execute("press loadCalibration");
-                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 2, 2f));
-                InputHost.TriggerAction("LoadMainMenu");
-                host.Frame();
-                Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
-                InputHost.SetActionValue("Control", 1f);
-                InputHost.TriggerAction("LoadMainMenu");
-                InputHost.SetActionValue("Control", 0f);
+                host.Execute("press nextMenuBtn");
+                host.Execute("press ctsBTN");
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 10, 2f));
+                host.Execute("action LoadMainMenu");
+                Assert.Equal(10, SceneManager.GetActiveScene().buildIndex);
+                host.Execute("hold Control");
+                host.Execute("action LoadMainMenu");
+                host.Execute("hold Control 0");
                 Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 2f));
                 LoadingScreen loading = Object.FindObjectOfType<LoadingScreen>();
                 host.Frame();

@@ -3,7 +3,6 @@ using AlraDor.Independent;
 using AlraDor.Normetix;
 using AlraDor.NormetixCore;
 using AlraDorHost;
-using Michsky.MUIP;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -37,7 +36,7 @@ namespace AlraDor.Tests
                 host.Execute("press defaultBTN");
                 host.Execute("press distanceButton");
                 Assert.Equal("Distance: 1", Drill.Text("distanceButtonLabel"));
-                for (int i = 0; i < 3; i++) host.Execute("press shootButton");
+                host.Execute("type shootInputFld 5");
                 Assert.Equal("5", Drill.Widget<TMPro.TMP_InputField>("shootInputFld").text);
                 StartRange(host);
                 Assert.Equal(-8f + Registry.RangeDistances[1], Target.transform.position.z, 2);
@@ -95,14 +94,15 @@ namespace AlraDor.Tests
                 host.Execute("press defaultBTN");
                 host.Execute("press targetChangeButton");
                 Assert.StartsWith("StandPlates", Target.name);
-                Drill.Widget<HorizontalSelector>("targetCoverSelector").NextItem();
+                host.Execute("press settingsButton");
+                host.Execute("type targetCoverSelector 1");
                 Assert.Single(Target.GetComponentsInChildren<Transform>(), t => t.name == "CoverQuarter(Clone)");
-                var sway = Drill.Widget<HorizontalSelector>("targetMovementSelector");
-                sway.NextItem();
+                host.Execute("type targetMovementSelector 1");
                 host.Run(0.3f);
                 Assert.InRange(Target.transform.position.x, 0.05f, 0.5f);
-                sway.PreviousItem();
-                Drill.Widget<HorizontalSelector>("targetCoverSelector").PreviousItem();
+                host.Execute("type targetMovementSelector 0");
+                host.Execute("type targetCoverSelector 0");
+                host.Execute("press exitButton");
                 host.Run(0.1f);
                 Assert.Equal(0f, Target.transform.position.x);
 
