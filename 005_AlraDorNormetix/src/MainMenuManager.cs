@@ -19,6 +19,7 @@ namespace AlraDor.Normetix
         /// </summary>
         static bool warnedDevBuild = false;
         [SerializeField] GameObject notLicensesNotification;
+        [SerializeField] HelpImporveNORMETIXWindow consentWindow;
 
         bool checkForEULA;
         void Awake()
@@ -53,6 +54,7 @@ namespace AlraDor.Normetix
                 notLicensesNotification.SetActive(true);
             }
             if (HIBackendManager.NewVersionAlert) CheckVersions(HIBackendManager.ServerVersion);
+            if (HIBackendManager.ConsentIsRequested) consentWindow.Show();
         }
 
         public void VisitWeb()

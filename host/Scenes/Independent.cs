@@ -1,9 +1,12 @@
-// Scene 16 (host only, "Independent"): the 004 parts no program scene holds yet (statistics overview with its
-// category assets, custom target editor, consent window, ragdoll, looping feedback, performance overlay,
-// camera rail), and the Resources prefab UI/ConfirmationWindow.
+// Scene 16 (host only, "Independent"): the 004 parts no program scene holds (ragdoll, looping feedback,
+// performance overlay, camera rail, analytics recorder), the views that view navigation (S13) goes
+// through, and the builders the program's scenes share with it (statistics overview, custom target
+// editor, consent window, Resources prefab UI/ConfirmationWindow). Played directly, it starts the
+// program as scene 0 does (StartupManager).
 using System.Collections.Generic;
 using AlraDor.Independent;
 using AlraDor.Normetix;
+using AlraDor.NormetixCore;
 using Cinemachine;
 using Michsky.MUIP;
 using MoreMountains.Feedbacks;
@@ -24,36 +27,8 @@ namespace AlraDorHost
             Canvas canvas = UIBasics("IndependentCanvas");
             Transform root = canvas.transform;
 
-            var stats = View<StatisticsOverviewUI>(root, "StatisticsOverview");
-            SetField(stats, "categories", StatisticsCategories());
-            var names = new List<TMP_Text>();
-            var values = new List<TMP_Text>();
-            for (int i = 0; i < 6; i++)
-            {
-                names.Add(Label(stats.transform, "StatName" + i, ""));
-                values.Add(Label(stats.transform, "StatValue" + i, ""));
-            }
-            SetField(stats, "nameTexts", names);
-            SetField(stats, "valueTexts", values);
-            var chart = Part<PieChart>("PieChart", stats.transform);
-            chart.indicatorParent = Part<RectTransform>("Indicators", chart.transform);
-            SetField(stats, "chartObject", chart);
-
-            var editor = View<CustomTargetEditor>(root, "CustomTargetEditor");
-            var targets = new GameObject("CustomTargetManager");
-            targets.SetActive(false);
-            var manager = targets.AddComponent<CustomTargetManager>();
-            var config = ScriptableObject.CreateInstance<CustomTargetScriptableConfig>();
-            config.minScale = new Vector3(1f, 1f, 0.1f);
-            config.maxScale = new Vector3(3f, 5f, 0.1f);
-            SetField(manager, "config", config);
-            SetField(manager, "editor", editor);
-            SetField(manager, "customTargetPrefab", Prefab("Independent/CustomTarget", CustomTargetPrefab));
-            var spawn = new GameObject("CustomTargetSpawn").transform;
-            spawn.position = new Vector3(0f, 1f, 5f);
-            SetField(manager, "customTargetSpawnPosition", spawn);
-            SetField(editor, "editorManager", manager);
-            targets.SetActive(true);
+            StatisticsOverview(root);
+            CustomTargets(root, new Vector3(0f, 1f, 5f));
 
             var userInfo = View<UserInfoMenu>(root, "UserInfo");
             foreach (ViewBase overlay in new ViewBase[] { userInfo, View<VersionCheckWindow>(root, "VersionCheckWindow"), View<DetectionAreaSelector>(root, "DetectionAreaSelector") })
@@ -61,13 +36,6 @@ namespace AlraDorHost
                 overlay.gameObject.AddComponent<Canvas>();
                 SetField(overlay, "_isOverlay", true);
             }
-
-            var consent = Part<HelpImporveNORMETIXWindow>("HelpImproveWindow", root);
-            CanvasGroup consentGroup = consent.gameObject.AddComponent<CanvasGroup>();
-            consentGroup.alpha = 0f;
-            Widgets(consent);
-            ((MMF_Player)GetField(consent, "showFeedback")).FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = consentGroup, ToDestinationAlpha = 1f, FeedbackDuration = 0.2f });
-            ((MMF_Player)GetField(consent, "hideFeedback")).FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = consentGroup, ToDestinationAlpha = 0f, FeedbackDuration = 0.2f });
 
             foreach (ViewBase view in root.GetComponentsInChildren<ViewBase>(true)) Widgets(view);
             canvas.gameObject.SetActive(true);
@@ -96,6 +64,7 @@ namespace AlraDorHost
             loop.SetActive(true);
 
             new GameObject("Graphy").AddComponent<GraphyManager>();
+            new GameObject("StartupManager").AddComponent<StartupManager>();
 
             var path = new GameObject("Rail").AddComponent<CinemachineSmoothPath>();
             path.m_Waypoints = new[] { new CinemachineSmoothPath.Waypoint { position = new Vector3(-5f, 1f, 0f) }, new CinemachineSmoothPath.Waypoint { position = new Vector3(5f, 1f, 0f) } };
@@ -121,8 +90,6 @@ namespace AlraDorHost
                 button.transform.position = new Vector3(Screen.width - 100f, Screen.height - 30f - 45f * slot++, 0f);
                 button.onClick.AddListener(onClick);
             }
-            Control("startServices", HIBackendManager.StartHIServices);
-            Control("showConsent", consent.Show);
             Control("showStatistics", UIManager.Show<StatisticsOverviewUI>);
             Control("startEditor", () => CustomTargetManager.GetInstance().StartEditor());
             Control("showUserInfo", UIManager.Show<UserInfoMenu>);
@@ -138,6 +105,59 @@ namespace AlraDorHost
             Control("analyticsEvent", () => AnalyticsManager.InvokeEvent(new AnalyticsEventActivationObject("ControlPressed", new Dictionary<string, object> { ["scene"] = "Independent" })));
             Control("logAnalytics", AnalyticsManager.LogAllEvents);
             Control("startTrack", trackManager.StartTrack);
+        }
+
+        // The statistics overview view with its category assets, name and value texts and pie chart.
+        public static StatisticsOverviewUI StatisticsOverview(Transform root)
+        {
+            var stats = View<StatisticsOverviewUI>(root, "StatisticsOverview");
+            SetField(stats, "categories", StatisticsCategories());
+            var names = new List<TMP_Text>();
+            var values = new List<TMP_Text>();
+            for (int i = 0; i < 6; i++)
+            {
+                names.Add(Label(stats.transform, "StatName" + i, ""));
+                values.Add(Label(stats.transform, "StatValue" + i, ""));
+            }
+            SetField(stats, "nameTexts", names);
+            SetField(stats, "valueTexts", values);
+            var chart = Part<PieChart>("PieChart", stats.transform);
+            chart.indicatorParent = Part<RectTransform>("Indicators", chart.transform);
+            SetField(stats, "chartObject", chart);
+            return stats;
+        }
+
+        // The custom target manager, its editor view on the canvas and the spawn point of its preview.
+        public static CustomTargetManager CustomTargets(Transform root, Vector3 spawnPosition)
+        {
+            var editor = View<CustomTargetEditor>(root, "CustomTargetEditor");
+            var targets = new GameObject("CustomTargetManager");
+            targets.SetActive(false);
+            var manager = targets.AddComponent<CustomTargetManager>();
+            var config = ScriptableObject.CreateInstance<CustomTargetScriptableConfig>();
+            config.minScale = new Vector3(1f, 1f, 0.1f);
+            config.maxScale = new Vector3(3f, 5f, 0.1f);
+            SetField(manager, "config", config);
+            SetField(manager, "editor", editor);
+            SetField(manager, "customTargetPrefab", Prefab("Independent/CustomTarget", CustomTargetPrefab));
+            var spawn = new GameObject("CustomTargetSpawn").transform;
+            spawn.position = spawnPosition;
+            SetField(manager, "customTargetSpawnPosition", spawn);
+            SetField(editor, "editorManager", manager);
+            targets.SetActive(true);
+            return manager;
+        }
+
+        // The data-collection consent window, faded in and out through its canvas group.
+        public static HelpImporveNORMETIXWindow ConsentWindow(Transform root)
+        {
+            var consent = Part<HelpImporveNORMETIXWindow>("HelpImproveWindow", root);
+            CanvasGroup consentGroup = consent.gameObject.AddComponent<CanvasGroup>();
+            consentGroup.alpha = 0f;
+            Widgets(consent);
+            ((MMF_Player)GetField(consent, "showFeedback")).FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = consentGroup, ToDestinationAlpha = 1f, FeedbackDuration = 0.2f });
+            ((MMF_Player)GetField(consent, "hideFeedback")).FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = consentGroup, ToDestinationAlpha = 0f, FeedbackDuration = 0.2f });
+            return consent;
         }
 
         // A blank picture target (ICustomTarget) whose analysis camera point the editor's Setup moves.

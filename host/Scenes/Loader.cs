@@ -77,7 +77,9 @@ namespace AlraDorHost
                 Widgets(menu, page.Name + "_");
                 foreach (FieldInfo f in page.GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(CustomDropdown)))
                 {
-                    f.SetValue(menu, Part<CustomDropdown>(page.Name + "_" + f.Name, go.transform));
+                    var dropdown = Part<CustomDropdown>(page.Name + "_" + f.Name, go.transform);
+                    dropdown.selectedText = Label(dropdown.transform, "Label", "");
+                    f.SetValue(menu, dropdown);
                 }
             }
 

@@ -57,14 +57,16 @@ namespace AlraDorHost
             SetField(scoreboard, "acronyms", Acronyms());
             Widgets(scoreboard, "Board_");
             View<UserInfoMenu>(root, "UserInfo");
-            View<StatisticsOverviewUI>(root, "StatisticsOverview");
+            StatisticsOverview(root);
+            SetField(manager, "consentWindow", ConsentWindow(root));
 
             var login = Part<LoginFormManager>("LoginForm", root);
-            SetField(login, "visuals", Part<RectTransform>("LoginVisuals", login.transform));
-            login.gameObject.AddComponent<LoginFormUI>();
-            Widgets(login.GetComponentInChildren<LoginFormUI>(true));
-            SetField(login.GetComponentInChildren<LoginFormUI>(true), "loginFormManager", login);
-            login.transform.Find("LoginVisuals").gameObject.SetActive(false);
+            Transform visuals = Part<RectTransform>("LoginVisuals", login.transform);
+            SetField(login, "visuals", visuals);
+            var form = login.gameObject.AddComponent<LoginFormUI>();
+            Widgets(form, "", visuals);
+            SetField(form, "loginFormManager", login);
+            visuals.gameObject.SetActive(false);
 
             foreach (ViewBase view in root.GetComponentsInChildren<ViewBase>(true)) Widgets(view);
             canvas.gameObject.SetActive(true);
@@ -180,9 +182,10 @@ namespace AlraDorHost
         }
 
         // Gives each still-null serialized widget reference (buttons, texts, selectors, sliders, toggles,
-        // input fields, canvas groups, feedback players, plain objects) its own child object named after
-        // the field (after a prefix where names would clash), in columns from the top left corner.
-        public static void Widgets(Component owner, string prefix = "")
+        // input fields, canvas groups, feedback players, plain objects) its own child object (of the owner,
+        // or of the parent given) named after the field (after a prefix where names would clash), in
+        // columns from the top left corner.
+        public static void Widgets(Component owner, string prefix = "", Transform parent = null)
         {
             int slot = 0;
             for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -194,12 +197,12 @@ namespace AlraDorHost
                     Type type = f.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : f.FieldType;
                     if (type == typeof(GameObject))
                     {
-                        f.SetValue(owner, Part<RectTransform>(prefix + f.Name, owner.transform).gameObject);
+                        f.SetValue(owner, Part<RectTransform>(prefix + f.Name, parent ?? owner.transform).gameObject);
                     }
                     else if (new[] { typeof(ButtonManager), typeof(TextMeshProUGUI), typeof(HorizontalSelector), typeof(SliderManager), typeof(CustomToggle),
                                  typeof(TMP_InputField), typeof(CanvasGroup), typeof(MMF_Player), typeof(Image) }.Contains(type) && f.Name != "cg")
                     {
-                        RectTransform rect = Part<RectTransform>(prefix + f.Name, owner.transform);
+                        RectTransform rect = Part<RectTransform>(prefix + f.Name, parent ?? owner.transform);
                         rect.sizeDelta = new Vector2(180f, 40f);
                         rect.position = new Vector3(100f + 200f * (slot / 23), Screen.height - 30f - 45f * (slot++ % 23), 0f);
                         Component w = rect.gameObject.AddComponent(type);
@@ -209,7 +212,11 @@ namespace AlraDorHost
                             b.buttonText = f.Name;
                         }
                         if (w is HorizontalSelector h) h.label = Label(w.transform, "Label", "");
-                        if (w is SliderManager s) s.mainSlider = w.gameObject.AddComponent<Slider>();
+                        if (w is SliderManager s)
+                        {
+                            s.mainSlider = w.gameObject.AddComponent<Slider>();
+                            s.valueText = Label(w.transform, "Value", "");
+                        }
                         if (w is CustomToggle c) c.toggleObject = w.gameObject.AddComponent<Toggle>();
                         f.SetValue(owner, w);
                     }

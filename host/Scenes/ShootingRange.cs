@@ -1,5 +1,6 @@
 // Scene 3 ShootingRange: the range manager with its settings, bottom panel, analysis and live totals; five
-// targets (paper with scoring rings, falling plates, switch plates, rotating plates, IPSC array) and four covers.
+// targets (paper with scoring rings, falling plates, switch plates, rotating plates, IPSC array), four covers and
+// the custom target editor.
 using System.Collections.Generic;
 using AlraDor.Independent;
 using AlraDor.Normetix;
@@ -60,6 +61,7 @@ namespace AlraDorHost
             SetField(analysisManager, "_centerPointObject", Prefab("Range/CenterPoint", () => new GameObject("CenterPoint")));
             SetField(analysisManager, "_hitLine", Prefab("Range/HitLine", () => new GameObject("HitLine")));
 
+            CustomTargets(canvas.transform, new Vector3(0f, 1.5f, -5f));
             LocalShootingManager local = LocalShooting("Range/ShotMarker", typeof(AnalyzableObject));
 
             var known = new List<Component> { manager, analysisManager, panel, settingsUI, analysisUI, countdown, performance, local };

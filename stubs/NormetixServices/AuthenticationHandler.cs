@@ -1,4 +1,5 @@
-// Stand-in for the sign-in service client (NormetixServices.AuthenticationHandler): accounts in memory.
+// Stand-in for the sign-in service client (NormetixServices.AuthenticationHandler): accounts in memory, those
+// signed up and those the setting ALRADOR_ACCOUNTS names ("name:password" pairs separated by commas).
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -23,18 +24,11 @@ namespace NormetixServices
         {
             if (string.IsNullOrEmpty(username) || string.IsNullOrEmpty(password))
                 return Fail("Username and password must not be empty.");
+            AddConfiguredAccounts();
             if (accounts.ContainsKey(username))
                 return Fail("Username already exists.");
 
-            DateTime now = DateTime.UtcNow;
-            var account = new Account
-            {
-                Username = username,
-                ID = Guid.NewGuid().ToString("N"),
-                PasswordHash = Hash(password),
-                CreatedAt = now,
-                LastUpdatedPassword = now
-            };
+            Account account = NewAccount(username, password);
             accounts.Add(username, account);
             return SignInAs(account);
         }
@@ -43,6 +37,7 @@ namespace NormetixServices
         {
             if (string.IsNullOrEmpty(username) || string.IsNullOrEmpty(password))
                 return Fail("Username and password must not be empty.");
+            AddConfiguredAccounts();
             if (!accounts.TryGetValue(username, out Account account))
                 return Fail("Unknown username.");
             if (account.PasswordHash != Hash(password))
@@ -64,6 +59,30 @@ namespace NormetixServices
                 ? new PlayerInfo()
                 : new PlayerInfo { Username = a.Username, ID = a.ID, CreatedAt = a.CreatedAt, LastUpdatedPassword = a.LastUpdatedPassword, HasValidUser = true };
             return Task.FromResult(info);
+        }
+
+        // The setting's accounts not yet known, read at each sign-up or sign-in.
+        private void AddConfiguredAccounts()
+        {
+            foreach (string pair in (Environment.GetEnvironmentVariable("ALRADOR_ACCOUNTS") ?? "").Split(','))
+            {
+                int colon = pair.IndexOf(':');
+                string username = colon > 0 ? pair.Substring(0, colon).Trim() : "";
+                if (username != "" && !accounts.ContainsKey(username)) accounts.Add(username, NewAccount(username, pair.Substring(colon + 1)));
+            }
+        }
+
+        private static Account NewAccount(string username, string password)
+        {
+            DateTime now = DateTime.UtcNow;
+            return new Account
+            {
+                Username = username,
+                ID = Guid.NewGuid().ToString("N"),
+                PasswordHash = Hash(password),
+                CreatedAt = now,
+                LastUpdatedPassword = now
+            };
         }
 
         private Task<AuthenticationResult> SignInAs(Account account)

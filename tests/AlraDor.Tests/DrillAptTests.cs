@@ -72,7 +72,7 @@ namespace AlraDor.Tests
 
         // Shoots every target as it appears until the round ends, each shown to seen before its shot; one
         // miss beside them first unless told otherwise.
-        private static void ShootRound(Host host, bool missFirst = true, System.Action<AptTarget> seen = null)
+        internal static void ShootRound(Host host, bool missFirst = true, System.Action<AptTarget> seen = null)
         {
             Assert.True(host.RunUntil(() => Manager.IsActive, 3f));
             if (missFirst) Drill.Click(host, new Vector3(0f, 3f, 7f));

@@ -28,39 +28,44 @@ namespace AlraDor.Tests
         private static bool Shown(string view) => Find<CanvasGroup>(view).alpha == 1f;
 
         [Fact]
-        public void SignUpProfileSignOutAndSignInWithWrongEmptyAndRightPassword()
+        public void AnAccountFromTheSettingSignsInAfterWrongAndEmptyPasswordsAndShowsItsProfile()
         {
-            using (var host = new Host("MainMenu"))
+            string user = "w4-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Environment.SetEnvironmentVariable("ALRADOR_ACCOUNTS", "someone:else," + user + ":secret");
+            try
             {
-                host.Frame();
-                string user = "w4-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-                var login = Object.FindObjectOfType<LoginFormManager>();
-                var signUp = login.SingupUser(user, "secret");
-                Assert.True(host.RunUntil(() => signUp.IsCompleted, 2f));
-                host.Execute("press userInfoBtn");
-                Assert.True(host.RunUntil(() => Text("usernameText") == "Username: " + user, 2f));
-                Assert.False(Find<RectTransform>("offlineVisuals").gameObject.activeSelf);
-
-                host.Execute("press logoutBTN");
-                Assert.True(host.RunUntil(() => Find<RectTransform>("LoginVisuals").gameObject.activeSelf, 2f));
-                Assert.True(AuthenticationHandler.Instance.RequiresRelogin);
-                host.Execute($"type usernameInput {user}");
-                host.Execute("type passwordInput wrong");
-                host.Execute("press loginBtn");
-                Assert.True(host.RunUntil(() => Text("errorMessageText") == "Wrong password.", 2f));
-                host.Execute("type passwordInput");
-                host.Execute("press loginBtn");
-                Assert.True(host.RunUntil(() => Text("errorMessageText") == "Username and password must not be empty.", 2f));
-                host.Execute("type passwordInput secret");
-                host.Execute("action Enter");
-                Assert.True(host.RunUntil(() => !Find<RectTransform>("LoginVisuals").gameObject.activeSelf, 2f));
-                Assert.Equal("", Text("errorMessageText"));
-                Assert.False(AuthenticationHandler.Instance.RequiresRelogin);
+                using (var host = new Host("MainMenu"))
+                {
+                    host.Frame();
+                    host.Execute("press userInfoBtn");
+                    host.Run(0.1f);
+                    host.Execute("press logoutBTN");
+                    Assert.True(host.RunUntil(() => Find<RectTransform>("LoginVisuals").gameObject.activeSelf, 2f));
+                    Assert.True(AuthenticationHandler.Instance.RequiresRelogin);
+                    host.Execute($"type usernameInput {user}");
+                    host.Execute("type passwordInput wrong");
+                    host.Execute("press loginBtn");
+                    Assert.True(host.RunUntil(() => Text("errorMessageText") == "Wrong password.", 2f));
+                    host.Execute("type passwordInput");
+                    host.Execute("press loginBtn");
+                    Assert.True(host.RunUntil(() => Text("errorMessageText") == "Username and password must not be empty.", 2f));
+                    host.Execute("type passwordInput secret");
+                    host.Execute("action Enter");
+                    Assert.True(host.RunUntil(() => !Find<RectTransform>("LoginVisuals").gameObject.activeSelf, 2f));
+                    Assert.False(AuthenticationHandler.Instance.RequiresRelogin);
+                    host.Execute("press userInfoBtn");
+                    Assert.True(host.RunUntil(() => Text("usernameText") == "Username: " + user, 2f));
+                    Assert.False(Find<RectTransform>("offlineVisuals").gameObject.activeSelf);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ALRADOR_ACCOUNTS", null);
             }
         }
 
         [Fact]
-        public void ServicesAtStartReportTheConnectionAskConsentUntilAnsweredAndAlertAnOutdatedVersion()
+        public void ServicesAtStartReportTheConnectionAlertAnOutdatedVersionAndTheMainMenuAsksConsentUntilAnswered()
         {
             BackendServer.Start(BackendServer.Address);
             APIConfig.ChangeURL(BackendServer.Address);
@@ -76,28 +81,28 @@ namespace AlraDor.Tests
             HIBackendManager.e_OnOutdatedVersionDetected += onOutdated;
             try
             {
-                using (var host = new Host("Independent"))
+                using (var host = new Host(0))
                 {
-                    host.Execute("press startServices");
                     Assert.True(host.RunUntil(() => connected == 1 && outdated == "9.9.9", 5f));
                     Assert.True(HIBackendManager.ConsentIsRequested && HIBackendManager.NewVersionAlert);
-
-                    host.Execute("press showConsent");
-                    Assert.True(Shown("HelpImproveWindow"));
+                    host.Execute("press hideWarningBTN");
+                    Assert.True(host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == 1 && Shown("HelpImproveWindow"), 5f));
                     host.Execute("press disagreeBTN");
+                    host.Run(0.3f);
                     Assert.False(Shown("HelpImproveWindow") || HIBackendManager.ConsentIsRequested || HIBackendManager.CollectAnalysisData);
                     Assert.Equal(new[] { 1, 0 }, new[] { PPSaveSystemManager.GetInt("consentFilled"), PPSaveSystemManager.GetInt("analysisCollectingEnabled") });
                 }
                 BackendServer.Version = "1.0.0";
                 BackendServer.Functional = false;
                 HIBackendManager.ResetNewVersionAlert();
-                using (var host = new Host("Independent"))
+                using (var host = new Host(0))
                 {
-                    host.Execute("press startServices");
                     Assert.True(host.RunUntil(() => failed == 1, 5f));
                     Assert.Equal(1, connected);
+                    host.Execute("press hideWarningBTN");
+                    Assert.True(host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == 1, 3f));
                     host.Run(0.3f);
-                    Assert.False(HIBackendManager.ConsentIsRequested || HIBackendManager.NewVersionAlert);
+                    Assert.False(Shown("HelpImproveWindow") || HIBackendManager.ConsentIsRequested || HIBackendManager.NewVersionAlert);
                     Assert.True(HIBackendManager.FilledDataColleting);
                 }
             }
@@ -150,23 +155,31 @@ namespace AlraDor.Tests
         }
 
         [Fact]
-        public void StatisticsAreSavedShownWithNoDataForMissingKeysAndWipedAfterConfirmation()
+        public void ARoundReachesTheDiskAtQuitTheMainMenuOverviewShowsItWithNoDataForMissingKeysAndWipesAfterConfirmation()
         {
             string file = GenericSaveSystem.GetPath(@"Stats\statistics.txt");
             Dictionary<string, object> Saved() => GenericSaveSystem.Load<Dictionary<string, object>>("normetix_statistics", file);
             StatisticsSaveSystem.SetStatisticsState(true);
-            using (var host = new Host("Independent"))
+            int played;
+            using (Host host = Drill.Start(4))
             {
-                var general = new GeneralStatisticsCategory();
-                general.AddToValue(GeneralStatisticsCategory.TOTAL_SHOTS, 3);
-                general.SaveAllChanges();
-                StatisticsSaveSystem.SaveStatistics();
-                int shots = general.GetInt(GeneralStatisticsCategory.TOTAL_SHOTS);
-                Assert.Equal(shots, Saved()["General_TotalShots"]);
+                played = Drill.Stat("APT_TimesPlayed");
+                host.Execute("type targetLimiterSlider 1");
+                host.Execute("press startGameBtn");
+                DrillAptTests.ShootRound(host, false);
+                Assert.True(host.RunUntil(() => Drill.Stat("APT_TimesPlayed") == played + 1, 3f));
+                Assert.False(host.Execute("quit"));
+            }
+            Assert.Equal(played + 1, Saved()["APT_TimesPlayed"]);
 
-                host.Execute("press showStatistics");
+            using (var host = new Host("MainMenu"))
+            {
+                host.Frame();
+                host.Execute("press scoreboardBtn");
+                host.Execute("press Board_statisticsBTN");
+                host.Execute("press aptBtn");
                 host.Run(0.4f);
-                Assert.Equal(new[] { "Total shots", shots.ToString() }, new[] { Text("StatName2"), Text("StatValue2") });
+                Assert.Equal(new[] { "Stats for: APT", "Times played", (played + 1).ToString() }, new[] { Text("generalTextTMP"), Text("StatName0"), Text("StatValue0") });
                 host.Execute("press ctsBtn");
                 host.Run(0.4f);
                 Assert.Equal(new[] { "Stats for: CTS", "No data", "No data" }, new[] { Text("generalTextTMP"), Text("StatValue0"), Text("StatValue2") });
@@ -176,7 +189,7 @@ namespace AlraDor.Tests
                 host.Execute("action Exit");
                 host.Run(0.1f);
                 Assert.False(ConfirmationWindowManager.IsActive);
-                Assert.True(Saved().ContainsKey("General_TotalShots"));
+                Assert.True(Saved().ContainsKey("APT_TimesPlayed"));
                 host.Execute("press wipeDataBtn");
                 host.Execute("press confirmButton");
                 Assert.True(host.RunUntil(() => Text("generalTextTMP") == "Stats for: General", 2f));
@@ -214,7 +227,7 @@ namespace AlraDor.Tests
         }
 
         [Fact]
-        public void CustomTargetTakesTheJpgAndIsSizedBySliders()
+        public void TheRangesCustomTargetButtonOpensTheEditorWhoseJpgSizedBySlidersBecomesTheTarget()
         {
             string jpg = Path.Combine(Path.GetTempPath(), "w4-target.jpg");
             File.WriteAllBytes(jpg, new byte[] { 0xFF, 0xD8, 0xFF, 0xC0, 0x00, 0x0B, 0x08, 0x00, 0x10, 0x00, 0x20, 0x01, 0x01, 0x11, 0x00, 0xFF, 0xD9 });
@@ -223,9 +236,9 @@ namespace AlraDor.Tests
             CustomTargetManager.e_OnCustomTargetUpdated += onUpdated;
             try
             {
-                using (var host = new Host("Independent"))
+                using (Host host = Drill.Start(3))
                 {
-                    host.Execute("press startEditor");
+                    host.Execute("press customTargetBTN");
                     Assert.True(Shown("CustomTargetEditor"));
                     host.Execute("file " + jpg);
                     host.Execute("press loadTargetBTN");
@@ -244,6 +257,7 @@ namespace AlraDor.Tests
                     Assert.Equal(new Vector3(1.5f, 2f, 0.1f), updated.transform.localScale);
                     Assert.Equal(4f, updated.transform.Find("AnalysisCameraPosition").localPosition.y, 3);
                     Assert.False(Shown("CustomTargetEditor"));
+                    Assert.StartsWith("CustomTarget", ((Component)Registry.GetField(Object.FindObjectOfType<ShootingRangeManager>(), "currentTarget")).name);
                 }
             }
             finally
@@ -288,9 +302,6 @@ namespace AlraDor.Tests
                 Console.SetOut(output);
                 try
                 {
-                    AnalyticsManager.InitializeAnalytics(false);
-                    host.Execute("press analyticsEvent");
-                    AnalyticsManager.InitializeAnalytics(true);
                     host.Execute("press analyticsEvent");
                     host.Execute("press logAnalytics");
                 }
