@@ -661,6 +661,7 @@ namespace AlraDor.Normetix
                 config.targetIndex = 0;
 
             SpawnPreviewTarget();
+            CheckForConfigDifficultyStatus();
         }
 
         public virtual void ChangeTarget(int index)

@@ -21,6 +21,9 @@ namespace AlraDor.Tests
                 SettingsManager.OnValueChange("shootToStart", true, SettingsManager.SettingType.General);
                 try
                 {
+                    host.Execute("press changeTargetBtn");
+                    Assert.Equal("Custom", Drill.Text("difficultySelectorLabel"));
+                    host.Execute("press goDefaultValsBtn");
                     Drill.Click(host, new Vector3(0f, 5f, 30f));
                     Assert.True(host.RunUntil(() => Manager.IsActive, 2f));
                     Assert.Equal("STAGE 1-1", Drill.Text("stageTitleText"));
