@@ -119,6 +119,9 @@ namespace AlraDor.Tests
                 Assert.Contains("Total shots: 6", figures);
                 Assert.Contains("Hit percentage: 83.33%", figures);
                 Assert.Equal(played + 1, Drill.Stat("APT_TimesPlayed"));
+                host.Execute("press inspectNextBtn");
+                host.Execute("press inspectAllBtn");
+                Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
             }
         }
         [Fact]

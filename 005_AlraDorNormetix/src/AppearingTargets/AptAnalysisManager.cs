@@ -240,12 +240,12 @@ namespace AlraDor.Normetix.AppearingTargets
                 item.Highlight(false);   //dont highlight all
             }
 
-            // The null-conditional does not guard the index; an out-of-range inspectedAnalyzable
-            // throws.
-            selectedAnalyzables[inspectedAnalyzable]?.gameObject.SetActive(true);
-            selectedAnalyzables[inspectedAnalyzable]?.Highlight(true);
+            // The null-conditional does not guard the index; an out-of-range
+            // currentlyInspectedObject throws.
+            selectedAnalyzables[currentlyInspectedObject]?.gameObject.SetActive(true);
+            selectedAnalyzables[currentlyInspectedObject]?.Highlight(true);
 
-            uiManager.UpdateAnalyzedHit(inspectedAnalyzable);
+            uiManager.UpdateAnalyzedHit(currentlyInspectedObject);
         }
 
         public override bool StartAnalysisView()
