@@ -296,23 +296,8 @@ namespace AlraDor.Normetix
 
         protected override void OnGameEnded()
         {
-            // Stopping the analysis and handing over the targets come first, so the totals read
-            // below are final.
             analysisManager.StopAnalysis();
             analysisManager.SetTargets(targets);
-
-            // Statistics failures are only logged, so the round still ends and DrillEnd still
-            // runs.
-            try
-            {
-                stats.AddToValue("TotalShots", analysisManager.data.totalShots);
-                stats.AddToValue("TotalHits", analysisManager.data.totalHits);
-                stats.AddToValue("TotalMisses", analysisManager.data.totalShotsMissed);
-            }
-            catch (Exception ex)
-            {
-                Debug.LogError("Statistics Error: " + ex.Message);
-            }
 
             State = DrillState.Endmenu;
 
@@ -327,9 +312,22 @@ namespace AlraDor.Normetix
             stats.SaveAllChanges();
         }
 
-        // Displays data like points and time on endmenu; called on "OnAnalysisDataFinalized" event
+        // Adds the round's totals to the statistics and displays data like points and time on endmenu; called on "OnAnalysisDataFinalized" event
         protected virtual void OnAnalysisDataFinalized()
         {
+            // Statistics failures are only logged, so the end menu still gets time and points.
+            try
+            {
+                stats.AddToValue("TotalShots", analysisManager.data.totalShots);
+                stats.AddToValue("TotalHits", analysisManager.data.totalHits);
+                stats.AddToValue("TotalMisses", analysisManager.data.totalShotsMissed);
+            }
+            catch (Exception ex)
+            {
+                Debug.LogError("Statistics Error: " + ex.Message);
+            }
+            stats.SaveAllChanges();
+
             // -1 marks a value this drill has no scoreboard for. The end menu receives -1 instead
             // of the figure.
             endMenuManager.DisplayTimeAndPoints(hasTimeScoreBoard ? analysisManager.data.time : -1, hasPointsScoreBoard ? analysisManager.data.points : -1);

@@ -91,6 +91,7 @@ namespace AlraDor.Tests
             using (Host host = Drill.Start(4))
             {
                 int played = Drill.Stat("APT_TimesPlayed");
+                int shots = Drill.Stat("APT_TotalShots");
                 var difficulty = Drill.Widget<HorizontalSelector>("difficultySelector");
                 difficulty.PreviousItem();
                 Assert.Equal("Easy", Drill.Text("difficultySelectorLabel"));
@@ -119,6 +120,7 @@ namespace AlraDor.Tests
                 Assert.Contains("Total shots: 6", figures);
                 Assert.Contains("Hit percentage: 83.33%", figures);
                 Assert.Equal(played + 1, Drill.Stat("APT_TimesPlayed"));
+                Assert.Equal(shots + 6, Drill.Stat("APT_TotalShots"));
                 host.Execute("press inspectNextBtn");
                 host.Execute("press inspectAllBtn");
                 Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
