@@ -11,7 +11,7 @@ public static class CalibrationHandler
 
     public static int PrimaryCalibrationProfileIndex { get => primaryCalibrationProfileIndex; }
     public static int SecondaryCalibrationProfileIndex { get => secondaryCalibrationProfileIndex; }
-    public static List<Vector2> ShooterOffsets { get; private set; } = new List<Vector2> { Vector2.zero };
+    public static List<Vector2> ShooterOffsets { get; private set; } = new List<Vector2> { Vector2.zero, Vector2.zero };
 
     public delegate void OnCalibrationProfileChanged();
     public static event OnCalibrationProfileChanged e_OnCalibrationProfileChanged;

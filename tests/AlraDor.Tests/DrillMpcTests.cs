@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using AlraDor.Normetix;
 using AlraDorHost;
@@ -21,9 +20,6 @@ namespace AlraDor.Tests
         [Fact]
         public void EachPlayerShootsOnTheirHalfTheGameEndsWhenBothAreDownAndTheWinnerIsCounted()
         {
-            // Two shooters' offsets for the two calibration selectors.
-            if (CalibrationHandler.ShooterOffsets == null) typeof(CalibrationHandler).GetProperty("ShooterOffsets").SetValue(null, new List<Vector2> { Vector2.zero });
-            while (CalibrationHandler.ShooterOffsets.Count < 2) CalibrationHandler.AddPlayer();
             int won;
             using (var host = Drill.Start(8))
             {
