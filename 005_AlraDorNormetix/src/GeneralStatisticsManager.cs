@@ -54,6 +54,7 @@ namespace AlraDor.Normetix
             statistics.AddToValue(GeneralStatisticsCategory.TOTAL_TIME_SPEND, (TIME_BETWEEN_AUTOSAVES - currentTime) / 3600);
 
             statistics.SaveAll();
+            StatisticsSaveSystem.SaveStatistics();
         }
         private void Update()
         {

@@ -203,6 +203,7 @@ namespace AlraDor.Normetix
                 // 0.5.
                 statistics.AddToValue("TotalTimeSpent", timeFromShootingRangeStart / 3600.0f);
                 statistics.SaveAll();
+                StatisticsSaveSystem.SaveStatistics();
             }
             catch (Exception) { }
             finally

@@ -60,6 +60,9 @@ namespace AlraDor.Tests
         }
 
         public static int Stat(string token) => StatisticsSaveSystem.GetObjectFromStatistics<int>(token);
+
+        // A figure as the statistics file holds it for the next start.
+        public static object Saved(string token) => GenericSaveSystem.Load<Dictionary<string, object>>("normetix_statistics", GenericSaveSystem.GetPath(@"Stats\statistics.txt"))[token];
     }
 
     [Collection("Engine")]
@@ -125,6 +128,8 @@ namespace AlraDor.Tests
                 host.Execute("press inspectAllBtn");
                 Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
             }
+            // Quitting from the drill: the time counted at the end reaches the file.
+            Assert.Equal(StatisticsSaveSystem.GetObjectFromStatistics<float>("General_TotalTimeSpent"), Drill.Saved("General_TotalTimeSpent"));
         }
         [Fact]
         public void MultiTargetAndNoShootModesEndAtTheLimitWithDecoyShotsAsMisses()

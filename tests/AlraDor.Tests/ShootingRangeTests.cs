@@ -77,6 +77,7 @@ namespace AlraDor.Tests
             }
             Assert.Equal(played + 1, Drill.Stat("SHR_TimesPlayed"));
             Assert.Equal(shots + 5, Drill.Stat("SHR_TotalShots"));
+            Assert.Equal(shots + 5, Drill.Saved("SHR_TotalShots"));
         }
 
         // Shoots the named parts of the current target; whether the target raises them again in time.
