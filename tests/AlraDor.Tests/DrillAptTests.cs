@@ -59,6 +59,9 @@ namespace AlraDor.Tests
         }
 
         public static int Stat(string token) => StatisticsSaveSystem.GetObjectFromStatistics<int>(token);
+
+        // The figures as the statistics file holds them for the next start.
+        public static Dictionary<string, object> Saved() => GenericSaveSystem.Load<Dictionary<string, object>>("normetix_statistics", GenericSaveSystem.GetPath(@"Stats\statistics.txt"));
     }
 
     [Collection("Engine")]
@@ -90,6 +93,7 @@ namespace AlraDor.Tests
             using (Host host = Drill.Start(4))
             {
                 int played = Drill.Stat("APT_TimesPlayed");
+                int shots = Drill.Stat("APT_TotalShots");
                 host.Execute("type difficultySelector 1");
                 Assert.Equal("Easy", Drill.Text("difficultySelectorLabel"));
                 host.Execute("type targetLimiterSlider 4");
@@ -116,7 +120,13 @@ namespace AlraDor.Tests
                 Assert.Contains("Total shots: 6", figures);
                 Assert.Contains("Hit percentage: 83.33%", figures);
                 Assert.Equal(played + 1, Drill.Stat("APT_TimesPlayed"));
+                Assert.Equal(shots + 6, Drill.Stat("APT_TotalShots"));
+                host.Execute("press inspectNextBtn");
+                host.Execute("press inspectAllBtn");
+                Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
             }
+            // Quitting from the drill: the times counted at the end reach the file.
+            foreach (string time in new[] { "General_TotalTimeSpent", "APT_TotalTimeSpent" }) Assert.Equal(StatisticsSaveSystem.GetObjectFromStatistics<float>(time), Drill.Saved()[time]);
         }
         [Fact]
         public void MultiTargetAndNoShootModesEndAtTheLimitWithDecoyShotsAsMisses()

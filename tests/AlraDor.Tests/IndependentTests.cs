@@ -157,8 +157,6 @@ namespace AlraDor.Tests
         [Fact]
         public void ARoundReachesTheDiskAtQuitTheMainMenuOverviewShowsItWithNoDataForMissingKeysAndWipesAfterConfirmation()
         {
-            string file = GenericSaveSystem.GetPath(@"Stats\statistics.txt");
-            Dictionary<string, object> Saved() => GenericSaveSystem.Load<Dictionary<string, object>>("normetix_statistics", file);
             StatisticsSaveSystem.SetStatisticsState(true);
             int played;
             using (Host host = Drill.Start(4))
@@ -170,7 +168,7 @@ namespace AlraDor.Tests
                 Assert.True(host.RunUntil(() => Drill.Stat("APT_TimesPlayed") == played + 1, 3f));
                 Assert.False(host.Execute("quit"));
             }
-            Assert.Equal(played + 1, Saved()["APT_TimesPlayed"]);
+            Assert.Equal(played + 1, Drill.Saved()["APT_TimesPlayed"]);
 
             using (var host = new Host("MainMenu"))
             {
@@ -189,11 +187,11 @@ namespace AlraDor.Tests
                 host.Execute("action Exit");
                 host.Run(0.1f);
                 Assert.False(ConfirmationWindowManager.IsActive);
-                Assert.True(Saved().ContainsKey("APT_TimesPlayed"));
+                Assert.True(Drill.Saved().ContainsKey("APT_TimesPlayed"));
                 host.Execute("press wipeDataBtn");
                 host.Execute("press confirmButton");
                 Assert.True(host.RunUntil(() => Text("generalTextTMP") == "Stats for: General", 2f));
-                Assert.Empty(Saved());
+                Assert.Empty(Drill.Saved());
             }
         }
 
