@@ -24,6 +24,8 @@ namespace AlraDorHost
                 SetField(d.Manager, "hasStartDelay", true);
                 SetField(d.Manager, "startDelay", 1f);
                 SetField(d.Manager, "penalties", Penalty.ShotMissed);
+                d.SelectAllShots(true);
+                d.NoAverageHit();
 
                 CasPreset(d.Preset<CasManager.CasConfigurationData>(DrillDifficulty.Easy), 3, 1.2f, 1);
                 CasPreset(d.Preset<CasManager.CasConfigurationData>(DrillDifficulty.Normal), 6, 1f, 1);

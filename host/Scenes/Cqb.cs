@@ -60,6 +60,8 @@ namespace AlraDorHost
                 SetField(d.Manager, "usePreviewTarget", false);
                 SetField(d.Manager, "hasStartDelay", true);
                 SetField(d.Manager, "startDelay", 1f);
+                d.SelectAllShots(true);
+                d.NoAverageHit();
                 rig.SetActive(true);
                 foreach (CqbSector sector in sectors) sector.gameObject.SetActive(true);
 

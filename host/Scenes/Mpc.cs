@@ -27,6 +27,9 @@ namespace AlraDorHost
                 SetField(d.Manager, "useScoreboard", false);
                 SetField(d.Manager, "hasStartDelay", true);
                 SetField(d.Manager, "startDelay", 1f);
+                // The view inspects each player's shots itself.
+                d.SelectAllShots(false);
+                d.NoAverageHit();
 
                 MpcPreset(d.Preset<MpcManager.MpcConfigurationData>(DrillDifficulty.Easy), 3f, 5);
                 MpcPreset(d.Preset<MpcManager.MpcConfigurationData>(DrillDifficulty.Normal), 6f, 10);

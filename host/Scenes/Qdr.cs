@@ -28,6 +28,7 @@ namespace AlraDorHost
                 // The score is the rounds won.
                 SetField(d.Manager, "hasPointsScoreBoard", true);
                 SetField(d.Manager, "hasTimeScoreBoard", false);
+                d.SelectAllShots(true);
 
                 QdrPreset(d.Preset<QdrConfig>(DrillDifficulty.Easy), 5f, 0, QdrManager.QdrBodyValidHit.Everything);
                 QdrPreset(d.Preset<QdrConfig>(DrillDifficulty.Normal), 8f, 1, QdrManager.QdrBodyValidHit.HeadBody);

@@ -12,6 +12,7 @@ namespace AlraDorHost
             {
                 SetField(d.Manager, "hasPointsScoreBoard", true);
                 SetField(d.Manager, "hasTimeScoreBoard", false);
+                d.SelectAllShots(true);
                 ((Transform)GetField(d.Manager, "previewTargetSpawnPosition")).position = new Vector3(0f, 1.5f, 8f);
                 d.Manager.TargetPrefabs.Add(Prefab("Sps/SpsTarget", SpsTargetPrefab));
                 SpsPreset(d.Preset<SpsManager.SpsConfigurationData>(DrillDifficulty.Easy), 5f, 0f);

@@ -16,6 +16,7 @@ namespace AlraDorHost
                 SetField(d.Manager, "randomizedForce", new Vector2(7f, 8f));
                 SetField(d.Manager, "hasStartDelay", true);
                 SetField(d.Manager, "startDelay", 1f);
+                d.NoAverageHit();
                 ((Transform)GetField(d.Manager, "previewTargetSpawnPosition")).position = new Vector3(0f, 1.5f, 10f);
                 d.Manager.TargetPrefabs.Add(Prefab("Ttr/TtrTarget", TtrTargetPrefab));
 
@@ -39,13 +40,16 @@ namespace AlraDorHost
             c.maxHorizontalForce = horizontal;
         }
 
-        // A clay disc of 0.3 m.
+        // A clay disc of 0.3 m with the analysis camera's anchors in front of it.
         private static TtrTarget TtrTargetPrefab()
         {
             var go = new GameObject("TtrTarget");
             go.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
             go.AddComponent<Rigidbody>();
-            return go.AddComponent<TtrTarget>();
+            TtrTarget target = go.AddComponent<TtrTarget>();
+            target.lookAt = Point("LookAt", Vector3.zero, go.transform);
+            target.follow = Point("Follow", new Vector3(0f, 0f, -2f), go.transform);
+            return target;
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using AlraDor.Normetix;
 using AlraDorHost;
@@ -44,6 +45,19 @@ namespace AlraDor.Tests
                 host.Execute("press analysisBtn");
                 Assert.Contains("Total hits: 4", Drill.Text("generalDataText"));
                 Assert.Contains("Penalties: 1.00s", Drill.Text("generalDataText"));
+                var analysis = (CasAnalysisManager)Registry.GetField(Manager, "analysisManager");
+                Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
+                host.Execute("press inspectNextBtn");
+                Assert.Equal("Analyzed shot: 3", Drill.Text("analyzedHitText"));
+                host.Execute("press inspectAllBtn");
+                Assert.All((List<CasAnalysisObject>)Registry.GetField(analysis, "selectedAnalyzables"), a => Assert.True(a.gameObject.activeSelf));
+                host.Execute("press hitlinesBtn");
+                Assert.Equal(3, ((List<GameObject>)Registry.GetField(analysis, "hitLines")).Count);
+                host.Execute("press replayBtn");
+                Assert.True(analysis.ReplayIsActive);
+                host.Execute("press inspectNextBtn");
+                Assert.True(host.RunUntil(() => !analysis.ReplayIsActive, 1f));
+                Assert.Null(GameObject.Find("averageHitBtn"));
                 host.Execute("press exit");
                 host.Execute("press restartBtn");
                 Assert.True(host.RunUntil(() => Manager.IsActive, 3f));

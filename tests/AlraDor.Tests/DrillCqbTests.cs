@@ -32,6 +32,8 @@ namespace AlraDor.Tests
                 Drill.EnterName(host, "Cee");
                 Assert.True(host.RunUntil(Drill.Shown<CqbEndMenu>, 2f));
                 Assert.Contains("Cee,", File.ReadAllText(Drill.Board("CQB1", 2, true)));
+                host.Execute("press analysisBtn");
+                Assert.Equal("Analyzed shot: 1", Drill.Text("analyzedHitText"));
             }
         }
 

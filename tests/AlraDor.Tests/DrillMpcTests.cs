@@ -51,6 +51,8 @@ namespace AlraDor.Tests
                 Assert.Equal(new[] { "2", "2", "0", "100.00%", "15" }, new[] { "player2TotalShoots", "player2TotalHits", "player2TotalMisses", "player2Accuracy", "player2TotalPoints" }.Select(Drill.Text));
 
                 host.Execute("press analysisBtn");
+                host.Execute("press hitlinesBtn");
+                Assert.Equal(2, ((List<GameObject>)Registry.GetField(Registry.GetField(Manager, "analysisManager"), "hitLines")).Count);
                 host.Execute("press showDataTabBTN");
                 Assert.Equal("1", Drill.Text("Player1_0Points"));
                 Assert.Equal("1", Drill.Text("Player2_5Points"));

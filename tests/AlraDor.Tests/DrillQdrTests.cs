@@ -51,6 +51,7 @@ namespace AlraDor.Tests
 
                 host.Execute("press analysisBtn");
                 string figures = Drill.Text("generalDataText");
+                Assert.Equal("Analyzed shot: 1", Drill.Text("analyzedHitText"));
                 Assert.Contains("Total hits: 1", figures);
                 Assert.Contains("Late by ", figures);
                 Assert.Equal(played + 2, Drill.Stat("QDR_TimesPlayed"));

@@ -66,6 +66,10 @@ namespace AlraDor.Tests
                 var analysisUI = Object.FindObjectOfType<RtmAnalysisUIManager>();
                 var preview = (GameObject)Registry.GetField(Registry.GetField(Manager, "analysisManager"), "previewTarget");
                 Assert.Equal(3, preview.GetComponentsInChildren<RtmAnalysisObject>(true).Length);
+                host.Execute("press hitlinesBtn");
+                host.Execute("press averageHitBtn");
+                Assert.Equal(2, ((System.Collections.Generic.List<GameObject>)Registry.GetField(Registry.GetField(Manager, "analysisManager"), "hitLines")).Count);
+                Assert.Equal(preview.transform, ((GameObject)Registry.GetField(Registry.GetField(Manager, "analysisManager"), "averageHitObject")).transform.parent);
                 analysisUI.modeSelector.NextItem();
                 Assert.Null(Registry.GetField(Registry.GetField(Manager, "analysisManager"), "previewTarget"));
                 Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));

@@ -32,6 +32,12 @@ namespace AlraDor.Tests
                 Assert.Equal(15, ((SpsAnalysisManager)Registry.GetField(manager, "analysisManager")).data.points);
                 Assert.True(host.RunUntil(Drill.Shown<SpsEndMenuManager>, 2f));
                 Assert.Equal("Points: 15", Drill.Text("pointText"));
+
+                host.Execute("press analysisBtn");
+                Assert.Equal("Analyzed shot: 1", Drill.Text("analyzedHitText"));
+                host.Execute("press averageHitBtn");
+                var average = (GameObject)Registry.GetField(Registry.GetField(manager, "analysisManager"), "averageHitObject");
+                Assert.Equal(manager.targets[0].transform, average.transform.parent);
             }
         }
     }

@@ -33,6 +33,13 @@ namespace AlraDor.Tests
                 Assert.Equal(1, data.totalTargetsHit);
                 Assert.Equal(2, data.totalTargetsMissed);
                 Assert.True(host.RunUntil(Drill.Shown<TtrEndMenuManager>, 2f));
+
+                var analysis = (TtrAnalysisManager)Registry.GetField(manager, "analysisManager");
+                host.Execute("press analysisBtn");
+                host.Execute("press inspectNextBtn");
+                Assert.Equal(analysis.previewTarget.GetComponent<TtrTarget>().follow.transform, ((Cinemachine.CinemachineVirtualCamera)Registry.GetField(analysis, "analysisVCam")).Follow);
+                host.Execute("press exit");
+                Assert.True(Drill.Shown<TtrEndMenuManager>());
             }
         }
     }
