@@ -28,7 +28,7 @@ namespace AlraDorHost
             SetField(calibration, "uiManager", ui);
             View<DetectionAreaSelector>(root, "DetectionAreaSelector");
             View<PauseMenuManager>(root, "PauseMenu");
-            View<SettingsUIManager>(root, "Settings");
+            SettingsView(root);
             foreach (ViewBase view in root.GetComponentsInChildren<ViewBase>(true)) Widgets(view);
             canvas.gameObject.SetActive(true);
             manager.SetActive(true);

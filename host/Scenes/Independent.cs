@@ -64,10 +64,8 @@ namespace AlraDorHost
 
             var consent = Part<HelpImporveNORMETIXWindow>("HelpImproveWindow", root);
             CanvasGroup consentGroup = consent.gameObject.AddComponent<CanvasGroup>();
-            consentGroup.alpha = 0f;
             Widgets(consent);
-            ((MMF_Player)GetField(consent, "showFeedback")).FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = consentGroup, ToDestinationAlpha = 1f, FeedbackDuration = 0.2f });
-            ((MMF_Player)GetField(consent, "hideFeedback")).FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = consentGroup, ToDestinationAlpha = 0f, FeedbackDuration = 0.2f });
+            Fade(consent, "showFeedback", "hideFeedback", consentGroup);
 
             foreach (ViewBase view in root.GetComponentsInChildren<ViewBase>(true)) Widgets(view);
             canvas.gameObject.SetActive(true);

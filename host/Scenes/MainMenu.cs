@@ -52,7 +52,7 @@ namespace AlraDorHost
             SetField(menu, "menuManager", pages);
             page2.gameObject.SetActive(false);
 
-            View<SettingsUIManager>(root, "Settings");
+            SettingsView(root);
             var scoreboard = View<ScoreBoardMainMenuManager>(root, "ScoreBoardMainMenu");
             SetField(scoreboard, "acronyms", Acronyms());
             Widgets(scoreboard, "Board_");
@@ -68,6 +68,24 @@ namespace AlraDorHost
 
             foreach (ViewBase view in root.GetComponentsInChildren<ViewBase>(true)) Widgets(view);
             canvas.gameObject.SetActive(true);
+        }
+
+        // The settings view with its widgets; its credits panel (a text) fades in and out.
+        public static void SettingsView(Transform canvas)
+        {
+            var settings = View<SettingsUIManager>(canvas, "Settings");
+            Widgets(settings);
+            var credits = (CanvasGroup)GetField(settings, "creditsObject");
+            Label(credits.transform, "creditsText", "Credits");
+            Fade(settings, "showCreditsFeedback", "hideCreditsFeedback", credits);
+        }
+
+        // The owner's show and hide feedbacks (MMF_Player fields) fade the canvas group, hidden until shown, in and out.
+        public static void Fade(Component owner, string show, string hide, CanvasGroup group)
+        {
+            group.alpha = 0f;
+            ((MMF_Player)GetField(owner, show)).FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = group, ToDestinationAlpha = 1f, FeedbackDuration = 0.2f });
+            ((MMF_Player)GetField(owner, hide)).FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = group, ToDestinationAlpha = 0f, FeedbackDuration = 0.2f });
         }
 
         // An event system, the UI manager and the scene's canvas, still inactive so its views wake

@@ -47,6 +47,7 @@ namespace AlraDorHost
             ViewBase settingsUI = View(canvas, typeof(ShootingRangeSettingsUI));
             ViewBase analysisUI = View(canvas, typeof(ShrAnalysisUIManager));
             View(canvas, typeof(PauseMenuManager));
+            SettingsView(canvas.transform);
             var countdown = UIObject<CountdownTimer>("Countdown", new Vector2(200f, 100f));
             countdown.transform.SetParent(canvas.transform, false);
             SetField(countdown, "_countdownTime", 1f);

@@ -18,6 +18,11 @@ namespace AlraDor.Tests
             using (var host = Drill.Start(9))
             {
                 var manager = Object.FindObjectOfType<SpsManager>();
+                host.Execute("action Exit");
+                host.Execute("press showSettingsBTN");
+                Assert.True(Drill.Shown<SettingsUIManager>());
+                host.Execute("press exitBTN");
+                host.Execute("press resumeBTN");
                 Drill.Widget<SliderManager>("timeSlider").mainSlider.value = 1;
                 host.Execute("press startGameBtn");
                 Assert.True(host.RunUntil(() => manager.IsActive, 2f));

@@ -78,6 +78,10 @@ namespace AlraDor.Tests
                 host.Execute("press showSettings");
                 Assert.Equal("Range 1 version: 1.0.0", Text("versionText"));
                 Assert.Equal("NORMETIX Hub not connected", Text("consoleConnectedText"));
+                host.Execute("press openCreditsBTN");
+                Assert.True(host.RunUntil(() => host.Print().Contains("creditsText"), 1f));
+                host.Execute("press closeCreditsBTN");
+                Assert.True(host.RunUntil(() => !host.Print().Contains("creditsText"), 1f));
                 SettingsManager.OnValueChange("isEnabled", true, SettingsManager.SettingType.DizzyMode);
                 host.Execute("press defaultBTN");
                 Answer(host, true);
