@@ -48,6 +48,7 @@ namespace AlraDorHost
             ["UI/ScoreBoardNameSel"] = ScoreBoardNameSelPrefab,
             ["UI/ScoreBoard"] = ScoreBoardPrefab,
             ["UI/ConfirmationWindow"] = ConfirmationWindowPrefab,
+            ["UI/ShootingText"] = ShootingTextPrefab,
             ["UI/Popup_Canvas"] = () => ScreenCanvas("Popup_Canvas").gameObject,
             ["UI/Popup"] = () => UIObject<TextMeshProUGUI>("Popup", new Vector2(1200f, 200f)).gameObject,
         };

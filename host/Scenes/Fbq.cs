@@ -46,6 +46,7 @@ namespace AlraDorHost
             var go = new GameObject("FbqTarget");
             go.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.1f);
             var target = go.AddComponent<FbqTarget>();
+            Impactable<FbqImpactableSurface>(go);
             SetField(target, "rotatingBody", go.transform);
             SetField(target, "activateFeedback", go.AddComponent<MMF_Player>());
             SetField(target, "deactivateFeedback", go.AddComponent<MMF_Player>());

@@ -1,10 +1,12 @@
 // Scene 3 ShootingRange: the range manager with its settings, bottom panel, analysis and live totals; five
-// targets (paper with scoring rings, falling plates, switch plates, rotating plates, IPSC array) and four covers.
+// targets (paper with scoring rings, falling plates, switch plates, rotating plates, IPSC array) and four covers;
+// the pause menu and settings view, a backstop with impact effects, the canvas of the hits' points texts.
 using System.Collections.Generic;
 using AlraDor.Independent;
 using AlraDor.Normetix;
 using AlraDor.NormetixCore;
 using Cinemachine;
+using TMPro;
 using UnityEngine;
 
 namespace AlraDorHost
@@ -20,6 +22,8 @@ namespace AlraDorHost
             var wall = new GameObject("Backstop");
             wall.transform.position = new Vector3(0f, 1.5f, 45f);
             wall.AddComponent<BoxCollider>().size = new Vector3(200f, 100f, 0.1f);
+            Impactable<ImpactableSurface>(wall);
+            ScreenCanvas("ParticleCanvas").tag = "ParticleCanvas";
 
             var go = new GameObject("ShootingRangeManager");
             go.SetActive(false);
@@ -70,6 +74,15 @@ namespace AlraDorHost
             analysis.SetActive(true);
             canvas.gameObject.SetActive(true);
             local.gameObject.SetActive(true);
+        }
+
+        // Resources UI/ShootingText: a hit's points, shown for the particle's lifetime.
+        public static Object ShootingTextPrefab()
+        {
+            var text = UIObject<TextMeshProUGUI>("ShootingText", new Vector2(100f, 50f));
+            text.raycastTarget = false;
+            text.gameObject.AddComponent<ShootingParticle>();
+            return text.gameObject;
         }
 
         private static ShootingRangeSettings RangeSettings(ShrTargetSO[] targets, Transform spawn)

@@ -39,12 +39,17 @@ namespace AlraDor.Tests
                 Assert.Equal("Distance: 1", Drill.Text("distanceButtonLabel"));
                 for (int i = 0; i < 3; i++) host.Execute("press shootButton");
                 Assert.Equal("5", Drill.Widget<TMPro.TMP_InputField>("shootInputFld").text);
+                host.Execute("press settingsButton");
+                host.Execute("press popupTextToggle");
+                host.Execute("press exitButton");
                 StartRange(host);
                 Assert.Equal(-8f + Registry.RangeDistances[1], Target.transform.position.z, 2);
 
                 Drill.Click(host, At("Centre"));
+                Assert.Equal("10", Drill.Text("ShootingText(Clone)"));
                 Drill.Click(host, At("Sheet") + new Vector3(0.2f, 0.3f, 0f));
                 Drill.Click(host, At("Sheet") + new Vector3(2f, 0f, 0f));
+                Assert.Single(Object.FindObjectsOfType<ImpactEffect>());
                 Drill.Click(host, At("Centre"));
                 Assert.True(Active);
                 Drill.Click(host, At("Centre"));
