@@ -16,10 +16,10 @@ namespace AlraDor.Tests
     public class CoreSettingsTests
     {
         // A program start: the settings store sets itself up once per run.
-        private static Host Start()
+        internal static Host Start(int scene = 0)
         {
             typeof(SettingsManager).GetField("didInit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-            var host = new Host(0);
+            var host = new Host(scene);
             host.Frame();
             return host;
         }

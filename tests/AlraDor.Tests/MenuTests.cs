@@ -212,34 +212,21 @@ namespace AlraDor.Tests
         }
 
         [Fact]
-        public void DizzyModeFadesTheVolumeAndShakeInAndOut()
+        public void DizzyModeSwitchedOnShakesTheViewWhileADrillRunsAndFadesOutAtItsEnd()
         {
-            using (var host = new Host("MainMenu"))
+            using (Host host = CoreSettingsTests.Start(11))
             {
-                var go = new GameObject("DizzyMode");
-                go.SetActive(false);
-                var camera = new GameObject("DizzyCam").AddComponent<CinemachineVirtualCamera>();
-                var shake = camera.AddCinemachineComponent<CinemachineBasicMultiChannelPerlin>();
-                var config = ScriptableObject.CreateInstance<DizzyModeConfigSO>();
-                Registry.SetField(config, "intense", ScriptableObject.CreateInstance<VolumeProfile>());
-                Registry.SetField(config, "ShakeIntensities", new System.Collections.Generic.List<float> { 0.5f, 0.75f });
-                var dizzy = go.AddComponent<DizzyModeManager>();
-                Registry.SetField(dizzy, "dizzyModeCamera", camera);
-                Registry.SetField(dizzy, "config", config);
-                go.SetActive(true);
-                SettingsManager.OnValueChange("isEnabled", true, SettingsManager.SettingType.DizzyMode);
-                Time.timeScale = 20f;
-                dizzy.ActivateDizzyMode();
-                host.Run(0.3f);
+                host.Execute("press DizzyModeSettingsManager_dizzyModeToggle");
+                Assert.True(SettingsManager.Data.DizzyMode.IsEnabled);
+                var shake = GameObject.Find("DizzyModeCamera").GetComponent<CinemachineVirtualCamera>().GetCinemachineComponent<CinemachineBasicMultiChannelPerlin>();
                 Volume volume = Object.FindObjectOfType<Volume>();
-                Assert.Equal(1f, volume.weight);
-                Assert.Equal(0.75f, shake.m_AmplitudeGain);
-                dizzy.DeactivateDizzyMode();
-                host.Run(0.3f);
-                Time.timeScale = 1f;
-                SettingsManager.OnValueChange("isEnabled", false, SettingsManager.SettingType.DizzyMode);
-                Assert.Equal(0f, volume.weight);
-                Assert.Equal(0f, shake.m_AmplitudeGain);
+                Time.timeScale = 20f;
+                host.Execute("press startGameBtn");
+                Assert.True(host.RunUntil(() => volume.weight == 1f, 2f));
+                Assert.Equal(1f, shake.m_AmplitudeGain);
+                host.Execute("press instaExitBTN");
+                Assert.True(host.RunUntil(() => volume.weight == 0f && shake.m_AmplitudeGain == 0f, 2f));
+                host.Execute("press DizzyModeSettingsManager_dizzyModeToggle");
             }
         }
     }
