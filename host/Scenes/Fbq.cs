@@ -1,4 +1,5 @@
-// Scene 15 FbqDrill: a two-stage course (3 and 7 yards, two shots each), its target prefabs and spawn heights.
+// Scene 15 FbqDrill: a two-stage course (3 and 7 yards, 25 shots each: the 50 the course is scored on), its target
+// prefabs and spawn heights.
 using System.Collections.Generic;
 using System.Reflection;
 using AlraDor.Normetix;
@@ -23,7 +24,7 @@ namespace AlraDorHost
                 foreach (int n in new[] { 1, 2 })
                 {
                     var stage = new FbqStageConfig { StageNumber = n, distance = n == 1 ? 3f : 7f };
-                    stage.substages.Add(new FbqStageConfig.SubStage { stageNumber = n, substageNumber = 1, description = "Fire two shots.", time = 5f, shots = 2 });
+                    stage.substages.Add(new FbqStageConfig.SubStage { stageNumber = n, substageNumber = 1, description = "Fire 25 shots.", time = 30f, shots = 25 });
                     course.Add(stage);
                 }
                 SetField(stages, "stages", course);
