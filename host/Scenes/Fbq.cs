@@ -1,4 +1,5 @@
-// Scene 15 FbqDrill: a two-stage course (3 and 7 yards, two shots each), its target prefabs and spawn heights.
+// Scene 15 FbqDrill: a two-stage course (3 and 7 yards, 25 shots each: the 50 the course is scored on), its target
+// prefabs and spawn heights.
 using System.Collections.Generic;
 using System.Reflection;
 using AlraDor.Normetix;
@@ -23,7 +24,7 @@ namespace AlraDorHost
                 foreach (int n in new[] { 1, 2 })
                 {
                     var stage = new FbqStageConfig { StageNumber = n, distance = n == 1 ? 3f : 7f };
-                    stage.substages.Add(new FbqStageConfig.SubStage { stageNumber = n, substageNumber = 1, description = "Fire two shots.", time = 5f, shots = 2 });
+                    stage.substages.Add(new FbqStageConfig.SubStage { stageNumber = n, substageNumber = 1, description = "Fire 25 shots.", time = 30f, shots = 25 });
                     course.Add(stage);
                 }
                 SetField(stages, "stages", course);
@@ -46,6 +47,7 @@ namespace AlraDorHost
             var go = new GameObject("FbqTarget");
             go.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.1f);
             var target = go.AddComponent<FbqTarget>();
+            Impactable<FbqImpactableSurface>(go);
             SetField(target, "rotatingBody", go.transform);
             SetField(target, "activateFeedback", go.AddComponent<MMF_Player>());
             SetField(target, "deactivateFeedback", go.AddComponent<MMF_Player>());

@@ -152,11 +152,8 @@ namespace AlraDorHost
         public static HelpImporveNORMETIXWindow ConsentWindow(Transform root)
         {
             var consent = Part<HelpImporveNORMETIXWindow>("HelpImproveWindow", root);
-            CanvasGroup consentGroup = consent.gameObject.AddComponent<CanvasGroup>();
-            consentGroup.alpha = 0f;
             Widgets(consent);
-            ((MMF_Player)GetField(consent, "showFeedback")).FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = consentGroup, ToDestinationAlpha = 1f, FeedbackDuration = 0.2f });
-            ((MMF_Player)GetField(consent, "hideFeedback")).FeedbacksList.Add(new MMF_CanvasGroup { TargetCanvasGroup = consentGroup, ToDestinationAlpha = 0f, FeedbackDuration = 0.2f });
+            Fade(consent, "showFeedback", "hideFeedback", consent.gameObject.AddComponent<CanvasGroup>());
             return consent;
         }
 

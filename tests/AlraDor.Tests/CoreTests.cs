@@ -137,8 +137,8 @@ namespace AlraDor.Tests
                     host.Frame();
                     Assert.False(LicenseManager.IsLicensed);
                     Assert.Empty(shots);
-                    InputHost.SetActionValue("Control", 1f);
-                    InputHost.SetActionValue("Shift", 1f);
+                    host.Execute("hold Control");
+                    host.Execute("hold Shift");
                     host.Execute("action Debugging");
                     host.Frame();
                     Assert.Equal("FrameID:" + frame, Find<TMPro.TMP_Text>("frameID").text);
@@ -168,7 +168,7 @@ namespace AlraDor.Tests
                 {
                     host.Execute("action No3");
                     Assert.Equal(0, CalibrationHandler.PrimaryCalibrationProfileIndex);
-                    InputHost.SetActionValue("Control", 1f);
+                    host.Execute("hold Control");
                     host.Execute("action No3");
                     Assert.Equal(2, CalibrationHandler.PrimaryCalibrationProfileIndex);
                     Assert.Contains(Object.FindObjectsOfType<TMPro.TMP_Text>(), t => t.text == "Shooter 3 is now active");
@@ -182,7 +182,7 @@ namespace AlraDor.Tests
                     Assert.Equal(count, CalibrationHandler.ShooterOffsets.Count);
                     Assert.Equal(Vector2.zero, CalibrationHandler.GetOffset(2));
 
-                    InputHost.SetActionValue("Shift", 1f);
+                    host.Execute("hold Shift");
                     host.Execute("action ResetRotation");
                     host.Execute("action CaptureMode");
                     Assert.True(CinematicsManager.CinematicsModeActive);

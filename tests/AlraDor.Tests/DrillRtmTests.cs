@@ -64,6 +64,10 @@ namespace AlraDor.Tests
                 Assert.Contains("Total misses: 1", Drill.Text("generalDataText"));
                 var preview = (GameObject)Registry.GetField(Registry.GetField(Manager, "analysisManager"), "previewTarget");
                 Assert.Equal(3, preview.GetComponentsInChildren<RtmAnalysisObject>(true).Length);
+                host.Execute("press hitlinesBtn");
+                host.Execute("press averageHitBtn");
+                Assert.Equal(2, ((System.Collections.Generic.List<GameObject>)Registry.GetField(Registry.GetField(Manager, "analysisManager"), "hitLines")).Count);
+                Assert.Equal(preview.transform, ((GameObject)Registry.GetField(Registry.GetField(Manager, "analysisManager"), "averageHitObject")).transform.parent);
                 host.Execute("type modeSelector 1");
                 Assert.Null(Registry.GetField(Registry.GetField(Manager, "analysisManager"), "previewTarget"));
                 Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));

@@ -17,6 +17,11 @@ namespace AlraDor.Tests
             using (var host = Drill.Start(9))
             {
                 var manager = Object.FindObjectOfType<SpsManager>();
+                host.Execute("action Exit");
+                host.Execute("press showSettingsBTN");
+                Assert.True(Drill.Shown<SettingsUIManager>());
+                host.Execute("press exitBTN");
+                host.Execute("press resumeBTN");
                 host.Execute("type timeSlider 1");
                 host.Execute("press startGameBtn");
                 Assert.True(host.RunUntil(() => manager.IsActive, 2f));
@@ -31,6 +36,12 @@ namespace AlraDor.Tests
                 Assert.Equal(15, ((SpsAnalysisManager)Registry.GetField(manager, "analysisManager")).data.points);
                 Assert.True(host.RunUntil(Drill.Shown<SpsEndMenuManager>, 2f));
                 Assert.Equal("Points: 15", Drill.Text("pointText"));
+
+                host.Execute("press analysisBtn");
+                Assert.Equal("Analyzed shot: 1", Drill.Text("analyzedHitText"));
+                host.Execute("press averageHitBtn");
+                var average = (GameObject)Registry.GetField(Registry.GetField(manager, "analysisManager"), "averageHitObject");
+                Assert.Equal(manager.targets[0].transform, average.transform.parent);
             }
         }
     }
