@@ -108,7 +108,7 @@ namespace AlraDorHost
         }
 
         // The statistics overview view with its category assets, name and value texts and pie chart.
-        public static StatisticsOverviewUI StatisticsOverview(Transform root)
+        public static void StatisticsOverview(Transform root)
         {
             var stats = View<StatisticsOverviewUI>(root, "StatisticsOverview");
             SetField(stats, "categories", StatisticsCategories());
@@ -124,11 +124,10 @@ namespace AlraDorHost
             var chart = Part<PieChart>("PieChart", stats.transform);
             chart.indicatorParent = Part<RectTransform>("Indicators", chart.transform);
             SetField(stats, "chartObject", chart);
-            return stats;
         }
 
         // The custom target manager, its editor view on the canvas and the spawn point of its preview.
-        public static CustomTargetManager CustomTargets(Transform root, Vector3 spawnPosition)
+        public static void CustomTargets(Transform root, Vector3 spawnPosition)
         {
             var editor = View<CustomTargetEditor>(root, "CustomTargetEditor");
             var targets = new GameObject("CustomTargetManager");
@@ -145,7 +144,6 @@ namespace AlraDorHost
             SetField(manager, "customTargetSpawnPosition", spawn);
             SetField(editor, "editorManager", manager);
             targets.SetActive(true);
-            return manager;
         }
 
         // The data-collection consent window, faded in and out through its canvas group.
