@@ -39,16 +39,12 @@ public class AptAnalysisUIManager : DrillAnalysisUIBase<AptManager, AptTarget, A
     }
 
     /// <summary>
-    /// Raises onValueChanged only when the index actually changes, so SwitchMode is not called
-    /// again for the same mode.
+    /// Keeps the selector in step with the mode SwitchMode set, without raising onValueChanged, so
+    /// SwitchMode is not called again.
     /// </summary>
     public void UpdateAnalysisMode(int index)
     {
-        if (analysisModeSelector.index != index)
-        {
-            analysisModeSelector.index = index;
-            analysisModeSelector.onValueChanged?.Invoke(index);
-        }
+        analysisModeSelector.index = index;
         analysisModeSelector.UpdateUI();
     }
 

@@ -124,6 +124,18 @@ namespace AlraDor.Tests
                 host.Execute("press inspectNextBtn");
                 host.Execute("press inspectAllBtn");
                 Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
+
+                // Reopened after Single target: it opens in Multi target on the round's own marks, and
+                // Single target then inspects its copies.
+                host.Execute("type analysisModeSelector 1");
+                host.Execute("press exit");
+                host.Execute("press analysisBtn");
+                Assert.Equal("Multi target", Drill.Text("analysisModeSelectorLabel"));
+                host.Execute("press inspectNextBtn");
+                Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
+                host.Execute("type analysisModeSelector 1");
+                host.Execute("press inspectNextBtn");
+                Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
             }
             // Quitting from the drill: the times counted at the end reach the file.
             foreach (string time in new[] { "General_TotalTimeSpent", "APT_TotalTimeSpent" }) Assert.Equal(StatisticsSaveSystem.GetObjectFromStatistics<float>(time), Drill.Saved()[time]);
