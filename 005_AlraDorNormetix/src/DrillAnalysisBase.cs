@@ -290,7 +290,7 @@ namespace AlraDor.Normetix
 
         /// <summary>
         /// Destroys the recorded analyzable objects, then replaces the data wholesale, so counters,
-        /// points and lists all reset together.
+        /// points, lists and the inspected position all reset together.
         /// </summary>
         internal virtual void ResetData()
         {
@@ -301,6 +301,7 @@ namespace AlraDor.Normetix
             }
 
             data = new AnalysisData();
+            inspectedAnalyzable = 0;
             timer = 0;
         }
 

@@ -60,8 +60,16 @@ namespace AlraDor.Tests
                 host.Execute("press exit");
                 host.Execute("press restartBtn");
                 Assert.True(host.RunUntil(() => Manager.IsActive, 3f));
+                // A second, shorter round: its analysis shows its own figures from its first shot.
+                CasTarget next = Object.FindObjectsOfType<CasTarget>().First(t => t.transform.parent == null && !t.IsDown);
+                Drill.Click(host, next.transform.position);
+                Drill.Click(host, next.transform.position);
                 host.Execute("press instaExitBTN");
                 Assert.True(host.RunUntil(Drill.Shown<CasEndMenuManager>, 2f));
+                host.Execute("press analysisBtn");
+                Assert.Equal("Analyzed shot: 1", Drill.Text("analyzedHitText"));
+                Assert.Contains("Total shots: 2", Drill.Text("generalDataText"));
+                host.Execute("press exit");
                 host.Execute("press reconfigureBtn");
                 Assert.True(Drill.Shown<CasConfigurationManager>());
                 host.Execute("press startGameBtn");
