@@ -25,10 +25,17 @@ namespace AlraDor.Normetix
             
             
             modeSelector.onValueChanged.AddListener((int x)=>{analysisManager.ChangeMode(x);});
-            // Set after the listener is added. Index 0 is SingleTarget, which is the mode
-            // StartAnalysisView opens in.
+        }
+
+        /// <summary>
+        /// Index 0 is SingleTarget, which is the mode StartAnalysisView opens in, so the selector is
+        /// set back to it at every opening.
+        /// </summary>
+        protected override void OnShow()
+        {
             modeSelector.index = 0;
             modeSelector.UpdateUI();
+            base.OnShow();
         }
     }
 }

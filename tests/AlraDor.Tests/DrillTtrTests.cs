@@ -39,6 +39,13 @@ namespace AlraDor.Tests
                 Assert.Equal(analysis.previewTarget.GetComponent<TtrTarget>().follow.transform, ((Cinemachine.CinemachineVirtualCamera)Registry.GetField(analysis, "analysisVCam")).Follow);
                 host.Execute("press exit");
                 Assert.True(Drill.Shown<TtrEndMenuManager>());
+
+                // Left in MultiTarget, the view opens again in SingleTarget, and its label says so.
+                host.Execute("press analysisBtn");
+                host.Execute("type modeSelector 1");
+                host.Execute("press exit");
+                host.Execute("press analysisBtn");
+                Assert.Equal("SingleTarget", Drill.Text("modeSelectorLabel"));
             }
         }
     }
