@@ -24,7 +24,8 @@ namespace Michsky.MUIP
             if (valueText == null || mainSlider == null) return;
             float v = mainSlider.value;
             string shown = useRoundValue ? System.Math.Round(v).ToString() : v.ToString("F1");
-            valueText.text = usePercent ? shown + "%" : shown;
+            // A percent slider holds a 0 to 1 fraction: 0.4 shows as 40%.
+            valueText.text = usePercent ? (v * 100f).ToString("F0") + "%" : shown;
         }
     }
 
