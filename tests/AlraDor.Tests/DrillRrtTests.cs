@@ -22,13 +22,13 @@ namespace AlraDor.Tests
             {
                 penalized = Drill.Stat("RRT_TimesPenalized");
                 host.Execute("type targetEnduranceSlider 2");
-                host.Execute("type targetCountPerRailSlider 2");
+                host.Execute("type targetCountPerRailSlider 1");
                 host.Execute("press rail3ActiveToggle");
                 host.Execute("press enablePenalties");
                 Assert.Equal(DrillDifficulty.Custom, Manager.config.drillDifficulty);
                 host.Execute("press startGameBtn");
                 Assert.True(host.RunUntil(() => Manager.IsActive, 2f));
-                Assert.Equal(4, Manager.targets.Count);
+                Assert.Equal(2, Manager.targets.Count);
 
                 RrtTarget target = Manager.targets[0];
                 Vector3 start = target.transform.position;
@@ -48,7 +48,7 @@ namespace AlraDor.Tests
                     Drill.Click(host, Manager.targets.First(t => t.isActive).visualBody.transform.position);
                 }
                 Assert.True(host.RunUntil(Drill.Shown<RrtEndMenuManager>, 2f));
-                Assert.Equal(8, Analysis.data.totalHits);
+                Assert.Equal(4, Analysis.data.totalHits);
                 Assert.Equal(1f, Analysis.data.penaltyTime);
 
                 host.Execute("press analysisBtn");
