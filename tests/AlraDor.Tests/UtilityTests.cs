@@ -25,19 +25,25 @@ namespace AlraDor.Tests
         public void Dispose() => host.Dispose();
 
         [Fact]
-        public void CustomGravityPullsOnlyBodiesThatUseIt()
+        public void CustomGravityReplacesTheBuiltInOneOnlyWhenUsed()
         {
-            var falling = new GameObject("falling").AddComponent<CustomGravity>();
+            // Set up before it is enabled, as a scene holds it.
+            var body = new GameObject("falling");
+            body.SetActive(false);
+            var falling = body.AddComponent<CustomGravity>();
             falling.useCustomGravity = true;
             falling.gravityScale = 2f;
-            var resting = new GameObject("resting").AddComponent<CustomGravity>();
+            body.SetActive(true);
+            var plain = new GameObject("plain").AddComponent<CustomGravity>();
             float start = Time.fixedTime;
             host.Run(0.3f);
             Rigidbody rb = falling.GetComponent<Rigidbody>();
             Assert.False(rb.useGravity);
             Assert.True(Time.fixedTime > start);
             Assert.Equal(-19.62f * (Time.fixedTime - start), rb.velocity.y, 2);
-            Assert.Equal(0f, resting.GetComponent<Rigidbody>().velocity.y);
+            Rigidbody builtIn = plain.GetComponent<Rigidbody>();
+            Assert.True(builtIn.useGravity);
+            Assert.Equal(-9.81f * (Time.fixedTime - start), builtIn.velocity.y, 2);
         }
 
         [Fact]
@@ -78,6 +84,18 @@ namespace AlraDor.Tests
             Assert.True(host.RunUntil(() => near(b), 2f));
             Assert.True(host.RunUntil(() => near(a), 2f));
             Assert.True(host.RunUntil(() => near(b), 2f));
+            // Deactivated in the pause at a point, or during Activate's initial delay, it stays.
+            Action<string> call = name => typeof(ObjectRepeatetMovement).GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(looper, name == "Activate" ? new object[] { false } : null);
+            call("Deactivate");
+            host.Run(0.5f);
+            Assert.True(near(b));
+            Registry.SetField(looper, "_initialDelay", 0.1f);
+            call("Activate");
+            call("Deactivate");
+            host.Run(0.5f);
+            Assert.True(near(b));
+            call("Activate");
+            Assert.True(host.RunUntil(() => near(a), 2f));
         }
 
         private class Registered : MonoBehaviour

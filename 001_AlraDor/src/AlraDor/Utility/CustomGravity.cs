@@ -13,9 +13,8 @@ namespace AlraDor.Utility
         private void OnEnable()
         {
             m_rb = GetComponent<Rigidbody>();
-            // Built-in gravity goes off even when useCustomGravity is false, leaving the body with
-            // no gravity at all.
-            m_rb.useGravity = false;
+            // Custom gravity replaces the built-in one; a body that doesn't use it keeps Unity's.
+            m_rb.useGravity = !useCustomGravity;
         }
 
         private void FixedUpdate()

@@ -24,6 +24,7 @@ namespace AlraDor.Utility
 		[SerializeField] private bool _startOnAwake;
 
 		private bool canMove;
+		private bool deactivated;
 		Transform currentTargetPos;
 		private void Awake()
 		{
@@ -68,8 +69,8 @@ namespace AlraDor.Utility
 						currentTargetPos = _positions[System.Array.IndexOf(_positions, currentTargetPos) + 1];
 					}
 					canMove = false;
-					// A Deactivate during this pause is undone when the delay ends.
-					WaitForAction.ActionOverTime(_delayBetweenIterations, () => canMove = true);
+					// A Deactivate during this pause keeps the object still when the delay ends.
+					WaitForAction.ActionOverTime(_delayBetweenIterations, () => canMove = !deactivated);
 				}
 			}
 		}
@@ -80,15 +81,17 @@ namespace AlraDor.Utility
 			{
 				TeleportToDefault();
 			}
+			deactivated = false;
 			WaitForAction.ActionOverTime(_initialDelay, () =>
 			{
-				canMove = true;
+				canMove = !deactivated;
 			});
 		}
 
 		internal void Deactivate()
 		{
 			canMove = false;
+			deactivated = true;
 		}
 
 		internal void TeleportToDefault()
