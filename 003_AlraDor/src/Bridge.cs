@@ -37,9 +37,7 @@ namespace AlraDor
 
         public void OpenBridge(string mmfName)
         {
-            // The mmfName argument is not used; every instance maps the block named by MMF_NAME,
-            // so all callers share one 2000-byte region.
-            mMMFSender = MemoryMappedFile.CreateOrOpen(MMF_NAME, LENGTH, MemoryMappedFileAccess.ReadWrite);
+            mMMFSender = MemoryMappedFile.CreateOrOpen(mmfName, LENGTH, MemoryMappedFileAccess.ReadWrite);
             mMMFAccessor = mMMFSender.CreateViewAccessor(OFFSET, 0);
         }
 
@@ -65,10 +63,8 @@ namespace AlraDor
             this.mMMFAccessor.Write(OFFSET_STARTWIDTH, xStart);
             this.mMMFAccessor.Write(OFFSET_STARTHEIGHT, yStart);
 
-            // The total-size slots receive the same values as width and height; xEnd and yEnd are
-            // not stored.
-            this.mMMFAccessor.Write(OFFSET_TOTALWIDTH, xSize);
-            this.mMMFAccessor.Write(OFFSET_TOTALHEIGHT, ySize);
+            this.mMMFAccessor.Write(OFFSET_TOTALWIDTH, xEnd);
+            this.mMMFAccessor.Write(OFFSET_TOTALHEIGHT, yEnd);
         }
 
         /// <summary>

@@ -29,8 +29,8 @@ namespace AlraDor.Tests
             Assert.Equal(1080, area.Height);
             Assert.Equal(10, area.StartWidth);
             Assert.Equal(20, area.StartHeight);
-            Assert.Equal(1920, area.TotalWidth);
-            Assert.Equal(1080, area.TotalHeight);
+            Assert.Equal(1930, area.TotalWidth);
+            Assert.Equal(1100, area.TotalHeight);
 
             HiBridge.GetSizeKoef(960, 540, out float xKoef, out float yKoef);
             Assert.Equal(2f, xKoef);
@@ -43,6 +43,17 @@ namespace AlraDor.Tests
             BridgeHandler.Init();
             BridgeHandler.SetModuleStartInfo(3);
             Assert.Equal(3, BridgeHandler.HsrBridge.GetModuleStartInfo());
+
+            // A bridge opened by another name has a block of its own.
+            var own = new HiBridge();
+            own.OpenBridge("AlraDor.Tests.Bridge");
+            own.SendModuleStartInfo(7);
+            var same = new HiBridge();
+            same.OpenBridge("AlraDor.Tests.Bridge");
+            Assert.Equal(7, same.GetModuleStartInfo());
+            Assert.Equal(3, BridgeHandler.HsrBridge.GetModuleStartInfo());
+            own.CloseBridge();
+            same.CloseBridge();
         }
     }
 }
