@@ -158,14 +158,20 @@ namespace AlraDor.Tests
         public void ARoundReachesTheDiskAtQuitTheMainMenuOverviewShowsItWithNoDataForMissingKeysAndWipesAfterConfirmation()
         {
             StatisticsSaveSystem.SetStatisticsState(true);
-            int played;
+            int played, penalized;
             using (Host host = Drill.Start(4))
             {
                 played = Drill.Stat("APT_TimesPlayed");
+                penalized = Drill.Stat("APT_TimesPenalized");
                 host.Execute("type targetLimiterSlider 1");
+                host.Execute("press enablePenalties");
                 host.Execute("press startGameBtn");
-                DrillAptTests.ShootRound(host, false);
+                // Two misses change one entry twice before the round's changes are saved.
+                Assert.True(host.RunUntil(() => Object.FindObjectOfType<AlraDor.Normetix.AppearingTargets.AptManager>().IsActive, 3f));
+                Drill.Click(host, new Vector3(0f, 3f, 7f));
+                DrillAptTests.ShootRound(host, true);
                 Assert.True(host.RunUntil(() => Drill.Stat("APT_TimesPlayed") == played + 1, 3f));
+                Assert.Equal(penalized + 2, Drill.Stat("APT_TimesPenalized"));
                 Assert.False(host.Execute("quit"));
             }
             Assert.Equal(played + 1, Drill.Saved()["APT_TimesPlayed"]);
@@ -193,6 +199,16 @@ namespace AlraDor.Tests
                 Assert.True(host.RunUntil(() => Text("generalTextTMP") == "Stats for: General", 2f));
                 Assert.Empty(Drill.Saved());
             }
+        }
+
+        [Fact]
+        public void ACategoryWithATamperedValueStartsAgainFromItsDefaults()
+        {
+            StatisticsSaveSystem.SetStatisticsState(true);
+            StatisticsSaveSystem.SaveDataToStatistics("General_TimesCalibrated", "tampered");
+            var general = new GeneralStatisticsCategory();
+            Assert.Equal(0, general.GetInt(GeneralStatisticsCategory.TIMES_CALIBRATED));
+            Assert.Equal(0, StatisticsSaveSystem.GetObjectFromStatistics<int>("General_TimesCalibrated"));
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace AlraDor.Independent {
                 }
             } catch (Exception) {
                 Debug.LogError("CSV file load failed. Path: " + path);
-                return null;
+                throw;
             }
 
             return data;

@@ -169,10 +169,10 @@ namespace AlraDor.Independent
         private IEnumerator ShowLoadDialogCoroutine()
         {
             // Show a load file dialog and wait for a response from user
-            // Load file/folder: files and folders, Allow multiple selection: false
+            // Load file/folder: files only, as the image is read from a file, Allow multiple selection: false
             // Initial path: default (Documents), Initial filename: empty
             // Title: "Load Files and Folders", Submit button text: "Load"
-            yield return FileBrowser.WaitForLoadDialog(FileBrowser.PickMode.FilesAndFolders, false, null, null,
+            yield return FileBrowser.WaitForLoadDialog(FileBrowser.PickMode.Files, false, null, null,
                 "Load Files and Folders", "Load");
 
             // Dialog is closed

@@ -388,13 +388,14 @@ namespace AlraDor.Independent
         public void SaveChange(StatisticsChange changeToSave) => StatisticsSaveSystem.SaveDataToStatistics(BuildSavingToken(changeToSave.accessor), changeToSave.newValue);
 
         /// <summary>
-        /// Changes are popped newest first, so when one name changed several times the oldest value
-        /// is written last and is what remains stored.
+        /// Changes are written oldest first, so when one name changed several times its latest
+        /// value is what remains stored.
         /// </summary>
         public void SaveAllChanges()
         {
-            while (changes.Count > 0)
-                SaveLastChange();
+            foreach (StatisticsChange change in changes.Reverse())
+                SaveChange(change);
+            changes.Clear();
         }
 
         public void SaveLastChange()
@@ -436,9 +437,10 @@ namespace AlraDor.Independent
                     }
                 }
             }
-            catch (Exception) // player stat has been tempered with
+            catch (Exception) // player stat has been tempered with: back to the defaults
             {
                 entry.Clear();
+                AddAllEntry();
                 SaveAll();
             }
         }

@@ -263,16 +263,12 @@ namespace AlraDor.Independent
                 try
                 {                  
                     object value = GetRawDataFromToken(token, item.dataType);
+                    // Stored ints are widened to the float slice value; any other stored type goes
+                    // through a float cast, before the slice is added.
+                    float sliceValue = value is int v ? v : (float)value;
                     chartObject.AddNewItem();
                     var indi = chartObject.chartData[chartObject.chartData.Count - 1];
-                    // Stored ints are widened to the float slice value; any other stored type goes
-                    // through a float cast.
-                    if (value is int v)
-                    { 
-                        indi.value = v;
-                    }
-                    else
-                        indi.value = (float)value;
+                    indi.value = sliceValue;
                     indi.name = item.DisplayedText;
                     indi.color = item.ColorOptions;
                 }

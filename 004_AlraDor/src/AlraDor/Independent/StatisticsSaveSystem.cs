@@ -25,7 +25,7 @@ namespace AlraDor.Independent
             // once.
             if (isInitialized) return;
             // While disabled, nothing is set up and the cache stays null; reading values then
-            // fails.
+            // finds no key.
             if (disableStatistics) return;
 
             GenericSaveSystem.CheckIfDirectoryExists(GenericSaveSystem.GetPath(STATISTICS_SAVE_PATH_FULL), GenericSaveSystem.GetPath(STATISTICS_SAVE_PATH_DIRECTORY), true);
@@ -55,7 +55,7 @@ namespace AlraDor.Independent
             if(cachedStatistics == null)
                 Initialize();
 
-            if(cachedStatistics.TryGetValue(key, out var v))
+            if(cachedStatistics != null && cachedStatistics.TryGetValue(key, out var v))
             {
                 // The cast throws InvalidCastException if the stored value is of another type than
                 // T.

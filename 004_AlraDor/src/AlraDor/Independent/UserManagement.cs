@@ -57,8 +57,8 @@ namespace AlraDor.Independent
         internal static async Task UpdateUserInfo()
         {
             var result = AuthenticationHandler.Instance.GetPlayerInfo();
-            // ConfigureAwait(false) lets the rest of this method run off Unity's main thread.
-            await result.ConfigureAwait(false);
+            // The rest of this method runs back on Unity's main thread, where the cache is read.
+            await result;
 
             currentUser = new CurrentUser();
             currentUser.username = result.Result.Username;
