@@ -171,6 +171,7 @@ public static class SettingsManager {
         toSave.qualityLevelIndex                = Data.Rendering.qualityLevelIndex;
         toSave.resolutionIndex                  = Data.Rendering.resolutionIndex;
         toSave.monitorIndex                     = Data.Rendering.monitorIndex;
+        toSave.postProcessing                   = Data.Rendering.postProcessing;
         toSave.projectionWidth                  = Data.Dimensions.ProjectionWidth;
         toSave.projectionDistance               = Data.Dimensions.ProjectionDistance;
         toSave.measuringSystem                  = (int) Data.Dimensions.Measuring;
@@ -486,10 +487,10 @@ public static class SettingsManager {
             
             switch (Measuring) {
                 case MeasuringSystem.Metrics:
-                    f = v/100;
+                    f = v*100;
                     break;
                 case MeasuringSystem.Imperial:
-                    f = ConvertValue(v, true, Metrics.Centimeters, Imperial.Inches);
+                    f = ConvertValue(v, true, Metrics.Meters, Imperial.Inches);
                     break;
             }
             
@@ -550,7 +551,8 @@ public static class SettingsManager {
             if (Measuring == MeasuringSystem.Imperial)
                 f = ConvertValue(f, false, Metrics.Centimeters, Imperial.Inches);
             
-            OnValueChange("projectionDiagonal", f/100, SettingType.Dimensions);
+            // The diagonal is stored as the width it gives at the screen's ratio.
+            OnValueChange("projectionWidth", GetProjectionWidth(Ratio, f/100), SettingType.Dimensions);
         }
         
         /// <summary>

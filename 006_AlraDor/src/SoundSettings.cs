@@ -58,6 +58,8 @@ public class SoundSettings : MonoBehaviour, ISettingsUIMenu
             safetyLock = true;
             ApplyValues();
         }
+        // Cleared after the attempt so the next call can fall back to defaults again.
+        safetyLock = false;
     }
 
     /// <summary>

@@ -64,8 +64,8 @@ namespace AlraDor.NormetixCore
         }
         private void ResetRotation()
         {
-            // Requires Shift so the plain key press does nothing.
-            if (!CinematicsModeActive || !inputActions.ManagmentKeys.Shift.IsPressed())
+            // Requires Shift so the plain key press does nothing, and a capture camera still there.
+            if (!CinematicsModeActive || activeCamera == null || !inputActions.ManagmentKeys.Shift.IsPressed())
                 return;
             activeCamera.transform.rotation = Quaternion.Euler(0, 0, 0);
         }

@@ -86,6 +86,8 @@ namespace AlraDor.NormetixCore
                 safetyLock = true;
                 ApplyValues();
             }
+            // Cleared after the attempt so the next call can fall back to defaults again.
+            safetyLock = false;
         }
         bool safetyLock = false;
     }

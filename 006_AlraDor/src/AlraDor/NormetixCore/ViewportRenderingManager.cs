@@ -50,7 +50,8 @@ namespace AlraDor.NormetixCore
                 Screen.fullScreenMode);
 
             Screen.fullScreen = SettingsManager.Data.Rendering.FullScreenMode;
-            if (!Screen.fullScreen)
+            // Screen.fullScreen changes only at the end of the frame, so the stored flag decides.
+            if (!SettingsManager.Data.Rendering.FullScreenMode)
                 Screen.fullScreenMode = FullScreenMode.Windowed;
             else
                 Screen.fullScreenMode = FullScreenMode.ExclusiveFullScreen;
