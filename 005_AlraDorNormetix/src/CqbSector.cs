@@ -170,8 +170,9 @@ namespace AlraDor.Normetix
         if (i.ActivateMode == CqbTargetBase.TargetActivation.TransitionComplete && i.IsActive)
           i.ShowTarget();
 
-      // With no shoot targets alive, the sector clears by itself after sectorWaitTime.
-      if (HasShootDownTarget() == false)
+      // With no shoot targets alive, the sector clears by itself after sectorWaitTime, unless
+      // they all fell during the transition and the sector clears below right away.
+      if (HasShootDownTarget() == false && !clearedAllTargets)
         StartCoroutine(WaitDelayForNoShootTargets());
 
       // Unlike the other feedbacks, this one has no null check, so it must be assigned.

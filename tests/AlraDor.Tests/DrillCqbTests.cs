@@ -38,6 +38,32 @@ namespace AlraDor.Tests
         }
 
         [Fact]
+        public void ARestartRightAfterARunWhoseSectorsFellDuringTheirBlendsKeepsTheSecondRunsTargets()
+        {
+            using (Host host = Drill.Start(13))
+            {
+                // Three hits a target: a custom run, so the end menu follows without a board.
+                host.Execute("type targetHitsRequiredSlider 3");
+                foreach (int run in new[] { 1, 2 })
+                {
+                    host.Execute(run == 1 ? "press startGameBtn" : "press restartBtn");
+                    Assert.True(host.RunUntil(() => Manager.IsActive, 3f));
+                    // Each sector's targets fall while the camera still moves to it.
+                    foreach (int sector in new[] { 1, 2 })
+                    {
+                        foreach (CqbTargetBase target in Sector(sector))
+                        {
+                            Assert.True(target.IsAlive, "run " + run + " sector " + sector);
+                            for (int i = 0; i < 3; i++) Drill.Click(host, target.transform.position);
+                        }
+                        host.Run(0.5f);
+                    }
+                    Assert.True(host.RunUntil(Drill.Shown<CqbEndMenu>, 1f), "run " + run);
+                }
+            }
+        }
+
+        [Fact]
         public void Arena2NoShootTargetHitFailsTheRunWithoutBoard()
         {
             using (Host host = Drill.Start(14))
