@@ -55,14 +55,16 @@ namespace AlraDor.Normetix
     }
 
     /// <summary>
-    /// An index of -1 means the currently inspected analyzable. The hit target is read without a
-    /// null check, so this expects the analyzable to have found one.
+    /// An index of -1 means the currently inspected analyzable. A shot that found no hit target
+    /// leaves the camera on its last target.
     /// </summary>
     private void InspectTargetForCurrentAnalzable(int analzableIndex = -1)
     {
       if (analzableIndex == -1)
         analzableIndex = inspectedAnalyzable;
       var inspectedObject = selectedAnalyzables[analzableIndex];
+      if (inspectedObject.hitTarget == null)
+        return;
       analysisCamera.Follow = inspectedObject.hitTarget.analysisCamFollow;
       analysisCamera.LookAt = inspectedObject.hitTarget.analysisCamLookAt;
     }
