@@ -399,7 +399,7 @@ namespace AlraDor.Normetix
         
         /// <summary>
         /// Ends any running feedback before playing the chosen analysis feedback, so they do not
-        /// overlap.
+        /// overlap. Unassigned feedbacks are skipped.
         /// </summary>
         public void ActivateAnalysisConfiguration()
         {
@@ -416,17 +416,17 @@ namespace AlraDor.Normetix
             }
         
             // stop feedbacks
-            if (deactivateEvent.IsPlaying)
+            if (deactivateEvent != null && deactivateEvent.IsPlaying)
                 deactivateEvent.SkipToTheEnd();
-            if (resetEvent.IsPlaying)
+            if (resetEvent != null && resetEvent.IsPlaying)
                 resetEvent.SkipToTheEnd();
-            if (shotDownEvent.IsPlaying)
+            if (shotDownEvent != null && shotDownEvent.IsPlaying)
                 shotDownEvent.SkipToTheEnd();
-            if (showEvent.IsPlaying)
+            if (showEvent != null && showEvent.IsPlaying)
                 showEvent.SkipToTheEnd();
             
             // feedback
-            analysisPlayer.PlayFeedbacks();
+            analysisPlayer?.PlayFeedbacks();
         }
         
         protected virtual void OnShow()
