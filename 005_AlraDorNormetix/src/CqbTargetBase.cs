@@ -121,7 +121,7 @@ namespace AlraDor.Normetix
         [SerializeField]    bool   isNoShootTarget               = false;
         [SerializeField]    bool   noShootChanceActivated        = false;
         /// <summary>
-        /// Compared as chance &gt; draw over 0 to 100, so 100 always shows the no-shoot visual and
+        /// Compared as chance &gt; draw over 0 to 99, so 100 always shows the no-shoot visual and
         /// 0 never does.
         /// </summary>
         [SerializeField][Range(0f, 100f)]    float  noShootTargetChance           = 100f;
@@ -179,7 +179,7 @@ namespace AlraDor.Normetix
                 var finalNoShootDecison = false;
                 if (noShootChanceActivated)
                 {
-                    var randomInt = Random.Range(0, 101);
+                    var randomInt = Random.Range(0, 100);
                     if (noShootTargetChance > randomInt)
                     {
                         finalNoShootDecison = true;
