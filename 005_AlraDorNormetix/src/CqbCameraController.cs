@@ -148,7 +148,8 @@ namespace AlraDor.Normetix
             var cameraToCut = camPairs[nextCamKey]; 
             cameraToCut.gameObject.SetActive(true);
 
-            if (currentCameKey != string.Empty)
+            // A step that names the camera already active keeps it on.
+            if (currentCameKey != string.Empty && currentCameKey != nextCamKey)
             {
                 camPairs[currentCameKey].gameObject.SetActive(false);
             }
