@@ -167,9 +167,9 @@ namespace AlraDor.Normetix
         
         public IEnumerator MoveToSectorAsync(int sectorIndex, int transitionCam = 0, bool sectorDirect = false, bool camDirect = false)
         {
-            // If the camera is already at the target, nothing starts and isInTransit stays
-            // unchanged.
-            if (data.currentSector == sectorIndex && data.currentTransitionCam == transitionCam) 
+            // If a camera is already active at the target, nothing starts and isInTransit stays
+            // unchanged. Fresh data names sector 0, camera 0 with no camera active yet.
+            if (data.currentCamera != null && data.currentSector == sectorIndex && data.currentTransitionCam == transitionCam) 
                 yield break;
 
             data.isInTransit = true;
