@@ -65,6 +65,8 @@ namespace AlraDor.Normetix
             _config.masterCamera.gameObject.name = "Master Camera";
             _config.masterCamera.transform.parent = rootObject.transform;
             _config.masterDolly = _config.masterCamera.AddCinemachineComponent<CinemachineTrackedDolly>();
+            // Normalized units, as the aim carts and the runtime controllers use.
+            _config.masterDolly.m_PositionUnits = CinemachinePathBase.PositionUnits.Normalized;
 
             hasCreatedPrefab = true;
 
