@@ -232,10 +232,10 @@ namespace AlraDor.Normetix
       }
       if (isTransitionSector)
       {
-        // The seed comes from the sector number times the frame count. In frame 0 every sector
-        // gets the same seed, 0. The global Random state is reseeded, which also affects
-        // HandleActivateN.
-        UnityEngine.Random.InitState(_sectorNumber * Time.frameCount);
+        // The seed comes from the sector number plus one times the frame count, so sector 0 also
+        // gets a seed that changes from run to run. The global Random state is reseeded, which
+        // also affects HandleActivateN.
+        UnityEngine.Random.InitState((_sectorNumber + 1) * Time.frameCount);
         var val = UnityEngine.Random.Range(1, 101);
         // For example, a chance of 20 makes values 21 to 100 pass through, an 80% chance.
         if ( val >transitionInterruptChance)
