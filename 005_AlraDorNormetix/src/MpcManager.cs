@@ -99,9 +99,9 @@ namespace AlraDor.Normetix
                 if (direction == 0.0f)
                     return;
 
-                // The preview target's z is read before the null check below, so this line needs a
-                // preview target to exist whenever movement input is nonzero.
-                config.targetDistance = Mathf.Clamp(previewTargetInstance.transform.position.z + direction, minPos, maxPos);
+                // Moves from the preview target's z, or from the set distance while no preview
+                // target exists.
+                config.targetDistance = Mathf.Clamp((previewTargetInstance != null ? previewTargetInstance.transform.position.z : config.targetDistance) + direction, minPos, maxPos);
 
                 if (previewTargetInstance != null)
                     previewTargetInstance.transform.position = new Vector3(previewTargetInstance.transform.position.x, previewTargetInstance.transform.position.y, config.targetDistance);
