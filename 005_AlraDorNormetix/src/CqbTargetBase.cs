@@ -121,7 +121,7 @@ namespace AlraDor.Normetix
         [SerializeField]    bool   isNoShootTarget               = false;
         [SerializeField]    bool   noShootChanceActivated        = false;
         /// <summary>
-        /// Compared as chance &gt; draw over 0 to 100, so 100 always shows the no-shoot visual and
+        /// Compared as chance &gt; draw over 0 to 99, so 100 always shows the no-shoot visual and
         /// 0 never does.
         /// </summary>
         [SerializeField][Range(0f, 100f)]    float  noShootTargetChance           = 100f;
@@ -179,7 +179,7 @@ namespace AlraDor.Normetix
                 var finalNoShootDecison = false;
                 if (noShootChanceActivated)
                 {
-                    var randomInt = Random.Range(0, 101);
+                    var randomInt = Random.Range(0, 100);
                     if (noShootTargetChance > randomInt)
                     {
                         finalNoShootDecison = true;
@@ -399,7 +399,7 @@ namespace AlraDor.Normetix
         
         /// <summary>
         /// Ends any running feedback before playing the chosen analysis feedback, so they do not
-        /// overlap.
+        /// overlap. Unassigned feedbacks are skipped.
         /// </summary>
         public void ActivateAnalysisConfiguration()
         {
@@ -416,17 +416,17 @@ namespace AlraDor.Normetix
             }
         
             // stop feedbacks
-            if (deactivateEvent.IsPlaying)
+            if (deactivateEvent != null && deactivateEvent.IsPlaying)
                 deactivateEvent.SkipToTheEnd();
-            if (resetEvent.IsPlaying)
+            if (resetEvent != null && resetEvent.IsPlaying)
                 resetEvent.SkipToTheEnd();
-            if (shotDownEvent.IsPlaying)
+            if (shotDownEvent != null && shotDownEvent.IsPlaying)
                 shotDownEvent.SkipToTheEnd();
-            if (showEvent.IsPlaying)
+            if (showEvent != null && showEvent.IsPlaying)
                 showEvent.SkipToTheEnd();
             
             // feedback
-            analysisPlayer.PlayFeedbacks();
+            analysisPlayer?.PlayFeedbacks();
         }
         
         protected virtual void OnShow()
