@@ -248,7 +248,7 @@ namespace AlraDor.Normetix
             // delegate data to inspected objects
             ValidateSelectedAnalyzables();
 
-            // focus on first target, always exists
+            // focus on first target, if there is a hit
             InspectObject(0);
             uiManager.UpdateModeSelector(x);
         }
@@ -304,7 +304,9 @@ namespace AlraDor.Normetix
                 }
             }
 
-            selectedAnalyzables[inspectedAnalyzable]?.gameObject.SetActive(true);
+            // the list is empty when the round had no hit
+            if (inspectedAnalyzable < selectedAnalyzables.Count)
+                selectedAnalyzables[inspectedAnalyzable]?.gameObject.SetActive(true);
         }
     }
 }

@@ -60,5 +60,22 @@ namespace AlraDor.Tests
             }
             Assert.Equal(penalized + 1, Drill.Stat("RRT_TimesPenalized"));
         }
+
+        [Fact]
+        public void AnalysisRefusedAfterARoundWithoutHitsLeavesNoPreviewTargetBehind()
+        {
+            using (Host host = Drill.Start(7))
+            {
+                host.Execute("press startGameBtn");
+                Assert.True(host.RunUntil(() => Manager.IsActive, 2f));
+                Drill.Click(host, new Vector3(0f, 4.5f, 8f));
+                host.Execute("press instaExitBTN");
+                Assert.True(host.RunUntil(Drill.Shown<RrtEndMenuManager>, 2f));
+                host.Execute("press analysisBtn");
+                Assert.Equal("There was not a single hit. You can not analyze misses", Drill.Text("Popup(Clone)"));
+                host.Frame();
+                Assert.Empty(Object.FindObjectsOfType<RrtTarget>());
+            }
+        }
     }
 }
