@@ -282,8 +282,8 @@ namespace AlraDor.Normetix
 
             selectedAnalyzables = new List<SelAnalyzableObject>(waveData[analyzedWaveIndex].analyzables);
 
-            // Waves with no hits are skipped; if no wave has a hit this recurses without end.
-            if (selectedAnalyzables.Count == 0 || !selectedAnalyzables.Any(x => x.isHit))
+            // Waves with no hits are skipped, as long as some wave has a hit.
+            if ((selectedAnalyzables.Count == 0 || !selectedAnalyzables.Any(x => x.isHit)) && waveData.Any(x => x.analyzables.Any(y => y.isHit)))
             {
                 NextAnalyzedWave();
                 return;
@@ -307,9 +307,9 @@ namespace AlraDor.Normetix
         public override void InspectObject(int i)
         {
             base.InspectObject(i);
-            // Searches up to 3 levels of parents for the owning SelTarget; without one the camera
-            // falls back to the default anchors.
-            var lookAt =
+            // Searches up to 3 levels of parents for the owning SelTarget; without one, or with
+            // no hit to inspect, the camera falls back to the default anchors.
+            var lookAt = inspectedAnalyzable >= selectedAnalyzables.Count ? new List<SelTarget>() :
                 TransformUtils.GetComponentsInSelfAndParents<SelTarget>(
                     selectedAnalyzables[inspectedAnalyzable].transform, 3);
             if (lookAt.Count == 0)
