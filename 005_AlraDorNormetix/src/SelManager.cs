@@ -213,9 +213,9 @@ namespace AlraDor.Normetix
             int targetIndex = UnityEngine.Random.Range(0, config.TargetVariety);
 
 
-            // The first three picked cells get copies of the sample, each marked as a valid
-            // target; all other cells get other kinds.
-            int maxR = 3;
+            // The first three picked cells (all of them, when fewer) get copies of the sample,
+            // each marked as a valid target; all other cells get other kinds.
+            int maxR = Mathf.Min(3, pickedSectors.Count);
             for (int i = 0; i < maxR; i++)
             {
                 var targetObject = settings.Targets[targetIndex];
@@ -239,11 +239,11 @@ namespace AlraDor.Normetix
 
 
             // Distractors are drawn only from the other kinds, so none of them can look like the
-            // sample.
+            // sample; with no other kind the wave holds only the sample's copies.
             List<int> indexList = Enumerable.Range(0, config.TargetVariety).ToList();
             indexList.Remove(targetIndex);
 
-            for (int i = maxR; i < pickedSectors.Count; i++)
+            for (int i = maxR; i < pickedSectors.Count && indexList.Count > 0; i++)
             {
                 UnityEngine.Random.InitState(i * pickedSectors.Count * (int)DateTime.Now.Ticks * DateTime.UtcNow.Millisecond);
                 int randomIndex = UnityEngine.Random.Range(0, indexList.Count);
