@@ -345,7 +345,8 @@ namespace AlraDor.Normetix
 
 
 
-            selectedAnalyzables[inspectedAnalyzable]?.gameObject.SetActive(true);
+            if (selectedAnalyzables.Count > 0)
+                selectedAnalyzables[inspectedAnalyzable]?.gameObject.SetActive(true);
 
         }
         /// <summary>
@@ -376,7 +377,8 @@ namespace AlraDor.Normetix
 
             }
 
-            selectedAnalyzables[inspectedAnalyzable]?.gameObject.SetActive(true);
+            if (selectedAnalyzables.Count > 0)
+                selectedAnalyzables[inspectedAnalyzable]?.gameObject.SetActive(true);
 
 
         }
@@ -404,8 +406,8 @@ namespace AlraDor.Normetix
             return data;
         }
         /// <summary>
-        /// With nothing inspected, the camera falls back to its default position and look-at point.
-        /// Otherwise it frames the inspected target through that target's own follow and look-at
+        /// With nothing inspected, or a miss, the camera falls back to its default position and
+        /// look-at point. Otherwise it frames the inspected target through that target's own follow and look-at
         /// anchors.
         /// </summary>
         public override void InspectObject(int i)
@@ -419,10 +421,11 @@ namespace AlraDor.Normetix
                 return;
             }
 
-            if (! selectedAnalyzables[inspectedAnalyzable].isHit)
+            if (selectedAnalyzables[inspectedAnalyzable] == null || !selectedAnalyzables[inspectedAnalyzable].isHit)
             {
                 analysisVCam.Follow = defaultCamPos.transform;
                 analysisVCam.LookAt = defaultCamPosLookAt.transform;
+                return;
             }
 
             analysisVCam.Follow = inspectedTarget.vCamFollow.transform;
