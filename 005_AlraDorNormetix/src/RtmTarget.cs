@@ -145,6 +145,7 @@ namespace AlraDor.Normetix
             isActive = true;
             canBeHit = true;
             hitCount = 0;
+            isDown = false;
             this.borderConfig = borderConfig; 
             movementVelocity.x = Random.Range(-1f, 1f);
             // Roughly even split between moving up and moving down.
