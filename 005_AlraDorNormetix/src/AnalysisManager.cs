@@ -652,13 +652,17 @@ namespace AlraDor.Normetix
                 data.analyzables[i].gameObject.SetActive(false);
             }
             // Whether the replay finished or was aborted, every shot is shown unhighlighted before
-            // the first hit is inspected again.
-            for (int i = 0; i < data.analyzables.Count; i++)
+            // the first hit is inspected again, unless the view was closed, which has already
+            // restored the shots' visibility and the last shot's highlight.
+            if (isOn)
             {
-                data.analyzables[i].Highlight(false);
-                data.analyzables[i].gameObject.SetActive(true);
+                for (int i = 0; i < data.analyzables.Count; i++)
+                {
+                    data.analyzables[i].Highlight(false);
+                    data.analyzables[i].gameObject.SetActive(true);
+                }
+                this.InspectAnalyzableObject(0);
             }
-            this.InspectAnalyzableObject(0);
             replayToken = null;
 
             // Restores the start handler so that the next toggle replays again.
