@@ -136,6 +136,19 @@ namespace AlraDor.Tests
                 host.Execute("type analysisModeSelector 1");
                 host.Execute("press inspectNextBtn");
                 Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
+
+                // A mode chosen again: Single target keeps one preview target, Multi target keeps the
+                // round's own marks.
+                Transform preview = (Transform)Registry.GetField(Registry.GetField(Manager, "analysisManager"), "previewSpawnPos");
+                host.Execute("type analysisModeSelector 1");
+                host.Run(0.1f);
+                Assert.Equal(1, preview.childCount);
+                host.Execute("type analysisModeSelector 0");
+                host.Execute("type analysisModeSelector 0");
+                host.Run(0.1f);
+                Assert.DoesNotContain(Data.analyzables, a => a == null);
+                host.Execute("press inspectNextBtn");
+                Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
             }
             // Quitting from the drill: the times counted at the end reach the file.
             foreach (string time in new[] { "General_TotalTimeSpent", "APT_TotalTimeSpent" }) Assert.Equal(StatisticsSaveSystem.GetObjectFromStatistics<float>(time), Drill.Saved()[time]);

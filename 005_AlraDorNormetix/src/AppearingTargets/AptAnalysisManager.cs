@@ -165,12 +165,13 @@ namespace AlraDor.Normetix.AppearingTargets
             if (currentMode == AptAnalysisMode.MultiTarget)
             {
                 // In multi-target mode selectedAnalyzables holds the originals, not copies, so the
-                // destroy loop is intended only for copies left from single-target mode.
+                // destroy loop destroys only copies left from single-target mode.
                 if(singleTargetInstance !=null)Destroy(singleTargetInstance.gameObject);
 
                 foreach (var target in selectedAnalyzables)
                 {
-                    Destroy(target.gameObject);
+                    if (!data.analyzables.Contains(target))
+                        Destroy(target.gameObject);
                 }
                 selectedAnalyzables.Clear();
 
@@ -195,6 +196,8 @@ namespace AlraDor.Normetix.AppearingTargets
                 // request.
                 analysisCam.LookAt = e_OnShelfLookatRequested?.Invoke(0).transform;
 
+                // A preview target left from an earlier single-target switch goes with its copies.
+                if(singleTargetInstance !=null)Destroy(singleTargetInstance.gameObject);
                 singleTargetInstance = Instantiate(previewTarget, previewSpawnPos);
                 avgHitHolder = singleTargetInstance.transform;
 
