@@ -170,13 +170,16 @@ namespace AlraDor.Tests
                 host.Execute("press reconfigureBtn");
                 host.Execute("type gameModeSelector 2");
                 host.Execute("type clrSpawnDelay 0.2");
-                host.Execute("type clrImpostorSpawnChance 50");
+                host.Execute("type clrImpostorSpawnChance 75");
+                host.Execute("press enablePenalties");
                 host.Execute("press startGameBtn");
                 int decoys = 0;
                 ShootRound(host, false, t => decoys += t.isImpostor ? 1 : 0);
                 Assert.True(host.RunUntil(Drill.Shown<AptPostGameAnalysisUIManager>, 2f));
                 Assert.Equal(3, Data.totalHits + decoys);
                 Assert.Equal(decoys, Data.totalShotsMissed);
+                // A shot decoy costs the miss (1 s) and the decoy penalty (2 s).
+                Assert.Equal(decoys * 3f, Data.penaltyTime);
             }
         }
     }

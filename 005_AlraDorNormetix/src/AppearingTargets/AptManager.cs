@@ -353,7 +353,7 @@ namespace AlraDor.Normetix.AppearingTargets
                     onTargetHitAction += t =>
                     {
                         // Clears the flag so the target can be reused as a normal target; this
-                        // happens before OnTargetHit checks isImpostor.
+                        // happens after OnTargetHit checks isImpostor.
                         if (t.isImpostor)
                         {
                             t.isImpostor = false;
@@ -571,12 +571,12 @@ namespace AlraDor.Normetix.AppearingTargets
 
             runtimeData.targetsShotDown++;
 
-            onTargetHitAction?.Invoke(target);
-
-            // Checked after the hit callback, which in Colored mode clears isImpostor, so only
-            // decoys still flagged at this point are penalised.
-            if (target.isImpostor)
+            // A shot decoy is penalised; checked before the hit callback, which in Colored mode
+            // clears isImpostor. A decoy that decays unshot is not penalised.
+            if (target.isImpostor && target.wasHit)
                 PenaltyActivated(PenaltySeverity.High);
+
+            onTargetHitAction?.Invoke(target);
 
             if (runtimeData.targetsShotDown == 1)
                 analysisManager.data.FirstShootTime = analysisManager.Timer;
