@@ -26,9 +26,13 @@ namespace AlraDor.Normetix {
         protected AnalysisBaseData analysisData = new AnalysisBaseData();
 
         protected void Awake() {
-            // The static registration event is subscribed here and never unsubscribed in this
-            // class.
+            // The static registration event is subscribed here and unsubscribed in OnDestroy, so a
+            // destroyed component no longer receives registrations.
             AnalyzableObjectBase.e_AnalyzableObjectRegistrationEvent += RegisterAnalyzable;
+        }
+
+        protected void OnDestroy() {
+            AnalyzableObjectBase.e_AnalyzableObjectRegistrationEvent -= RegisterAnalyzable;
         }
 
         private void Update() {

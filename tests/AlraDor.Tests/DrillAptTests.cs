@@ -182,6 +182,29 @@ namespace AlraDor.Tests
                 Assert.Equal(decoys * 3f, Data.penaltyTime);
             }
         }
+
+        [Fact]
+        public void ARoundLeftForTheMainMenuLeavesTheNextVisitsShotsToItsOwnAnalysis()
+        {
+            using (Host host = Drill.Start(4))
+            {
+                host.Execute("press startGameBtn");
+                Assert.True(host.RunUntil(() => Manager.IsActive, 3f));
+                Drill.Click(host, new Vector3(0f, 3f, 7f));
+                host.Execute("action Exit");
+                host.Execute("press loadMainMenuBTN");
+                Assert.True(host.RunUntil(() => Object.FindObjectOfType<MainMenuManager>() != null, 3f));
+                host.Frame();
+                host.Execute("press aptBTN");
+                Assert.True(host.RunUntil(() => Manager != null, 3f));
+                host.Frame();
+                host.Execute("press goDefaultValsBtn");
+                host.Execute("press startGameBtn");
+                ShootRound(host, false);
+                Assert.Equal(5, Data.totalHits);
+                Assert.Equal(5, Data.totalShots);
+            }
+        }
     }
 
     // The shooting range's analysis (AnalysisManager), whose test file another job owns.

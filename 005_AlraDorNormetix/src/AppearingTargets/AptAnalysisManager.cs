@@ -122,6 +122,7 @@ namespace AlraDor.Normetix.AppearingTargets
 
         private void OnDestroy()
         {
+            base.OnDestroy();
             AnalyzableObjectBase.e_AnalyzableObjectRegistrationEvent -= OnRecivedAnalysisObject;
         }
 
