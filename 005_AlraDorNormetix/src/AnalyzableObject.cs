@@ -15,8 +15,9 @@ namespace AlraDor.Normetix
         protected void Awake()
         {
             renderer = gameObject.GetComponent<MeshRenderer>();
-            // Starts in the non-highlighted colour. Highlight switches it to the primary colour.
-            renderer.material.color = SettingsManager.Data.General.SecondaryHitColor;
+            // Starts in the colour of its highlight state, so a Highlight made before Awake on an
+            // inactive object keeps the primary colour; otherwise it is the non-highlighted colour.
+            UpdateMaterial();
             SettingsManager.e_GeneralSettingsChanged += CheckIfUpdateMaterial;
         }
         private void OnDestroy()
