@@ -544,14 +544,17 @@ namespace AlraDor.Normetix
                 analyzable?.gameObject.SetActive(inspectingAll);
             }
 
-            // An index past the end still highlights the first entry.
+            // An index past the end inspects the first entry instead.
             if (inspectedAnalyzable < selectedAnalyzables.Count)
             {
                 selectedAnalyzables[inspectedAnalyzable]?.gameObject.SetActive(true);
                 selectedAnalyzables[inspectedAnalyzable]?.Highlight(true);
             }
             else
+            {
+                inspectedAnalyzable = 0;
                 selectedAnalyzables[0]?.Highlight(true);
+            }
 
             if (disableTargetsOnAnalyzableSwitch)
             {
