@@ -154,7 +154,7 @@ namespace AlraDor.Normetix.AppearingTargets
             /// </summary>
             [HideInInspector] public int gameModeIndex = 0;
 
-            [SerializeField] public AptGameMode gameMode
+            public AptGameMode gameMode
             {
                 get { return (AptGameMode)gameModeIndex; }
                 set { gameModeIndex = (int)value; }
