@@ -111,8 +111,7 @@ namespace AlraDor.Normetix.AppearingTargets
         {
             base.OnHit(hit);
             wasHit = true;
-            // No null check here; a hit while no handler is subscribed throws.
-            e_AptTargetHit.Invoke(this);
+            e_AptTargetHit?.Invoke(this);
         }
 
 
