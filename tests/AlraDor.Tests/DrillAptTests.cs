@@ -136,6 +136,19 @@ namespace AlraDor.Tests
                 host.Execute("type analysisModeSelector 1");
                 host.Execute("press inspectNextBtn");
                 Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
+
+                // A mode chosen again: Single target keeps one preview target, Multi target keeps the
+                // round's own marks.
+                Transform preview = (Transform)Registry.GetField(Registry.GetField(Manager, "analysisManager"), "previewSpawnPos");
+                host.Execute("type analysisModeSelector 1");
+                host.Run(0.1f);
+                Assert.Equal(1, preview.childCount);
+                host.Execute("type analysisModeSelector 0");
+                host.Execute("type analysisModeSelector 0");
+                host.Run(0.1f);
+                Assert.DoesNotContain(Data.analyzables, a => a == null);
+                host.Execute("press inspectNextBtn");
+                Assert.Equal("Analyzed shot: 2", Drill.Text("analyzedHitText"));
             }
             // Quitting from the drill: the times counted at the end reach the file.
             foreach (string time in new[] { "General_TotalTimeSpent", "APT_TotalTimeSpent" }) Assert.Equal(StatisticsSaveSystem.GetObjectFromStatistics<float>(time), Drill.Saved()[time]);
@@ -157,13 +170,66 @@ namespace AlraDor.Tests
                 host.Execute("press reconfigureBtn");
                 host.Execute("type gameModeSelector 2");
                 host.Execute("type clrSpawnDelay 0.2");
-                host.Execute("type clrImpostorSpawnChance 50");
+                host.Execute("type clrImpostorSpawnChance 75");
+                host.Execute("press enablePenalties");
                 host.Execute("press startGameBtn");
                 int decoys = 0;
                 ShootRound(host, false, t => decoys += t.isImpostor ? 1 : 0);
                 Assert.True(host.RunUntil(Drill.Shown<AptPostGameAnalysisUIManager>, 2f));
                 Assert.Equal(3, Data.totalHits + decoys);
                 Assert.Equal(decoys, Data.totalShotsMissed);
+                // A shot decoy costs the miss (1 s) and the decoy penalty (2 s).
+                Assert.Equal(decoys * 3f, Data.penaltyTime);
+            }
+        }
+
+        [Fact]
+        public void ARoundLeftForTheMainMenuLeavesTheNextVisitsShotsToItsOwnAnalysis()
+        {
+            using (Host host = Drill.Start(4))
+            {
+                host.Execute("press startGameBtn");
+                Assert.True(host.RunUntil(() => Manager.IsActive, 3f));
+                Drill.Click(host, new Vector3(0f, 3f, 7f));
+                host.Execute("action Exit");
+                host.Execute("press loadMainMenuBTN");
+                Assert.True(host.RunUntil(() => Object.FindObjectOfType<MainMenuManager>() != null, 3f));
+                host.Frame();
+                host.Execute("press aptBTN");
+                Assert.True(host.RunUntil(() => Manager != null, 3f));
+                host.Frame();
+                host.Execute("press goDefaultValsBtn");
+                host.Execute("press startGameBtn");
+                ShootRound(host, false);
+                Assert.Equal(5, Data.totalHits);
+                Assert.Equal(5, Data.totalShots);
+            }
+        }
+    }
+
+    // The shooting range's analysis (AnalysisManager), whose test file another job owns.
+    [Collection("Engine")]
+    public class RangeAnalysisReplayTests
+    {
+        [Fact]
+        public void ClosingTheViewDuringAReplayKeepsTheLastShotHighlighted()
+        {
+            using (Host host = Drill.Start(3))
+            {
+                host.Execute("press defaultBTN");
+                host.Execute("press startButton");
+                Assert.True(host.RunUntil(() => NormetixCore.ShootingHandler.canShoot, 2f));
+                foreach (int y in new[] { 540, 550, 530 }) host.Execute("click 960 " + y);
+                host.Execute("press startButton");
+                host.Run(2f);
+                host.Execute("press analysisButton");
+                host.Execute("press replayBtn");
+                host.Run(0.1f);
+                host.Execute("press exit");
+                host.Run(1f);
+                var shots = (System.Collections.IList)Registry.GetField(Registry.GetField(Object.FindObjectOfType<AnalysisManager>(), "data"), "analyzables");
+                Assert.Equal(3, shots.Count);
+                Assert.Equal(new[] { false, false, true }, shots.Cast<AnalyzableObject>().Select(a => a.IsHighlighted));
             }
         }
     }
