@@ -104,9 +104,9 @@ public class DizzyModeManager : MonoBehaviour
             Debug.LogError("Dizzy Mode Manager is not properly initialized!");
             return;
         }
-        // If dizzy mode is turned off while it is active, this returns early and the effect stays
-        // on.
-        if (!SettingsManager.Data.DizzyMode.IsEnabled)
+        // With the setting off, only an effect that was faded in is faded out again; switching
+        // the setting off while the effect is on does not leave it on.
+        if (!SettingsManager.Data.DizzyMode.IsEnabled && endWeightPosition == 0)
         {
             return;
         }

@@ -227,7 +227,20 @@ namespace AlraDor.Tests
                 Assert.Equal(1f, shake.m_AmplitudeGain);
                 host.Execute("press instaExitBTN");
                 Assert.True(host.RunUntil(() => volume.weight == 0f && shake.m_AmplitudeGain == 0f, 2f));
+
+                // Switched off from the pause menu's settings while the effect is on: it still fades out at the round's end.
+                Assert.True(host.RunUntil(() => host.Print().Contains("restartBtn"), 2f));
+                host.Execute("press restartBtn");
+                Assert.True(host.RunUntil(() => volume.weight == 1f, 2f));
+                host.Execute("action Exit");
+                host.Execute("press showSettingsBTN");
                 host.Execute("press DizzyModeSettingsManager_dizzyModeToggle");
+                Assert.False(SettingsManager.Data.DizzyMode.IsEnabled);
+                host.Execute("press exitBTN");
+                host.Execute("press resumeBTN");
+                Time.timeScale = 20f;
+                host.Execute("press instaExitBTN");
+                Assert.True(host.RunUntil(() => volume.weight == 0f && shake.m_AmplitudeGain == 0f, 2f));
             }
         }
     }
