@@ -108,9 +108,8 @@ namespace AlraDor.Normetix
             RefreshCalibrationSelector();
 
             profileSelector.onValueChanged.AddListener(i => CalibrationHandler.ChangeCalibrationProfile(i,false,true,false));
-            // Index 0 is applied after the listener is attached, which may switch the calibration
-            // back to the first shooter on init.
-            profileSelector.index = 0;
+            // The selector starts on the shooter profile already active in CalibrationHandler.
+            profileSelector.index = CalibrationHandler.PrimaryCalibrationProfileIndex;
             profileSelector.UpdateUI();
         }
 

@@ -151,6 +151,16 @@ namespace AlraDor.Tests
                 host.Execute("press loadMainMenuBTN");
                 Assert.Equal(1f, Time.timeScale);
                 Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 2f));
+
+                // The next scene's pause menu opens on the shooter still active.
+                host.Frame();
+                host.Execute("press spsBTN");
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 9, 2f));
+                host.Execute("action Exit");
+                Assert.Equal("Shooter 2", Text("profileSelectorLabel"));
+                Assert.Equal(1, CalibrationHandler.PrimaryCalibrationProfileIndex);
+                host.Execute("type profileSelector 0");
+                host.Execute("press resumeBTN");
             }
         }
 
