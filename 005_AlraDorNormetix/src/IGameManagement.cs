@@ -45,9 +45,8 @@ namespace AlraDor.Normetix
         {
             input = new InputActions();
             input.GameManagments.StartGame.Enable();
-            // The start hotkey stays enabled after StartGame. Repeated presses are ignored by the
-            // isActive check, although one more press during the countdown can still begin a
-            // second start.
+            // The start hotkey stays enabled after StartGame. Repeated presses, during the
+            // countdown too, are ignored by StartGame's checks.
             input.GameManagments.StartGame.performed += _ => StartGameByHotkey();
             UpdateMultiCameraStatus();
 
@@ -131,9 +130,9 @@ namespace AlraDor.Normetix
             if (PauseMenuManager.IsPauseMenuOn)
                 yield break;
 
-            // isActive is set only after the countdown. A second start during the countdown is
-            // therefore not blocked by this check.
-            if (isActive)
+            // isActive is set only after the countdown, so a start during the countdown is
+            // blocked by isInStarterDelay.
+            if (isActive || isInStarterDelay)
                 yield break;
 
             UIManager.Hide<EndMenuUI>();
