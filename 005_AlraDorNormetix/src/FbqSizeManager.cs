@@ -23,7 +23,7 @@ namespace AlraDor.Normetix
             {
                 Debug.LogError("PROJECTION IS NOT HIGH ENOUGHT");
             }
-            if (targetCamera is null)
+            if (targetCamera == null)
             {
                 targetCamera = Camera.main;
             }
