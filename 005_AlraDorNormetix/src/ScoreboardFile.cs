@@ -23,7 +23,9 @@ namespace AlraDor.Normetix
 
         public void GenerateAndSortRecords(bool timePref)
         {
-            GenerateRecords();
+            // A file that fails to load is not rewritten, so its stored records stay.
+            if (!GenerateRecords())
+                return;
             if (timePref)
                 allRecords = allRecords.OrderBy(x => x.timeVal).ToList();
             else
@@ -64,7 +66,7 @@ namespace AlraDor.Normetix
             SaveData();
         }
 
-        public void GenerateRecords()
+        public bool GenerateRecords()
         {
             try
             {
@@ -84,7 +86,7 @@ namespace AlraDor.Normetix
 
                     string fileName = fileRow[0];
                     // float.Parse uses the current culture, so a file written with a different
-                    // decimal separator can fail to load here.
+                    // decimal separator can fail to load here; the file then stays as stored.
                     float fileTime = float.Parse(fileRow[1]);
                     float filePoints = float.Parse(fileRow[2]);
 
@@ -97,6 +99,7 @@ namespace AlraDor.Normetix
                         records.Add(record);
                     }
                 }
+                return true;
             }
             catch (Exception e)
             {
@@ -104,7 +107,7 @@ namespace AlraDor.Normetix
 
                 records.Clear();
                 allRecords.Clear();
-                GenerateValueMatrixOutOfRecords();
+                return false;
             }
         }
 

@@ -204,6 +204,23 @@ namespace AlraDor.Tests
                 Assert.Equal("Running Rail Targets - Time", Text("Board_categoryTitle"));
                 var rows = Object.FindObjectsOfType<TMP_Text>().Where(t => t.name == "Board_textObject(Clone)").Select(t => t.text).ToList();
                 Assert.Equal(new[] { "1.", "Fast", "12.25s", "2.", "Slow", "20.50s" }, rows);
+
+                // Opened again on a machine set to a locale with a decimal comma, the rows do not load; the file keeps them.
+                var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+                try
+                {
+                    host.Execute("press Board_aptBTN");
+                    host.Execute("press Board_rrtBTN");
+                    host.Run(0.5f);
+                }
+                finally
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                }
+                string stored = System.IO.File.ReadAllText(ScoreBoardManager.GeneratePath("RRT", 2, true).Replace('\\', '/'));
+                Assert.Contains("Fast,12.25,30", stored);
+                Assert.Contains("Slow,20.5,10", stored);
             }
         }
 
