@@ -114,7 +114,7 @@ namespace AlraDor.Normetix
 
         /// <summary>
         /// Inserts the record before the first entry it beats. Returns true when its 0-based place
-        /// is 10 or less. Ties rank after the existing entries.
+        /// is below 10, the top ten. Ties rank after the existing entries.
         /// </summary>
         public bool TryAddRecord(ScoreBoardManager.ScoreBoardRecord newRecord, bool timePref)
         {
@@ -147,7 +147,7 @@ namespace AlraDor.Normetix
             {
                 // The +1 skips the header row.
                 InsertRow(placeIndex + 1, new object[] { newRecord.name, newRecord.timeVal, newRecord.pointVal, newRecord.timeCreated });
-                if (placeIndex <= topTen)
+                if (placeIndex < topTen)
                 {
                     topCat = true;
                 }
@@ -160,7 +160,7 @@ namespace AlraDor.Normetix
                 {
                     placeIndex = allRecords.Count;
                     InsertRow(placeIndex + 1, new object[] { newRecord.name, newRecord.timeVal, newRecord.pointVal, newRecord.timeCreated });
-                    if (placeIndex <= topTen)
+                    if (placeIndex < topTen)
                     {
                         topCat = true;
                     }
