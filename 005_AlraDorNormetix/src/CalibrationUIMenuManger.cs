@@ -85,8 +85,9 @@ namespace AlraDor.Normetix
         private void SettingsReciver(CalibrationSettings settings)
         {
             this.settings = settings;
-            // Only shootCount is synced back; the best-shots slider keeps its own value.
+            // Both sliders show the manager's values.
             _shootCountSlider.mainSlider.value = settings.shootCount;
+            _useBestShootsSlider.mainSlider.value = settings.bestShoots;
         }
 
         public void UpdatePlayerOffsets(string offsetReport)
