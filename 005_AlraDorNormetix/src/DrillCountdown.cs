@@ -20,10 +20,9 @@ namespace AlraDor.Normetix
             if (remainingTime < 0)
             {
                 countdownText.gameObject.SetActive(false);
+                return;
             }
 
-            // Re-activating here overrides the hide for negative time above, so the text stays
-            // visible. Only DeactivateTimer hides it for good.
             if (!countdownText.gameObject.activeSelf)
             {
                 countdownText.gameObject.SetActive(true);
