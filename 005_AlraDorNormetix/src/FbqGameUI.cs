@@ -52,6 +52,7 @@ namespace AlraDor.Normetix
         #endregion
 
         List<TypewriterByCharacter> typewriters;
+        int announcements;
 
         /// <summary>
         /// Uses new instead of override, so these run only when Unity calls them on this type; the
@@ -94,16 +95,18 @@ namespace AlraDor.Normetix
 
         /// <summary>
         /// Messages appear only while helpers are enabled, and each one is hidden after the given
-        /// number of seconds.
+        /// number of seconds unless a newer message replaced it.
         /// </summary>
         IEnumerator Announcer(float time, string text)
         {
             if(this.manager.config.displayHelpers)
             {
+                int announcement = ++announcements;
                 this.announcerText.gameObject.SetActive(true);
                 this.announcerText.SetText(text, true);
                 yield return new WaitForSeconds(time);
-                this.announcerText.gameObject.SetActive(false);
+                if (announcement == announcements)
+                    this.announcerText.gameObject.SetActive(false);
             }
          
         }
