@@ -23,7 +23,9 @@ namespace AlraDor.Normetix
 
         public void GenerateAndSortRecords(bool timePref)
         {
-            GenerateRecords();
+            // A file that fails to load is not rewritten, so its stored records stay.
+            if (!GenerateRecords())
+                return;
             if (timePref)
                 allRecords = allRecords.OrderBy(x => x.timeVal).ToList();
             else
@@ -64,7 +66,7 @@ namespace AlraDor.Normetix
             SaveData();
         }
 
-        public void GenerateRecords()
+        public bool GenerateRecords()
         {
             try
             {
@@ -84,7 +86,7 @@ namespace AlraDor.Normetix
 
                     string fileName = fileRow[0];
                     // float.Parse uses the current culture, so a file written with a different
-                    // decimal separator can fail to load here.
+                    // decimal separator can fail to load here; the file then stays as stored.
                     float fileTime = float.Parse(fileRow[1]);
                     float filePoints = float.Parse(fileRow[2]);
 
@@ -97,6 +99,7 @@ namespace AlraDor.Normetix
                         records.Add(record);
                     }
                 }
+                return true;
             }
             catch (Exception e)
             {
@@ -104,14 +107,14 @@ namespace AlraDor.Normetix
 
                 records.Clear();
                 allRecords.Clear();
-                GenerateValueMatrixOutOfRecords();
+                return false;
             }
         }
 
 
         /// <summary>
         /// Inserts the record before the first entry it beats. Returns true when its 0-based place
-        /// is 10 or less. Ties rank after the existing entries.
+        /// is below 10, the top ten. Ties rank after the existing entries.
         /// </summary>
         public bool TryAddRecord(ScoreBoardManager.ScoreBoardRecord newRecord, bool timePref)
         {
@@ -144,7 +147,7 @@ namespace AlraDor.Normetix
             {
                 // The +1 skips the header row.
                 InsertRow(placeIndex + 1, new object[] { newRecord.name, newRecord.timeVal, newRecord.pointVal, newRecord.timeCreated });
-                if (placeIndex <= topTen)
+                if (placeIndex < topTen)
                 {
                     topCat = true;
                 }
@@ -157,7 +160,7 @@ namespace AlraDor.Normetix
                 {
                     placeIndex = allRecords.Count;
                     InsertRow(placeIndex + 1, new object[] { newRecord.name, newRecord.timeVal, newRecord.pointVal, newRecord.timeCreated });
-                    if (placeIndex <= topTen)
+                    if (placeIndex < topTen)
                     {
                         topCat = true;
                     }

@@ -151,6 +151,16 @@ namespace AlraDor.Tests
                 host.Execute("press loadMainMenuBTN");
                 Assert.Equal(1f, Time.timeScale);
                 Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 2f));
+
+                // The next scene's pause menu opens on the shooter still active.
+                host.Frame();
+                host.Execute("press spsBTN");
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 9, 2f));
+                host.Execute("action Exit");
+                Assert.Equal("Shooter 2", Text("profileSelectorLabel"));
+                Assert.Equal(1, CalibrationHandler.PrimaryCalibrationProfileIndex);
+                host.Execute("type profileSelector 0");
+                host.Execute("press resumeBTN");
             }
         }
 
@@ -194,6 +204,23 @@ namespace AlraDor.Tests
                 Assert.Equal("Running Rail Targets - Time", Text("Board_categoryTitle"));
                 var rows = Object.FindObjectsOfType<TMP_Text>().Where(t => t.name == "Board_textObject(Clone)").Select(t => t.text).ToList();
                 Assert.Equal(new[] { "1.", "Fast", "12.25s", "2.", "Slow", "20.50s" }, rows);
+
+                // Opened again on a machine set to a locale with a decimal comma, the rows do not load; the file keeps them.
+                var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+                try
+                {
+                    host.Execute("press Board_aptBTN");
+                    host.Execute("press Board_rrtBTN");
+                    host.Run(0.5f);
+                }
+                finally
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                }
+                string stored = System.IO.File.ReadAllText(ScoreBoardManager.GeneratePath("RRT", 2, true).Replace('\\', '/'));
+                Assert.Contains("Fast,12.25,30", stored);
+                Assert.Contains("Slow,20.5,10", stored);
             }
         }
 
@@ -227,7 +254,20 @@ namespace AlraDor.Tests
                 Assert.Equal(1f, shake.m_AmplitudeGain);
                 host.Execute("press instaExitBTN");
                 Assert.True(host.RunUntil(() => volume.weight == 0f && shake.m_AmplitudeGain == 0f, 2f));
+
+                // Switched off from the pause menu's settings while the effect is on: it still fades out at the round's end.
+                Assert.True(host.RunUntil(() => host.Print().Contains("restartBtn"), 2f));
+                host.Execute("press restartBtn");
+                Assert.True(host.RunUntil(() => volume.weight == 1f, 2f));
+                host.Execute("action Exit");
+                host.Execute("press showSettingsBTN");
                 host.Execute("press DizzyModeSettingsManager_dizzyModeToggle");
+                Assert.False(SettingsManager.Data.DizzyMode.IsEnabled);
+                host.Execute("press exitBTN");
+                host.Execute("press resumeBTN");
+                Time.timeScale = 20f;
+                host.Execute("press instaExitBTN");
+                Assert.True(host.RunUntil(() => volume.weight == 0f && shake.m_AmplitudeGain == 0f, 2f));
             }
         }
     }
