@@ -68,9 +68,9 @@ namespace AlraDor.Normetix
                 text.color = _gradient.Evaluate(lifetimePercentage);
             }
 
-            // Scaled by deltaTime, so speed is per second and the distance covered does not
-            // depend on the frame rate.
-            transform.Translate(movementVector * speed * Time.deltaTime);
+            // Movement is applied per frame, not scaled by deltaTime, so the distance covered
+            // depends on the frame rate.
+            transform.Translate(movementVector * speed);
         }
     }
 }
