@@ -232,6 +232,7 @@ namespace AlraDor.Normetix
 
 
                 AnalysisManager.e_OnGetCurrentTarget -= GetCurrentTargetTransform;
+                AnalysisManager.e_OnShrAnalysisViewStartEvent -= OnAnalysisViewStart;
                 CustomTargetManager.e_OnCustomTargetUpdated -= OnCustomTargetEdit;
                 CustomTargetManager.e_OnToggleTargets -= ActivateActiveTarget;
             }
@@ -500,8 +501,8 @@ namespace AlraDor.Normetix
         void OnPointsReceived(int points)
         {
             // progression is only created by StartShootingRange. Before the first round it is
-            // null.
-            progression.Points += points;
+            // null, and points are dropped.
+            if (progression != null) progression.Points += points;
         }
 
 

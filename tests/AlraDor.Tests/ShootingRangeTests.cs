@@ -6,6 +6,7 @@ using AlraDorHost;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using SceneManager = UnityEngine.SceneManagement.SceneManager;
 
 namespace AlraDor.Tests
 {
@@ -130,6 +131,47 @@ namespace AlraDor.Tests
                 host.Execute("press startButton");
                 Assert.False(Active);
                 Assert.Equal("Start", Drill.Text("startButtonLabel"));
+            }
+        }
+
+        [Fact]
+        public void EnteredTwiceAfterAnUnfinishedCalibrationTheRangeKeepsNoDeadManagerAndAHitBeforeItsFirstRound()
+        {
+            using (var host = new Host("Calibration"))
+            {
+                host.Frame();
+                // Left mid-run through the pause menu, the calibration leaves shooting on.
+                host.Execute("press _startButton");
+                host.Execute("action Exit");
+                host.Execute("press loadMainMenuBTN");
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 3f));
+                host.Frame();
+                host.Execute("press shrBTN");
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 3f));
+                // Back to the main menu and in again: the first range's manager is gone from the analysis view's event.
+                host.Frame();
+                host.Execute("press mainMenuBTN");
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 3f));
+                host.Frame();
+                host.Execute("press shrBTN");
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 3f));
+                host.Frame();
+                var viewStart = (System.Delegate)typeof(AnalysisManager).GetField("e_OnShrAnalysisViewStartEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                Assert.All(viewStart.GetInvocationList(), d => Assert.True((Object)d.Target != null));
+
+                bool shootToStart = SettingsManager.Data.General.ShootToStart;
+                SettingsManager.OnValueChange("shootToStart", false, SettingsManager.SettingType.General);
+                try
+                {
+                    // A hit on the paper before the first round is a shot like any other: it leaves its marker.
+                    host.Execute("press defaultBTN");
+                    Drill.Click(host, At("Centre"));
+                    Assert.Single(Object.FindObjectsOfType<AnalyzableObject>(true));
+                }
+                finally
+                {
+                    SettingsManager.OnValueChange("shootToStart", shootToStart, SettingsManager.SettingType.General);
+                }
             }
         }
     }
