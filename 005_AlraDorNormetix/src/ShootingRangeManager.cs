@@ -510,8 +510,9 @@ namespace AlraDor.Normetix
         public void NewGenericMenuState(bool state)
         {
             // A true state means a menu is open, so the start key is turned off while it is up.
+            // During a round it stays off until StopShootingRange enables it.
             if (state) inputActions.GameManagments.StartGame.Disable();
-            else inputActions.GameManagments.StartGame.Enable();
+            else if (!rangeIsActive) inputActions.GameManagments.StartGame.Enable();
         }
 
 
@@ -746,6 +747,7 @@ namespace AlraDor.Normetix
             targetSettings._targetSO = defaultTargetSettings._targetSO;
             currentTargetIndex = defaultSettings.TargetStartingIndex;
             distanceIndex = 0;
+            hasCustomDistance = false;
             StartingConfig.distance = _settings.PredefinedDistances[distanceIndex];
             // The default shot limit for a round is 10.
             StartingConfig.maxShoots = 10;

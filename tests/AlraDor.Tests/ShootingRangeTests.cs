@@ -47,6 +47,11 @@ namespace AlraDor.Tests
 
                 Drill.Click(host, At("Centre"));
                 Assert.Equal("10", Drill.Text("ShootingText(Clone)"));
+                // A menu opened and closed mid-round leaves the start key off: it starts no second round.
+                host.Execute("press settingsButton");
+                host.Execute("press exitButton");
+                host.Execute("action StartGame");
+                Assert.True(ShootingHandler.canShoot);
                 Drill.Click(host, At("Sheet") + new Vector3(0.2f, 0.3f, 0f));
                 Drill.Click(host, At("Sheet") + new Vector3(2f, 0f, 0f));
                 Assert.Single(Object.FindObjectsOfType<ImpactEffect>());
@@ -98,7 +103,13 @@ namespace AlraDor.Tests
         {
             using (var host = Drill.Start(3))
             {
+                // A distance set by hand gives way to the defaults' first preset.
+                host.Execute("hold TargetMovement 1");
+                host.Run(0.5f);
+                host.Execute("hold TargetMovement 0");
+                Assert.Equal("Distance: -1", Drill.Text("distanceButtonLabel"));
                 host.Execute("press defaultBTN");
+                Assert.Equal("Distance: 0", Drill.Text("distanceButtonLabel"));
                 host.Execute("press targetChangeButton");
                 Assert.StartsWith("StandPlates", Target.name);
                 host.Execute("press settingsButton");
