@@ -82,8 +82,8 @@ namespace AlraDor.Normetix
       hideFeedback.Initialization();
 
       // The first press raises the start event; after that, the button text decides which event
-      // comes next.
-      e_OnGameStateChanged = e_OnGameStartEvent;
+      // comes next. The event is read at the press, so later subscribers are reached too.
+      e_OnGameStateChanged = () => e_OnGameStartEvent?.Invoke();
 
       startButton.checkForDoubleClick = false;
       startButton.onClick.AddListener(()=>
@@ -92,9 +92,9 @@ namespace AlraDor.Normetix
 
         //Change to the addequate game state
         if (startButton.buttonText != "Start")
-          e_OnGameStateChanged = e_OnGameStopEvent;
+          e_OnGameStateChanged = () => e_OnGameStopEvent?.Invoke();
         else
-          e_OnGameStateChanged = e_OnGameStartEvent;
+          e_OnGameStateChanged = () => e_OnGameStartEvent?.Invoke();
         
         startButton.UpdateUI();
       });
@@ -412,7 +412,7 @@ namespace AlraDor.Normetix
       if (!newState)
       {
         // The Stop label pairs with the stop event, so the next press ends the session.
-        e_OnGameStateChanged = e_OnGameStopEvent;
+        e_OnGameStateChanged = () => e_OnGameStopEvent?.Invoke();
 
         startButton.SetText("Stop");
         startButton.SetIcon(stopIcon);
@@ -420,7 +420,7 @@ namespace AlraDor.Normetix
       // If we are starting
       else
       {
-        e_OnGameStateChanged = e_OnGameStartEvent;
+        e_OnGameStateChanged = () => e_OnGameStartEvent?.Invoke();
 
         startButton.SetText("Start");
         startButton.SetIcon(startIcon);
