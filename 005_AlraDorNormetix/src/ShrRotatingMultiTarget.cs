@@ -111,13 +111,12 @@ namespace AlraDor.Normetix
 
             foreach (var target in _targets)
             {
-                // Gravity is switched on for every plate, stopping only at the first still-active
-                // one.
+                // Gravity is switched on for every plate; any still-active one means not all are
+                // shot.
                 target.GetComponent<Rigidbody>().useGravity = true;
                 if (target.isActivated)
                 {
                     value = false;
-                    break;
                 }
             }
 

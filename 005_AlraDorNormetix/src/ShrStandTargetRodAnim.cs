@@ -57,6 +57,7 @@ namespace AlraDor.Normetix
             _startEuler = inactiveLocalEuler;
             _timeFromStart = 0;
             _transitionTime = transitionTime;
+            onWayback = false;
             animating = true;
         }
     }

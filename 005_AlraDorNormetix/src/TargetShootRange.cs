@@ -78,8 +78,8 @@ namespace AlraDor.Normetix
       targetSettings = ShootingRangeManager.GetTargetSettings();
 
       // The sway target is built from targetDefaultPosition before UpdateDefaultPositions runs, so
-      // on the first Awake it starts at x = 0 + horizontalMovmentSize. For example, a size of 1.5
-      // gives a first sway goal of x = 1.5 whatever the spawn position.
+      // on the first Awake it starts at x = 0 + horizontalMovmentSize. The manager's
+      // UpdateDefaultPositions(spawn position) then moves it beside the spawn position.
       horizontalMovementDesiredPosition = new Vector3(targetDefaultPosition.x + horizontalMovmentSize, 0, 0);
 
       UpdateDefaultPositions();
@@ -427,6 +427,7 @@ namespace AlraDor.Normetix
     public void UpdateDefaultPositions(Vector3 forcesPosition)
     {
       targetDefaultPosition = forcesPosition;
+      horizontalMovementDesiredPosition = new Vector3(targetDefaultPosition.x + horizontalMovmentSize, 0, 0);
     }
 
     #endregion

@@ -1,5 +1,6 @@
 // Scene 3 ShootingRange: the range manager with its settings, bottom panel, analysis and live totals; five
-// targets (paper with scoring rings, falling plates, switch plates, rotating plates, IPSC array) and four covers;
+// targets (paper with scoring rings, falling plates with their rod, switch plates, rotating plates in a lane 2 m to
+// the right, IPSC array) and four covers;
 // the pause menu and settings view, the custom target editor, a backstop with impact effects, the canvas of the
 // hits' points texts.
 using System.Collections.Generic;
@@ -196,7 +197,9 @@ namespace AlraDorHost
             SetField(stand, "_targetSettings", settings);
             SetField(stand, "_targets", plates);
             SetField(stand, "buzzardSO", Buzzer());
-            SetField(stand, "_ironRod", Point("Rod", Vector3.zero, target.transform).AddComponent<ShrStandTargetRodAnim>());
+            var rod = Point("Rod", Vector3.zero, target.transform).AddComponent<ShrStandTargetRodAnim>();
+            SetField(rod, "armedLocalEuler", new Vector3(45f, 0f, 0f));
+            SetField(stand, "_ironRod", rod);
         }
 
         private static void SwitchPlates(TargetShootRange target)
@@ -219,6 +222,8 @@ namespace AlraDorHost
         private static void RotatingPlates(TargetShootRange target)
         {
             ShrRotatingMultiTarget rotating = target.gameObject.AddComponent<ShrRotatingMultiTarget>();
+            // Its lane lies 2 m right of the spawn point.
+            target.spawnOffset = new Vector3(2f, 0f, 0f);
             GameObject body = Point("RotatingBody", Vector3.zero, target.transform);
             var rb = body.AddComponent<Rigidbody>();
             rb.useGravity = false;

@@ -146,6 +146,44 @@ namespace AlraDor.Tests
         }
 
         [Fact]
+        public void SwayKeepsToTheLaneAShotPlateFallsAndTheRodComesBackDown()
+        {
+            using (var host = Drill.Start(3))
+            {
+                host.Execute("press defaultBTN");
+                for (int i = 0; i < 3; i++) host.Execute("press targetChangeButton");
+                Assert.StartsWith("RotatingPlates", Target.name);
+                float lane = Target.transform.position.x;
+                Assert.Equal(2f, lane);
+                host.Execute("press settingsButton");
+                host.Execute("type targetMovementSelector 1");
+                host.Run(0.3f);
+                Assert.InRange(Target.transform.position.x, lane + 0.05f, lane + 0.5f);
+                host.Execute("type targetMovementSelector 0");
+                host.Execute("press exitButton");
+
+                StartRange(host);
+                Assert.True(host.RunUntil(() => Target.transform.position.z == -8f + Registry.RangeDistances[0], 2f));
+                // The last plate shot first, while the others still hang on the body, falls.
+                Transform plate = Target.GetComponentsInChildren<Transform>().First(t => t.name == "Plate2");
+                float height = plate.position.y;
+                Drill.Click(host, plate.position);
+                host.Run(0.3f);
+                Assert.True(plate.position.y < height - 0.2f, "Plate2 at " + plate.position.y);
+
+                for (int i = 0; i < 3; i++) host.Execute("press targetChangeButton");
+                Assert.StartsWith("StandPlates", Target.name);
+                Transform rod = Target.GetComponentsInChildren<Transform>().First(t => t.name == "Rod");
+                string[] plates = { "Plate0", "Plate1", "Plate2" };
+                Assert.True(ShootAllRaisedAgain<ShrStandTargetChild>(host, plates, p => p.isActivated, 1f));
+                // Shot down again while the rod still rises: it raises them once more and then comes back down.
+                host.Run(0.1f);
+                Assert.True(ShootAllRaisedAgain<ShrStandTargetChild>(host, plates, p => p.isActivated, 1f));
+                Assert.True(host.RunUntil(() => Quaternion.Angle(rod.localRotation, Quaternion.identity) < 0.5f, 1.5f), "rod at " + rod.localEulerAngles);
+            }
+        }
+
+        [Fact]
         public void EnteredTwiceAfterAnUnfinishedCalibrationTheRangeKeepsNoDeadManagerAndAHitBeforeItsFirstRound()
         {
             using (var host = new Host("Calibration"))
