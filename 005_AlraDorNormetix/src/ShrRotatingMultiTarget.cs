@@ -82,6 +82,7 @@ namespace AlraDor.Normetix
                         // Velocity is cleared each frame so physics does not fight the scripted
                         // return.
                         _rotatingRB.velocity = Vector3.zero;
+                        _rotatingRB.angularVelocity = Vector3.zero;
 
                         _rotatingHandle.transform.localEulerAngles = Vector3.Lerp(_defaultRotation, _baseReturnRotation, progress);
 
@@ -135,6 +136,7 @@ namespace AlraDor.Normetix
             _notLocked = false;
             _rotatingRB.angularDrag = activeAngularDrag;
             _rotatingRB.velocity = Vector3.zero;
+            _rotatingRB.angularVelocity = Vector3.zero;
             _rotatingHandle.transform.localEulerAngles = _defaultRotation;
 
             foreach (var target in _targets)

@@ -118,10 +118,11 @@ namespace AlraDor.Normetix
         }
 
         /// <summary>
-        /// Reactivates without a buzzer.
+        /// Reactivates without a buzzer; a running reactivation countdown is dropped.
         /// </summary>
         public void ResetToDefaultPosition()
         {
+            onCountdown = false;
             foreach (var item in _children)
             {
                 item.Activate();
