@@ -232,6 +232,7 @@ namespace AlraDor.Normetix
 
 
                 AnalysisManager.e_OnGetCurrentTarget -= GetCurrentTargetTransform;
+                AnalysisManager.e_OnShrAnalysisViewStartEvent -= OnAnalysisViewStart;
                 CustomTargetManager.e_OnCustomTargetUpdated -= OnCustomTargetEdit;
                 CustomTargetManager.e_OnToggleTargets -= ActivateActiveTarget;
             }
@@ -500,8 +501,8 @@ namespace AlraDor.Normetix
         void OnPointsReceived(int points)
         {
             // progression is only created by StartShootingRange. Before the first round it is
-            // null.
-            progression.Points += points;
+            // null, and points are dropped.
+            if (progression != null) progression.Points += points;
         }
 
 
@@ -509,8 +510,9 @@ namespace AlraDor.Normetix
         public void NewGenericMenuState(bool state)
         {
             // A true state means a menu is open, so the start key is turned off while it is up.
+            // During a round it stays off until StopShootingRange enables it.
             if (state) inputActions.GameManagments.StartGame.Disable();
-            else inputActions.GameManagments.StartGame.Enable();
+            else if (!rangeIsActive) inputActions.GameManagments.StartGame.Enable();
         }
 
 
@@ -745,6 +747,7 @@ namespace AlraDor.Normetix
             targetSettings._targetSO = defaultTargetSettings._targetSO;
             currentTargetIndex = defaultSettings.TargetStartingIndex;
             distanceIndex = 0;
+            hasCustomDistance = false;
             StartingConfig.distance = _settings.PredefinedDistances[distanceIndex];
             // The default shot limit for a round is 10.
             StartingConfig.maxShoots = 10;

@@ -82,6 +82,7 @@ namespace AlraDor.Normetix
                         // Velocity is cleared each frame so physics does not fight the scripted
                         // return.
                         _rotatingRB.velocity = Vector3.zero;
+                        _rotatingRB.angularVelocity = Vector3.zero;
 
                         _rotatingHandle.transform.localEulerAngles = Vector3.Lerp(_defaultRotation, _baseReturnRotation, progress);
 
@@ -111,13 +112,12 @@ namespace AlraDor.Normetix
 
             foreach (var target in _targets)
             {
-                // Gravity is switched on for every plate, stopping only at the first still-active
-                // one.
+                // Gravity is switched on for every plate; any still-active one means not all are
+                // shot.
                 target.GetComponent<Rigidbody>().useGravity = true;
                 if (target.isActivated)
                 {
                     value = false;
-                    break;
                 }
             }
 
@@ -136,6 +136,7 @@ namespace AlraDor.Normetix
             _notLocked = false;
             _rotatingRB.angularDrag = activeAngularDrag;
             _rotatingRB.velocity = Vector3.zero;
+            _rotatingRB.angularVelocity = Vector3.zero;
             _rotatingHandle.transform.localEulerAngles = _defaultRotation;
 
             foreach (var target in _targets)

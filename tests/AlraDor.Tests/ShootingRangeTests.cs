@@ -6,6 +6,7 @@ using AlraDorHost;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using SceneManager = UnityEngine.SceneManagement.SceneManager;
 
 namespace AlraDor.Tests
 {
@@ -46,6 +47,11 @@ namespace AlraDor.Tests
 
                 Drill.Click(host, At("Centre"));
                 Assert.Equal("10", Drill.Text("ShootingText(Clone)"));
+                // A menu opened and closed mid-round leaves the start key off: it starts no second round.
+                host.Execute("press settingsButton");
+                host.Execute("press exitButton");
+                host.Execute("action StartGame");
+                Assert.True(ShootingHandler.canShoot);
                 Drill.Click(host, At("Sheet") + new Vector3(0.2f, 0.3f, 0f));
                 Drill.Click(host, At("Sheet") + new Vector3(2f, 0f, 0f));
                 Assert.Single(Object.FindObjectsOfType<ImpactEffect>());
@@ -97,7 +103,13 @@ namespace AlraDor.Tests
         {
             using (var host = Drill.Start(3))
             {
+                // A distance set by hand gives way to the defaults' first preset.
+                host.Execute("hold TargetMovement 1");
+                host.Run(0.5f);
+                host.Execute("hold TargetMovement 0");
+                Assert.Equal("Distance: -1", Drill.Text("distanceButtonLabel"));
                 host.Execute("press defaultBTN");
+                Assert.Equal("Distance: 0", Drill.Text("distanceButtonLabel"));
                 host.Execute("press targetChangeButton");
                 Assert.StartsWith("StandPlates", Target.name);
                 host.Execute("press settingsButton");
@@ -130,6 +142,85 @@ namespace AlraDor.Tests
                 host.Execute("press startButton");
                 Assert.False(Active);
                 Assert.Equal("Start", Drill.Text("startButtonLabel"));
+            }
+        }
+
+        [Fact]
+        public void SwayKeepsToTheLaneAShotPlateFallsAndTheRodComesBackDown()
+        {
+            using (var host = Drill.Start(3))
+            {
+                host.Execute("press defaultBTN");
+                for (int i = 0; i < 3; i++) host.Execute("press targetChangeButton");
+                Assert.StartsWith("RotatingPlates", Target.name);
+                float lane = Target.transform.position.x;
+                Assert.Equal(2f, lane);
+                host.Execute("press settingsButton");
+                host.Execute("type targetMovementSelector 1");
+                host.Run(0.3f);
+                Assert.InRange(Target.transform.position.x, lane + 0.05f, lane + 0.5f);
+                host.Execute("type targetMovementSelector 0");
+                host.Execute("press exitButton");
+
+                StartRange(host);
+                Assert.True(host.RunUntil(() => Target.transform.position.z == -8f + Registry.RangeDistances[0], 2f));
+                // The last plate shot first, while the others still hang on the body, falls.
+                Transform plate = Target.GetComponentsInChildren<Transform>().First(t => t.name == "Plate2");
+                float height = plate.position.y;
+                Drill.Click(host, plate.position);
+                host.Run(0.3f);
+                Assert.True(plate.position.y < height - 0.2f, "Plate2 at " + plate.position.y);
+
+                for (int i = 0; i < 3; i++) host.Execute("press targetChangeButton");
+                Assert.StartsWith("StandPlates", Target.name);
+                Transform rod = Target.GetComponentsInChildren<Transform>().First(t => t.name == "Rod");
+                string[] plates = { "Plate0", "Plate1", "Plate2" };
+                Assert.True(ShootAllRaisedAgain<ShrStandTargetChild>(host, plates, p => p.isActivated, 1f));
+                // Shot down again while the rod still rises: it raises them once more and then comes back down.
+                host.Run(0.1f);
+                Assert.True(ShootAllRaisedAgain<ShrStandTargetChild>(host, plates, p => p.isActivated, 1f));
+                Assert.True(host.RunUntil(() => Quaternion.Angle(rod.localRotation, Quaternion.identity) < 0.5f, 1.5f), "rod at " + rod.localEulerAngles);
+            }
+        }
+
+        [Fact]
+        public void EnteredTwiceAfterAnUnfinishedCalibrationTheRangeKeepsNoDeadManagerAndAHitBeforeItsFirstRound()
+        {
+            using (var host = new Host("Calibration"))
+            {
+                host.Frame();
+                // Left mid-run through the pause menu, the calibration leaves shooting on.
+                host.Execute("press _startButton");
+                host.Execute("action Exit");
+                host.Execute("press loadMainMenuBTN");
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 3f));
+                host.Frame();
+                host.Execute("press shrBTN");
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 3f));
+                // Back to the main menu and in again: the first range's manager is gone from the analysis view's event.
+                host.Frame();
+                host.Execute("press mainMenuBTN");
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 3f));
+                host.Frame();
+                host.Execute("press shrBTN");
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 3f));
+                host.Frame();
+                var viewStart = (System.Delegate)typeof(AnalysisManager).GetField("e_OnShrAnalysisViewStartEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                Assert.All(viewStart.GetInvocationList(), d => Assert.True((Object)d.Target != null));
+
+                bool shootToStart = SettingsManager.Data.General.ShootToStart;
+                SettingsManager.OnValueChange("shootToStart", false, SettingsManager.SettingType.General);
+                try
+                {
+                    // A hit on the paper before the first round is a shot like any other: it leaves its marker.
+                    host.Execute("press defaultBTN");
+                    Drill.Click(host, At("Centre"));
+                    Assert.Single(Object.FindObjectsOfType<AnalyzableObject>(true));
+                }
+                finally
+                {
+                    SettingsManager.OnValueChange("shootToStart", shootToStart, SettingsManager.SettingType.General);
+                }
             }
         }
     }
