@@ -653,7 +653,8 @@ namespace AlraDor.Normetix
             }
             // Whether the replay finished or was aborted, every shot is shown unhighlighted before
             // the first hit is inspected again, unless the view was closed, which has already
-            // restored the shots' visibility and the last shot's highlight.
+            // restored the shots' visibility and the last shot's highlight; then only the shot the
+            // replay stopped on loses its highlight.
             if (isOn)
             {
                 for (int i = 0; i < data.analyzables.Count; i++)
@@ -662,6 +663,11 @@ namespace AlraDor.Normetix
                     data.analyzables[i].gameObject.SetActive(true);
                 }
                 this.InspectAnalyzableObject(0);
+            }
+            else
+            {
+                for (int i = 0; i < data.analyzables.Count - 1; i++)
+                    data.analyzables[i].Highlight(false);
             }
             replayToken = null;
 

@@ -206,31 +206,4 @@ namespace AlraDor.Tests
             }
         }
     }
-
-    // The shooting range's analysis (AnalysisManager), whose test file another job owns.
-    [Collection("Engine")]
-    public class RangeAnalysisReplayTests
-    {
-        [Fact]
-        public void ClosingTheViewDuringAReplayKeepsTheLastShotHighlighted()
-        {
-            using (Host host = Drill.Start(3))
-            {
-                host.Execute("press defaultBTN");
-                host.Execute("press startButton");
-                Assert.True(host.RunUntil(() => NormetixCore.ShootingHandler.canShoot, 2f));
-                foreach (int y in new[] { 540, 550, 530 }) host.Execute("click 960 " + y);
-                host.Execute("press startButton");
-                host.Run(2f);
-                host.Execute("press analysisButton");
-                host.Execute("press replayBtn");
-                host.Run(0.1f);
-                host.Execute("press exit");
-                host.Run(1f);
-                var shots = (System.Collections.IList)Registry.GetField(Registry.GetField(Object.FindObjectOfType<AnalysisManager>(), "data"), "analyzables");
-                Assert.Equal(3, shots.Count);
-                Assert.Equal(new[] { false, false, true }, shots.Cast<AnalyzableObject>().Select(a => a.IsHighlighted));
-            }
-        }
-    }
 }

@@ -82,8 +82,14 @@ namespace AlraDor.Tests
                 Assert.Equal("Analyzed shot: 4", Drill.Text("analyzableHitText"));
                 host.Execute("press inspectPrevBtn");
                 Assert.Equal("Analyzed shot: 2", Drill.Text("analyzableHitText"));
+                // Closed while a replay runs: the shots stay as the close left them, the last one highlighted.
+                host.Execute("press replayBtn");
+                host.Run(0.1f);
                 host.Execute("press exit");
                 Assert.False(Drill.Shown<ShrAnalysisUIManager>());
+                host.Run(1f);
+                var marks = (System.Collections.IList)Registry.GetField(Registry.GetField(Object.FindObjectOfType<AnalysisManager>(), "data"), "analyzables");
+                Assert.Equal(new[] { false, false, false, false, true }, marks.Cast<AnalyzableObject>().Select(a => a.IsHighlighted));
             }
             Assert.Equal(played + 1, Drill.Stat("SHR_TimesPlayed"));
             Assert.Equal(shots + 5, Drill.Stat("SHR_TotalShots"));
