@@ -163,12 +163,13 @@ namespace AlraDor.Normetix.AppearingTargets
             //stop any transitions
             CancelReplay();
             HitLines(false);
+            // A preview target left from an earlier single-target switch goes with its copies,
+            // whichever mode is chosen.
+            if(singleTargetInstance !=null)Destroy(singleTargetInstance.gameObject);
             if (currentMode == AptAnalysisMode.MultiTarget)
             {
                 // In multi-target mode selectedAnalyzables holds the originals, not copies, so the
                 // destroy loop destroys only copies left from single-target mode.
-                if(singleTargetInstance !=null)Destroy(singleTargetInstance.gameObject);
-
                 foreach (var target in selectedAnalyzables)
                 {
                     if (!data.analyzables.Contains(target))
@@ -197,8 +198,6 @@ namespace AlraDor.Normetix.AppearingTargets
                 // request.
                 analysisCam.LookAt = e_OnShelfLookatRequested?.Invoke(0).transform;
 
-                // A preview target left from an earlier single-target switch goes with its copies.
-                if(singleTargetInstance !=null)Destroy(singleTargetInstance.gameObject);
                 singleTargetInstance = Instantiate(previewTarget, previewSpawnPos);
                 avgHitHolder = singleTargetInstance.transform;
 
