@@ -67,7 +67,7 @@ namespace AlraDor.Tests
     [Collection("Engine")]
     public class DrillAptTests
     {
-        private static AptManager Manager => Object.FindObjectOfType<AptManager>();
+        internal static AptManager Manager => Object.FindObjectOfType<AptManager>();
 
         private static AptAnalysisManager.AptAnalysisData Data => ((AptAnalysisManager)Registry.GetField(Manager, "analysisManager")).data;
 

@@ -167,7 +167,7 @@ namespace AlraDor.Tests
                 host.Execute("press enablePenalties");
                 host.Execute("press startGameBtn");
                 // Two misses change one entry twice before the round's changes are saved.
-                Assert.True(host.RunUntil(() => Object.FindObjectOfType<AlraDor.Normetix.AppearingTargets.AptManager>().IsActive, 3f));
+                Assert.True(host.RunUntil(() => DrillAptTests.Manager.IsActive, 3f));
                 Drill.Click(host, new Vector3(0f, 3f, 7f));
                 DrillAptTests.ShootRound(host, true);
                 Assert.True(host.RunUntil(() => Drill.Stat("APT_TimesPlayed") == played + 1, 3f));

@@ -194,22 +194,23 @@ namespace AlraDor.Tests
         {
             using (var host = new Host("Calibration"))
             {
-                host.Frame();
+                // Leaves by that button for the main menu and enters the range from there.
+                void EnterTheRangeAfter(string leave)
+                {
+                    host.Frame();
+                    host.Execute("press " + leave);
+                    Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 3f));
+                    host.Frame();
+                    host.Execute("press shrBTN");
+                    Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 3f));
+                }
                 // Left mid-run through the pause menu, the calibration leaves shooting on.
+                host.Frame();
                 host.Execute("press _startButton");
                 host.Execute("action Exit");
-                host.Execute("press loadMainMenuBTN");
-                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 3f));
-                host.Frame();
-                host.Execute("press shrBTN");
-                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 3f));
+                EnterTheRangeAfter("loadMainMenuBTN");
                 // Back to the main menu and in again: the first range's manager is gone from the analysis view's event.
-                host.Frame();
-                host.Execute("press mainMenuBTN");
-                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 3f));
-                host.Frame();
-                host.Execute("press shrBTN");
-                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 3, 3f));
+                EnterTheRangeAfter("mainMenuBTN");
                 host.Frame();
                 var viewStart = (System.Delegate)typeof(AnalysisManager).GetField("e_OnShrAnalysisViewStartEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
                 Assert.All(viewStart.GetInvocationList(), d => Assert.True((Object)d.Target != null));
