@@ -173,10 +173,10 @@ namespace AlraDor.Normetix
             }
         }
 
-        internal void AnalysisModeChange(int x, bool forceChange = false)
+        internal void AnalysisModeChange(int modeIndex, bool forceChange = false)
         {
             // validate mode change
-            if ((int) currentMode == x && !forceChange)
+            if ((int) currentMode == modeIndex && !forceChange)
             {
                 return;
             }
@@ -186,7 +186,7 @@ namespace AlraDor.Normetix
 
             HitLines(false);
 
-            currentMode = (RrtAnalysisModes) x;
+            currentMode = (RrtAnalysisModes) modeIndex;
 
             // hide old targets from the screen
             foreach (var target in targets)
@@ -250,7 +250,7 @@ namespace AlraDor.Normetix
 
             // focus on first target, if there is a hit
             InspectObject(0);
-            uiManager.UpdateModeSelector(x);
+            uiManager.UpdateModeSelector(modeIndex);
         }
 
         public override void InspectAll()

@@ -328,16 +328,16 @@ namespace AlraDor.Normetix
 
         public void ChangeRailConfig(int railIndex, object value, string memberName)
         {
-            var range = typeof(RrtRail.RrtRailConfigurableData);
+            var configType = typeof(RrtRail.RrtRailConfigurableData);
 
-            var field = range
+            var field = configType
                 .GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Where(x => x.Name == memberName)
                 .FirstOrDefault();
 
             if (field == null)
             {
-                Debug.LogError("Could not find member " + memberName + " in " + range.Name);
+                Debug.LogError("Could not find member " + memberName + " in " + configType.Name);
                 throw new Exception("Could not find member via reflection");
             }
 

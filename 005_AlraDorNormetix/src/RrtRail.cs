@@ -223,13 +223,13 @@ namespace AlraDor.Normetix
                 Random.Range(railStart.transform.position.x, railEnd.transform.position.x),
                 target.transform.position.y, target.transform.position.z +Random.Range(0, 0.1f));
 
-            RrtRailObject go = new RrtRailObject(target);
+            RrtRailObject newRailObject = new RrtRailObject(target);
             // Inactive until ActivateRail, so Update does not move it during the countdown.
-            go.isActive = false;
-            go.travellingFrom = startFrom;
-            go.travellingTo = travelTo;
-            go.isOnHold = true;
-            go.holdTimeLeft = defaultMoveDelay;
+            newRailObject.isActive = false;
+            newRailObject.travellingFrom = startFrom;
+            newRailObject.travellingTo = travelTo;
+            newRailObject.isOnHold = true;
+            newRailObject.holdTimeLeft = defaultMoveDelay;
 
 
             var velocity = config.targetVelocity;
@@ -238,18 +238,18 @@ namespace AlraDor.Normetix
             {
                 // Range of ±0.25 with a floor of 0.5, for example 1.5 gives 1.25..1.75 and 0.5
                 // gives 0.5..0.75.
-                go.targetMovingVelocity = Random.Range(Math.Max(0.5f, velocity - 0.25f), velocity + 0.25f);
+                newRailObject.targetMovingVelocity = Random.Range(Math.Max(0.5f, velocity - 0.25f), velocity + 0.25f);
             }
             else
             {
-                go.targetMovingVelocity = velocity;
+                newRailObject.targetMovingVelocity = velocity;
             }
 
-            go.holdTime = Random.Range(0.15f, 0.4f);
+            newRailObject.holdTime = Random.Range(0.15f, 0.4f);
 
-            railObjects.Add(go);
+            railObjects.Add(newRailObject);
 
-            return go.targetInstance;
+            return newRailObject.targetInstance;
         }
 
         public void LoadData(RrtRailConfigurableData cfg)
