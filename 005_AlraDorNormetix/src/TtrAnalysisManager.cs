@@ -58,12 +58,12 @@ namespace AlraDor.Normetix
         
         
 
-        internal void ChangeMode(int x)
+        internal void ChangeMode(int modeIndex)
         {
             // Selecting the current mode again does nothing, so the selection is not rebuilt
             // twice.
-            if((int)analysisMode == x) return;
-            analysisMode = (AnalysisMode)x;
+            if((int)analysisMode == modeIndex) return;
+            analysisMode = (AnalysisMode)modeIndex;
             ChangeSelectedAnalyzables(analysisMode);
             
         }
@@ -170,8 +170,8 @@ namespace AlraDor.Normetix
         public override bool StartAnalysisView()
         {
             
-            bool x = base.StartAnalysisView();
-            if (x)
+            bool started = base.StartAnalysisView();
+            if (started)
             {
                 // Analysis always opens in single-target mode and on the first entry.
                 ChangeSelectedAnalyzables(AnalysisMode.SingleTarget);
@@ -179,7 +179,7 @@ namespace AlraDor.Normetix
                 analysisVCam.gameObject.SetActive(true);
                 analysisVCam.Follow = cameraBasePositon;
             }
-            return x;
+            return started;
         }
 
 

@@ -22,11 +22,11 @@ namespace AlraDor.Normetix
             rb = GetComponent<Rigidbody>();
         }
 
-        public void Activate(Vector3 veclocotyVector)
+        public void Activate(Vector3 force)
         {
             canBeHit = true;
             // Impulse changes velocity at once by this vector divided by the body's mass.
-            rb.AddForce(veclocotyVector, ForceMode.Impulse);
+            rb.AddForce(force, ForceMode.Impulse);
         }
 
         public void WentMissed()
