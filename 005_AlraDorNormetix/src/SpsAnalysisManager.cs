@@ -18,8 +18,8 @@ namespace AlraDor.Normetix
         public override void InspectObject(int i)
         {
             base.InspectObject(i);
-            foreach (var a in selectedAnalyzables)
-                a.gameObject.SetActive(inspectingAll);
+            foreach (var analyzable in selectedAnalyzables)
+                analyzable.gameObject.SetActive(inspectingAll);
             selectedAnalyzables[inspectedAnalyzable].gameObject.SetActive(true);
         }
 

@@ -25,14 +25,14 @@ namespace AlraDor.Normetix
             {
                 if (obj == null)
                     return false;
-                SpsConfigurationData a = obj as SpsConfigurationData;
-                if (a == null)
+                SpsConfigurationData toCompare = obj as SpsConfigurationData;
+                if (toCompare == null)
                     return false;
-                if (distance != a.distance)
+                if (distance != toCompare.distance)
                     return false;
-                if (time != a.time)
+                if (time != toCompare.time)
                     return false;
-                if (targetIndex != a.targetIndex)
+                if (targetIndex != toCompare.targetIndex)
                     return false;
                 return true;
             }
@@ -143,12 +143,12 @@ namespace AlraDor.Normetix
             }
             // Sideways spread grows with distance: with distance 3 and multiplier 1 the x offset
             // is between -5 and 5, while y always stays within -1 to 1.
-            float d = config.distance * distanceSpreadMultiplier;
-            float shifttX = UnityEngine.Random.Range(-2 - d, 2 + d);
-            float shifttY = UnityEngine.Random.Range(-1f, 1f);
+            float spread = config.distance * distanceSpreadMultiplier;
+            float shiftX = UnityEngine.Random.Range(-2 - spread, 2 + spread);
+            float shiftY = UnityEngine.Random.Range(-1f, 1f);
             // Distance is added to the preview spot's depth, so a larger value places the target
             // further along z.
-            SpsTarget instance = Instantiate(TargetPrefabs[config.targetIndex], new Vector3(previewTargetSpawnPosition.position.x + shifttX, previewTargetSpawnPosition.position.y + shifttY, previewTargetSpawnPosition.position.z + config.distance), TargetPrefabs[config.targetIndex].transform.rotation);
+            SpsTarget instance = Instantiate(TargetPrefabs[config.targetIndex], new Vector3(previewTargetSpawnPosition.position.x + shiftX, previewTargetSpawnPosition.position.y + shiftY, previewTargetSpawnPosition.position.z + config.distance), TargetPrefabs[config.targetIndex].transform.rotation);
             instance.Activate(); //activate target to be hit
             targets.Add(instance);
         }
