@@ -82,9 +82,9 @@ namespace AlraDor.Normetix
             if(!(sender is SelAnalyzableObject))
                 return;
             int waveIndex = this.waveIndex;
-            SelTarget waveHolder = sender.transform.GetComponentInParent<SelTarget>(3);
-            if(waveHolder != null)
-                waveIndex = waveHolder.waveIndex;
+            SelTarget parentTarget = sender.transform.GetComponentInParent<SelTarget>(3);
+            if(parentTarget != null)
+                waveIndex = parentTarget.waveIndex;
             // Registering the same analyzable twice leaves one entry.
             if (!waveDatas[waveIndex].analyzables.Contains(sender as SelAnalyzableObject))
                 waveDatas[waveIndex].analyzables.Add(sender as SelAnalyzableObject);
@@ -215,8 +215,8 @@ namespace AlraDor.Normetix
 
             // The first three picked cells (all of them, when fewer) get copies of the sample,
             // each marked as a valid target; all other cells get other kinds.
-            int maxR = Mathf.Min(3, pickedSectors.Count);
-            for (int i = 0; i < maxR; i++)
+            int sampleCopyCount = Mathf.Min(3, pickedSectors.Count);
+            for (int i = 0; i < sampleCopyCount; i++)
             {
                 var targetObject = settings.Targets[targetIndex];
                 // Targets sit at the centre of their cell, offset from the lower threshold corner;
@@ -243,7 +243,7 @@ namespace AlraDor.Normetix
             List<int> indexList = Enumerable.Range(0, config.TargetVariety).ToList();
             indexList.Remove(targetIndex);
 
-            for (int i = maxR; i < pickedSectors.Count && indexList.Count > 0; i++)
+            for (int i = sampleCopyCount; i < pickedSectors.Count && indexList.Count > 0; i++)
             {
                 UnityEngine.Random.InitState(i * pickedSectors.Count * (int)DateTime.Now.Ticks * DateTime.UtcNow.Millisecond);
                 int randomIndex = UnityEngine.Random.Range(0, indexList.Count);
