@@ -599,23 +599,23 @@ namespace AlraDor.Normetix
         /// </summary>
         public void ScreenObjectToggle()
         {
-            bool b = false;
+            bool showScreen = false;
 
             if (_settings.ShowViewScreen == (int)ShowViewScreen.Off)
-                b = false;
+                showScreen = false;
             else if (_settings.ShowViewScreen == (int)ShowViewScreen.OnlyShowOnFirstMeter)
             {
                 if (currentTarget != null)
                 {
                     if (currentTarget.transform.position.z >= -4)
-                        b = true;
+                        showScreen = true;
                     else
-                        b = false;
+                        showScreen = false;
                 }
             }
-            else b = true;
+            else showScreen = true;
 
-            screenObject.SetActive(b);
+            screenObject.SetActive(showScreen);
         }
 
         public void OnAnalysisViewStart()

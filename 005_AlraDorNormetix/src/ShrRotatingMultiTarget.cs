@@ -108,7 +108,7 @@ namespace AlraDor.Normetix
                 _notLocked = true;
             }
 
-            bool value = true;
+            bool allShot = true;
 
             foreach (var target in _targets)
             {
@@ -117,11 +117,11 @@ namespace AlraDor.Normetix
                 target.GetComponent<Rigidbody>().useGravity = true;
                 if (target.isActivated)
                 {
-                    value = false;
+                    allShot = false;
                 }
             }
 
-            if (value)
+            if (allShot)
             {
                 returnToDefault = true;
                 inWaitTime = true;

@@ -71,21 +71,21 @@ namespace AlraDor.Normetix
 
         public void OnTargetHit(IHittable sender)
         {
-            var temp = sender as ShrStandTargetChild;
+            var child = sender as ShrStandTargetChild;
             // Ignores senders that are not stand children.
-            if (temp == null)
+            if (child == null)
                 return;
 
-            bool check = true;
+            bool allDown = true;
             foreach (var target in _targets)
             {
                 if (target.isActivated)
                 {
-                    check = false;
+                    allDown = false;
                     break;
                 }
             }
-            if (!check)
+            if (!allDown)
                 return;
 
             isOnCountdown = true;

@@ -95,17 +95,17 @@ namespace AlraDor.Normetix
             child.Deactivate();
 
             // True only when no child remains active.
-            bool founAtleastOne = true;
+            bool allDeactivated = true;
             foreach (var innerChild in _children)
             {
                 if (innerChild.IsActivated)
                 {
-                    founAtleastOne = false;
+                    allDeactivated = false;
                     break;
                 }
             }
 
-            if (founAtleastOne)
+            if (allDeactivated)
             {
                 onCountdown = true;
                 remTime = timeBetweenSpawns;
