@@ -92,7 +92,7 @@ namespace AlraDor.Normetix
             
             PrepareBones(bodyHit);
 
-            PlayIntroductionVoiceLine(VoiceLineType.Introduction);
+            PlayRandomVoiceLine(VoiceLineType.Introduction);
         }
 
         protected override void OnHit(ShootObject hit)
@@ -150,7 +150,7 @@ namespace AlraDor.Normetix
             // A null delegate or a hit that is not allowed leaves the target standing.
             if (finalHit ?? false)
             {
-                PlayIntroductionVoiceLine(VoiceLineType.Losing);
+                PlayRandomVoiceLine(VoiceLineType.Losing);
                 
                 ragdoll.EnableRagdoll();
 
@@ -222,7 +222,7 @@ namespace AlraDor.Normetix
             Destroy(flash, 2f);
 
 
-            PlayIntroductionVoiceLine(VoiceLineType.Winning);
+            PlayRandomVoiceLine(VoiceLineType.Winning);
         }
 
         public void ReceiveBodyHit(ShootObject hit, BodyPart bodyPart)
@@ -255,7 +255,7 @@ namespace AlraDor.Normetix
         /// Plays a random clip from the list for the given type, and does nothing when voice lines
         /// are off or the list is empty.
         /// </summary>
-        public void PlayIntroductionVoiceLine(VoiceLineType type)
+        public void PlayRandomVoiceLine(VoiceLineType type)
         {
             if (!playVoiceLines)
             {

@@ -15,7 +15,7 @@ namespace AlraDor.Normetix
         public float       OverflowMultiplication = 0.9f;
         public List<float> times                  = new List<float>();
 
-        private void PrefillDictionary()
+        private void PrefillTimes()
         {
             times.Clear();
 
