@@ -12,7 +12,7 @@ namespace AlraDor.Normetix
             
             // Searches up to three parent levels for hittables, and the hit is moved under the
             // rotating target it struck.
-            var targets = TransformUtils.GetComponentsInParent<IHittable>(base.transform, 3);
+            var targets = TransformUtils.GetComponentsInParent<IHittable>(transform, 3);
 
             // check which target was hit
             foreach (var target in targets)

@@ -216,7 +216,7 @@ namespace AlraDor.Normetix
 
                 foreach (var target in newTargets)
                 {
-                    ((IHittable) target).e_OnHitEvent += OnTargetHit;
+                    target.e_OnHitEvent += OnTargetHit;
                     targets.Add(target);
                     activeTargets.Add(target);
                 }

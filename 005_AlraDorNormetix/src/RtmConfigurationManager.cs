@@ -54,7 +54,7 @@ namespace AlraDor.Normetix
             targetVelocitySlider.mainSlider.onValueChanged.AddListener(
                 (float val) =>
                 {
-                    manager.ChangeValuesInData("targetVelocity", (float)val);
+                    manager.ChangeValuesInData("targetVelocity", val);
                 }
                 );
             targetVelocitySlider.UpdateUI();

@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using static NormetixServices.AnalyticsHandler;
@@ -473,7 +472,7 @@ namespace AlraDor.Normetix
             // Blocks shoot-to-start for 1 second. Otherwise the shot that reached the limit, or
             // shots right after it, could start a new round at once.
             forceDisableShootToStart = true;
-            WaitForAction.ActionOverTime(1, () => { forceDisableShootToStart = false; }, default(CancellationToken));
+            WaitForAction.ActionOverTime(1, () => { forceDisableShootToStart = false; });
         }
         ShootingRangeSettings ReturnSettings()
         {

@@ -42,7 +42,7 @@ namespace AlraDor.Normetix
         {
             isSpecialTarget = true;
             // Looks up to four levels above for the owning switch target.
-            targetBase = base.transform.GetComponentInParent<ShrSwitchTarget>(4);
+            targetBase = transform.GetComponentInParent<ShrSwitchTarget>(4);
         }
         private void Update()
         {

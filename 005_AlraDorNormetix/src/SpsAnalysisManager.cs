@@ -10,7 +10,7 @@ namespace AlraDor.Normetix
     /// </summary>
     public class SpsAnalysisManager: DrillAnalysisBase<SpsAnalyzableObject, SpsAnalysisManager.SpsAnalysisData, SpsTarget, SpsAnalysisUI>
     {
-        public class SpsAnalysisData:DrillAnalysisBase<SpsAnalyzableObject, SpsAnalysisManager.SpsAnalysisData, SpsTarget, SpsAnalysisUI>.DrillAnalysisBaseData
+        public class SpsAnalysisData:DrillAnalysisBaseData
         {
 
         }
