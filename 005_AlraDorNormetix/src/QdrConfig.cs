@@ -12,9 +12,9 @@ namespace AlraDor.Normetix
         public int timeModeIndex = 1;
         public float timeMultiplier = 0.8f;
         /// <summary>
-        /// Zero is the first enum value, and its position lines up with the first selector item.
+        /// Everything is the first enum value, and its position lines up with the first selector item.
         /// </summary>
-        public QdrManager.QdrBodyValidHit bodyHit = 0;
+        public QdrManager.QdrBodyValidHit bodyHit = QdrManager.QdrBodyValidHit.Everything;
         public bool doBeep = false;
 
         [DrillDoNotCompare]

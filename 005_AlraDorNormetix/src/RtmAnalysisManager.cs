@@ -205,7 +205,7 @@ namespace AlraDor.Normetix
             // The mode is first set to MultiTarget so that the switch to index 0, SingleTarget, is
             // not skipped as "unchanged". This forces a full rebuild every time analysis opens.
             currentAnalysisType = RtmAnalysisType.MultiTarget;
-            AnalysisModeChanged(0);
+            AnalysisModeChanged(RtmAnalysisType.SingleTarget);
             // Keeps the selector in step with the mode just applied.
             uiManager.modeSelector.index = 0;
             uiManager.modeSelector.UpdateUI();

@@ -200,7 +200,7 @@ namespace AlraDor.Normetix
 
                 // Converts elapsed seconds to hours before adding them. For example, 1800 s adds
                 // 0.5.
-                statistics.AddToValue("TotalTimeSpent", timeFromShootingRangeStart / 3600.0f);
+                statistics.AddToValue(ShootingRangeStatisticsCategory.TOTAL_TIME_SPEND, timeFromShootingRangeStart / 3600.0f);
                 statistics.SaveAll();
                 StatisticsSaveSystem.SaveStatistics();
             }
@@ -429,7 +429,7 @@ namespace AlraDor.Normetix
             rangeIsActive = true;
             currentTarget.ForceReset();
 
-            statistics.AddToValue("TimesPlayed", 1);
+            statistics.AddToValue(ShootingRangeStatisticsCategory.TIMES_PLAYED, 1);
         }
 
         private void OnCountdownIsZero()
