@@ -151,10 +151,8 @@ namespace AlraDor.Normetix
         {
             moveObjects = true;
 
-            // The starting value 1 is overwritten at once; the rail takes endurance from the
-            // shared config.
-            int endurance = 1;
-            endurance = config.targetEndurance;
+            // Endurance comes from the shared config, not from this rail's railConfig.
+            int endurance = config.targetEndurance;
             foreach (var rObj in railObjects)
             {
                 rObj.isActive = true;
