@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Michsky.MUIP;
-using static AlraDor.Normetix.DrillConfigurationPenalties<AlraDor.Normetix.RrtManager, AlraDor.Normetix.RrtTarget, AlraDor.Normetix.RrtConfigurationManager, AlraDor.Normetix.RrtAnalysisManager, AlraDor.Normetix.RrtAnalysisObject, AlraDor.Normetix.RrtEndMenuManager, AlraDor.Normetix.RrtManager.RrtConfigurableConfig, AlraDor.Normetix.RrtAnalysisUIManager, AlraDor.Normetix.RrtAnalysisManager.RrtAnalysisData, AlraDor.Normetix.RrtGameUI, AlraDor.Normetix.DrillWithPenaltyStatistics>;
 
 namespace AlraDor.Normetix
 {

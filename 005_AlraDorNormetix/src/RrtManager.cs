@@ -1,20 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Reflection;
-using System.Threading;
 using AlraDor.Utility;
-using MoreMountains.Feedbacks;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using Sirenix.Utilities;
 using UnityEngine;
-using static AlraDor.Normetix.DrillWithPenalties<AlraDor.Normetix.RrtTarget,
-    AlraDor.Normetix.RrtConfigurationManager, AlraDor.Normetix.RrtAnalysisManager,
-    AlraDor.Normetix.RrtAnalysisObject, AlraDor.Normetix.RrtEndMenuManager,
-    AlraDor.Normetix.RrtManager.RrtConfigurableConfig, AlraDor.Normetix.RrtAnalysisUIManager,
-    AlraDor.Normetix.RrtAnalysisManager.RrtAnalysisData, AlraDor.Normetix.RrtGameUI, AlraDor.Normetix.DrillWithPenaltyStatistics>;
 
 namespace AlraDor.Normetix
 {
