@@ -146,14 +146,14 @@ namespace AlraDor.Normetix
                 return;
             }
 
-            foreach (var import in data.analyzables)
+            foreach (var analyzable in data.analyzables)
             {
-                if (import == null)
+                if (analyzable == null)
                 {
                     continue;
                 }
 
-                if (!import.isHit)
+                if (!analyzable.isHit)
                 {
                     continue;
                 }
@@ -162,7 +162,7 @@ namespace AlraDor.Normetix
 
                 // The local position is reused on the preview parent, which assumes the preview
                 // lines up with the hit's former parent.
-                newHit.transform.localPosition = import.transform.localPosition;
+                newHit.transform.localPosition = analyzable.transform.localPosition;
                 newHit.transform.localScale = firstPreviewHit.transform.localScale;
                 
                 // Markers start hidden and are only shown while they are inspected, unless all of
