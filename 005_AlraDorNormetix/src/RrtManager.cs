@@ -219,8 +219,7 @@ namespace AlraDor.Normetix
         {
             base.OnPreviewTargetChanged();
 
-            // Assigns the field to itself, which may fire a setter-side effect; it changes no
-            // value.
+            // targetIndex is a plain field, so assigning it to itself changes no value.
             config.targetIndex = config.targetIndex;
         }
 
