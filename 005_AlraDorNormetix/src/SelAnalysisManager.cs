@@ -134,9 +134,9 @@ namespace AlraDor.Normetix
                 previewTarget.transform.localPosition = Vector3.zero;
                 var components = previewTarget.transform.GetComponentsInChildren<SelAnalyzableObject>();
                 
-                foreach (var i in components)
+                foreach (var copiedHit in components)
                 {
-                    Destroy(i.gameObject);
+                    Destroy(copiedHit.gameObject);
                 }
                 TransferHits();
                 ValidateSelectedAnalyzables();
@@ -147,10 +147,10 @@ namespace AlraDor.Normetix
             }
             else
             {
-                foreach (var i in data.analyzables)
+                foreach (var analyzable in data.analyzables)
                 {
-                    if (i != null)
-                        targets.Add(i.transform.parent.GetComponent<SelTarget>());
+                    if (analyzable != null)
+                        targets.Add(analyzable.transform.parent.GetComponent<SelTarget>());
                 }
 
                 selectedAnalyzables = new List<SelAnalyzableObject>(waveData[analyzedWaveIndex].analyzables);
@@ -181,9 +181,9 @@ namespace AlraDor.Normetix
                 return;
 
 
-            SelAnalyzableObject ao = waveData[analyzedWaveIndex].analyzables.FirstOrDefault(x => x.isHit);
+            SelAnalyzableObject firstHit = waveData[analyzedWaveIndex].analyzables.FirstOrDefault(x => x.isHit);
 
-            if (ao == null)
+            if (firstHit == null)
                 return;
 
             foreach (var hit in waveData[analyzedWaveIndex].analyzables)
@@ -196,7 +196,7 @@ namespace AlraDor.Normetix
                     splash.transform.localPosition = hit.transform.localPosition;
                     // Every copy gets the scale of the first hit, so hits from differently scaled
                     // targets look the same size on the preview.
-                    splash.transform.localScale = ao.transform.localScale;
+                    splash.transform.localScale = firstHit.transform.localScale;
                     splash.Highlight(false);
                     splash.gameObject.SetActive(false);
                     selectedAnalyzables.Add(splash);
@@ -265,18 +265,18 @@ namespace AlraDor.Normetix
         {
             HitLines(false);
 
-            foreach (var i in waveData)
+            foreach (var wave in waveData)
             {
-                foreach (var j in i.targets)
+                foreach (var target in wave.targets)
                 {
-                    j.gameObject.SetActive(false);
+                    target.gameObject.SetActive(false);
                 }
             }
 
 
-            foreach (var i in waveData[analyzedWaveIndex].targets)
+            foreach (var target in waveData[analyzedWaveIndex].targets)
             {
-                i.gameObject.SetActive(true);
+                target.gameObject.SetActive(true);
             }
 
 
@@ -289,10 +289,10 @@ namespace AlraDor.Normetix
                 return;
             }
 
-            foreach (var i in selectedAnalyzables)
+            foreach (var analyzable in selectedAnalyzables)
             {
-                i.gameObject.SetActive(true);
-                i.Highlight(false);
+                analyzable.gameObject.SetActive(true);
+                analyzable.Highlight(false);
             }
 
 
