@@ -146,14 +146,14 @@ namespace AlraDor.Normetix
                 return;
             }
 
-            foreach (var import in data.analyzables)
+            foreach (var analyzable in data.analyzables)
             {
-                if (import == null)
+                if (analyzable == null)
                 {
                     continue;
                 }
 
-                if (!import.isHit)
+                if (!analyzable.isHit)
                 {
                     continue;
                 }
@@ -162,7 +162,7 @@ namespace AlraDor.Normetix
 
                 // The local position is reused on the preview parent, which assumes the preview
                 // lines up with the hit's former parent.
-                newHit.transform.localPosition = import.transform.localPosition;
+                newHit.transform.localPosition = analyzable.transform.localPosition;
                 newHit.transform.localScale = firstPreviewHit.transform.localScale;
                 
                 // Markers start hidden and are only shown while they are inspected, unless all of
@@ -173,10 +173,10 @@ namespace AlraDor.Normetix
             }
         }
 
-        internal void AnalysisModeChange(int x, bool forceChange = false)
+        internal void AnalysisModeChange(int modeIndex, bool forceChange = false)
         {
             // validate mode change
-            if ((int) currentMode == x && !forceChange)
+            if ((int) currentMode == modeIndex && !forceChange)
             {
                 return;
             }
@@ -186,7 +186,7 @@ namespace AlraDor.Normetix
 
             HitLines(false);
 
-            currentMode = (RrtAnalysisModes) x;
+            currentMode = (RrtAnalysisModes) modeIndex;
 
             // hide old targets from the screen
             foreach (var target in targets)
@@ -250,7 +250,7 @@ namespace AlraDor.Normetix
 
             // focus on first target, if there is a hit
             InspectObject(0);
-            uiManager.UpdateModeSelector(x);
+            uiManager.UpdateModeSelector(modeIndex);
         }
 
         public override void InspectAll()

@@ -1,20 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Reflection;
-using System.Threading;
 using AlraDor.Utility;
-using MoreMountains.Feedbacks;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using Sirenix.Utilities;
 using UnityEngine;
-using static AlraDor.Normetix.DrillWithPenalties<AlraDor.Normetix.RrtTarget,
-    AlraDor.Normetix.RrtConfigurationManager, AlraDor.Normetix.RrtAnalysisManager,
-    AlraDor.Normetix.RrtAnalysisObject, AlraDor.Normetix.RrtEndMenuManager,
-    AlraDor.Normetix.RrtManager.RrtConfigurableConfig, AlraDor.Normetix.RrtAnalysisUIManager,
-    AlraDor.Normetix.RrtAnalysisManager.RrtAnalysisData, AlraDor.Normetix.RrtGameUI, AlraDor.Normetix.DrillWithPenaltyStatistics>;
 
 namespace AlraDor.Normetix
 {
@@ -216,7 +208,7 @@ namespace AlraDor.Normetix
 
                 foreach (var target in newTargets)
                 {
-                    ((IHittable) target).e_OnHitEvent += OnTargetHit;
+                    target.e_OnHitEvent += OnTargetHit;
                     targets.Add(target);
                     activeTargets.Add(target);
                 }
@@ -227,8 +219,7 @@ namespace AlraDor.Normetix
         {
             base.OnPreviewTargetChanged();
 
-            // Assigns the field to itself, which may fire a setter-side effect; it changes no
-            // value.
+            // targetIndex is a plain field, so assigning it to itself changes no value.
             config.targetIndex = config.targetIndex;
         }
 
@@ -328,16 +319,16 @@ namespace AlraDor.Normetix
 
         public void ChangeRailConfig(int railIndex, object value, string memberName)
         {
-            var range = typeof(RrtRail.RrtRailConfigurableData);
+            var configType = typeof(RrtRail.RrtRailConfigurableData);
 
-            var field = range
+            var field = configType
                 .GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Where(x => x.Name == memberName)
                 .FirstOrDefault();
 
             if (field == null)
             {
-                Debug.LogError("Could not find member " + memberName + " in " + range.Name);
+                Debug.LogError("Could not find member " + memberName + " in " + configType.Name);
                 throw new Exception("Could not find member via reflection");
             }
 

@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using static NormetixServices.AnalyticsHandler;
@@ -201,7 +200,7 @@ namespace AlraDor.Normetix
 
                 // Converts elapsed seconds to hours before adding them. For example, 1800 s adds
                 // 0.5.
-                statistics.AddToValue("TotalTimeSpent", timeFromShootingRangeStart / 3600.0f);
+                statistics.AddToValue(ShootingRangeStatisticsCategory.TOTAL_TIME_SPEND, timeFromShootingRangeStart / 3600.0f);
                 statistics.SaveAll();
                 StatisticsSaveSystem.SaveStatistics();
             }
@@ -430,7 +429,7 @@ namespace AlraDor.Normetix
             rangeIsActive = true;
             currentTarget.ForceReset();
 
-            statistics.AddToValue("TimesPlayed", 1);
+            statistics.AddToValue(ShootingRangeStatisticsCategory.TIMES_PLAYED, 1);
         }
 
         private void OnCountdownIsZero()
@@ -473,7 +472,7 @@ namespace AlraDor.Normetix
             // Blocks shoot-to-start for 1 second. Otherwise the shot that reached the limit, or
             // shots right after it, could start a new round at once.
             forceDisableShootToStart = true;
-            WaitForAction.ActionOverTime(1, () => { forceDisableShootToStart = false; }, default(CancellationToken));
+            WaitForAction.ActionOverTime(1, () => { forceDisableShootToStart = false; });
         }
         ShootingRangeSettings ReturnSettings()
         {
@@ -599,23 +598,23 @@ namespace AlraDor.Normetix
         /// </summary>
         public void ScreenObjectToggle()
         {
-            bool b = false;
+            bool showScreen = false;
 
             if (_settings.ShowViewScreen == (int)ShowViewScreen.Off)
-                b = false;
+                showScreen = false;
             else if (_settings.ShowViewScreen == (int)ShowViewScreen.OnlyShowOnFirstMeter)
             {
                 if (currentTarget != null)
                 {
                     if (currentTarget.transform.position.z >= -4)
-                        b = true;
+                        showScreen = true;
                     else
-                        b = false;
+                        showScreen = false;
                 }
             }
-            else b = true;
+            else showScreen = true;
 
-            screenObject.SetActive(b);
+            screenObject.SetActive(showScreen);
         }
 
         public void OnAnalysisViewStart()

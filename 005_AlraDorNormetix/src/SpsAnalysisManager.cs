@@ -10,7 +10,7 @@ namespace AlraDor.Normetix
     /// </summary>
     public class SpsAnalysisManager: DrillAnalysisBase<SpsAnalyzableObject, SpsAnalysisManager.SpsAnalysisData, SpsTarget, SpsAnalysisUI>
     {
-        public class SpsAnalysisData:DrillAnalysisBase<SpsAnalyzableObject, SpsAnalysisManager.SpsAnalysisData, SpsTarget, SpsAnalysisUI>.DrillAnalysisBaseData
+        public class SpsAnalysisData:DrillAnalysisBaseData
         {
 
         }
@@ -18,8 +18,8 @@ namespace AlraDor.Normetix
         public override void InspectObject(int i)
         {
             base.InspectObject(i);
-            foreach (var a in selectedAnalyzables)
-                a.gameObject.SetActive(inspectingAll);
+            foreach (var analyzable in selectedAnalyzables)
+                analyzable.gameObject.SetActive(inspectingAll);
             selectedAnalyzables[inspectedAnalyzable].gameObject.SetActive(true);
         }
 
