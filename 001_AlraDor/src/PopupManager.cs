@@ -12,21 +12,21 @@ public static class PopupManager
             textColor = Color.white;
         }
 
-        GameObject go2 = new GameObject("POPUP_RUNTIME_HELPER");
-        TextCreator tc = go2.AddComponent<TextCreator>();
+        GameObject helperObject = new GameObject("POPUP_RUNTIME_HELPER");
+        TextCreator tc = helperObject.AddComponent<TextCreator>();
         if (popupCanvas == null)
         {
             // The canvas is created once and reused; Unity treats a destroyed canvas as null, so
             // it is rebuilt on the next popup.
             popupCanvas = tc.InitObject(Resources.Load<GameObject>("UI/Popup_Canvas")).GetComponent<Canvas>();
         }
-        RectTransform textGo = tc.InitObject(Resources.Load<GameObject>("UI/Popup"), popupCanvas.gameObject).GetComponent<RectTransform>();
+        RectTransform textTransform = tc.InitObject(Resources.Load<GameObject>("UI/Popup"), popupCanvas.gameObject).GetComponent<RectTransform>();
 
         // Parenting kept the prefab's world position, so the anchored position is reset to sit on
         // the canvas anchors.
-        textGo.anchoredPosition = new Vector2(0, 0);
-        textGo.gameObject.layer = LayerMask.NameToLayer("Default");
-        TMP_Text tmpComponent = textGo.GetComponent<TMP_Text>();
+        textTransform.anchoredPosition = new Vector2(0, 0);
+        textTransform.gameObject.layer = LayerMask.NameToLayer("Default");
+        TMP_Text tmpComponent = textTransform.GetComponent<TMP_Text>();
         tmpComponent.SetText(text);
         tmpComponent.alignment = textAlignment;
         tmpComponent.color = (Color)textColor;
@@ -36,7 +36,7 @@ public static class PopupManager
         {
             tmpComponent.font = font;
         }
-        tc.DestroyObjectIn(textGo.gameObject, destroyAfterTime);
+        tc.DestroyObjectIn(textTransform.gameObject, destroyAfterTime);
         // The helper outlives its text by one second; with the default 2 seconds, the text goes at
         // 2 s and the helper at 3 s.
         tc.DestroyObjectIn(tc.gameObject, destroyAfterTime + 1f);
