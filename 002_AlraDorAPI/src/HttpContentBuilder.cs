@@ -12,8 +12,7 @@ namespace AlraDor.API
         public static HttpContent CreateContent(string json)
         {
             //Specify encoding and content type
-            HttpContent content = new StringContent(json, Encoding.UTF8, "application/json");
-            return content;
+            return new StringContent(json, Encoding.UTF8, "application/json");
         }
     }
 }

@@ -18,8 +18,7 @@ namespace AlraDor.API.Endpoints
         public static async Task<NORMETIXGetVersionResult> GetVersion()
         {
             // The path is written directly here and does not come from the attributes above.
-            var result = await APICaller.RequestDataGet<NORMETIXGetVersionResult>(APIConfig.APIURL + "/normetix/getversion");
-            return result;
+            return await APICaller.RequestDataGet<NORMETIXGetVersionResult>(APIConfig.APIURL + "/normetix/getversion");
         }
 
         /// <summary>
@@ -34,8 +33,7 @@ namespace AlraDor.API.Endpoints
             // The value is appended with ToString and no URL encoding, so characters such as "&"
             // or spaces change the query.
             @params.Add("clientVersion", clientVersion);
-            var result = await APICaller.RequestDataGet<NORMETIXCheckVersionResult>(APIConfig.APIURL + "/normetix/checkVersion", @params);
-            return result;
+            return await APICaller.RequestDataGet<NORMETIXCheckVersionResult>(APIConfig.APIURL + "/normetix/checkVersion", @params);
         }
 
         /// <summary>
@@ -53,8 +51,7 @@ namespace AlraDor.API.Endpoints
             @params.Add("newVersion", newVersion);
 
             NORMETIXSetVersionCarrier carrier = new NORMETIXSetVersionCarrier(password);
-            var result = await APICaller.RequestDataPost<NORMETIXSetVersionResult, NORMETIXSetVersionCarrier>($"{ APIConfig.APIURL }/normetix/setversion", carrier, @params);
-            return result;
+            return await APICaller.RequestDataPost<NORMETIXSetVersionResult, NORMETIXSetVersionCarrier>($"{ APIConfig.APIURL }/normetix/setversion", carrier, @params);
         }
     }
 }

@@ -18,8 +18,7 @@ namespace AlraDor.API.Endpoints
         public static async Task<VelmelioStatusResult> CheckStatus()
         {
             // The request path is written here by hand and is not taken from the attributes.
-            var result = await APICaller.RequestDataGet<VelmelioStatusResult>(APIConfig.APIURL + "/status/checkstatus");
-            return result;
+            return await APICaller.RequestDataGet<VelmelioStatusResult>(APIConfig.APIURL + "/status/checkstatus");
         }
     }
 }
