@@ -1,6 +1,4 @@
-using System;
 using System.Threading.Tasks;
-using AlraDor.API.Endpoints;
 
 namespace AlraDor.API.Endpoints
 {
