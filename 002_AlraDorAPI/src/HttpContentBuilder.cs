@@ -1,5 +1,4 @@
 using System.Net.Http;
-using System.Security.Cryptography;
 using System.Text;
 
 namespace AlraDor.API
@@ -12,8 +11,7 @@ namespace AlraDor.API
         public static HttpContent CreateContent(string json)
         {
             //Specify encoding and content type
-            HttpContent content = new StringContent(json, Encoding.UTF8, "application/json");
-            return content;
+            return new StringContent(json, Encoding.UTF8, "application/json");
         }
     }
 }
