@@ -60,8 +60,7 @@ namespace AlraDor.Normetix
             addPlayerBtn.onClick.AddListener(() => calManager.AddPlayer());
 
             _loadMainMenu.checkForDoubleClick = false;
-            // Scene index 1 is used here as the main menu scene.
-            _loadMainMenu.onClick.AddListener(() => SceneManagement.LoadSceneAsync(1));
+            _loadMainMenu.onClick.AddListener(() => SceneManagement.LoadSceneAsync(SceneManagement.SceneIndexer.MainMenu));
 
             _resetOffsets.checkForDoubleClick = false;
             _resetOffsets.onClick.AddListener(() => calManager.ResetOffsets());

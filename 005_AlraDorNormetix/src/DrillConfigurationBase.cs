@@ -68,7 +68,7 @@ namespace AlraDor.Normetix
             if (mainMenuButton != null)
             {
                 mainMenuButton.checkForDoubleClick = false;
-                mainMenuButton.onClick.AddListener(() => SceneManagement.LoadSceneAsync(1));
+                mainMenuButton.onClick.AddListener(() => SceneManagement.LoadSceneAsync(SceneManagement.SceneIndexer.MainMenu));
             }
 
             // Item order must match the indexes the manager uses: Custom is 0, Easy 1, Normal 2
