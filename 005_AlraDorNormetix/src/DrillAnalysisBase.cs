@@ -402,8 +402,8 @@ namespace AlraDor.Normetix
             if (inspectedAnalyzable < 0)
                 inspectedAnalyzable = 0;
 
-            int lastInspectedIndex = inspectedAnalyzable;
-            bool foundShootableObject = false;
+            int startIndex = inspectedAnalyzable;
+            bool noHitFound = false;
 
             // Walks forward with wraparound past null entries and misses. Arriving back at the
             // start index means no selected entry is a hit; the flag set below then routes to
@@ -415,14 +415,14 @@ namespace AlraDor.Normetix
                 if (inspectedAnalyzable >= selectedAnalyzables.Count)
                     inspectedAnalyzable = 0;
 
-                if (lastInspectedIndex == inspectedAnalyzable)
+                if (startIndex == inspectedAnalyzable)
                 {
-                    foundShootableObject = true;
+                    noHitFound = true;
                     break;
                 }
             }
 
-            if (!foundShootableObject)
+            if (!noHitFound)
                 InspectObject(inspectedAnalyzable);
             else
                 OnNoAvailableAnalyzableForInspection();
@@ -460,8 +460,8 @@ namespace AlraDor.Normetix
             if (inspectedAnalyzable < 0)
                 inspectedAnalyzable = selectedAnalyzables.Count - 1;
 
-            int lastInspectedIndex = inspectedAnalyzable;
-            bool foundShootableObject = false;
+            int startIndex = inspectedAnalyzable;
+            bool noHitFound = false;
 
             // Walks backward with wraparound until a non-null hit is found, or until it is back
             // where it started.
@@ -472,14 +472,14 @@ namespace AlraDor.Normetix
                 if (inspectedAnalyzable < 0)
                     inspectedAnalyzable = selectedAnalyzables.Count - 1;
 
-                if (lastInspectedIndex == inspectedAnalyzable)
+                if (startIndex == inspectedAnalyzable)
                 {
-                    foundShootableObject = true;
+                    noHitFound = true;
                     break;
                 }
             }
 
-            if (!foundShootableObject)
+            if (!noHitFound)
                 InspectObject(inspectedAnalyzable);
             else
                 OnNoAvailableAnalyzableForInspection();
