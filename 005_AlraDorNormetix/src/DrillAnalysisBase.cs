@@ -219,40 +219,40 @@ namespace AlraDor.Normetix
             else
                 registrationOverride = false;
 
-            AnalyzableType p = sender as AnalyzableType;
+            AnalyzableType analyzable = sender as AnalyzableType;
 
-            if (p == null)
+            if (analyzable == null)
                 return;
 
             // Duplicate registrations of the same object are ignored, so counters, timeWhenHit and
             // the shot events fire once per object.
-            if (!data.analyzables.Contains(p))
+            if (!data.analyzables.Contains(analyzable))
             {
                 // The hit time is the drill timer at registration, not a wall-clock time. The
                 // timer only advances while useTimer is set and can be shifted by ModifyTime.
-                p.timeWhenHit = timer;
+                analyzable.timeWhenHit = timer;
 
                 // Only the newest shot stays highlighted; the previous one is turned off before
                 // the new one is added.
                 if (data.analyzables.Count > 0)
                     data.analyzables[data.analyzables.Count - 1].Highlight(false);
 
-                data.analyzables.Add(p);
-                p.Highlight(true);
-                if (p.isHit)
+                data.analyzables.Add(analyzable);
+                analyzable.Highlight(true);
+                if (analyzable.isHit)
                 {
                     data.totalHits++;
-                    OnHit(p);
+                    OnHit(analyzable);
                     e_OnHit?.Invoke();
                 }
                 else
                 {
                     data.totalShotsMissed++;
-                    OnMissed(p);
+                    OnMissed(analyzable);
                     e_OnMissed?.Invoke();
                 }
 
-                OnShot(p);
+                OnShot(analyzable);
                 e_OnShot?.Invoke();
 
                 // totalShots also counts incrementToShoots, so this only records the first shot
