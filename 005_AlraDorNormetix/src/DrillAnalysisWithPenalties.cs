@@ -25,12 +25,12 @@ namespace AlraDor.Normetix
 
         public override string GenerateGeneralDataText()
         {
-            StringBuilder b = new StringBuilder(base.GenerateGeneralDataText());
+            StringBuilder builder = new StringBuilder(base.GenerateGeneralDataText());
             // For example, Timer 12.5 with 2.0 of penalties shows a raw time of 10.50s.
-            b.AppendLine("Raw time: " + (Timer - data.penaltyTime).ToString("F2") + "s");
-            b.AppendLine("Penalties: " + data.penaltyTime.ToString("F2") + "s");
+            builder.AppendLine("Raw time: " + (Timer - data.penaltyTime).ToString("F2") + "s");
+            builder.AppendLine("Penalties: " + data.penaltyTime.ToString("F2") + "s");
 
-            return b.ToString();
+            return builder.ToString();
         }
 
         /// <summary>
