@@ -561,21 +561,21 @@ namespace AlraDor.Normetix
             // Mean position of the hits only; misses are excluded. For example, hits at x=0 and
             // x=2 give a centre at x=1.
             Vector3 average = Vector3.zero;
-            int points = 0;
+            int hitCount = 0;
             for (int i = 0; i < data.analyzables.Count; i++)
             {
                 if (data.analyzables[i].isHit)
                 {
-                    points++;
+                    hitCount++;
                     average += data.analyzables[i].transform.position;
                 }
             }
-            if (points <= 0)
+            if (hitCount <= 0)
             {
                 PopupManager.CreateTMPPopup("No shoot hit target");
                 return;
             }
-            average /= points;
+            average /= hitCount;
 
 
             if (_centerPointObject == null)
@@ -704,7 +704,7 @@ namespace AlraDor.Normetix
             {
                 if (data.analyzables[i] == null || !data.analyzables[i].isHit) continue;
                 int j = i - 1;
-                GameObject target = null;
+                GameObject from = null;
                 while (data.analyzables[j] == null || !data.analyzables[j].isHit)
                 {
                     j--;
@@ -712,15 +712,15 @@ namespace AlraDor.Normetix
                         break;
                 }
                 if (j != -1)
-                    target = data.analyzables[j].gameObject;
+                    from = data.analyzables[j].gameObject;
 
-                if (target == null)
+                if (from == null)
                     continue;
 
                 GameObject to = data.analyzables[i].gameObject;
 
-                float distance = Vector3.Distance(target.transform.position, to.transform.position);
-                GameObject line = Instantiate(_hitLine, target.transform.position, Quaternion.identity).gameObject;
+                float distance = Vector3.Distance(from.transform.position, to.transform.position);
+                GameObject line = Instantiate(_hitLine, from.transform.position, Quaternion.identity).gameObject;
                 line.transform.LookAt(to.transform);
                 // Scales the z axis to the distance. The prefab is assumed to be one unit long on
                 // z, starting at its origin, after LookAt points it at the next hit.
