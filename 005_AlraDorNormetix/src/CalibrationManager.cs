@@ -81,9 +81,9 @@ namespace AlraDor.Normetix
             AnalyzableObjectBase.e_AnalyzableObjectRegistrationEvent -= OnShootReceived;
         }
 
-        internal void SetCurrentPlayer(int x)
+        internal void SetCurrentPlayer(int playerIndex)
         {
-            currentPlayerIndex = x;
+            currentPlayerIndex = playerIndex;
         }
 
         void StartCalibration()
@@ -146,7 +146,7 @@ namespace AlraDor.Normetix
             }
             ShootingHandler.canShoot = false;
             ShootingHandler.useOffset = true;
-            // Preview only: resetCats false keeps the shots so ForceEval can evaluate the same set
+            // Preview only: resetShots false keeps the shots so ForceEval can evaluate the same set
             // later.
             uiManager.UpdateEvaluatedOffset(EvaluateOffset(false));
             AnalyzableObjectBase.e_AnalyzableObjectRegistrationEvent -= OnShootReceived;
@@ -165,9 +165,9 @@ namespace AlraDor.Normetix
                 return;
             }
             if(screenPositions.Count == 0) { return; }
-            var report = EvaluateOffset();
-            e_OnOffsetEvaluated?.Invoke(report);
-            CalibrationHandler.SetOffset(player, report);
+            var offset = EvaluateOffset();
+            e_OnOffsetEvaluated?.Invoke(offset);
+            CalibrationHandler.SetOffset(player, offset);
             ClearAnalyazbleObjects();
             // Statistics failures are swallowed so they never block storing the offset.
             try
@@ -187,7 +187,7 @@ namespace AlraDor.Normetix
         /// E.g. 1920x1080, best 2 of (970,550),(950,530),(1200,900): mean (960,540) minus (960,540)
         /// gives (0,0).
         /// </summary>
-        Vector2 EvaluateOffset(bool resetCats = true)
+        Vector2 EvaluateOffset(bool resetShots = true)
         {
             // No shots gives a zero offset rather than dividing by zero.
             if(screenPositions.Count == 0) { return Vector2.zero; }
@@ -241,7 +241,7 @@ namespace AlraDor.Normetix
             sum.x -= Screen.width / 2;
             sum.y -= Screen.height / 2;
             
-            if (resetCats)
+            if (resetShots)
             {
                 screenPositions.Clear();
                 if(lastHitObject != null) { Destroy(lastHitObject.gameObject); }
