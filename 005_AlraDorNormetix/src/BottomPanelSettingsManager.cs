@@ -256,11 +256,11 @@ namespace AlraDor.Normetix
     /// <summary>
     /// Called when the bottom panel changes.
     /// </summary>
-    /// <param name="x"></param>
-    private void MovementStateChanged(bool x)
+    /// <param name="allowMovement"></param>
+    private void MovementStateChanged(bool allowMovement)
     {
       // While movement is locked, the panel is shown and ExpandMenu is blocked.
-      AllowMenuMovement = x;
+      AllowMenuMovement = allowMovement;
 
       //Show the menu when its movement gets locked
       if(!AllowMenuMovement)
