@@ -44,12 +44,10 @@ public class DizzyModeManager : MonoBehaviour
             
         dizzyCurrentTransitionTime += Time.deltaTime;
         // Lerp clamps t, so a final frame that overshoots still lands exactly on the end value.
-        float deltaWeight = Mathf.Lerp(startWeightPosition, endWeightPosition, dizzyCurrentTransitionTime / DIZZY_TRANSITION_TIME);
-        vol.weight = deltaWeight;
+        vol.weight = Mathf.Lerp(startWeightPosition, endWeightPosition, dizzyCurrentTransitionTime / DIZZY_TRANSITION_TIME);
 
-        float deltaShake = Mathf.Lerp(startShakePosition, endShakePosition,
+        shake.m_AmplitudeGain = Mathf.Lerp(startShakePosition, endShakePosition,
             dizzyCurrentTransitionTime / DIZZY_TRANSITION_TIME);
-        shake.m_AmplitudeGain = deltaShake;
 
         if (dizzyCurrentTransitionTime >= DIZZY_TRANSITION_TIME)
         {

@@ -571,8 +571,7 @@ namespace AlraDor.Normetix
                         inspectedTarget = default;
                     else
                     {
-                        var targ = selectedAnalyzables[inspectedAnalyzable].transform.GetComponentInParent<Target>(3);
-                        inspectedTarget = targ;
+                        inspectedTarget = selectedAnalyzables[inspectedAnalyzable].transform.GetComponentInParent<Target>(3);
                     }
                 }
 

@@ -58,8 +58,7 @@ namespace AlraDor.Normetix
             if (!showTimer)
                 return;
 
-            string t = CalculateTime();
-            timerText.SetText(t, true);
+            timerText.SetText(CalculateTime(), true);
         }
 
         /// <summary>
