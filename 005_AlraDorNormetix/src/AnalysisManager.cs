@@ -450,7 +450,7 @@ namespace AlraDor.Normetix
                 data.totalPoints += analyzable.points;
                 analyzable.gameObject.SetActive(areAnalyzablesOn);
                 analyzable.timeWhenHit = timer;
-                (analyzable as AnalyzableObject).Highlight(true);
+                analysisObject.Highlight(true);
 
                 //disable for the one before
                 if (data.analyzables.Count > 1)
