@@ -7,8 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using TMPro;
 using UnityEngine;
-using static AlraDor.Normetix.AnalysisManager;
-using static AlraDor.Normetix.ShootingRangeManager;
 
 namespace AlraDor.Normetix
 {
