@@ -74,7 +74,7 @@ namespace AlraDor.Normetix
 
                 int minutes = (int)(time / 60);
                 int seconds = (int)(time % 60);
-                int milliseconds = (int)((time * 100) % 100);
+                int hundredths = (int)((time * 100) % 100);
 
                 StringBuilder stringBuilder = new StringBuilder();
 
@@ -85,11 +85,11 @@ namespace AlraDor.Normetix
 
                 stringBuilder.Append(seconds.ToString() + ":");
 
-                string mString = milliseconds.ToString();
-                if (mString.Length == 1)
-                    mString = "0" + mString;
+                string hundredthsText = hundredths.ToString();
+                if (hundredthsText.Length == 1)
+                    hundredthsText = "0" + hundredthsText;
 
-                stringBuilder.Append(mString);
+                stringBuilder.Append(hundredthsText);
 
                 return stringBuilder.ToString();
             }
