@@ -56,9 +56,9 @@ namespace AlraDor.Independent
             if (value is string)
                 PlayerPrefs.SetString(savingToken, value as string);
             else if (value is float)
-                PlayerPrefs.SetFloat(savingToken,(float)((float?)value));
+                PlayerPrefs.SetFloat(savingToken,(float)value);
             else if (value is int)
-                PlayerPrefs.SetInt(savingToken, (int)((int?)value));
+                PlayerPrefs.SetInt(savingToken, (int)value);
             else
                 throw new TypeAccessException("Can not save object to player prefs. Cast to string for saving");
             PlayerPrefs.Save();

@@ -140,8 +140,8 @@ namespace AlraDor.Independent
         /// Throws when the name is missing, and throws an invalid cast when the stored value is not
         /// a float.
         /// </summary>
-        public float GetFloat(string name) => (float)((float?)GetValue(name));
-        public int GetInt(string name) => (int)((int?)GetValue(name));
+        public float GetFloat(string name) => (float)GetValue(name);
+        public int GetInt(string name) => (int)GetValue(name);
         #endregion
 
         public bool TryGetValue(string name, out object obj)
