@@ -58,12 +58,12 @@ namespace AlraDor.Independent
             // DontDestroyOnLoad, and is then destroyed.
             if (window == null)
             {
-                var opbject = Resources.Load<GameObject>("UI/ConfirmationWindow");
-                var supp = new GameObject("Supporter_for_confirmation_window", typeof(ConfirmationSupporter)).GetComponent<ConfirmationSupporter>();
-                var ob = supp.SpawnWindow(opbject);
-                window = ob.GetComponentInChildren<ModalWindowManager>();
-                supp.AddToDDol(ob);
-                supp.DestroySelf();
+                var windowPrefab = Resources.Load<GameObject>("UI/ConfirmationWindow");
+                var supporter = new GameObject("Supporter_for_confirmation_window", typeof(ConfirmationSupporter)).GetComponent<ConfirmationSupporter>();
+                var windowObject = supporter.SpawnWindow(windowPrefab);
+                window = windowObject.GetComponentInChildren<ModalWindowManager>();
+                supporter.AddToDDol(windowObject);
+                supporter.DestroySelf();
             }         
 
             CurrentRaycaster = window.transform.GetComponentInParent<GraphicRaycaster>(2);
@@ -160,9 +160,9 @@ namespace AlraDor.Independent
                 Destroy(this.gameObject);
             }
 
-            public void AddToDDol(GameObject objec)
+            public void AddToDDol(GameObject objectToKeep)
             {
-                DontDestroyOnLoad(objec);
+                DontDestroyOnLoad(objectToKeep);
             }
         }
 
