@@ -167,11 +167,11 @@ namespace AlraDor.Independent {
                 throw new IndexOutOfRangeException($"CSV file is only {fileHeight} rows height");
             }
             // A row of empty strings counts as free for AddRow.
-            object[] temp = new object[Notation.Length];
-            for (int x = 0; x < temp.Length; x++) {
-                temp[x] = "";
+            object[] emptyRow = new object[Notation.Length];
+            for (int x = 0; x < emptyRow.Length; x++) {
+                emptyRow[x] = "";
             }
-            UpdateRow(row, temp);
+            UpdateRow(row, emptyRow);
         }
 
         public void SaveData() {
