@@ -304,13 +304,13 @@ namespace AlraDor.Independent
             // Inverse of the percent mapping: scale 1.5 with min 1 and max 3 gives 0.25, then 25
             // after the multiply. If an axis has max equal to min, this division gives NaN or
             // infinity for that axis.
-            Vector3 aScale = new Vector3(adjustedScaleSpace.x / dimensionRange.x,
+            Vector3 scalePercentages = new Vector3(adjustedScaleSpace.x / dimensionRange.x,
                 adjustedScaleSpace.y / dimensionRange.y, adjustedScaleSpace.z / dimensionRange.z);
 
-            aScale *= 100;
+            scalePercentages *= 100;
 
             // Update UI
-            editor.UpdateUI(aScale);
+            editor.UpdateUI(scalePercentages);
         }
 
         #endregion
