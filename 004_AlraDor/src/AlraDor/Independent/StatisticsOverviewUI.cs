@@ -250,9 +250,8 @@ namespace AlraDor.Independent
                 Destroy(child.gameObject);
             }
 
-            foreach (var i in currentCat.pieChartItems)
+            foreach (var item in currentCat.pieChartItems)
             {
-                var item = i;
                 // Items read from the category being shown, not from the ancestor that owns the
                 // chart, unless they name an external source.
                 string cat_prefex = cat.CategoryPrefix;
@@ -302,8 +301,7 @@ namespace AlraDor.Independent
             {
                 string key = statisticsValue.Key;
                 string token = BuildAccessToken(cat.CategoryPrefix, key);
-                var s = GetStringFromToken(token, statisticsValue.DataType, statisticsValue.valueSurfix);
-                destObj = s;
+                destObj = GetStringFromToken(token, statisticsValue.DataType, statisticsValue.valueSurfix);
             }
             else if(statisticsValue.GetData == StatisticsCategorySO.DataGet.Max)
             {              
@@ -484,8 +482,7 @@ namespace AlraDor.Independent
                 case StatisticsCategorySO.DataType.Integer:
                     return StatisticsSaveSystem.GetObjectFromStatistics<int>(token);
                 case StatisticsCategorySO.DataType.Float:
-                    float f = StatisticsSaveSystem.GetObjectFromStatistics<float>(token);
-                    return f;
+                    return StatisticsSaveSystem.GetObjectFromStatistics<float>(token);
                 case StatisticsCategorySO.DataType.String:
                     return StatisticsSaveSystem.GetObjectFromStatistics<string>(token);
             }
