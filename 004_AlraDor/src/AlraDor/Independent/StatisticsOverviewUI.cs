@@ -319,8 +319,7 @@ namespace AlraDor.Independent
                     // needed.
                     if (maxValue == null)
                     {
-                        if (maxValue == null) 
-                            maxValue = temp;
+                        maxValue = temp;
 
                         pointer = item;
                         continue;
@@ -373,8 +372,7 @@ namespace AlraDor.Independent
                     // The first value found becomes the starting minimum.
                     if (minValue == null)
                     {
-                        if(minValue == null)
-                            minValue = temp;
+                        minValue = temp;
 
                         pointer = item;
                         continue;
@@ -424,8 +422,7 @@ namespace AlraDor.Independent
                     // missing key and 4 give "7" plus the suffix.
                     if (totalValue == null)
                     { 
-                        if(totalValue == null)
-                            totalValue = temp;
+                        totalValue = temp;
                         continue;
                     }
 
