@@ -163,11 +163,11 @@ namespace AlraDor.Independent
             ClearStatistics();
 
             StatisticsCategorySO cat = null;
-            foreach (var i in categories)
+            foreach (var category in categories)
             {
-                if(i.CategoryPrefix == identifier)
+                if(category.CategoryPrefix == identifier)
                 {
-                    cat = i;
+                    cat = category;
                     break;
                 }
             }
@@ -179,14 +179,14 @@ namespace AlraDor.Independent
 
             // Indicators beyond the number of text slots are dropped after logging, since each
             // indicator writes to the text slot at its own index.
-            int indicatoresToRun = allIndicators.Count;
+            int indicatorsToRun = allIndicators.Count;
             if (allIndicators.Count > valueTexts.Count)
             {
                 Debug.LogError("There are too many keys in " + identifier + ". Not all could be loaded");
-                indicatoresToRun = valueTexts.Count;
+                indicatorsToRun = valueTexts.Count;
             }
 
-            for (int i = 0; i < indicatoresToRun; i++)
+            for (int i = 0; i < indicatorsToRun; i++)
             {
                 // Hidden indicators leave their slot empty; their index is still used, so later
                 // indicators keep their positions.
@@ -254,9 +254,9 @@ namespace AlraDor.Independent
             {
                 // Items read from the category being shown, not from the ancestor that owns the
                 // chart, unless they name an external source.
-                string cat_prefex = cat.CategoryPrefix;
-                if (item.pointer.hasExternalSource) cat_prefex = item.pointer.externalSource.CategoryPrefix;
-                string token = BuildAccessToken(cat_prefex, item.pointer.key);
+                string categoryPrefix = cat.CategoryPrefix;
+                if (item.pointer.hasExternalSource) categoryPrefix = item.pointer.externalSource.CategoryPrefix;
+                string token = BuildAccessToken(categoryPrefix, item.pointer.key);
 
                 // An item whose value cannot be read or cast is skipped and adds no slice.
                 try
@@ -266,10 +266,10 @@ namespace AlraDor.Independent
                     // through a float cast, before the slice is added.
                     float sliceValue = value is int v ? v : (float)value;
                     chartObject.AddNewItem();
-                    var indi = chartObject.chartData[chartObject.chartData.Count - 1];
-                    indi.value = sliceValue;
-                    indi.name = item.DisplayedText;
-                    indi.color = item.ColorOptions;
+                    var slice = chartObject.chartData[chartObject.chartData.Count - 1];
+                    slice.value = sliceValue;
+                    slice.name = item.DisplayedText;
+                    slice.color = item.ColorOptions;
                 }
                 catch (Exception)
                 {}
@@ -309,35 +309,35 @@ namespace AlraDor.Independent
                 StatisticsCategorySO.ValuePointer pointer = new();
                 foreach (var item in statisticsValue.pointers)
                 {
-                    string catpre = cat.CategoryPrefix;
-                    if (item.hasExternalSource) catpre = item.externalSource.CategoryPrefix;
-                    var token = BuildAccessToken(catpre, item.key);
-                    object temp = null;
-                    try { temp = GetRawDataFromToken(token, statisticsValue.DataType);} catch (KeyNotFoundException) { continue; }
+                    string categoryPrefix = cat.CategoryPrefix;
+                    if (item.hasExternalSource) categoryPrefix = item.externalSource.CategoryPrefix;
+                    var token = BuildAccessToken(categoryPrefix, item.key);
+                    object value = null;
+                    try { value = GetRawDataFromToken(token, statisticsValue.DataType);} catch (KeyNotFoundException) { continue; }
 
                     // The first value found becomes the starting maximum, so no sentinel value is
                     // needed.
                     if (maxValue == null)
                     {
-                        maxValue = temp;
+                        maxValue = value;
 
                         pointer = item;
                         continue;
                     }
 
-                    if (temp is int i)
+                    if (value is int intValue)
                     {
-                        if (i > (int)maxValue) 
+                        if (intValue > (int)maxValue) 
                         { 
-                            maxValue = temp;
+                            maxValue = value;
                             pointer = item;
                         }
                     }
-                    else if (temp is float j)
+                    else if (value is float floatValue)
                     {
-                        if (j > (float)maxValue) 
+                        if (floatValue > (float)maxValue) 
                         { 
-                            maxValue = temp;
+                            maxValue = value;
                             pointer = item;
                         }
                     }
@@ -363,34 +363,34 @@ namespace AlraDor.Independent
                 StatisticsCategorySO.ValuePointer pointer = new();
                 foreach (var item in statisticsValue.pointers)
                 {
-                    string catpre = cat.CategoryPrefix;
-                    if (item.hasExternalSource) catpre = item.externalSource.CategoryPrefix;
-                    var token = BuildAccessToken(catpre, item.key);
-                    object temp = null;
-                    try { temp = GetRawDataFromToken(token, statisticsValue.DataType); } catch (KeyNotFoundException) { continue; }
+                    string categoryPrefix = cat.CategoryPrefix;
+                    if (item.hasExternalSource) categoryPrefix = item.externalSource.CategoryPrefix;
+                    var token = BuildAccessToken(categoryPrefix, item.key);
+                    object value = null;
+                    try { value = GetRawDataFromToken(token, statisticsValue.DataType); } catch (KeyNotFoundException) { continue; }
 
                     // The first value found becomes the starting minimum.
                     if (minValue == null)
                     {
-                        minValue = temp;
+                        minValue = value;
 
                         pointer = item;
                         continue;
                     }
 
-                    if (temp is int i)
+                    if (value is int intValue)
                     {
-                        if (i < (int)minValue) 
+                        if (intValue < (int)minValue) 
                         { 
-                            minValue = temp;
+                            minValue = value;
                             pointer = item;
                         }
                     }
-                    else if (temp is float j)
+                    else if (value is float floatValue)
                     {
-                        if (j < (float)minValue) 
+                        if (floatValue < (float)minValue) 
                         { 
-                            minValue = temp;
+                            minValue = value;
                             pointer = item;
                         }
                     }
@@ -412,31 +412,31 @@ namespace AlraDor.Independent
                 object totalValue = null;
                 foreach (var item in statisticsValue.pointers)
                 {
-                    string catpre = cat.CategoryPrefix;
-                    if (item.hasExternalSource) catpre = item.externalSource.CategoryPrefix;
-                    var token = BuildAccessToken(catpre, item.key);
-                    object temp = null;
-                    try { temp = GetRawDataFromToken(token, statisticsValue.DataType); } catch (KeyNotFoundException) { continue; }
+                    string categoryPrefix = cat.CategoryPrefix;
+                    if (item.hasExternalSource) categoryPrefix = item.externalSource.CategoryPrefix;
+                    var token = BuildAccessToken(categoryPrefix, item.key);
+                    object value = null;
+                    try { value = GetRawDataFromToken(token, statisticsValue.DataType); } catch (KeyNotFoundException) { continue; }
 
                     // The first value found starts the sum. For example, pointers holding 3, a
                     // missing key and 4 give "7" plus the suffix.
                     if (totalValue == null)
                     { 
-                        totalValue = temp;
+                        totalValue = value;
                         continue;
                     }
 
                     // A value is added only when it has the same type as the running total; a
                     // value of another numeric type is dropped without an error.
-                    if (temp is int x) 
+                    if (value is int intValue) 
                     { 
-                        if(totalValue is int y)
-                            totalValue = y + x;
+                        if(totalValue is int intTotal)
+                            totalValue = intTotal + intValue;
                     }
-                    else if (temp is float xx)
+                    else if (value is float floatValue)
                     { 
-                        if(totalValue is float yy)
-                            totalValue = yy + xx;
+                        if(totalValue is float floatTotal)
+                            totalValue = floatTotal + floatValue;
                     }
                     else
                     {
@@ -517,29 +517,29 @@ namespace AlraDor.Independent
 
         private List<StatisticsCategorySO.StatisticsIndicator> GetAllIndicators(StatisticsCategorySO cat)
         {
-            var newList = new List<StatisticsCategorySO.StatisticsIndicator>();
+            var indicators = new List<StatisticsCategorySO.StatisticsIndicator>();
             StatisticsCategorySO currentCat = cat;
-            Stack<StatisticsCategorySO> k = new Stack<StatisticsCategorySO>();
+            Stack<StatisticsCategorySO> chain = new Stack<StatisticsCategorySO>();
 
             while (currentCat != null)
             {               
-                k.Push(currentCat);
+                chain.Push(currentCat);
                 currentCat = currentCat.ParentCategory;
             }
 
-            while (k.Count > 0)
+            while (chain.Count > 0)
             {
-                currentCat = k.Pop();
-                foreach (var i in currentCat.Indicators)
+                currentCat = chain.Pop();
+                foreach (var indicator in currentCat.Indicators)
                 {
-                    if (i.HideThis) continue;
+                    if (indicator.HideThis) continue;
 
-                    newList.Add(i);
+                    indicators.Add(indicator);
                 }
             }
             // Called after the hierarchy has been walked, so it runs on every category load.
             StatisticsCategory.ForceReload();
-            return newList;
+            return indicators;
         }
 
         /// <summary>
@@ -548,9 +548,9 @@ namespace AlraDor.Independent
         /// </summary>
         private void DisableButtonByAcronym(string acronym)
         {
-            foreach(var i in buttonKeyPairs.Values)
+            foreach(var button in buttonKeyPairs.Values)
             {
-                i.Interactable(true);
+                button.Interactable(true);
             }
 
             if(buttonKeyPairs.ContainsKey(acronym))
