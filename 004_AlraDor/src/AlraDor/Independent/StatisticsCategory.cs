@@ -269,16 +269,14 @@ namespace AlraDor.Independent
             object oldValue = GetValue(name);
             if (oldValue is int oldInt)
             {
-                int newInt = oldInt;
                 if (addBy is int number)
-                    result = newInt += number;
+                    result = oldInt + number;
                 else throw new TypeAccessException($"Invalid type for addition. Name {name} add by {addBy}");
             }
             else if (oldValue is float oldFloat)
             {
-                float newFloat = oldFloat;
                 if (addBy is float number)
-                    result = newFloat + number;
+                    result = oldFloat + number;
                 else throw new TypeAccessException($"Invalid type for addition. Name {name} add by {addBy}");
             }
             else throw new TypeAccessException($"Invalid type for addition. Name {name} add by {addBy}");
@@ -295,16 +293,14 @@ namespace AlraDor.Independent
             object oldValue = GetValue(name);
             if (oldValue is int oldInt)
             {
-                int newInt = oldInt;
                 if (subtractBy is int number)
-                    result = newInt - number;
+                    result = oldInt - number;
                 else throw new TypeAccessException("Invalid type for addition");
             }
             else if (oldValue is float oldFloat)
             {
-                float newFloat = oldFloat;
                 if (subtractBy is float number)
-                    result = newFloat - number;
+                    result = oldFloat - number;
                 else throw new TypeAccessException("Invalid type for addition");
             }
             else throw new TypeAccessException("Invalid type for addition");
@@ -321,16 +317,14 @@ namespace AlraDor.Independent
             object oldValue = GetValue(name);
             if (oldValue is int oldInt)
             {
-                int newInt = oldInt;
                 if (multiplyBy is int number)
-                    result = newInt * number;
+                    result = oldInt * number;
                 else throw new TypeAccessException("Invalid type for addition");
             }
             else if (oldValue is float oldFloat)
             {
-                float newFloat = oldFloat;
                 if (multiplyBy is float number)
-                    result = newFloat * number;
+                    result = oldFloat * number;
                 else throw new TypeAccessException("Invalid type for addition");
             }
             else throw new TypeAccessException("Invalid type for addition");
@@ -347,16 +341,14 @@ namespace AlraDor.Independent
             object oldValue = GetValue(name);
             if (oldValue is int oldInt)
             {
-                int newInt = oldInt;
                 if (divideBy is int number)
-                    result = newInt / number;
+                    result = oldInt / number;
                 else throw new TypeAccessException("Invalid type for addition");
             }
             else if (oldValue is float oldFloat)
             {
-                float newFloat = oldFloat;
                 if (divideBy is float number)
-                    result = newFloat /number;
+                    result = oldFloat /number;
                 else throw new TypeAccessException("Invalid type for addition");
             }
             else throw new TypeAccessException("Invalid type for addition");
