@@ -38,7 +38,7 @@ namespace AlraDor.Independent
 		public static bool CheckIfDirectoryExists(string fullPath, string directoryPath, bool createIfNotExisting = false)
 		{
 			// Existence is checked on fullPath, but creation uses directoryPath.
-			bool directoryExists = ES3.FileExists(@fullPath);
+			bool directoryExists = ES3.FileExists(fullPath);
 
 			// Without the create flag this only reports existence.
 			if (!createIfNotExisting) return directoryExists;
