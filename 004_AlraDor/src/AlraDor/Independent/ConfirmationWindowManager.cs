@@ -25,7 +25,7 @@ namespace AlraDor.Independent
         private static InputUI input = new InputUI();
         private static bool didSetup = false;
 
-        public static bool IsConfigurationMenuUp { get; private set; }
+        public static bool IsConfirmationMenuUp { get; private set; }
         public static GraphicRaycaster CurrentRaycaster { get; private set; }
         public static bool IsActive
         {
@@ -79,7 +79,7 @@ namespace AlraDor.Independent
             input.General.Escape.Enable();
 
             window.Open();
-            IsConfigurationMenuUp = true;
+            IsConfirmationMenuUp = true;
 
             // Old listeners are removed so an earlier caller's callbacks do not run for this
             // dialog.
@@ -88,7 +88,7 @@ namespace AlraDor.Independent
             window.onConfirm.AddListener(() => 
             {
                 lastConfirmation = Confirmation.Confirmed;
-                IsConfigurationMenuUp = false;
+                IsConfirmationMenuUp = false;
                 window.Close();
                 OnClose();
                 Debug.Log("Window Confirmed");
@@ -144,7 +144,7 @@ namespace AlraDor.Independent
         private static void OnClose()
         {
             CurrentRaycaster = null;
-            IsConfigurationMenuUp = false;
+            IsConfirmationMenuUp = false;
         }
 
 

@@ -47,7 +47,7 @@ namespace AlraDor.Independent
         /// <returns></returns>
         private GraphicRaycaster GetCurrentRaycaster()
         {
-            if (ConfirmationWindowManager.IsConfigurationMenuUp)
+            if (ConfirmationWindowManager.IsConfirmationMenuUp)
             {
                 return ConfirmationWindowManager.CurrentRaycaster;
             }
