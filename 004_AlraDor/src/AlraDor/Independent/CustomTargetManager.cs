@@ -248,9 +248,9 @@ namespace AlraDor.Independent
         /// <summary>
         /// Modifies the custom target dimension based on the config file limits.
         /// </summary>
-        /// <param name="dimensions">The dimensions to replace or add (depends on set)</param>
-        /// <param name="set">If true it will add the the dimensions, else it will replace the values with the given ones</param>
-        public void ModifyTargetDimension(Vector3 dimensions, bool set = false)
+        /// <param name="dimensions">The dimensions to replace or add (depends on add)</param>
+        /// <param name="add">If true it will add the the dimensions, else it will replace the values with the given ones</param>
+        public void ModifyTargetDimension(Vector3 dimensions, bool add = false)
         {
             // Does nothing until an image has been loaded.
             if (customTarget == null)
@@ -258,7 +258,7 @@ namespace AlraDor.Independent
 
             Vector3 newScale = customTarget.transform.localScale;
 
-            if (set)
+            if (add)
                 newScale += dimensions;
             else
                 newScale = dimensions;
