@@ -111,9 +111,9 @@ namespace AlraDor.Independent
             }
             
             // Casts truncate toward zero, e.g. 49.9 becomes 49.
-            Vector3Int normalized = new Vector3Int((int)scale.x, (int)scale.y, (int)scale.z);
+            Vector3Int percentages = new Vector3Int((int)scale.x, (int)scale.y, (int)scale.z);
             
-            editorManager.ModifyTargetDimension(normalized);
+            editorManager.ModifyTargetDimension(percentages);
         }
         #endregion
     }
