@@ -25,7 +25,7 @@ namespace AlraDor.Independent
         private static InputUI input = new InputUI();
         private static bool didSetup = false;
 
-        public static bool IsConfigurationMenuUp { get; private set; }
+        public static bool IsConfirmationMenuUp { get; private set; }
         public static GraphicRaycaster CurrentRaycaster { get; private set; }
         public static bool IsActive
         {
@@ -58,12 +58,12 @@ namespace AlraDor.Independent
             // DontDestroyOnLoad, and is then destroyed.
             if (window == null)
             {
-                var opbject = Resources.Load<GameObject>("UI/ConfirmationWindow");
-                var supp = new GameObject("Supporter_for_confirmation_window", typeof(ConfirmationSupporter)).GetComponent<ConfirmationSupporter>();
-                var ob = supp.SpawnWindow(opbject);
-                window = ob.GetComponentInChildren<ModalWindowManager>();
-                supp.AddToDDol(ob);
-                supp.DestroySelf();
+                var windowPrefab = Resources.Load<GameObject>("UI/ConfirmationWindow");
+                var supporter = new GameObject("Supporter_for_confirmation_window", typeof(ConfirmationSupporter)).GetComponent<ConfirmationSupporter>();
+                var windowObject = supporter.SpawnWindow(windowPrefab);
+                window = windowObject.GetComponentInChildren<ModalWindowManager>();
+                supporter.AddToDDol(windowObject);
+                supporter.DestroySelf();
             }         
 
             CurrentRaycaster = window.transform.GetComponentInParent<GraphicRaycaster>(2);
@@ -79,7 +79,7 @@ namespace AlraDor.Independent
             input.General.Escape.Enable();
 
             window.Open();
-            IsConfigurationMenuUp = true;
+            IsConfirmationMenuUp = true;
 
             // Old listeners are removed so an earlier caller's callbacks do not run for this
             // dialog.
@@ -88,7 +88,7 @@ namespace AlraDor.Independent
             window.onConfirm.AddListener(() => 
             {
                 lastConfirmation = Confirmation.Confirmed;
-                IsConfigurationMenuUp = false;
+                IsConfirmationMenuUp = false;
                 window.Close();
                 OnClose();
                 Debug.Log("Window Confirmed");
@@ -144,7 +144,7 @@ namespace AlraDor.Independent
         private static void OnClose()
         {
             CurrentRaycaster = null;
-            IsConfigurationMenuUp = false;
+            IsConfirmationMenuUp = false;
         }
 
 
@@ -160,9 +160,9 @@ namespace AlraDor.Independent
                 Destroy(this.gameObject);
             }
 
-            public void AddToDDol(GameObject objec)
+            public void AddToDDol(GameObject objectToKeep)
             {
-                DontDestroyOnLoad(objec);
+                DontDestroyOnLoad(objectToKeep);
             }
         }
 

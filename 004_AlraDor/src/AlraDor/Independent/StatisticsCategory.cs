@@ -140,8 +140,8 @@ namespace AlraDor.Independent
         /// Throws when the name is missing, and throws an invalid cast when the stored value is not
         /// a float.
         /// </summary>
-        public float GetFloat(string name) => (float)((float?)GetValue(name));
-        public int GetInt(string name) => (int)((int?)GetValue(name));
+        public float GetFloat(string name) => (float)GetValue(name);
+        public int GetInt(string name) => (int)GetValue(name);
         #endregion
 
         public bool TryGetValue(string name, out object obj)
@@ -269,16 +269,14 @@ namespace AlraDor.Independent
             object oldValue = GetValue(name);
             if (oldValue is int oldInt)
             {
-                int newInt = oldInt;
                 if (addBy is int number)
-                    result = newInt += number;
+                    result = oldInt + number;
                 else throw new TypeAccessException($"Invalid type for addition. Name {name} add by {addBy}");
             }
             else if (oldValue is float oldFloat)
             {
-                float newFloat = oldFloat;
                 if (addBy is float number)
-                    result = newFloat + number;
+                    result = oldFloat + number;
                 else throw new TypeAccessException($"Invalid type for addition. Name {name} add by {addBy}");
             }
             else throw new TypeAccessException($"Invalid type for addition. Name {name} add by {addBy}");
@@ -295,16 +293,14 @@ namespace AlraDor.Independent
             object oldValue = GetValue(name);
             if (oldValue is int oldInt)
             {
-                int newInt = oldInt;
                 if (subtractBy is int number)
-                    result = newInt - number;
+                    result = oldInt - number;
                 else throw new TypeAccessException("Invalid type for addition");
             }
             else if (oldValue is float oldFloat)
             {
-                float newFloat = oldFloat;
                 if (subtractBy is float number)
-                    result = newFloat - number;
+                    result = oldFloat - number;
                 else throw new TypeAccessException("Invalid type for addition");
             }
             else throw new TypeAccessException("Invalid type for addition");
@@ -321,16 +317,14 @@ namespace AlraDor.Independent
             object oldValue = GetValue(name);
             if (oldValue is int oldInt)
             {
-                int newInt = oldInt;
                 if (multiplyBy is int number)
-                    result = newInt * number;
+                    result = oldInt * number;
                 else throw new TypeAccessException("Invalid type for addition");
             }
             else if (oldValue is float oldFloat)
             {
-                float newFloat = oldFloat;
                 if (multiplyBy is float number)
-                    result = newFloat * number;
+                    result = oldFloat * number;
                 else throw new TypeAccessException("Invalid type for addition");
             }
             else throw new TypeAccessException("Invalid type for addition");
@@ -347,16 +341,14 @@ namespace AlraDor.Independent
             object oldValue = GetValue(name);
             if (oldValue is int oldInt)
             {
-                int newInt = oldInt;
                 if (divideBy is int number)
-                    result = newInt / number;
+                    result = oldInt / number;
                 else throw new TypeAccessException("Invalid type for addition");
             }
             else if (oldValue is float oldFloat)
             {
-                float newFloat = oldFloat;
                 if (divideBy is float number)
-                    result = newFloat /number;
+                    result = oldFloat /number;
                 else throw new TypeAccessException("Invalid type for addition");
             }
             else throw new TypeAccessException("Invalid type for addition");
