@@ -6,8 +6,8 @@ namespace AlraDor.NormetixCore
     public class LoaderManager : MonoBehaviour
     {
         /// <summary>
-        /// Update keeps calling LoadMainMenu while the load is pending. This flag makes sure scene
-        /// 1 is requested only once.
+        /// Update keeps calling LoadMainMenu while the load is pending. This flag makes sure the
+        /// main menu scene is requested only once.
         /// </summary>
         bool loadMainMenuLock;
         void Start()
@@ -26,7 +26,7 @@ namespace AlraDor.NormetixCore
             if (loadMainMenuLock)
                 return;
             loadMainMenuLock = true;
-            SceneManager.LoadScene(1);
+            SceneManager.LoadScene((int)Normetix.SceneManagement.SceneIndexer.MainMenu);
         }
     }
 }
