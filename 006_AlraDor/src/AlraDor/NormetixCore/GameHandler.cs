@@ -78,7 +78,7 @@ namespace AlraDor.NormetixCore
         [CommandDescription("Returns build version of NORMETIX build")]
         public static string GetGameVersion()
         {
-            return Application.version.ToString();
+            return Application.version;
         }
     }
 }

@@ -127,7 +127,7 @@ namespace AlraDor.NormetixCore
             int index = 0;
             foreach (var displayInfo in layout)
             {
-                monitorsDR.items.Add(new CustomDropdown.Item { itemIcon = null, itemIndex = index, itemName = displayInfo.name.ToString() });
+                monitorsDR.items.Add(new CustomDropdown.Item { itemIcon = null, itemIndex = index, itemName = displayInfo.name });
                 ++index;
             }
             monitorsDR.SetupDropdown();
