@@ -221,34 +221,34 @@ namespace AlraDor.NormetixCore
                     return;
                 }
 
-                bool tK = false;
+                bool correctHit = false;
 
                 if (hit.raycastHit.HasValue)
                 {
                     // Collects hittables on the collider and up to 3 levels of its parents. All of
                     // them are notified, not just the first.
-                    IHittable[] tKs = hit.raycastHit.Value.collider.transform.GetComponentsInSelfAndParents<IHittable>(3).ToArray();
-                    if (tKs.Length > 0)
+                    IHittable[] hittables = hit.raycastHit.Value.collider.transform.GetComponentsInSelfAndParents<IHittable>(3).ToArray();
+                    if (hittables.Length > 0)
                     {
-                        foreach (IHittable targetBase in tKs)
+                        foreach (IHittable hittable in hittables)
                         {
-                            ShootInteractOptionsAttribute interactOptionsAttribute = targetBase.GetType().GetCustomAttribute<ShootInteractOptionsAttribute>();
+                            ShootInteractOptionsAttribute interactOptionsAttribute = hittable.GetType().GetCustomAttribute<ShootInteractOptionsAttribute>();
                             // Targets with no attribute respond to shots by default.
                             if (interactOptionsAttribute == null || interactOptionsAttribute.Options ==
                                 ShootInteractOptionsAttribute.InteractionOptions.All ||
                                 interactOptionsAttribute.Options ==
                                 ShootInteractOptionsAttribute.InteractionOptions.ShootOnly)
                             {
-                                bool shootResult = targetBase.HitReciever(hit);
+                                bool shootResult = hittable.HitReciever(hit);
                                 // The hit counts as correct if any notified target reports
                                 // success, and later results cannot clear it.
-                                if (!tK)
-                                    tK = shootResult;
+                                if (!correctHit)
+                                    correctHit = shootResult;
                             }
                         }
                     }
 
-                    e_OnShootEvent?.Invoke(tK, valid, hit);
+                    e_OnShootEvent?.Invoke(correctHit, valid, hit);
                     isInShootCalculationSequence = false;
                 }
             }
