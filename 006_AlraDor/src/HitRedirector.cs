@@ -19,11 +19,11 @@ public class HitRedirector : IHittable
         {
             if(hit != null)
             {
-                ShootInteractOptionsAttribute soatt = target.GetType().GetCustomAttribute<ShootInteractOptionsAttribute>(true);
-                if(soatt != null)
+                ShootInteractOptionsAttribute interactOptionsAttribute = target.GetType().GetCustomAttribute<ShootInteractOptionsAttribute>(true);
+                if(interactOptionsAttribute != null)
                 {
-                    if(soatt.Options == ShootInteractOptionsAttribute.InteractionOptions.All || 
-                         soatt.Options == ShootInteractOptionsAttribute.InteractionOptions.RedirectsOnly )
+                    if(interactOptionsAttribute.Options == ShootInteractOptionsAttribute.InteractionOptions.All || 
+                         interactOptionsAttribute.Options == ShootInteractOptionsAttribute.InteractionOptions.RedirectsOnly )
                     {
                         target.HitReciever(hit);
                     }

@@ -45,13 +45,13 @@ public class SoundSettings : MonoBehaviour, ISettingsUIMenu
 
 
         }
-        catch (System.Exception hmm)
+        catch (System.Exception e)
         {
             print("Error occurred when applying sound settings! Default was used instead");
             if (safetyLock)
             {
                 safetyLock = false;
-                throw hmm;
+                throw e;
             }
             SettingsManager.Data.Sound.LoadDefault();
             SettingsManager.ForceSaveSettings();

@@ -37,16 +37,16 @@ public static class UIShootInteractionManager
     public static bool TryInteract(Vector2 screenCoords)
     {
         RemoveNulls();
-        List<RaycastResult> rastrowar = new List<RaycastResult>();
+        List<RaycastResult> raycastResults = new List<RaycastResult>();
         bool returner = false;
         if (UIManager.instance.CurrentRaycasterOnTop != null)
         {
             PointerEventData data = new PointerEventData(EventSystem.current);
             data.position = screenCoords;
-            rastrowar.Clear();
-            UIManager.instance.CurrentRaycasterOnTop.Raycast(data, rastrowar);
+            raycastResults.Clear();
+            UIManager.instance.CurrentRaycasterOnTop.Raycast(data, raycastResults);
 
-            foreach (var item in rastrowar)
+            foreach (var item in raycastResults)
             {
                 if (item.gameObject.TryGetComponent(out IGraphicsInteractable iGraphicsInteractable))
                 {
