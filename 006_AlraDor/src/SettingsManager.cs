@@ -83,33 +83,33 @@ public static class SettingsManager {
         
         Type t = null;
         object obj = null;
-        OnSettingCategoryChanged r = null;
+        OnSettingCategoryChanged categoryChanged = null;
         
         switch (settingType) {
                 case SettingType.General:
                     t = typeof(SettingsGeneralData);
                     obj = Data.General;
-                    r = e_GeneralSettingsChanged;
+                    categoryChanged = e_GeneralSettingsChanged;
                     break;
                 case SettingType.Sound:
                     t = typeof(SettingsSoundData);
                     obj = Data.Sound;
-                    r = e_SoundSettingChanged;
+                    categoryChanged = e_SoundSettingChanged;
                     break;
                 case SettingType.Rendering:
                     t = typeof(SettingsRenderingData);
                     obj = Data.Rendering;
-                    r = e_RenderingSettingChanged;
+                    categoryChanged = e_RenderingSettingChanged;
                     break;
                 case SettingType.Dimensions:
                     t = typeof(SettingsDimensionsData);
                     obj = Data.Dimensions;
-                    r = e_OnDimensionSettingsChanged;
+                    categoryChanged = e_OnDimensionSettingsChanged;
                     break;
                 case SettingType.DizzyMode:
                     t = typeof(SettingsDizzyModeData);
                     obj = Data.DizzyMode;
-                    r = e_OnDizzyModeSettingsChanged;
+                    categoryChanged = e_OnDizzyModeSettingsChanged;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(settingType));
@@ -134,8 +134,8 @@ public static class SettingsManager {
 
         SaveSettings();
 
-        // r is null when nothing has subscribed to that category's event.
-        if (r != null) r.Invoke();
+        // categoryChanged is null when nothing has subscribed to that category's event.
+        if (categoryChanged != null) categoryChanged.Invoke();
     }
     
     
@@ -482,37 +482,37 @@ public static class SettingsManager {
         }
 
         internal float GetProjectionDiagonal() {
-            var f = 0f;
-            var v = GetProjectionDiagonal(this.ProjectionHeight, this.projectionWidth);
+            var shown = 0f;
+            var meters = GetProjectionDiagonal(this.ProjectionHeight, this.projectionWidth);
             
             switch (Measuring) {
                 case MeasuringSystem.Metrics:
-                    f = v*100;
+                    shown = meters*100;
                     break;
                 case MeasuringSystem.Imperial:
-                    f = ConvertValue(v, true, Metrics.Meters, Imperial.Inches);
+                    shown = ConvertValue(meters, true, Metrics.Meters, Imperial.Inches);
                     break;
             }
             
-            return f;
+            return shown;
         }
         
         /// <summary>
         /// Distance is stored in meters; imperial shows feet, so 2 m gives about 6.56 ft.
         /// </summary>
         internal float GetProjectionDistance() {
-            var f = 0f;
+            var shown = 0f;
             
             switch (Measuring) {
                 case MeasuringSystem.Metrics:
-                    f = projectionDistance;
+                    shown = projectionDistance;
                     break;
                 case MeasuringSystem.Imperial:
-                    f = ConvertValue(projectionDistance, true, Metrics.Meters, Imperial.Feet);
+                    shown = ConvertValue(projectionDistance, true, Metrics.Meters, Imperial.Feet);
                     break;
             }
             
-            return f;
+            return shown;
         }
 
         /// <summary>
@@ -520,19 +520,19 @@ public static class SettingsManager {
         /// 78.74.
         /// </summary>
         internal float GetProjectionWidth() {
-            var f = 0f;
-            var v = this.ProjectionWidth;
+            var shown = 0f;
+            var meters = this.ProjectionWidth;
             
             switch (Measuring) {
                 case MeasuringSystem.Metrics:
-                    f = v*100;
+                    shown = meters*100;
                     break;
                 case MeasuringSystem.Imperial:
-                    f = ConvertValue(v, true, Metrics.Meters, Imperial.Inches);
+                    shown = ConvertValue(meters, true, Metrics.Meters, Imperial.Inches);
                     break;
             }
             
-            return f;
+            return shown;
         }
 
         /// <summary>
