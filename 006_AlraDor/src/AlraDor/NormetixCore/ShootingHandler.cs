@@ -265,13 +265,13 @@ namespace AlraDor.NormetixCore
         }
 
         private bool IsPointerOverUIElement(List<RaycastResult>
-            eventSystemRaysastResults)
+            eventSystemRaycastResults)
         {
-            for (int index = 0; index < eventSystemRaysastResults.Count; index++)
+            for (int index = 0; index < eventSystemRaycastResults.Count; index++)
             {
                 // A hit counts as UI only if an EventSystem result is on the "UI" layer, so
                 // results on other layers are ignored.
-                if (eventSystemRaysastResults[index].gameObject.layer == UIMask)
+                if (eventSystemRaycastResults[index].gameObject.layer == UIMask)
                     return true;
             }
 
@@ -282,10 +282,10 @@ namespace AlraDor.NormetixCore
         {
             PointerEventData eventData = new PointerEventData(EventSystem.current);
             eventData.position = screenPos;
-            List<RaycastResult> raysastResults = new List<RaycastResult>();
+            List<RaycastResult> raycastResults = new List<RaycastResult>();
             // EventSystem.current must exist or this throws.
-            EventSystem.current.RaycastAll(eventData, raysastResults);
-            return raysastResults;
+            EventSystem.current.RaycastAll(eventData, raycastResults);
+            return raycastResults;
         }
 
         public void MouseShoot(InputAction.CallbackContext context)
