@@ -55,18 +55,18 @@ public class CharacterHitReceiver : MonoBehaviour
     /// </summary>
     private List<CharacterHitRedirector> SearchTransform(Transform trn, int distance)
     {
-        List<CharacterHitRedirector> searcher = new List<CharacterHitRedirector>();
+        List<CharacterHitRedirector> foundRedirectors = new List<CharacterHitRedirector>();
         if (trn.TryGetComponent(out CharacterHitRedirector hr))
         {
             hr.SetupRedirector(distance, this);
-            searcher.Add(hr);
+            foundRedirectors.Add(hr);
         }
 
         int childCount = trn.childCount;
         for (int i = 0; i < childCount; i++)
         {
-            searcher.AddRange(SearchTransform(trn.GetChild(i), distance + 1));
+            foundRedirectors.AddRange(SearchTransform(trn.GetChild(i), distance + 1));
         }
-        return searcher;
+        return foundRedirectors;
     }
 }
