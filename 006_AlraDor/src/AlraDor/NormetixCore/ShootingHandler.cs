@@ -221,34 +221,34 @@ namespace AlraDor.NormetixCore
                     return;
                 }
 
-                bool tK = false;
+                bool correctHit = false;
 
                 if (hit.raycastHit.HasValue)
                 {
                     // Collects hittables on the collider and up to 3 levels of its parents. All of
                     // them are notified, not just the first.
-                    IHittable[] tKs = hit.raycastHit.Value.collider.transform.GetComponentsInSelfAndParents<IHittable>(3).ToArray();
-                    if (tKs.Length > 0)
+                    IHittable[] hittables = hit.raycastHit.Value.collider.transform.GetComponentsInSelfAndParents<IHittable>(3).ToArray();
+                    if (hittables.Length > 0)
                     {
-                        foreach (IHittable targetBase in tKs)
+                        foreach (IHittable hittable in hittables)
                         {
-                            ShootInteractOptionsAttribute interactOptionsAttribute = targetBase.GetType().GetCustomAttribute<ShootInteractOptionsAttribute>();
+                            ShootInteractOptionsAttribute interactOptionsAttribute = hittable.GetType().GetCustomAttribute<ShootInteractOptionsAttribute>();
                             // Targets with no attribute respond to shots by default.
                             if (interactOptionsAttribute == null || interactOptionsAttribute.Options ==
                                 ShootInteractOptionsAttribute.InteractionOptions.All ||
                                 interactOptionsAttribute.Options ==
                                 ShootInteractOptionsAttribute.InteractionOptions.ShootOnly)
                             {
-                                bool shootResult = targetBase.HitReciever(hit);
+                                bool shootResult = hittable.HitReciever(hit);
                                 // The hit counts as correct if any notified target reports
                                 // success, and later results cannot clear it.
-                                if (!tK)
-                                    tK = shootResult;
+                                if (!correctHit)
+                                    correctHit = shootResult;
                             }
                         }
                     }
 
-                    e_OnShootEvent?.Invoke(tK, valid, hit);
+                    e_OnShootEvent?.Invoke(correctHit, valid, hit);
                     isInShootCalculationSequence = false;
                 }
             }
@@ -265,13 +265,13 @@ namespace AlraDor.NormetixCore
         }
 
         private bool IsPointerOverUIElement(List<RaycastResult>
-            eventSystemRaysastResults)
+            eventSystemRaycastResults)
         {
-            for (int index = 0; index < eventSystemRaysastResults.Count; index++)
+            for (int index = 0; index < eventSystemRaycastResults.Count; index++)
             {
                 // A hit counts as UI only if an EventSystem result is on the "UI" layer, so
                 // results on other layers are ignored.
-                if (eventSystemRaysastResults[index].gameObject.layer == UIMask)
+                if (eventSystemRaycastResults[index].gameObject.layer == UIMask)
                     return true;
             }
 
@@ -282,10 +282,10 @@ namespace AlraDor.NormetixCore
         {
             PointerEventData eventData = new PointerEventData(EventSystem.current);
             eventData.position = screenPos;
-            List<RaycastResult> raysastResults = new List<RaycastResult>();
+            List<RaycastResult> raycastResults = new List<RaycastResult>();
             // EventSystem.current must exist or this throws.
-            EventSystem.current.RaycastAll(eventData, raysastResults);
-            return raysastResults;
+            EventSystem.current.RaycastAll(eventData, raycastResults);
+            return raycastResults;
         }
 
         public void MouseShoot(InputAction.CallbackContext context)
