@@ -57,7 +57,7 @@ namespace AlraDor.Normetix
                 if(percentage > 0.45f && !swapedImages)
                 {
                     swapedImages = true;
-                    _imageShower.sprite = SpriteGetNextSprite();
+                    _imageShower.sprite = GetNextSprite();
                 }
                 if(percentage > 1)
                 {
@@ -68,7 +68,7 @@ namespace AlraDor.Normetix
                 }
             }
         }
-        public Sprite SpriteGetNextSprite()
+        public Sprite GetNextSprite()
         {
             Sprite next = null;
             if(_imagesToShow.Length == 1)
