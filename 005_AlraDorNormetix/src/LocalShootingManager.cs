@@ -299,7 +299,7 @@ namespace AlraDor.Normetix
             }
         }
 
-        void hv(GameObject x) { x.SetActive(hitsVisible); }
+        void ApplyHitVisibility(GameObject hitObject) { hitObject.SetActive(hitsVisible); }
 
         public static void ResetShots()
         {
