@@ -47,20 +47,20 @@ namespace AlraDor.Normetix
         private void HandleExit()
         {
 
-            var exitBuilder = ConfirmationWindowManager.OpenWindow("Exit NORMETIX","Are you sure?");
-            WaitForConfirmation(exitBuilder);
+            var confirmation = ConfirmationWindowManager.OpenWindow("Exit NORMETIX","Are you sure?");
+            WaitForConfirmation(confirmation);
         }
 
         /// <summary>
         /// Polls once per frame until the confirmation task finishes; only Yes quits.
         /// </summary>
-        public async Task WaitForConfirmation(Task<ConfirmationWindowManager.Confirmation> ChangeListBuilder)
+        public async Task WaitForConfirmation(Task<ConfirmationWindowManager.Confirmation> confirmation)
         {
-            while (!ChangeListBuilder.IsCompleted)
+            while (!confirmation.IsCompleted)
             {
                 await Task.Yield();
             }
-            if(ChangeListBuilder.Result == ConfirmationWindowManager.Confirmation.Confirmed)
+            if(confirmation.Result == ConfirmationWindowManager.Confirmation.Confirmed)
             {
                 UnityEngine.Application.Quit();
             }

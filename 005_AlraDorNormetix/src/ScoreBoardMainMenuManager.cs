@@ -345,14 +345,14 @@ namespace AlraDor.Normetix
             WaitForConfirmation(trueFalseTask);
         }
 
-        public async Task WaitForConfirmation(Task<ConfirmationWindowManager.Confirmation> ChangeListBuilder)
+        public async Task WaitForConfirmation(Task<ConfirmationWindowManager.Confirmation> confirmation)
         {
             // Polls the window task each frame-yield until the player answers.
-            while (!ChangeListBuilder.IsCompleted)
+            while (!confirmation.IsCompleted)
             {
                 await Task.Yield();
             }
-            if(ChangeListBuilder.Result == ConfirmationWindowManager.Confirmation.Confirmed)
+            if(confirmation.Result == ConfirmationWindowManager.Confirmation.Confirmed)
             {
                 ResetCategory();
             }

@@ -192,17 +192,17 @@ namespace AlraDor.Normetix
 
         private void HandleClear()
         {
-            var changeListObj = ConfirmationWindowManager.OpenWindow("Clear category data", "Are you sure?");
-            WaitForConfirmation(changeListObj);
+            var confirmation = ConfirmationWindowManager.OpenWindow("Clear category data", "Are you sure?");
+            WaitForConfirmation(confirmation);
         }
 
-        public async Task WaitForConfirmation(Task<ConfirmationWindowManager.Confirmation> ChangeListBuilder)
+        public async Task WaitForConfirmation(Task<ConfirmationWindowManager.Confirmation> confirmation)
         {
             // Polls each frame until the dialog resolves. Any answer other than Yes leaves the
             // data unchanged.
-            while (!ChangeListBuilder.IsCompleted)
+            while (!confirmation.IsCompleted)
             { await Task.Yield(); }
-            if (ChangeListBuilder.Result == ConfirmationWindowManager.Confirmation.Confirmed)
+            if (confirmation.Result == ConfirmationWindowManager.Confirmation.Confirmed)
             {
                 ClearData();
                 // After clearing, the board is refreshed and then closed.

@@ -107,23 +107,23 @@ public class SettingsUIManager : ViewBase
     {
         // The returned task completes when the user answers; this method does not await it, so the
         // click handler returns at once.
-        Task<ConfirmationWindowManager.Confirmation> ChangeListBuilder = ConfirmationWindowManager.OpenWindow("Clear all data?", "NORMETIX will close automatically. Are you sure you want to continue?");
+        Task<ConfirmationWindowManager.Confirmation> confirmation = ConfirmationWindowManager.OpenWindow("Clear all data?", "NORMETIX will close automatically. Are you sure you want to continue?");
 
-        WaitForConfirmation(ChangeListBuilder);
+        WaitForConfirmation(confirmation);
     }
 
     
 
-    public async Task WaitForConfirmation(Task<ConfirmationWindowManager.Confirmation> ChangeListBuilder)
+    public async Task WaitForConfirmation(Task<ConfirmationWindowManager.Confirmation> confirmation)
     {
         // Polls with Task.Yield until the window answers, so any result other than Accepted ends
         // here with nothing deleted.
-        while (!ChangeListBuilder.IsCompleted)
+        while (!confirmation.IsCompleted)
         {
             await Task.Yield();
         }
 
-        if(ChangeListBuilder.Result == ConfirmationWindowManager.Confirmation.Confirmed)
+        if(confirmation.Result == ConfirmationWindowManager.Confirmation.Confirmed)
         {
             PlayerPrefs.DeleteAll();
             // Statistics are switched off before clearing, and the program quits right after.
