@@ -27,8 +27,7 @@ namespace AlraDor.Normetix
             exitGameBtn.onClick.AddListener(delegate { HandleExit(); } );
 
             loadCalibration.checkForDoubleClick = false;
-            // Scene index 2 is used here as the calibration scene.
-            loadCalibration.onClick.AddListener(delegate { SceneManagement.LoadSceneAsync(2); });
+            loadCalibration.onClick.AddListener(delegate { SceneManagement.LoadSceneAsync(SceneManagement.SceneIndexer.Calibration); });
 
             scoreboardBtn.checkForDoubleClick = false;
             scoreboardBtn.onClick.AddListener(delegate { UIManager.Show<ScoreBoardMainMenuManager>(); });

@@ -97,7 +97,7 @@ namespace AlraDor.Normetix
                 Hide<PauseMenuManager>();
                 // Hiding first resets Time.timeScale to 1 before the main menu scene loads, so the
                 // new scene does not start frozen.
-                SceneManagement.LoadSceneAsync(1);
+                SceneManagement.LoadSceneAsync(SceneManagement.SceneIndexer.MainMenu);
             });
 
             showSettingsBTN.checkForDoubleClick = false;
