@@ -164,9 +164,9 @@ namespace AlraDor.Normetix
             string lastTimeVal = "";
             foreach (var x in entries)
             {
-                // Casting to int relies on the enum's 0 value being the time category. Points use
-                // F0 and times use F2 with an "s" suffix, for example 12.345 becomes "12.35s".
-                string value = ((int)displayedCategory == 0 ? x.timeVal : x.pointVal).ToString(formatString) + unit;
+                // Points use F0 and times use F2 with an "s" suffix, for example 12.345 becomes
+                // "12.35s".
+                string value = (displayedCategory == ScoreBoardManager.ScoreboardCategory.Time ? x.timeVal : x.pointVal).ToString(formatString) + unit;
 
                 // Entries with the same formatted value share a place. Values 10s, 10s, 12s are
                 // ranked 1, 1, 2. This assumes the entries arrive already sorted.
