@@ -268,14 +268,14 @@ namespace AlraDor.Normetix
                 // Statistics failures are swallowed so they never interrupt shot handling.
                 try
                 {
-                    GeneralStatisticsManager.Instance.AddToValue("TotalShots", 1);
+                    GeneralStatisticsManager.Instance.AddToValue(GeneralStatisticsCategory.TOTAL_SHOTS, 1);
                     if (ourvalidatedShot.isHit)
                     {
-                        GeneralStatisticsManager.Instance.AddToValue("TotalHits", 1);
+                        GeneralStatisticsManager.Instance.AddToValue(GeneralStatisticsCategory.TOTAL_HITS, 1);
                     }
                     else
                     {
-                        GeneralStatisticsManager.Instance.AddToValue("TotalMisses", 1);
+                        GeneralStatisticsManager.Instance.AddToValue(GeneralStatisticsCategory.TOTAL_MISSES, 1);
                     }
                 }
                 catch (System.Exception)
