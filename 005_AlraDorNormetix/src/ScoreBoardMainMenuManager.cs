@@ -57,7 +57,7 @@ namespace AlraDor.Normetix
         /// Difficulty is 1-based (1 Easy, 2 Normal, 3 Expert), while the selector index is 0-based,
         /// so index = activeDifficulty - 1; starts on Normal.
         /// </summary>
-        int activeDifficulty = 2;
+        int activeDifficulty = (int)DrillDifficulty.Normal;
 
         protected override void Init()
         {

@@ -87,7 +87,7 @@ namespace AlraDor.Normetix
                 // share one file.
                 if (!hasDifficulty)
                 {
-                    difficultyIndex = 2;
+                    difficultyIndex = (int)DrillDifficulty.Normal;
                 }
 
                 recordCount = 0;
@@ -109,7 +109,7 @@ namespace AlraDor.Normetix
                 this.categoryName = key;
                 this.difficultyIndex = difficulty;
                 if (!hasDifficulty)
-                    difficultyIndex = 2;
+                    difficultyIndex = (int)DrillDifficulty.Normal;
                 recordCount = 0;
                 timeData = new ScoreBoardFile(GeneratePath(categoryName, difficultyIndex, true));
                 pointData = new ScoreBoardFile(GeneratePath(categoryName, difficultyIndex, false));
