@@ -213,11 +213,9 @@ namespace AlraDor.Normetix
 
         protected virtual ScoreBoardManager.ScoreboardActivationObject GetScoreboardActivationObject()
         {
-            ScoreBoardManager.ScoreboardActivationObject data = new ScoreBoardManager.ScoreboardActivationObject(
+            return new ScoreBoardManager.ScoreboardActivationObject(
                 SCOREBOARD_KEY, GetTimeForScoreboard(), GetPointsForScoreboard(), hasTimeScoreBoard, 
                 hasPointsScoreBoard, useDifficultyInScoreboard);
-
-            return data;
         }
 
         protected virtual float GetPointsForScoreboard() { return 0; }

@@ -21,7 +21,6 @@ namespace AlraDor.Normetix
         private void Awake()
         {
             tokenSource = new CancellationTokenSource();
-            var token = tokenSource.Token;
             if (_swapImages)
             {
                 // Needs at least one sprite when swapping is on.

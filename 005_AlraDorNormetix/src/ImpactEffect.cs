@@ -25,8 +25,7 @@ namespace AlraDor.Normetix
             if (!startDisolve)
                 return;
 
-            var dissolveMutliplier = 1f;
-            float speed = dissolveMutliplier * disolveSpeed * Time.deltaTime;
+            float speed = disolveSpeed * Time.deltaTime;
             foreach (var item in scaleDown)
             {
                 // Scales shrink by 0.8 units per second, so a unit-scale child vanishes after
