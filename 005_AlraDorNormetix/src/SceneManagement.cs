@@ -95,7 +95,7 @@ namespace AlraDor.Normetix
 
             // The loading screen currently selected is filled with the target scene's preview,
             // title and description.
-            var dataHandler = lss.loadingScreens[lss.selectedLoadingIndex] as GameObject;
+            var dataHandler = lss.loadingScreens[lss.selectedLoadingIndex];
             var handler = dataHandler.GetComponent<LoadingScreen>();
             handler.ImageList.Clear();
 
