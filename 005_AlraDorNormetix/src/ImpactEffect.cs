@@ -14,18 +14,18 @@ namespace AlraDor.Normetix
 
         #endregion
 
-        private float disolveSpeed = 0.8f;
-        private bool startDisolve;
+        private float dissolveSpeed = 0.8f;
+        private bool startDissolve;
 
         /*
         * scales the impact effect down and destroys it once dissolved
         */
         private void Update()
         {
-            if (!startDisolve)
+            if (!startDissolve)
                 return;
 
-            float speed = disolveSpeed * Time.deltaTime;
+            float speed = dissolveSpeed * Time.deltaTime;
             foreach (var item in scaleDown)
             {
                 // Scales shrink by 0.8 units per second, so a unit-scale child vanishes after
@@ -56,7 +56,7 @@ namespace AlraDor.Normetix
         {
             Action action = () =>
             {
-                startDisolve = true;
+                startDissolve = true;
             };
             foreach (var item in detachOnArm)
             {

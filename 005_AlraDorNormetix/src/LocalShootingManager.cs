@@ -63,7 +63,7 @@ namespace AlraDor.Normetix
             ShootingHandler.e_OnShootEvent += OnShoot;
             BottomPanelSettingsManager.e_OnGameStartEvent += ClearHitObjects;
 
-            ShootingRangeManager.e_OnShootingRangeStartedEvent += OnConfigurationRevived;
+            ShootingRangeManager.e_OnShootingRangeStartedEvent += OnConfigurationReceived;
             ShootingRangeManager.e_OnShootingRangeStartedEvent += ResetShootCounter;
 
             e_OnForceResetShotCounter += ResetShotCounter;
@@ -99,13 +99,13 @@ namespace AlraDor.Normetix
             ShootingHandler.e_OnShootEvent -= OnShoot;
             BottomPanelSettingsManager.e_OnGameStartEvent -= ClearHitObjects;
 
-            ShootingRangeManager.e_OnShootingRangeStartedEvent -= OnConfigurationRevived;
+            ShootingRangeManager.e_OnShootingRangeStartedEvent -= OnConfigurationReceived;
             ShootingRangeManager.e_OnShootingRangeStartedEvent -= ResetShootCounter;
 
             e_OnForceResetShotCounter -= ResetShotCounter;
         }
 
-        private void OnConfigurationRevived(ShootingRangeStartingConfig config)
+        private void OnConfigurationReceived(ShootingRangeStartingConfig config)
         {
             shootLimit = config.maxShoots;
         }

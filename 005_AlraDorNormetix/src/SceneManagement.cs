@@ -72,9 +72,9 @@ namespace AlraDor.Normetix
             LoadSceneAsync(sceneIndexer);
         }
 
-        public static void LoadSceneAsync(SceneIndexer buildINdex)
+        public static void LoadSceneAsync(SceneIndexer buildIndex)
         {
-            LoadSceneAsync((int)buildINdex);
+            LoadSceneAsync((int)buildIndex);
         }
 
         /// <summary>

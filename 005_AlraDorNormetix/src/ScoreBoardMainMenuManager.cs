@@ -76,7 +76,7 @@ namespace AlraDor.Normetix
             aptBTN.checkForDoubleClick = false;
             aptBTN.onClick.AddListener(() =>
             {
-                StartCoroutine(ShowCaregory("APT"));
+                StartCoroutine(ShowCategory("APT"));
             });
             // Each button is stored under its acronym so DisableButtonByAcronym can grey out the
             // button of the board being shown; a duplicate key would throw here.
@@ -88,7 +88,7 @@ namespace AlraDor.Normetix
             {
                 // The rtm button opens the "FLT" board, not an "RTM" one; the dictionary key
                 // matches the board key, not the field name.
-                StartCoroutine(ShowCaregory("FLT"));
+                StartCoroutine(ShowCategory("FLT"));
             });
             buttonKeyPairs.Add("FLT", rtmBTN);
 
@@ -96,7 +96,7 @@ namespace AlraDor.Normetix
             rrtBTN.checkForDoubleClick = false;
             rrtBTN.onClick.AddListener(() =>
             {
-                StartCoroutine(ShowCaregory("RRT"));
+                StartCoroutine(ShowCategory("RRT"));
             });
             buttonKeyPairs.Add("RRT", rrtBTN);
 
@@ -104,7 +104,7 @@ namespace AlraDor.Normetix
             selBTN.checkForDoubleClick = false;
             selBTN.onClick.AddListener(() =>
             {
-                StartCoroutine(ShowCaregory("SEL"));
+                StartCoroutine(ShowCategory("SEL"));
             });
             buttonKeyPairs.Add("SEL", selBTN);
 
@@ -112,42 +112,42 @@ namespace AlraDor.Normetix
             spsBTN.checkForDoubleClick = false;
             spsBTN.onClick.AddListener(() =>
             {
-                StartCoroutine(ShowCaregory("SPS"));
+                StartCoroutine(ShowCategory("SPS"));
             });
             buttonKeyPairs.Add("SPS", spsBTN);
 
             ctsBTN.checkForDoubleClick = false;
             ctsBTN.onClick.AddListener(() =>
             {
-                StartCoroutine(ShowCaregory("CTS"));
+                StartCoroutine(ShowCategory("CTS"));
             });
             buttonKeyPairs.Add("CTS", ctsBTN);
 
             casBTN.checkForDoubleClick = false;
             casBTN.onClick.AddListener(() =>
             {
-                StartCoroutine(ShowCaregory("CAS"));
+                StartCoroutine(ShowCategory("CAS"));
             });
             buttonKeyPairs.Add("CAS", casBTN);
 
             cqb1BTN.checkForDoubleClick = false;
             cqb1BTN.onClick.AddListener(() =>
             {
-                StartCoroutine(ShowCaregory("CQB1"));
+                StartCoroutine(ShowCategory("CQB1"));
             });
             buttonKeyPairs.Add("CQB1", cqb1BTN);
 
             cqb2BTN.checkForDoubleClick = false;
             cqb2BTN.onClick.AddListener(() =>
             {
-                StartCoroutine(ShowCaregory("CQB2"));
+                StartCoroutine(ShowCategory("CQB2"));
             });
             buttonKeyPairs.Add("CQB2", cqb2BTN);
 
             qdrBTN.checkForDoubleClick = false;
             qdrBTN.onClick.AddListener(() =>
             {
-                StartCoroutine(ShowCaregory("QDR"));
+                StartCoroutine(ShowCategory("QDR"));
             });
             buttonKeyPairs.Add("QDR", qdrBTN);
 
@@ -208,11 +208,11 @@ namespace AlraDor.Normetix
 
         }
 
-        private void OnDifficultyWasChanged(int diffucultyIndex)
+        private void OnDifficultyWasChanged(int difficultyIndex)
         {
             // Converts the 0-based selector index back to the 1-based difficulty used in file
             // paths.
-            activeDifficulty = diffucultyIndex + 1;
+            activeDifficulty = difficultyIndex + 1;
             ChangeCategory();
         }
 
@@ -222,7 +222,7 @@ namespace AlraDor.Normetix
         /// </summary>
         private void ChangeCategory()
         {
-            StartCoroutine(ShowCaregory(GetCategoryKeyByName(categoryName)));
+            StartCoroutine(ShowCategory(GetCategoryKeyByName(categoryName)));
         }
 
         protected override void OnShow()
@@ -232,7 +232,7 @@ namespace AlraDor.Normetix
             cg.interactable = true;
             cg.blocksRaycasts = true;
             // Always returns to the APT board on show, animated.
-            StartCoroutine(ShowCaregory("APT"));
+            StartCoroutine(ShowCategory("APT"));
 
         }
 
@@ -240,7 +240,7 @@ namespace AlraDor.Normetix
         {
             base.PreShow();
             // Fills the board before the view appears, without the feedback animation.
-            StartCoroutine(ShowCaregory("APT", false));
+            StartCoroutine(ShowCategory("APT", false));
 
         }
 
@@ -256,7 +256,7 @@ namespace AlraDor.Normetix
         /// Redraws the board for a key; when animating, waits half the feedback's duration so the
         /// swap happens mid-transition.
         /// </summary>
-        private IEnumerator ShowCaregory(string key,bool playAnim = true)
+        private IEnumerator ShowCategory(string key,bool playAnim = true)
         {
 
             if (playAnim)
