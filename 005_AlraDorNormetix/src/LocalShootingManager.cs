@@ -175,7 +175,7 @@ namespace AlraDor.Normetix
                 Camera[] sortedShootingCameras = new Camera[shootingCameras.Count];
                 // Index 0 is reserved for the main camera, so the other cameras fill the array
                 // from 1. More than one main-tagged camera throws an error.
-                int mainCamIndex = 1;
+                int secondaryCamIndex = 1;
                 for (int i = 0; i < shootingCameras.Count; i++)
                 {
                     if (shootingCameras[i].tag == mainCameraTag)
@@ -188,8 +188,8 @@ namespace AlraDor.Normetix
                     }
                     else
                     {
-                        sortedShootingCameras[mainCamIndex] = shootingCameras[i];
-                        mainCamIndex++;
+                        sortedShootingCameras[secondaryCamIndex] = shootingCameras[i];
+                        secondaryCamIndex++;
                     }
                 }
 
@@ -217,10 +217,10 @@ namespace AlraDor.Normetix
                         // camera saw the hit. If that ray hits nothing, the marker stays at the
                         // origin with no parent.
                         Ray ray = shootingCam.ScreenPointToRay(Camera.main.WorldToScreenPoint(hit.raycastHit.Value.point));
-                        if (Physics.Raycast(ray, out RaycastHit hit2))
+                        if (Physics.Raycast(ray, out RaycastHit secondaryHit))
                         {
-                            hitPoint = hit2.collider.transform;
-                            point = hit2.point;
+                            hitPoint = secondaryHit.collider.transform;
+                            point = secondaryHit.point;
                         }
                     }
 
