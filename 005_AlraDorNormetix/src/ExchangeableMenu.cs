@@ -73,10 +73,10 @@ namespace AlraDor.Normetix
             activeMenu.gameObject.SetActive(true);
             // Expects the first two feedbacks on the player to be destination transforms: old menu
             // first, new menu second.
-            MMF_DestinationTransform destinationTransform = transition.FeedbacksList[ 0] as MMF_DestinationTransform;
-            MMF_DestinationTransform destinationTransform2 = transition.FeedbacksList[ 1] as MMF_DestinationTransform;
-            destinationTransform.TargetTransform = activeMenu;
-            destinationTransform2.TargetTransform = objectArray[currentMenuIndex];
+            MMF_DestinationTransform oldMenuDestination = transition.FeedbacksList[ 0] as MMF_DestinationTransform;
+            MMF_DestinationTransform newMenuDestination = transition.FeedbacksList[ 1] as MMF_DestinationTransform;
+            oldMenuDestination.TargetTransform = activeMenu;
+            newMenuDestination.TargetTransform = objectArray[currentMenuIndex];
             activeMenu = objectArray[currentMenuIndex];
             activeMenu.gameObject.SetActive(true);
             transition.PlayFeedbacks();
