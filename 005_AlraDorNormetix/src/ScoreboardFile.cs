@@ -118,7 +118,7 @@ namespace AlraDor.Normetix
         /// </summary>
         public bool TryAddRecord(ScoreBoardManager.ScoreBoardRecord newRecord, bool timePref)
         {
-            bool addedRecord = false, topCat = false;
+            bool addedRecord = false, inTopTen = false;
 
             int placeIndex = -1, topTen = 10;
             for (int i = 0; i < allRecords.Count; i++)
@@ -149,7 +149,7 @@ namespace AlraDor.Normetix
                 InsertRow(placeIndex + 1, new object[] { newRecord.name, newRecord.timeVal, newRecord.pointVal, newRecord.timeCreated });
                 if (placeIndex < topTen)
                 {
-                    topCat = true;
+                    inTopTen = true;
                 }
             }
             else
@@ -162,7 +162,7 @@ namespace AlraDor.Normetix
                     InsertRow(placeIndex + 1, new object[] { newRecord.name, newRecord.timeVal, newRecord.pointVal, newRecord.timeCreated });
                     if (placeIndex < topTen)
                     {
-                        topCat = true;
+                        inTopTen = true;
                     }
                 }
             }
@@ -170,7 +170,7 @@ namespace AlraDor.Normetix
 
             // Reloads the records so the lists match the file after the insert.
             GenerateRecords();
-            return topCat;
+            return inTopTen;
         }
 
         /// <summary>
