@@ -21,7 +21,6 @@ namespace AlraDor.Normetix
         private void Awake()
         {
             tokenSource = new CancellationTokenSource();
-            var token = tokenSource.Token;
             if (_swapImages)
             {
                 // Needs at least one sprite when swapping is on.
@@ -57,7 +56,7 @@ namespace AlraDor.Normetix
                 if(percentage > 0.45f && !swapedImages)
                 {
                     swapedImages = true;
-                    _imageShower.sprite = SpriteGetNextSprite();
+                    _imageShower.sprite = GetNextSprite();
                 }
                 if(percentage > 1)
                 {
@@ -68,7 +67,7 @@ namespace AlraDor.Normetix
                 }
             }
         }
-        public Sprite SpriteGetNextSprite()
+        public Sprite GetNextSprite()
         {
             Sprite next = null;
             if(_imagesToShow.Length == 1)

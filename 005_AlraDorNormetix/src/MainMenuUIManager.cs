@@ -27,8 +27,7 @@ namespace AlraDor.Normetix
             exitGameBtn.onClick.AddListener(delegate { HandleExit(); } );
 
             loadCalibration.checkForDoubleClick = false;
-            // Scene index 2 is used here as the calibration scene.
-            loadCalibration.onClick.AddListener(delegate { SceneManagement.LoadSceneAsync(2); });
+            loadCalibration.onClick.AddListener(delegate { SceneManagement.LoadSceneAsync(SceneManagement.SceneIndexer.Calibration); });
 
             scoreboardBtn.checkForDoubleClick = false;
             scoreboardBtn.onClick.AddListener(delegate { UIManager.Show<ScoreBoardMainMenuManager>(); });
@@ -47,20 +46,20 @@ namespace AlraDor.Normetix
         private void HandleExit()
         {
 
-            var exitBuilder = ConfirmationWindowManager.OpenWindow("Exit NORMETIX","Are you sure?");
-            WaitForConfirmation(exitBuilder);
+            var confirmation = ConfirmationWindowManager.OpenWindow("Exit NORMETIX","Are you sure?");
+            WaitForConfirmation(confirmation);
         }
 
         /// <summary>
         /// Polls once per frame until the confirmation task finishes; only Yes quits.
         /// </summary>
-        public async Task WaitForConfirmation(Task<ConfirmationWindowManager.Confirmation> ChangeListBuilder)
+        public async Task WaitForConfirmation(Task<ConfirmationWindowManager.Confirmation> confirmation)
         {
-            while (!ChangeListBuilder.IsCompleted)
+            while (!confirmation.IsCompleted)
             {
                 await Task.Yield();
             }
-            if(ChangeListBuilder.Result == ConfirmationWindowManager.Confirmation.Confirmed)
+            if(confirmation.Result == ConfirmationWindowManager.Confirmation.Confirmed)
             {
                 UnityEngine.Application.Quit();
             }

@@ -72,9 +72,9 @@ namespace AlraDor.Normetix
             LoadSceneAsync(sceneIndexer);
         }
 
-        public static void LoadSceneAsync(SceneIndexer buildINdex)
+        public static void LoadSceneAsync(SceneIndexer buildIndex)
         {
-            LoadSceneAsync((int)buildINdex);
+            LoadSceneAsync((int)buildIndex);
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace AlraDor.Normetix
 
             // The loading screen currently selected is filled with the target scene's preview,
             // title and description.
-            var dataHandler = lss.loadingScreens[lss.selectedLoadingIndex] as GameObject;
+            var dataHandler = lss.loadingScreens[lss.selectedLoadingIndex];
             var handler = dataHandler.GetComponent<LoadingScreen>();
             handler.ImageList.Clear();
 
