@@ -321,14 +321,14 @@ namespace AlraDor.Normetix
             return IsPointerOverUIElement(GetEventSystemRaycastResults(screenPos));
         }
 
-        bool IsPointerOverUIElement(List<RaycastResult> eventSystemRaysastResults)
+        bool IsPointerOverUIElement(List<RaycastResult> eventSystemRaycastResults)
         {
-            for (int index = 0; index < eventSystemRaysastResults.Count; index++)
+            for (int index = 0; index < eventSystemRaycastResults.Count; index++)
             {
-                RaycastResult curRaysastResult = eventSystemRaysastResults[index];
+                RaycastResult curRaycastResult = eventSystemRaycastResults[index];
                 // Only hits on the layer named "UI" count. Other objects returned by the raycast
                 // do not block the shot.
-                if (curRaysastResult.gameObject.layer == UIMask)
+                if (curRaycastResult.gameObject.layer == UIMask)
                     return true;
             }
             return false;
@@ -337,9 +337,9 @@ namespace AlraDor.Normetix
         {
             PointerEventData eventData = new PointerEventData(EventSystem.current);
             eventData.position = screenPos;
-            List<RaycastResult> raysastResults = new List<RaycastResult>();
-            EventSystem.current.RaycastAll(eventData, raysastResults);
-            return raysastResults;
+            List<RaycastResult> raycastResults = new List<RaycastResult>();
+            EventSystem.current.RaycastAll(eventData, raycastResults);
+            return raycastResults;
         }
     }
 }
