@@ -394,20 +394,20 @@ namespace AlraDor.Normetix.AppearingTargets
             switch (config.gameMode)
             {
                 case AptGameMode.Normal:
-                    bool removeTarget = true;
+                    bool allTargetsActive = true;
                     avaiableTargets = new List<AptTarget>();
                     foreach (AptTarget target in targets)
                     {
                         if (!target.IsActivated)
                         {
                             avaiableTargets.Add(target);
-                            removeTarget = false;
+                            allTargetsActive = false;
                         }
                     }
 
                     // When every target is active, Normal mode spawns nothing and does not roll
                     // back the counter.
-                    if (removeTarget)
+                    if (allTargetsActive)
                         break;
 
                     // Loops until it draws a free target not among the last three. With four or
@@ -465,18 +465,18 @@ namespace AlraDor.Normetix.AppearingTargets
                     break;
 
                 case AptGameMode.Colored:
-                    bool removeTarget1 = true;
+                    bool noFreeTargets = true;
                     avaiableTargets = new List<AptTarget>();
                     foreach (AptTarget target in targets)
                     {
                         if (!target.IsActivated)
                         {
                             avaiableTargets.Add(target);
-                            removeTarget1 = false;
+                            noFreeTargets = false;
                         }
                     }
 
-                    if (removeTarget1)
+                    if (noFreeTargets)
                     {
                         runtimeData.spawnedTargets--;
                         break;
