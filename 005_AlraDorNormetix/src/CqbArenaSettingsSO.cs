@@ -73,31 +73,31 @@ namespace AlraDor.Normetix
       var camSortList = new Dictionary<int, List<CinemachineVirtualCamera>>();
       foreach (var cam in cams)
       {
-        var number = cam.gameObject.name;
+        var nameSuffix = cam.gameObject.name;
         // Drops the 9-character "SectorCam" prefix, which is matched case-insensitively above.
-        number = number.Remove(0, 9);
-        int no = 0;
-        int numbers = 0;
+        nameSuffix = nameSuffix.Remove(0, 9);
+        int charIndex = 0;
+        int sectorNumber = 0;
         // Parses leading digits only. For example, "SectorCam12b" gives 12. Names with no digits
         // give 0 and are ignored.
-        while (no < number.Length)
+        while (charIndex < nameSuffix.Length)
         {
-          int num = number[no] - '0';
-          if (num > 9 || num < 0)
+          int digit = nameSuffix[charIndex] - '0';
+          if (digit > 9 || digit < 0)
             break;
-          numbers *= 10;
-          numbers += num;
-          no++;
+          sectorNumber *= 10;
+          sectorNumber += digit;
+          charIndex++;
         }
-        if (numbers > 0)
+        if (sectorNumber > 0)
         {
-          if (camSortList.ContainsKey(numbers))
+          if (camSortList.ContainsKey(sectorNumber))
           {
-            camSortList[numbers].Add(cam);
+            camSortList[sectorNumber].Add(cam);
           }
           else
           {
-            camSortList.Add(numbers, new List<CinemachineVirtualCamera>() { cam });
+            camSortList.Add(sectorNumber, new List<CinemachineVirtualCamera>() { cam });
           }
         }
       }
