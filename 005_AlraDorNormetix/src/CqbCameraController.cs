@@ -285,14 +285,14 @@ namespace AlraDor.Normetix
 
                 // The blend time is read before the move, because MoveToPosition changes
                 // data.currentCamera and that camera is part of the blend key.
-                var blend = GetBlendTime(currentSector, currentCam);
+                var blendTime = GetBlendTime(currentSector, currentCam);
                 
                 MoveToPosition(currentSector, currentCam);
                 
                 if(currentSector == sectorIndex && currentCam == transitionCam)
                     goingOnFinalLeg = true;
                 
-                yield return new WaitForSeconds(blend);
+                yield return new WaitForSeconds(blendTime);
                 
                 // The flag is cleared only after the final step's wait, so IsInTransition stays
                 // true for the whole blend.
