@@ -99,9 +99,9 @@ namespace AlraDor.Normetix
 
     private void Start()
     {
-      foreach (CqbTargetBase i in allTargets)
+      foreach (CqbTargetBase target in allTargets)
       {
-        i.Initialize(this);
+        target.Initialize(this);
       }
     }
 
@@ -113,9 +113,9 @@ namespace AlraDor.Normetix
       // Transition sectors that pass through show no targets.
       if (isTransitionSector == false || willTransit == false && isTransitionSector == true)
       {
-        foreach (CqbTargetBase i in sectorActivatedTargets)
-          if (i.ActivateMode == CqbTargetBase.TargetActivation.SectorActivate && i.IsActive)
-            i.ShowTarget();
+        foreach (CqbTargetBase target in sectorActivatedTargets)
+          if (target.ActivateMode == CqbTargetBase.TargetActivation.SectorActivate && target.IsActive)
+            target.ShowTarget();
       }
 
       OnSectorActivatedEvent?.PlayFeedbacks();
@@ -166,9 +166,9 @@ namespace AlraDor.Normetix
         SectorCleared();
         return;
       }
-      foreach (CqbTargetBase i in sectorActivatedTargets)
-        if (i.ActivateMode == CqbTargetBase.TargetActivation.TransitionComplete && i.IsActive)
-          i.ShowTarget();
+      foreach (CqbTargetBase target in sectorActivatedTargets)
+        if (target.ActivateMode == CqbTargetBase.TargetActivation.TransitionComplete && target.IsActive)
+          target.ShowTarget();
 
       // With no shoot targets alive, the sector clears by itself after sectorWaitTime, unless
       // they all fell during the transition and the sector clears below right away.
@@ -226,9 +226,9 @@ namespace AlraDor.Normetix
       finishedTransition = false;
       clearedAllTargets = false;
       sectorActivatedTargets.Clear();
-      foreach (var i in allTargets)
+      foreach (var target in allTargets)
       {
-        i.PrepareTarget();
+        target.PrepareTarget();
       }
       if (isTransitionSector)
       {
@@ -236,9 +236,9 @@ namespace AlraDor.Normetix
         // gets a seed that changes from run to run. The global Random state is reseeded, which
         // also affects HandleActivateN.
         UnityEngine.Random.InitState((_sectorNumber + 1) * Time.frameCount);
-        var val = UnityEngine.Random.Range(1, 101);
+        var roll = UnityEngine.Random.Range(1, 101);
         // For example, a chance of 20 makes values 21 to 100 pass through, an 80% chance.
-        if ( val >transitionInterruptChance)
+        if ( roll >transitionInterruptChance)
         {
           willTransit = true;
           // A pass-through sector activates no targets and keeps the wait flags from its last run.
@@ -250,12 +250,12 @@ namespace AlraDor.Normetix
         }
       }
 
-      foreach (var i in alwaysActivate)
+      foreach (var target in alwaysActivate)
       {
-        i.Activate();
+        target.Activate();
         // Only targets that actually became active are recorded.
-        if (i.IsActive)
-          sectorActivatedTargets.Add(i);
+        if (target.IsActive)
+          sectorActivatedTargets.Add(target);
       }
       foreach (var sectorRule in sectorTargetRules)
         foreach (var target in sectorRule.Evaluate())
