@@ -218,7 +218,7 @@ namespace AlraDor.Normetix
         /// </summary>
         public void ActivateNormalTarget()
         {
-            int generateNumber = 0;
+            int sumOfPriorities = 0;
             
             // Make a shallow copy of the list
             List<NormalTargetSettings> copyOfTargetSettings = new List<NormalTargetSettings>(targetSettings);
@@ -226,11 +226,11 @@ namespace AlraDor.Normetix
             // get sum of priorities
             foreach (var targetSetting in targetSettings)
             {
-                generateNumber += targetSetting.priority;
+                sumOfPriorities += targetSetting.priority;
                 targetSetting.shootTargets.SetActive(false);
             }
             // generate random number from interval <1, sumOfPriorities>
-            int rndTarget = Random.Range(1, generateNumber+1);
+            int rndTarget = Random.Range(1, sumOfPriorities+1);
             // in interval display target with probability based on priority
             while (rndTarget>0)
             {
