@@ -315,19 +315,19 @@ namespace AlraDor.Normetix
 
         public FbqStageConfig.SubStage GetSubstageByID(string stageID)
         {
-            FbqStageConfig.SubStage subStage = null;
+            FbqStageConfig.SubStage result = null;
             foreach (FbqStageConfig stage in stages)
             {
-                foreach (FbqStageConfig.SubStage substages in stage.substages)
+                foreach (FbqStageConfig.SubStage substage in stage.substages)
                 {
-                    if (stageID == substages.StageID)
+                    if (stageID == substage.StageID)
                     {
-                        subStage = substages;
+                        result = substage;
                         break;
                     }
                 }
             }
-            return subStage;
+            return result;
         }
 
         public FbqStageConfig.SubStage GetStage(int stageIndex, int substageIndex)
