@@ -52,11 +52,11 @@ public class CasConfigurationManager : DrillConfigurationPenalties<CasManager, C
     public override void UpdateUIFromSettings(CasManager.CasConfigurationData data)
     {
         base.UpdateUIFromSettings(data);
-        targetCountSlider.mainSlider.value = (float)data.targetCount;
+        targetCountSlider.mainSlider.value = data.targetCount;
         targetCountSlider.UpdateUI();
-        scaleSlider.mainSlider.value = (float)data.targetScale;
+        scaleSlider.mainSlider.value = data.targetScale;
         scaleSlider.UpdateUI();
-        enduranceSlider.mainSlider.value = (float)data.targetEndurance;
+        enduranceSlider.mainSlider.value = data.targetEndurance;
         enduranceSlider.UpdateUI();
     }
 }

@@ -205,7 +205,7 @@ namespace AlraDor.Normetix
             }
 
             // With no selected shots this divides by zero and the result is NaN.
-            averagePosition /= (float)selectedAnalyzables.Count;
+            averagePosition /= selectedAnalyzables.Count;
 
             return averagePosition;
         }
