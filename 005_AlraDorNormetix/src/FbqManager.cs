@@ -258,8 +258,8 @@ namespace AlraDor.Normetix
             {
                 // Real target width and height in meters; scaled by distance and projection
                 // geometry into world size.
-                result = FbqSizeManager.GetTargetSize(0.5842000246047974,
-                                                             0.8889999985694885,
+                result = FbqSizeManager.GetTargetSize(0.5842f,
+                                                             0.889f,
                                                              options.targetDistance,
                                                              SettingsManager.Data.Dimensions.ProjectionWidth,
                                                              SettingsManager.Data.Dimensions.ProjectionHeight,
