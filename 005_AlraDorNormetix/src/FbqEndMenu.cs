@@ -21,7 +21,7 @@ namespace AlraDor.Normetix
         {
             this.SetIndicatorState(true);
 
-			this.scoreText.SetText($"{result.shotsHit}/{50} - {(result.shotsHit / 50f) *100f}%", true );
+			this.scoreText.SetText($"{result.shotsHit}/50 - {(result.shotsHit / 50f) *100f}%", true );
             
             string text = result.PassedInstructor ? "PASSED" : "FAILED";
             this.instructorPassText.SetText($"Instructor: {text}", true);
