@@ -27,13 +27,13 @@ namespace AlraDor.Normetix
       /// </summary>
       public string[] GetCameraNames()
       {
-        string[] camerNames = null;
+        string[] cameraNames = null;
         try
         {
           var cameras = GameObject.FindObjectsOfType<CinemachineVirtualCamera>();
-          camerNames = new string[cameras.Length];
+          cameraNames = new string[cameras.Length];
           for (int i = 0; i < cameras.Length; i++)
-            camerNames[i] = cameras[i].name;
+            cameraNames[i] = cameras[i].name;
         }
         catch (Exception e)
         {
@@ -41,8 +41,8 @@ namespace AlraDor.Normetix
         }
         // This runs outside the try, so if the lookup threw, the null array would throw here as
         // well.
-        camerNames = camerNames.OrderBy(x => x).ToArray();
-        return camerNames;
+        cameraNames = cameraNames.OrderBy(x => x).ToArray();
+        return cameraNames;
       }
     }
 

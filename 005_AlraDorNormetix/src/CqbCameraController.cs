@@ -84,9 +84,9 @@ namespace AlraDor.Normetix
         /// <param name="sector">current sector</param>
         /// <param name="transitionCam">current transition camera</param>
         /// <returns></returns>
-        public float GetBlendTime(int sector, int transitionCam, bool aadHolds = true)
+        public float GetBlendTime(int sector, int transitionCam, bool addHolds = true)
         {
-            GetCameraKeysBySector(sector, transitionCam, out var currentCameKey, out var nextCamKey);
+            GetCameraKeysBySector(sector, transitionCam, out var currentCamKey, out var nextCamKey);
             
             CinemachineBlenderSettings.CustomBlend blend;
             
@@ -95,20 +95,20 @@ namespace AlraDor.Normetix
             {
                 blend = blendSettings.m_CustomBlends.Where(x =>
                 {
-                    return (x.m_From == currentCameKey && x.m_To == nextCamKey) ||
-                           (x.m_From == nextCamKey && x.m_To == currentCameKey);
+                    return (x.m_From == currentCamKey && x.m_To == nextCamKey) ||
+                           (x.m_From == nextCamKey && x.m_To == currentCamKey);
                 }).First();
             }
             catch (Exception)
             {
-                blend.m_From = currentCameKey;
+                blend.m_From = currentCamKey;
                 blend.m_To = nextCamKey;
                 blend.m_Blend = brain.m_DefaultBlend;
             }
 
             float time = blend.m_Blend.BlendTime;
 
-            if (aadHolds && arenaSettings.sectorTransitions[sector].camTransitions[transitionCam].hold)
+            if (addHolds && arenaSettings.sectorTransitions[sector].camTransitions[transitionCam].hold)
             {
                 time += arenaSettings.sectorTransitions[sector].camTransitions[transitionCam].holdTime;
             }
@@ -143,15 +143,15 @@ namespace AlraDor.Normetix
         //instantly moves to suggested position. Useful when player is travelling
         public void MoveToPosition(int sectorIndex, int transitionCam = 0)
         {
-            GetCameraKeysBySector(sectorIndex, transitionCam, out var currentCameKey, out var nextCamKey);
+            GetCameraKeysBySector(sectorIndex, transitionCam, out var currentCamKey, out var nextCamKey);
 
             var cameraToCut = camPairs[nextCamKey]; 
             cameraToCut.gameObject.SetActive(true);
 
             // A step that names the camera already active keeps it on.
-            if (currentCameKey != string.Empty && currentCameKey != nextCamKey)
+            if (currentCamKey != string.Empty && currentCamKey != nextCamKey)
             {
-                camPairs[currentCameKey].gameObject.SetActive(false);
+                camPairs[currentCamKey].gameObject.SetActive(false);
             }
 
             data.currentCamera = cameraToCut;

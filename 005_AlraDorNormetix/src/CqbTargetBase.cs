@@ -176,32 +176,32 @@ namespace AlraDor.Normetix
             // no shoot targets
             if (isNoShootTarget)
             {
-                var finalNoShootDecison = false;
+                var finalNoShootDecision = false;
                 if (noShootChanceActivated)
                 {
                     var randomInt = Random.Range(0, 100);
                     if (noShootTargetChance > randomInt)
                     {
-                        finalNoShootDecison = true;
+                        finalNoShootDecision = true;
                     }
                 }
                 else
                 {
-                    finalNoShootDecison = true;
+                    finalNoShootDecision = true;
                 }
                 // All normal visuals and the no-shoot visual are hidden first, so exactly one of
                 // them ends up shown.
                 SetInactiveAllNormalTargets();
                 noShootTargetVisual.SetActive(false);
-                if (finalNoShootDecison)
+                if (finalNoShootDecision)
                 {
-                    noShootTargetVisual.SetActive(finalNoShootDecison);
+                    noShootTargetVisual.SetActive(finalNoShootDecision);
                 }
                 else  // activate a normal target
                 {
                     ActivateNormalTarget();
                 }
-                noShootActivated = finalNoShootDecison;
+                noShootActivated = finalNoShootDecision;
             }
             else  // activate a normal target
             {

@@ -139,13 +139,13 @@ namespace AlraDor.Normetix
 
 
             // Stages without a time limit show an empty time field.
-            string Limittext = nextStage.time.ToString("0.00") + "s";
+            string limitText = nextStage.time.ToString("0.00") + "s";
             if (!nextStage.hasTimeLimit)
             {
-                Limittext = "";
+                limitText = "";
             }
 
-            this.stageTimeLimitText.SetText($"{Limittext}", true);
+            this.stageTimeLimitText.SetText($"{limitText}", true);
             this.stageShotLimitText.SetText($"{nextStage.shots} shots", true);
             // The stage number starts at 1 while the distance lookup expects an index starting at
             // 0.

@@ -99,7 +99,7 @@ namespace AlraDor.Normetix.AppearingTargets
         /// <summary>
         /// Last inspected object
         /// </summary>
-        private GameObject lastInspectedOject;
+        private GameObject lastInspectedObject;
 
         private GameObject singleTargetInstance;
 
@@ -117,13 +117,13 @@ namespace AlraDor.Normetix.AppearingTargets
         {
             base.Awake();
             //register for analysis objects
-            AnalyzableObjectBase.e_AnalyzableObjectRegistrationEvent += OnRecivedAnalysisObject;
+            AnalyzableObjectBase.e_AnalyzableObjectRegistrationEvent += OnReceivedAnalysisObject;
         }
 
         private void OnDestroy()
         {
             base.OnDestroy();
-            AnalyzableObjectBase.e_AnalyzableObjectRegistrationEvent -= OnRecivedAnalysisObject;
+            AnalyzableObjectBase.e_AnalyzableObjectRegistrationEvent -= OnReceivedAnalysisObject;
         }
 
         #endregion
@@ -131,11 +131,11 @@ namespace AlraDor.Normetix.AppearingTargets
         #region Functions
 
         /// <summary>
-        /// When we recive a registered analysis object, record the time it was hit.
+        /// When we receive a registered analysis object, record the time it was hit.
         /// <seealso cref="AnalyzableObjectBase"/>
         /// </summary>
         /// <param name="shootObject">registered analysis object, expected to be an <see cref="AptAnalysisObject"/></param>
-        private void OnRecivedAnalysisObject(AnalyzableObjectBase shootObject)
+        private void OnReceivedAnalysisObject(AnalyzableObjectBase shootObject)
         {
             // A non-Apt analyzable makes aptObject null, and Contains(null) followed by
             // timeWhenHit throws.
@@ -335,8 +335,8 @@ namespace AlraDor.Normetix.AppearingTargets
                 items = selectedAnalyzables;
 
             if (!inspectingAll)
-                if (lastInspectedOject != null)
-                    lastInspectedOject?.SetActive(false);
+                if (lastInspectedObject != null)
+                    lastInspectedObject?.SetActive(false);
 
 
             foreach (var item in items)
@@ -350,7 +350,7 @@ namespace AlraDor.Normetix.AppearingTargets
             items[index].gameObject.SetActive(true);
             items[index].Highlight(true);
 
-            lastInspectedOject = items[index].gameObject;
+            lastInspectedObject = items[index].gameObject;
             // A negative shelfIndex leaves the camera aimed at its previous target.
             if (currentMode == AptAnalysisMode.MultiTarget
                 && data.analyzables[index].shelfIndex >=0)

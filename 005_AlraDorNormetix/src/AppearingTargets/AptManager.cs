@@ -390,17 +390,17 @@ namespace AlraDor.Normetix.AppearingTargets
             runtimeData.spawnedTargets++;
             AptTarget selectedTarget = null;
             AptTarget randomTarget;
-            List<AptTarget> avaiableTargets;
+            List<AptTarget> availableTargets;
             switch (config.gameMode)
             {
                 case AptGameMode.Normal:
                     bool allTargetsActive = true;
-                    avaiableTargets = new List<AptTarget>();
+                    availableTargets = new List<AptTarget>();
                     foreach (AptTarget target in targets)
                     {
                         if (!target.IsActivated)
                         {
-                            avaiableTargets.Add(target);
+                            availableTargets.Add(target);
                             allTargetsActive = false;
                         }
                     }
@@ -414,7 +414,7 @@ namespace AlraDor.Normetix.AppearingTargets
                     // fewer free targets, all of them in lastThreeTargets, no draw can succeed.
                     while (selectedTarget == null)
                     {
-                        randomTarget = avaiableTargets[UnityEngine.Random.Range(0, avaiableTargets.Count)];
+                        randomTarget = availableTargets[UnityEngine.Random.Range(0, availableTargets.Count)];
                         if (!randomTarget.IsActivated && !lastThreeTargets.Contains(randomTarget))
                         {
                             selectedTarget = randomTarget;
@@ -433,12 +433,12 @@ namespace AlraDor.Normetix.AppearingTargets
 
                 case AptGameMode.MultiTarget:
                     bool noTargetsAvailable = true;
-                    avaiableTargets = new List<AptTarget>();
+                    availableTargets = new List<AptTarget>();
                     foreach (AptTarget target in targets)
                     {
                         if (!target.IsActivated)
                         {
-                            avaiableTargets.Add(target);
+                            availableTargets.Add(target);
                             noTargetsAvailable = false;
                         }
                     }
@@ -451,11 +451,11 @@ namespace AlraDor.Normetix.AppearingTargets
 
                     while (selectedTarget == null)
                     {
-                        randomTarget = avaiableTargets[UnityEngine.Random.Range(0, avaiableTargets.Count)];
+                        randomTarget = availableTargets[UnityEngine.Random.Range(0, availableTargets.Count)];
                         // The recent-target rule applies only when more than five targets are
                         // free, so small pools cannot stall the loop.
                         if (randomTarget.IsActivated ||
-                            (lastThreeTargets.Contains(randomTarget) && avaiableTargets.Count > 5))
+                            (lastThreeTargets.Contains(randomTarget) && availableTargets.Count > 5))
                             continue;
                         selectedTarget = randomTarget;
                         selectedTarget.isImpostor = false;
@@ -466,12 +466,12 @@ namespace AlraDor.Normetix.AppearingTargets
 
                 case AptGameMode.Colored:
                     bool noFreeTargets = true;
-                    avaiableTargets = new List<AptTarget>();
+                    availableTargets = new List<AptTarget>();
                     foreach (AptTarget target in targets)
                     {
                         if (!target.IsActivated)
                         {
-                            avaiableTargets.Add(target);
+                            availableTargets.Add(target);
                             noFreeTargets = false;
                         }
                     }
@@ -484,9 +484,9 @@ namespace AlraDor.Normetix.AppearingTargets
 
                     while (selectedTarget == null)
                     {
-                        randomTarget = avaiableTargets[UnityEngine.Random.Range(0, avaiableTargets.Count)];
+                        randomTarget = availableTargets[UnityEngine.Random.Range(0, availableTargets.Count)];
                         if (randomTarget.IsActivated ||
-                            (lastThreeTargets.Contains(randomTarget) && avaiableTargets.Count > 5))
+                            (lastThreeTargets.Contains(randomTarget) && availableTargets.Count > 5))
                             continue;
 
 
