@@ -27,13 +27,13 @@ namespace AlraDor.Normetix
       /// </summary>
       public string[] GetCameraNames()
       {
-        string[] camerNames = null;
+        string[] cameraNames = null;
         try
         {
           var cameras = GameObject.FindObjectsOfType<CinemachineVirtualCamera>();
-          camerNames = new string[cameras.Length];
+          cameraNames = new string[cameras.Length];
           for (int i = 0; i < cameras.Length; i++)
-            camerNames[i] = cameras[i].name;
+            cameraNames[i] = cameras[i].name;
         }
         catch (Exception e)
         {
@@ -41,8 +41,8 @@ namespace AlraDor.Normetix
         }
         // This runs outside the try, so if the lookup threw, the null array would throw here as
         // well.
-        camerNames = camerNames.OrderBy(x => x).ToArray();
-        return camerNames;
+        cameraNames = cameraNames.OrderBy(x => x).ToArray();
+        return cameraNames;
       }
     }
 
@@ -73,31 +73,31 @@ namespace AlraDor.Normetix
       var camSortList = new Dictionary<int, List<CinemachineVirtualCamera>>();
       foreach (var cam in cams)
       {
-        var number = cam.gameObject.name;
+        var nameSuffix = cam.gameObject.name;
         // Drops the 9-character "SectorCam" prefix, which is matched case-insensitively above.
-        number = number.Remove(0, 9);
-        int no = 0;
-        int numbers = 0;
+        nameSuffix = nameSuffix.Remove(0, 9);
+        int charIndex = 0;
+        int sectorNumber = 0;
         // Parses leading digits only. For example, "SectorCam12b" gives 12. Names with no digits
         // give 0 and are ignored.
-        while (no < number.Length)
+        while (charIndex < nameSuffix.Length)
         {
-          int num = number[no] - '0';
-          if (num > 9 || num < 0)
+          int digit = nameSuffix[charIndex] - '0';
+          if (digit > 9 || digit < 0)
             break;
-          numbers *= 10;
-          numbers += num;
-          no++;
+          sectorNumber *= 10;
+          sectorNumber += digit;
+          charIndex++;
         }
-        if (numbers > 0)
+        if (sectorNumber > 0)
         {
-          if (camSortList.ContainsKey(numbers))
+          if (camSortList.ContainsKey(sectorNumber))
           {
-            camSortList[numbers].Add(cam);
+            camSortList[sectorNumber].Add(cam);
           }
           else
           {
-            camSortList.Add(numbers, new List<CinemachineVirtualCamera>() { cam });
+            camSortList.Add(sectorNumber, new List<CinemachineVirtualCamera>() { cam });
           }
         }
       }

@@ -390,31 +390,31 @@ namespace AlraDor.Normetix.AppearingTargets
             runtimeData.spawnedTargets++;
             AptTarget selectedTarget = null;
             AptTarget randomTarget;
-            List<AptTarget> avaiableTargets;
+            List<AptTarget> availableTargets;
             switch (config.gameMode)
             {
                 case AptGameMode.Normal:
-                    bool removeTarget = true;
-                    avaiableTargets = new List<AptTarget>();
+                    bool allTargetsActive = true;
+                    availableTargets = new List<AptTarget>();
                     foreach (AptTarget target in targets)
                     {
                         if (!target.IsActivated)
                         {
-                            avaiableTargets.Add(target);
-                            removeTarget = false;
+                            availableTargets.Add(target);
+                            allTargetsActive = false;
                         }
                     }
 
                     // When every target is active, Normal mode spawns nothing and does not roll
                     // back the counter.
-                    if (removeTarget)
+                    if (allTargetsActive)
                         break;
 
                     // Loops until it draws a free target not among the last three. With four or
                     // fewer free targets, all of them in lastThreeTargets, no draw can succeed.
                     while (selectedTarget == null)
                     {
-                        randomTarget = avaiableTargets[UnityEngine.Random.Range(0, avaiableTargets.Count)];
+                        randomTarget = availableTargets[UnityEngine.Random.Range(0, availableTargets.Count)];
                         if (!randomTarget.IsActivated && !lastThreeTargets.Contains(randomTarget))
                         {
                             selectedTarget = randomTarget;
@@ -433,12 +433,12 @@ namespace AlraDor.Normetix.AppearingTargets
 
                 case AptGameMode.MultiTarget:
                     bool noTargetsAvailable = true;
-                    avaiableTargets = new List<AptTarget>();
+                    availableTargets = new List<AptTarget>();
                     foreach (AptTarget target in targets)
                     {
                         if (!target.IsActivated)
                         {
-                            avaiableTargets.Add(target);
+                            availableTargets.Add(target);
                             noTargetsAvailable = false;
                         }
                     }
@@ -451,11 +451,11 @@ namespace AlraDor.Normetix.AppearingTargets
 
                     while (selectedTarget == null)
                     {
-                        randomTarget = avaiableTargets[UnityEngine.Random.Range(0, avaiableTargets.Count)];
+                        randomTarget = availableTargets[UnityEngine.Random.Range(0, availableTargets.Count)];
                         // The recent-target rule applies only when more than five targets are
                         // free, so small pools cannot stall the loop.
                         if (randomTarget.IsActivated ||
-                            (lastThreeTargets.Contains(randomTarget) && avaiableTargets.Count > 5))
+                            (lastThreeTargets.Contains(randomTarget) && availableTargets.Count > 5))
                             continue;
                         selectedTarget = randomTarget;
                         selectedTarget.isImpostor = false;
@@ -465,18 +465,18 @@ namespace AlraDor.Normetix.AppearingTargets
                     break;
 
                 case AptGameMode.Colored:
-                    bool removeTarget1 = true;
-                    avaiableTargets = new List<AptTarget>();
+                    bool noFreeTargets = true;
+                    availableTargets = new List<AptTarget>();
                     foreach (AptTarget target in targets)
                     {
                         if (!target.IsActivated)
                         {
-                            avaiableTargets.Add(target);
-                            removeTarget1 = false;
+                            availableTargets.Add(target);
+                            noFreeTargets = false;
                         }
                     }
 
-                    if (removeTarget1)
+                    if (noFreeTargets)
                     {
                         runtimeData.spawnedTargets--;
                         break;
@@ -484,9 +484,9 @@ namespace AlraDor.Normetix.AppearingTargets
 
                     while (selectedTarget == null)
                     {
-                        randomTarget = avaiableTargets[UnityEngine.Random.Range(0, avaiableTargets.Count)];
+                        randomTarget = availableTargets[UnityEngine.Random.Range(0, availableTargets.Count)];
                         if (randomTarget.IsActivated ||
-                            (lastThreeTargets.Contains(randomTarget) && avaiableTargets.Count > 5))
+                            (lastThreeTargets.Contains(randomTarget) && availableTargets.Count > 5))
                             continue;
 
 
