@@ -1,5 +1,6 @@
 using System.Linq;
 using AlraDor.Normetix;
+using AlraDor.Utility;
 using AlraDorHost;
 using UnityEngine;
 using Xunit;
@@ -46,6 +47,36 @@ namespace AlraDor.Tests
                 host.Execute("press exit");
                 host.Execute("press analysisBtn");
                 Assert.Equal("SingleTarget", Drill.Text("modeSelectorLabel"));
+            }
+        }
+
+        [Fact]
+        public void AShotClayWithCustomGravityStaysWhereItWasHitInTheAnalysis()
+        {
+            using (var host = new Host("TtrDrill"))
+            {
+                host.Run(0.1f);
+                var manager = Object.FindObjectOfType<TtrManager>();
+                manager.TargetPrefabs[0].gameObject.AddComponent<CustomGravity>().useCustomGravity = true;
+                host.Execute("press startGameBtn");
+                Assert.True(host.RunUntil(() => manager.activeTargets.Count > 0 && manager.activeTargets[0].transform.position.y > 0f, 4f));
+                Transform clay = manager.activeTargets[0].transform;
+                Drill.Click(host, clay.position);
+                float hitHeight = clay.position.y;
+                host.Execute("click 1700 900");
+                host.Execute("press instaExitBTN");
+                Assert.True(host.RunUntil(Drill.Shown<TtrEndMenuManager>, 2f));
+                host.Execute("press analysisBtn");
+
+                // The analysis turns the clay's custom gravity off; enabled again, it keeps still.
+                host.Execute("type modeSelector 1");
+                host.Run(0.5f);
+                Assert.Equal(hitHeight, clay.position.y, 2);
+                host.Execute("type modeSelector 0");
+                host.Execute("type modeSelector 1");
+                host.Run(0.5f);
+                Assert.True(clay.gameObject.activeSelf);
+                Assert.Equal(hitHeight, clay.position.y, 2);
             }
         }
     }

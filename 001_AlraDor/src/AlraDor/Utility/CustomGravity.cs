@@ -13,8 +13,11 @@ namespace AlraDor.Utility
         private void OnEnable()
         {
             m_rb = GetComponent<Rigidbody>();
-            // Custom gravity replaces the built-in one; a body that doesn't use it keeps Unity's.
-            m_rb.useGravity = !useCustomGravity;
+            // Custom gravity replaces the built-in one; a body that doesn't use it keeps its own setting.
+            if (useCustomGravity)
+            {
+                m_rb.useGravity = false;
+            }
         }
 
         private void FixedUpdate()
